@@ -1,0 +1,318 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Diagnostics.CodeAnalysis;
+using System.Drawing.Printing;
+using System.Printing;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Markup;
+using BrimerelFisher.CommonCore.Data.Interfaces;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
+using BrimerelFisher.Xcalibur.HomePage.Extensions;
+using BrimerelFisher.Xcalibur.HomePage.Interfaces;
+using BrimerelFisher.Xcalibur.Sequence.Data;
+using Brushes = System.Windows.Media.Brushes;
+using MessageBox = System.Windows.MessageBox;
+using Orientation = System.Windows.Controls.Orientation;
+using PageOrientation = System.Printing.PageOrientation;
+using Window = System.Windows.Window;
+
+namespace BrimerelFisher.Xcalibur.HomePage.Services
+{
+    [ExcludeFromCodeCoverage]
+    [Export(typeof(IPrintSequenceService))]
+    internal class PrintSequenceService : IPrintSequenceService
+    {
+        private const int HeaderFooterSpacing = 10;
+
+        /// <summary>
+        /// Zero margins by default, so headers, grids and footers start at the paper edge until the
+        /// page setup dialog changes them.
+        /// </summary>
+        private PageSettings _pageSettings = new PageSettings
+        {
+            Margins = new System.Drawing.Printing.Margins {Bottom = 0, Top = 0, Right = 0, Left = 0}
+        };
+
+        public void ShowPageSetupDialog()
+        {
+            var pageSetupDialog = new System.Windows.Forms.PageSetupDialog();
+            var pSettings = new System.Drawing.Printing.PrinterSettings();
+            // Printer settings are replaced when the default printer has changed since the last
+            // setup, so the dialog opens on the current default.
+            if (_pageSettings.PrinterSettings == null)
+            {
+                _pageSettings.PrinterSettings = pSettings;
+            }
+            else
+            {
+                if (_pageSettings.PrinterSettings.PrinterName != pSettings.PrinterName)
+                {
+                    _pageSettings.PrinterSettings = pSettings;
+                }
+            }
+
+            pageSetupDialog.PageSettings = _pageSettings;
+            if (pageSetupDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                // The dialog's settings are kept only on OK; cancelling leaves the previous
+                // settings in place.
+                _pageSettings = pageSetupDialog.PageSettings;
+            }
+        }
+
+        public void PrintPreview(ISequenceData sequence, PrintSequenceEnum.PrintOptions options)
+        {
+            FixedDocument document = GenerateSequenceDocument(sequence, options, _pageSettings);
+            var viewer = new System.Windows.Controls.DocumentViewer {Document = document};
+
+            var win = new Window
+            {
+                Owner = Application.Current.MainWindow, Title = Application.Current.MainWindow?.Title,
+                Icon = Application.Current.MainWindow?.Icon, WindowStartupLocation = WindowStartupLocation.CenterScreen,
+                Content = viewer
+            };
+            win.ShowDialog();
+        }
+
+
+        public void Print(ISequenceData sequence, PrintSequenceEnum.PrintOptions options)
+        {
+            var printDialog = new System.Windows.Controls.PrintDialog();
+
+            if (_pageSettings != null)
+            {
+                // The print ticket is seeded from the stored page settings so the dialog opens
+                // with the same orientation, paper and tray.
+                printDialog.PrintTicket.PageOrientation = _pageSettings.Landscape
+                    ? PageOrientation.Landscape
+                    : PageOrientation.Portrait;
+                printDialog.PrintTicket.PageMediaSize =
+                    new PageMediaSize(_pageSettings.PaperSize.Kind.ToPageMediaSizeName());
+                printDialog.PrintTicket.InputBin = _pageSettings.PaperSource.Kind.ToInputBin();
+                printDialog.PageRangeSelection = PageRangeSelection.AllPages;
+                printDialog.UserPageRangeEnabled = true;
+                if (printDialog.ShowDialog() == true)
+                {
+                    // Orientation and paper size chosen in the dialog are copied into this clone.
+                    var userPageSettings = (PageSettings) _pageSettings.Clone();
+                    userPageSettings.Landscape =
+                        printDialog.PrintTicket.PageOrientation == PageOrientation.Landscape;
+                    if (printDialog.PrintTicket.PageMediaSize.Width != null &&
+                        printDialog.PrintTicket.PageMediaSize.Height != null)
+                        userPageSettings.PaperSize =
+                            new PaperSize(_pageSettings.PaperSize.PaperName,
+                                (int) printDialog.PrintTicket.PageMediaSize.Width,
+                                (int) printDialog.PrintTicket.PageMediaSize.Height);
+                    
+                    // The document is generated from the stored page settings, not from the clone
+                    // above.
+                    FixedDocument document = GenerateSequenceDocument(sequence, options, _pageSettings);
+                    printDialog.PrintDocument(document.DocumentPaginator, "A document.");
+                }
+            }
+        }
+
+        private FixedDocument GenerateSequenceDocument(ISequenceData sequence, PrintSequenceEnum.PrintOptions options,
+            PageSettings pageSettings)
+        {
+            var doc = new FixedDocument();
+
+            // In landscape, paper height becomes page width. Only the first dimension comes from
+            // the argument; the second always comes from the field.
+            if (pageSettings.Landscape)
+                doc.DocumentPaginator.PageSize =
+                    new Size(pageSettings.PaperSize.Height, _pageSettings.PaperSize.Width);
+            else
+            {
+                doc.DocumentPaginator.PageSize =
+                    new Size(pageSettings.PaperSize.Width, _pageSettings.PaperSize.Height);
+            }
+
+            // Page count is computed before any page is added.
+            if (!doc.DocumentPaginator.IsPageCountValid)
+            {
+                doc.DocumentPaginator.ComputePageCount();
+            }
+
+            switch (options)
+            {
+                case PrintSequenceEnum.PrintOptions.VialPositionList:
+                    BuildVialPositionListDoc(doc, sequence);
+                    break;
+                case PrintSequenceEnum.PrintOptions.AllColumns:
+                    // These two options return a document with no pages.
+                    break;
+                case PrintSequenceEnum.PrintOptions.DisplayedColumns:
+                    break;
+            }
+
+            return doc;
+        }
+
+        private void BuildVialPositionListDoc(FixedDocument fixedDocument, ISequenceData sequence)
+        {
+            var pageCount = 0;
+
+            // A negative position forces a new page before the first vial.
+            var currentPos = -1D;
+            var pageEnd = -1D;
+            var pageStart = currentPos;
+            var syringeGrid = (Grid) null!;
+            var rowCount = 0;
+
+            var allVials = sequence.Samples;
+            var title = $"Vial List---{sequence.SequenceFileName}";
+            foreach (var vial in allVials)
+            {
+                // A page is closed only after a row has pushed the position past the footer line,
+                // so the last row on a page can overlap the footer.
+                if (currentPos < 0 || currentPos > pageEnd)
+                {
+                    pageCount++;
+                    rowCount = 0;
+                    var (fixedPage, start, end) = NewPage(fixedDocument, pageCount, title);
+                    syringeGrid = PrintHeading();
+
+                    pageStart = start;
+                    pageEnd = end;
+                    currentPos = pageStart;
+                    // The grid sits at the content start below the header and at the left margin.
+                    FixedPage.SetTop(syringeGrid, currentPos);
+                    FixedPage.SetLeft(syringeGrid, _pageSettings.Margins.Left);
+                    fixedPage.Children.Add(syringeGrid);
+
+                    var pageContent = new PageContent();
+                    ((IAddChild) pageContent).AddChild(fixedPage);
+                    fixedDocument.Pages.Add(pageContent);
+                }
+
+                rowCount++;
+                var syringeRow = vial;
+                // Row numbers restart at 1 on each page because row 0 is the heading.
+                currentPos = AddDataRow(syringeGrid, currentPos, rowCount, syringeRow);
+            }
+        }
+
+        private double AddDataRow(Grid grid, double currentPos, int rowNum, ISampleInformation vial)
+        {
+            var newRowDefinition = new RowDefinition {Height = new GridLength(20)};
+            // Each row advances 20 / 96 * 100 ≈ 20.83 units, while the grid row itself is 20
+            // device-independent pixels high.
+            currentPos += 20.0 / 96 * 100;
+            grid.RowDefinitions.Add(newRowDefinition);
+            AddText(grid, rowNum, 0, vial.Vial);
+            AddBorder(grid, rowNum, 0);
+            AddText(grid, rowNum, 1, vial.SampleType.ToString());
+            AddBorder(grid, rowNum, 1);
+            AddText(grid, rowNum, 2, vial.CalibrationLevel);
+            AddBorder(grid, rowNum, 2);
+            AddText(grid, rowNum, 3, vial.SampleId);
+            AddBorder(grid, rowNum, 3);
+            AddText(grid, rowNum, 4, vial.SampleName);
+            AddBorder(grid, rowNum, 4);
+
+            return currentPos;
+        }
+
+        private void AddText(Grid grid, int rowNum, int columnNum, string text, bool bold = false)
+        {
+            var textBlock = new TextBlock {Text = text, FontSize = 12, FontWeight = FontWeights.Normal};
+            if (bold)
+                textBlock.FontWeight = FontWeights.Bold;
+            textBlock.SetValue(Grid.RowProperty, rowNum);
+            textBlock.SetValue(Grid.ColumnProperty, columnNum);
+            textBlock.Margin = new Thickness(2);
+            grid.Children.Add(textBlock);
+        }
+
+        private void AddBorder(Grid grid, int rowNum, int columnNum)
+        {
+            var textBlock = new Border
+                {BorderThickness = new Thickness(1), BorderBrush = Brushes.Black};
+            textBlock.SetValue(Grid.RowProperty, rowNum);
+            textBlock.SetValue(Grid.ColumnProperty, columnNum);
+            grid.Children.Add(textBlock);
+        }
+
+        /// <summary>
+        /// Returns the page together with the top and bottom of the area left between header and
+        /// footer.
+        /// </summary>
+        private Tuple<FixedPage, double, double> NewPage(FixedDocument fixedDocument, int pageNo, string title)
+        {
+            var fixedPage = new FixedPage
+            {
+                Width = fixedDocument.DocumentPaginator.PageSize.Width,
+                Height = fixedDocument.DocumentPaginator.PageSize.Height
+            };
+
+            var area = new Size(fixedDocument.DocumentPaginator.PageSize.Width,
+                fixedDocument.DocumentPaginator.PageSize.Height);
+
+            var (bs, se) = AddHeaderAndFooter(area, fixedDocument.DocumentPaginator, HeaderFooterSpacing, pageNo,
+                fixedPage, title, _pageSettings);
+
+            return new Tuple<FixedPage, double, double>(fixedPage, bs, se);
+        }
+
+        private Grid PrintHeading()
+        {
+            var grid = new Grid();
+            var column1 = new ColumnDefinition {Width = GridLength.Auto};
+            grid.ColumnDefinitions.Add(column1);
+            var column2 = new ColumnDefinition {Width = GridLength.Auto};
+            grid.ColumnDefinitions.Add(column2);
+            var column3 = new ColumnDefinition {Width = GridLength.Auto};
+            grid.ColumnDefinitions.Add(column3);
+            var column4 = new ColumnDefinition {Width = GridLength.Auto};
+            grid.ColumnDefinitions.Add(column4);
+            var column5 = new ColumnDefinition {Width = GridLength.Auto};
+            grid.ColumnDefinitions.Add(column5);
+            var newRowDefinition = new RowDefinition {Height = new GridLength(20)};
+            grid.RowDefinitions.Add(newRowDefinition);
+            AddText(grid, 0, 0, "Position", true);
+            AddBorder(grid, 0, 0);
+            AddText(grid, 0, 1, "Sample Type", true);
+            AddBorder(grid, 0, 1);
+            AddText(grid, 0, 2, "Level", true);
+            AddBorder(grid, 0, 2);
+            AddText(grid, 0, 3, "Sample ID", true);
+            AddBorder(grid, 0, 3);
+            AddText(grid, 0, 4, "Sample Name", true);
+            AddBorder(grid, 0, 4);
+
+            return grid;
+        }
+
+        private Tuple<double, double> AddHeaderAndFooter(Size area, DocumentPaginator paginator,
+            int headerFooterHeight, int pageNo, FixedPage page, string title, PageSettings pageSettings)
+        {
+            var header = new TextBlock
+            {
+                Text = title, FontSize = 20, FontWeight = FontWeights.Bold, TextAlignment = TextAlignment.Center,
+                Width = paginator.PageSize.Width - pageSettings.Margins.Right - pageSettings.Margins.Left
+            };
+            FixedPage.SetTop(header, pageSettings.Margins.Top);
+            page.Children.Add(header);
+            // Content starts below the 20-point title, the top margin and the spacing: with zero
+            // margins and spacing 10, 20 / 96 * 100 + 0 + 10 ≈ 30.83.
+            var beginScroll = header.FontSize / 96.0 * 100.0 + pageSettings.Margins.Top + headerFooterHeight;
+
+
+            var footer = new TextBlock
+            {
+                Text = "Page " + pageNo, FontSize = 10, TextAlignment = TextAlignment.Center,
+                Width = paginator.PageSize.Width - pageSettings.Margins.Right - pageSettings.Margins.Left
+            };
+            // The footer is placed where content must stop; on a page 1056 high with zero margins,
+            // 1056 - 0 - 10 - 10 / 96 * 100 ≈ 1035.58.
+            var endScroll = area.Height - pageSettings.Margins.Bottom - headerFooterHeight -
+                            footer.FontSize / 96.0 * 100.0;
+            FixedPage.SetTop(footer, endScroll);
+            page.Children.Add(footer);
+            return new Tuple<double, double>(beginScroll, endScroll);
+        }
+    }
+}
