@@ -1,0 +1,11 @@
+// Stand-in: the marker type of an instrument-software assembly that is not available here.
+// Bootstrapper names it to add this assembly's parts to its catalog; see README.md.
+namespace BrimerelFisher.Xcalibur.AppLibManager
+{
+    /// <summary>
+    /// Manages the library of installed applications.
+    /// </summary>
+    public interface IAppLibManager
+    {
+    }
+}

@@ -1,0 +1,77 @@
+// Stand-in for the view-model base classes of the UX library (not available here); see README.md.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+namespace BrimerelFisher.UXLibrary.Common
+{
+    /// <summary>
+    /// Base of all view models: raises <see cref="PropertyChanged"/> when a property is set.
+    /// </summary>
+    public abstract class ViewModelBase : INotifyPropertyChanged
+    {
+        /// <inheritdoc />
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The name shown for the view model, e.g. in a window title.
+        /// </summary>
+        public virtual string DisplayName { get; set; }
+
+        /// <summary>
+        /// Stores the value and raises <see cref="PropertyChanged"/> when it differs from the old one.
+        /// </summary>
+        /// <returns>true when the value changed.</returns>
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+            {
+                return false;
+            }
+
+            field = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
+
+        /// <summary>
+        /// Raises <see cref="PropertyChanged"/> for the named property.
+        /// </summary>
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+
+    /// <summary>
+    /// A view model that releases what it holds when disposed.
+    /// </summary>
+    public abstract class DisposableViewModel : ViewModelBase, IDisposable
+    {
+        /// <summary>
+        /// True once <see cref="Dispose()"/> has run.
+        /// </summary>
+        public bool IsDisposed { get; private set; }
+
+        /// <inheritdoc />
+        public void Dispose()
+        {
+            if (IsDisposed)
+            {
+                return;
+            }
+
+            Dispose(true);
+            IsDisposed = true;
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Releases the resources of the view model.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}
