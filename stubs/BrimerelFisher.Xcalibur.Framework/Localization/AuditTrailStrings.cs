@@ -20,6 +20,50 @@ namespace BrimerelFisher.Xcalibur.Localization
         /// </summary>
         public static CultureInfo Culture { get; set; }
 
+        public static string AcqRunSamplesEventName => Get(nameof(AcqRunSamplesEventName));
+
+        public static string AnalysisPauseEventName => Get(nameof(AnalysisPauseEventName));
+
+        public static string AnalysisStartEventName => Get(nameof(AnalysisStartEventName));
+
+        public static string AnalysisStopEventName => Get(nameof(AnalysisStopEventName));
+
+        public static string AuditFailureWhileLoggingEvents => Get(nameof(AuditFailureWhileLoggingEvents));
+
+        public static string AutoDeviceOnAllDevices => Get(nameof(AutoDeviceOnAllDevices));
+
+        public static string AxADS => Get(nameof(AxADS));
+
+        public static string AxApplicationStarted => Get(nameof(AxApplicationStarted));
+
+        public static string AxBackgroundExclusion => Get(nameof(AxBackgroundExclusion));
+
+        public static string AxDeepScan => Get(nameof(AxDeepScan));
+
+        public static string AxDefaultAlgorithmSelected => Get(nameof(AxDefaultAlgorithmSelected));
+
+        public static string AxExportExperiment => Get(nameof(AxExportExperiment));
+
+        public static string AxIPE => Get(nameof(AxIPE));
+
+        public static string AxImportExperiment => Get(nameof(AxImportExperiment));
+
+        public static string AxLegacyAlgorithmName => Get(nameof(AxLegacyAlgorithmName));
+
+        public static string AxMethodFileName => Get(nameof(AxMethodFileName));
+
+        public static string AxMixedMode => Get(nameof(AxMixedMode));
+
+        public static string AxNewAlgorithmName => Get(nameof(AxNewAlgorithmName));
+
+        public static string AxOpenedExperiment => Get(nameof(AxOpenedExperiment));
+
+        public static string AxOpenedMethodFile => Get(nameof(AxOpenedMethodFile));
+
+        public static string AxSavedSequencefile => Get(nameof(AxSavedSequencefile));
+
+        public static string AxSubmitExperiment => Get(nameof(AxSubmitExperiment));
+
         public static string BatchReprocessCalibration => Get(nameof(BatchReprocessCalibration));
 
         public static string BatchReprocessLibrarySearch => Get(nameof(BatchReprocessLibrarySearch));
@@ -49,6 +93,50 @@ namespace BrimerelFisher.Xcalibur.Localization
         public static string BatchReprocessRunPrograms => Get(nameof(BatchReprocessRunPrograms));
 
         public static string BatchReprocessSpectrum => Get(nameof(BatchReprocessSpectrum));
+
+        public static string BatchReprocessedEventName => Get(nameof(BatchReprocessedEventName));
+
+        public static string ChangeDeviceMode => Get(nameof(ChangeDeviceMode));
+
+        public static string CreatedSequencefile => Get(nameof(CreatedSequencefile));
+
+        public static string DeleteRowEventName => Get(nameof(DeleteRowEventName));
+
+        public static string DeleteRowsEventName => Get(nameof(DeleteRowsEventName));
+
+        public static string DeviceModeOff => Get(nameof(DeviceModeOff));
+
+        public static string DeviceModeOn => Get(nameof(DeviceModeOn));
+
+        public static string DeviceModeStandby => Get(nameof(DeviceModeStandby));
+
+        public static string ExportSequenceEventName => Get(nameof(ExportSequenceEventName));
+
+        public static string FileNameComment => Get(nameof(FileNameComment));
+
+        public static string InsertRowEventName => Get(nameof(InsertRowEventName));
+
+        public static string NewSequenceCreatedEventName => Get(nameof(NewSequenceCreatedEventName));
+
+        public static string OpenSeqFileEventName => Get(nameof(OpenSeqFileEventName));
+
+        public static string RestartAcquisitionService => Get(nameof(RestartAcquisitionService));
+
+        public static string RestartAcqusitionServiceClearQueue => Get(nameof(RestartAcqusitionServiceClearQueue));
+
+        public static string SaveWithValidationErrorsOff => Get(nameof(SaveWithValidationErrorsOff));
+
+        public static string SaveWithValidationErrorsOn => Get(nameof(SaveWithValidationErrorsOn));
+
+        public static string SavedSequenceFile => Get(nameof(SavedSequenceFile));
+
+        public static string SequenceFileName => Get(nameof(SequenceFileName));
+
+        public static string TurnAllDevicesOff => Get(nameof(TurnAllDevicesOff));
+
+        public static string TurnAllDevicesOn => Get(nameof(TurnAllDevicesOn));
+
+        public static string TurnAllDevicesStandby => Get(nameof(TurnAllDevicesStandby));
 
         private static string Get(string name) => ResourceManager.GetString(name, Culture);
     }
