@@ -1,6 +1,7 @@
 // Stand-in for the trace settings of the instrument data library (not available here); see README.md.
 using System;
 using System.Linq;
+using BrimerelFisher.CommonCore.Data.Interfaces;
 
 namespace BrimerelFisher.CommonCore.Data.Business
 {
@@ -36,7 +37,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
     /// How one chromatogram trace is computed from the scans of a raw file.
     /// </summary>
     [Serializable]
-    public class ChromatogramTraceSettings
+    public class ChromatogramTraceSettings : IChromatogramSettings
     {
         /// <summary>
         /// Creates settings for a TIC over all scans.
@@ -66,7 +67,8 @@ namespace BrimerelFisher.CommonCore.Data.Business
                 Trace = other.Trace;
                 Filter = other.Filter;
                 FragmentMass = other.FragmentMass;
-                MassRanges = other.MassRanges?.Select(r => new Range(r.Low, r.High)).ToArray() ?? new Range[0];
+                MassRanges = other.MassRanges?.Select(r => new Range(r.Low, r.High)).ToArray();
+                MassRangeCount = other.MassRangeCount;
             }
         }
 
@@ -82,7 +84,10 @@ namespace BrimerelFisher.CommonCore.Data.Business
         /// </summary>
         public Range[] MassRanges { get; set; }
 
-        public int MassRangeCount => MassRanges?.Length ?? 0;
+        /// <summary>
+        /// How many of <see cref="MassRanges"/> are used; callers set it together with the ranges.
+        /// </summary>
+        public int MassRangeCount { get; set; }
 
         /// <summary>
         /// The parent mass of a fragment trace.
