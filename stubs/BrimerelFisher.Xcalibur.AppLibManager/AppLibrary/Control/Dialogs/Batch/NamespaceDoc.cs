@@ -1,0 +1,11 @@
+// Stand-in for the batch dialogs of the application library's controls (not available here); see README.md.
+namespace BrimerelFisher.Xcalibur.AppLibrary.Control.Dialogs.Batch
+{
+    /// <summary>
+    /// The namespace of the application library's batch dialogs. The home page imports it but
+    /// uses none of its dialogs, so it holds only this description.
+    /// </summary>
+    public static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,106 @@
+// Stand-in for the AcquireX experiment model (not available here); see README.md. It is the model
+// of an experiment (.xsld) file; the file itself is read and written by XsldHelper.
+using System.Collections.Generic;
+
+namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
+{
+    /// <summary>
+    /// An AcquireX experiment as the AcquireX page edits it and an experiment file stores it.
+    /// </summary>
+    public class AcquireXExperiment
+    {
+        public string ExperimentName { get; set; }
+
+        public AcquireXExperimentType ExperimentType { get; set; }
+
+        /// <summary>
+        /// The folder the experiment's folder is created in.
+        /// </summary>
+        public string StorageFolder { get; set; }
+
+        public string SelectedTrayName { get; set; }
+
+        /// <summary>
+        /// True when the experiment uses the new (pyco) algorithm template rather than the legacy one.
+        /// </summary>
+        public bool SelectPycoTemplate { get; set; }
+
+        /// <summary>
+        /// The methods of each injection group, by group id.
+        /// </summary>
+        public Dictionary<string, AcquireXGroupParameters> GroupParametersDictionary { get; set; } = new Dictionary<string, AcquireXGroupParameters>();
+
+        public List<AcquireXInjection> Injections { get; set; } = new List<AcquireXInjection>();
+    }
+
+    /// <summary>
+    /// The methods an injection group of an AcquireX experiment runs.
+    /// </summary>
+    public class AcquireXGroupParameters
+    {
+        /// <summary>
+        /// The instrument method of the full-scan injections.
+        /// </summary>
+        public string FullScanMethod { get; set; }
+
+        /// <summary>
+        /// The instrument method template of the MSn injections.
+        /// </summary>
+        public string MsnTemplateMethod { get; set; }
+    }
+
+    /// <summary>
+    /// An injection of an AcquireX experiment.
+    /// </summary>
+    public class AcquireXInjection
+    {
+        public string VialPosition { get; set; }
+    }
+
+    /// <summary>
+    /// The kinds of AcquireX experiment.
+    /// </summary>
+    public enum AcquireXExperimentType
+    {
+        BackgroundExclusion,
+        MixedMode,
+        IPE,
+        DeepScan,
+        ADS
+    }
+
+    /// <summary>
+    /// An error sent back to the AcquireX page.
+    /// </summary>
+    public class AcquireXErrorModel
+    {
+        public string ErrorMessage { get; set; }
+    }
+
+    /// <summary>
+    /// The file formats an experiment is exported to and imported from.
+    /// </summary>
+    public enum ExportFormat
+    {
+        /// <summary>
+        /// A CSV file that spreadsheet programs open.
+        /// </summary>
+        Excel
+    }
+
+    /// <summary>
+    /// Fixed texts of the AcquireX experiments.
+    /// </summary>
+    public static class ConstantStrings
+    {
+        /// <summary>
+        /// The group id of injections outside any group.
+        /// </summary>
+        public const string Ungrouped = "Ungrouped";
+
+        /// <summary>
+        /// The separator of the error codes the AcquireX service returns.
+        /// </summary>
+        public const char Dash = '-';
+    }
+}
