@@ -1,8 +1,8 @@
 // Borrowed declaration; the owning area completes it.
-namespace Brimerel.Xcalibur.Common.Models.Experiment
+namespace Brimerel.Xcalibur.Common.Models.Experiment.Capabilities
 {
     /// <summary>
-    /// The capabilities a sequence carries besides its rows.
+    /// The capabilities a sequence carries beyond its rows.
     /// </summary>
     public class SequenceExtensionInfo
     {

@@ -1,7 +1,7 @@
 // Stand-in for the extension-info access of the sequence library (not available here); see
 // README.md. The extension info is kept as JSON (with type names) in private label 14 of the
 // sequence information, where the experiment manager reads it.
-using Brimerel.Xcalibur.Common.Models.Experiment;
+using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using Newtonsoft.Json;
 
 namespace BrimerelFisher.Xcalibur.Sequence.Data
