@@ -1,6 +1,8 @@
 // Stand-in for the menu and toolbar items of the framework (not available here); see README.md.
 // The items are plain data that the main window's menu and toolbar bind to.
+using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
 using System.Windows.Input;
 using BrimerelFisher.UXLibrary.Common;
 
@@ -36,15 +38,66 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.Menu
             set => SetProperty(ref _isEnabled, value);
         }
 
-        public object Tag { get; set; }
+        /// <summary>
+        /// Free text carried by the entry, e.g. the file of a recent-file entry.
+        /// </summary>
+        public string Tag { get; set; }
+
+        /// <summary>
+        /// A copy of the entry (and, for groups, of all entries below it) without the copy's change subscribers.
+        /// </summary>
+        public MenuItemBase DeepClone()
+        {
+            var clone = (MenuItemBase)Activator.CreateInstance(GetType());
+            CopyTo(clone);
+            return clone;
+        }
+
+        /// <summary>
+        /// Copies this entry's settings to <paramref name="target"/>, an entry of the same type.
+        /// </summary>
+        protected virtual void CopyTo(MenuItemBase target)
+        {
+            target.DisplayName = DisplayName;
+            target.Order = Order;
+            target.MenuOwner = MenuOwner;
+            target.IsVisible = IsVisible;
+            target.IsEnabled = IsEnabled;
+            target.Tag = Tag;
+        }
     }
 
     /// <summary>
-    /// A menu entry that runs a command.
+    /// A menu holding other entries, e.g. File or Help. Command entries are groups too (their
+    /// entries show as a submenu).
     /// </summary>
-    public class MenuCommandItem : MenuItemBase
+    public class MenuGroupItem : MenuItemBase
+    {
+        public ObservableCollection<MenuItemBase> Items { get; } = new ObservableCollection<MenuItemBase>();
+
+        /// <inheritdoc />
+        protected override void CopyTo(MenuItemBase target)
+        {
+            base.CopyTo(target);
+            var group = (MenuGroupItem)target;
+            foreach (var item in Items)
+            {
+                group.Items.Add(item.DeepClone());
+            }
+        }
+    }
+
+    /// <summary>
+    /// A menu entry that runs a command. Marked as no MEF part so that MEF does not read the
+    /// WPF-typed <see cref="KeyBinding"/> when it scans the assembly (e.g. under Mono).
+    /// </summary>
+    [PartNotDiscoverable]
+    public class MenuCommandItem : MenuGroupItem
     {
         private bool _isChecked;
+
+        // Kept as object so that the class loads where WPF is missing (e.g. under Mono).
+        private object _keyBinding;
 
         public ICommand Command { get; set; }
 
@@ -59,6 +112,28 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.Menu
         }
 
         public string InputGestureText { get; set; }
+
+        /// <summary>
+        /// The keyboard shortcut of the entry; the main window adds it to its input bindings.
+        /// </summary>
+        public KeyBinding KeyBinding
+        {
+            get => (KeyBinding)_keyBinding;
+            set => _keyBinding = value;
+        }
+
+        /// <inheritdoc />
+        protected override void CopyTo(MenuItemBase target)
+        {
+            base.CopyTo(target);
+            var item = (MenuCommandItem)target;
+            item.Command = Command;
+            item.CommandParameter = CommandParameter == this ? item : CommandParameter;
+            item.IsCheckable = IsCheckable;
+            item.IsChecked = IsChecked;
+            item.InputGestureText = InputGestureText;
+            item._keyBinding = _keyBinding;
+        }
     }
 
     /// <summary>
@@ -73,14 +148,6 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.Menu
     /// </summary>
     public class MenuSeparatorItem : MenuItemBase
     {
-    }
-
-    /// <summary>
-    /// A menu holding other entries, e.g. File or Help.
-    /// </summary>
-    public class MenuGroupItem : MenuItemBase
-    {
-        public ObservableCollection<MenuItemBase> Items { get; } = new ObservableCollection<MenuItemBase>();
     }
 }
 
@@ -103,6 +170,9 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ToolBar
     {
         private bool _isVisible = true;
         private bool _isEnabled = true;
+        private string _regularImageSource;
+        private string _largeImageSource;
+        private bool _useLargeImage;
 
         public int Order { get; set; }
 
@@ -118,11 +188,49 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ToolBar
             set => SetProperty(ref _isEnabled, value);
         }
 
-        public string RegularImageSource { get; set; }
+        public string RegularImageSource
+        {
+            get => _regularImageSource;
+            set
+            {
+                if (SetProperty(ref _regularImageSource, value))
+                {
+                    OnPropertyChanged(nameof(ImageSource));
+                }
+            }
+        }
 
-        public string LargeImageSource { get; set; }
+        public string LargeImageSource
+        {
+            get => _largeImageSource;
+            set
+            {
+                if (SetProperty(ref _largeImageSource, value))
+                {
+                    OnPropertyChanged(nameof(ImageSource));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The image the button shows: <see cref="LargeImageSource"/> after <c>ChangeImage(true)</c>,
+        /// otherwise <see cref="RegularImageSource"/>.
+        /// </summary>
+        public string ImageSource => _useLargeImage ? LargeImageSource : RegularImageSource;
 
         public object Tag { get; set; }
+
+        /// <summary>
+        /// Switches the shown image between the large and the regular one.
+        /// </summary>
+        public void ChangeImage(bool useLargeImage)
+        {
+            if (_useLargeImage != useLargeImage)
+            {
+                _useLargeImage = useLargeImage;
+                OnPropertyChanged(nameof(ImageSource));
+            }
+        }
     }
 
     /// <summary>
@@ -141,6 +249,16 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ToolBar
             get => _toolTip;
             set => SetProperty(ref _toolTip, value);
         }
+
+        /// <summary>
+        /// Run when the button's tooltip opens.
+        /// </summary>
+        public ICommand ToolTipOpeningCommand { get; set; }
+
+        /// <summary>
+        /// Run when the button's tooltip closes.
+        /// </summary>
+        public ICommand ToolTipClosingCommand { get; set; }
     }
 
     /// <summary>
@@ -158,9 +276,9 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ToolBar
     }
 
     /// <summary>
-    /// A toolbar button with three states.
+    /// A toggle button with a third state (see <see cref="TriStateButtonState"/>).
     /// </summary>
-    public class ToolBarTriStateCommandItem : ToolBarCommandItem
+    public class ToolBarTriStateCommandItem : ToolBarToggleCommandItem
     {
         private TriStateButtonState _state;
 

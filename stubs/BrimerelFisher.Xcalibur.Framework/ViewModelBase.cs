@@ -11,13 +11,19 @@ namespace BrimerelFisher.UXLibrary.Common
     /// </summary>
     public abstract class ViewModelBase : INotifyPropertyChanged
     {
+        private string _displayName;
+
         /// <inheritdoc />
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// The name shown for the view model, e.g. in a window title.
+        /// The name shown for the view model, e.g. in a window title, a menu entry or a toolbar button.
         /// </summary>
-        public virtual string DisplayName { get; set; }
+        public virtual string DisplayName
+        {
+            get => _displayName;
+            set => SetProperty(ref _displayName, value);
+        }
 
         /// <summary>
         /// Stores the value and raises <see cref="PropertyChanged"/> when it differs from the old one.
@@ -50,6 +56,11 @@ namespace BrimerelFisher.UXLibrary.Common
     public abstract class DisposableViewModel : ViewModelBase, IDisposable
     {
         /// <summary>
+        /// Raised once, after the view model has been disposed; views use it to release their own resources.
+        /// </summary>
+        public event EventHandler Disposed;
+
+        /// <summary>
         /// True once <see cref="Dispose()"/> has run.
         /// </summary>
         public bool IsDisposed { get; private set; }
@@ -65,6 +76,7 @@ namespace BrimerelFisher.UXLibrary.Common
             Dispose(true);
             IsDisposed = true;
             GC.SuppressFinalize(this);
+            Disposed?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
