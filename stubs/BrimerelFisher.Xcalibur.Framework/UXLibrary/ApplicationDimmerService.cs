@@ -1,5 +1,6 @@
 // Stand-in for the application dimmer of the UX library (not available here); see README.md.
 using System;
+using System.ComponentModel.Composition;
 using System.Windows;
 
 namespace BrimerelFisher.UXLibrary.Common.Services
@@ -8,6 +9,7 @@ namespace BrimerelFisher.UXLibrary.Common.Services
     /// Dims the main window (half opacity, input disabled) while at least one dimmer is alive.
     /// Without a WPF application (e.g. in tests) it only counts the dimmers.
     /// </summary>
+    [Export(typeof(IApplicationDimmerService))]
     public class ApplicationDimmerService : IApplicationDimmerService
     {
         private readonly object _lock = new object();
