@@ -1,6 +1,8 @@
 // Stand-in for the run options data model of the instrument software (not available here); see
 // README.md.
 using System.Collections.Generic;
+using BrimerelFisher.UXLibrary.Common.Services;
+using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 
 namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
 {
@@ -9,6 +11,65 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
     /// </summary>
     public class ExperimentSettingsModel
     {
+        /// <summary>
+        /// Creates empty options.
+        /// </summary>
+        public ExperimentSettingsModel()
+        {
+        }
+
+        /// <summary>
+        /// Creates the options of a submission of the rows from <paramref name="startRowNumber"/> to
+        /// <paramref name="endRowNumber"/> (1-based) of a sequence of <paramref name="maxRowNumber"/>
+        /// rows, noting whether the queue accepts a priority run. The view services are those of the
+        /// caller; the options keep none of them.
+        /// </summary>
+        public ExperimentSettingsModel(IViewModelFactory viewModelFactory, IModalDialogService dialogService, int startRowNumber, int endRowNumber, int maxRowNumber, bool isPriorityAcceptable)
+        {
+            StartRowNumber = startRowNumber;
+            EndRowNumber = endRowNumber;
+            MaxRowNumber = maxRowNumber;
+            IsPriorityAcceptable = isPriorityAcceptable;
+        }
+
+        /// <summary>
+        /// True when the acquisition queue accepts a priority run.
+        /// </summary>
+        public bool IsPriorityAcceptable { get; set; }
+
+        /// <summary>
+        /// The number of rows of the sequence the rows are taken from.
+        /// </summary>
+        public int MaxRowNumber { get; set; }
+
+        /// <summary>
+        /// Device names and their values in pairs, as the acquisition service takes them.
+        /// </summary>
+        public string[] AcquisitionDevices { get; set; } = new string[0];
+
+        /// <summary>
+        /// The instruments of the configuration and which of them are used.
+        /// </summary>
+        public ExperimentInstrumentSettingsModel ExperimentInstrumentSettingsModel { get; set; } = new ExperimentInstrumentSettingsModel();
+
+        /// <summary>
+        /// The instruments chosen for the run, with whether each is in use.
+        /// </summary>
+        public IList<InstrumentInUseModel> InstrumentInUseModels { get; set; } = new List<InstrumentInUseModel>();
+
+        public bool IsAutosamplerInUse { get; set; }
+
+        /// <summary>
+        /// The position of the start instrument in the instrument configuration; -1 when none.
+        /// </summary>
+        public int NamedInstConfgSelectedIndex { get; set; } = -1;
+
+        public bool AutoProcess { get; set; }
+
+        public bool GenerateReports { get; set; }
+
+        public bool UseQuantitativeSummaryProcess { get; set; }
+
         /// <summary>
         /// Device names and their values in pairs: name, value, name, value.
         /// </summary>
