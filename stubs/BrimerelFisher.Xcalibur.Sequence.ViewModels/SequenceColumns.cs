@@ -29,32 +29,4 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
         SampleName,
         NanoCardPos
     }
-
-    /// <summary>
-    /// The columns of a sequence exported to or imported from a CSV file, numbered like <see cref="SampleColumnName"/>.
-    /// </summary>
-    public enum HeaderColumns
-    {
-        SampleType,
-        FileName,
-        SampleId,
-        Path,
-        InstMethod,
-        ProcMethod,
-        CalibrationFile,
-        Position,
-        InjVolume,
-        Level,
-        SampleWeight,
-        SampleVolume,
-        IstdCorrAmt,
-        DilutionFactor,
-        UserLabel1,
-        UserLabel2,
-        UserLabel3,
-        UserLabel4,
-        UserLabel5,
-        Comment,
-        SampleName
-    }
 }

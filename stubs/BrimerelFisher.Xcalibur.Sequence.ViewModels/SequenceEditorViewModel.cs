@@ -2,6 +2,7 @@
 // the sequence it is given, carries out the row and cell commands, undoes its own edits and
 // raises its events when rows are edited through it. Bootstrapper names this type to add the
 // assembly's parts to its catalog.
+using Brimerel.Xcalibur.Service.Contracts.Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;

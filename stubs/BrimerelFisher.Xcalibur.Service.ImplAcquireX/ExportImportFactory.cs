@@ -1,5 +1,6 @@
 // Stand-in for the AcquireX experiment export service (not available here); see README.md. The
 // CSV file of an experiment is left to the issue that defines that file.
+using Brimerel.Xcalibur.Common.Models.Experiment;
 using System;
 using System.ComponentModel.Composition;
 using BrimerelFisher.Xcalibur.AcquireX.Contracts;

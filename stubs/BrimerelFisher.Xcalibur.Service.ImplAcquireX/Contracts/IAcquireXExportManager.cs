@@ -1,4 +1,5 @@
 // Stand-in for the AcquireX experiment export contract (not available here); see README.md.
+using Brimerel.Xcalibur.Common.Models.Experiment;
 using BrimerelFisher.Xcalibur.AcquireX.Contracts.Model;
 
 namespace BrimerelFisher.Xcalibur.AcquireX.Contracts

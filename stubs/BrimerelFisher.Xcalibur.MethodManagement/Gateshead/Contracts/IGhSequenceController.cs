@@ -1,5 +1,6 @@
 // Stand-in for the Gateshead contracts (not available here); see README.md.
 using System.Collections.Generic;
+using Brimerel.Xcalibur.Common.Models.Experiment;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities.GhInfoCapability;
 using BrimerelFisher.Xcalibur.Sequence.Data;

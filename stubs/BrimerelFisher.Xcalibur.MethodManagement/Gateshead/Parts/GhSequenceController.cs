@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using Brimerel.Xcalibur.Common.Models.Experiment;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities.GhInfoCapability;
 using BrimerelFisher.CommonCore.Data.Business;

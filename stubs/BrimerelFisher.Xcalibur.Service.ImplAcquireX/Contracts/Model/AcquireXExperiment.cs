@@ -2,6 +2,8 @@
 // of an experiment (.xsld) file; the file itself is read and written by XsldHelper.
 using System.Collections.Generic;
 
+using Brimerel.Xcalibur.Common.Models.Experiment;
+
 namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
 {
     /// <summary>
@@ -58,18 +60,6 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
     }
 
     /// <summary>
-    /// The kinds of AcquireX experiment.
-    /// </summary>
-    public enum AcquireXExperimentType
-    {
-        BackgroundExclusion,
-        MixedMode,
-        IPE,
-        DeepScan,
-        ADS
-    }
-
-    /// <summary>
     /// An error sent back to the AcquireX page.
     /// </summary>
     public class AcquireXErrorModel
@@ -86,21 +76,5 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
         /// A CSV file that spreadsheet programs open.
         /// </summary>
         Excel
-    }
-
-    /// <summary>
-    /// Fixed texts of the AcquireX experiments.
-    /// </summary>
-    public static class ConstantStrings
-    {
-        /// <summary>
-        /// The group id of injections outside any group.
-        /// </summary>
-        public const string Ungrouped = "Ungrouped";
-
-        /// <summary>
-        /// The separator of the error codes the AcquireX service returns.
-        /// </summary>
-        public const char Dash = '-';
     }
 }
