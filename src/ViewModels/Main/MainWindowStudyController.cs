@@ -7,7 +7,6 @@ using BrimerelFisher.UXLibrary.Common.Services;
 using BrimerelFisher.Xcalibur.Framework.Extensions;
 using BrimerelFisher.Xcalibur.Framework.UI;
 using BrimerelFisher.Xcalibur.Framework.UI.Menu;
-using BrimerelFisher.Xcalibur.Framework.UI.Qualitative;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Models;

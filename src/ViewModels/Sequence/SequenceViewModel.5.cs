@@ -44,7 +44,6 @@ using BrimerelFisher.Xcalibur.HomePage.ViewModels.Shared.StackOverflow;
 using Brimerel.Xcalibur.Service.Utilities.Common;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.Data.Interfaces;
-using BrimerelFisher.Xcalibur.Gateshead.HamiltonHighVolumeDiluter.ViewModels;
 using BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence.BatchReprocess;
 
 namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence

@@ -20,7 +20,6 @@ using BrimerelFisher.Xcalibur.Framework;
 using BrimerelFisher.Xcalibur.Framework.Common;
 using BrimerelFisher.Xcalibur.Framework.Extensions;
 using BrimerelFisher.Xcalibur.Framework.UI.Menu;
-using BrimerelFisher.Xcalibur.Framework.UI.Resources;
 using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Constants;

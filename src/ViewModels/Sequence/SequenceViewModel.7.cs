@@ -11,13 +11,10 @@ using System.Windows.Input;
 using Brimerel.Xcalibur.Common.Models.GatesheadConfiguration;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.Xcalibur.Framework.Common;
-using BrimerelFisher.Xcalibur.Framework.Shell;
-using BrimerelFisher.Xcalibur.Framework.UI.CommandEvents;
 using BrimerelFisher.Xcalibur.Framework.UI.Menu;
 using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
-using BrimerelFisher.Xcalibur.Gateshead.Parts.ViewModels;
 using BrimerelFisher.Xcalibur.HomePage.Data;
 using BrimerelFisher.Xcalibur.HomePage.Data.Gateshead;
 using BrimerelFisher.Xcalibur.HomePage.Data.Model;
@@ -31,28 +28,19 @@ using BrimerelFisher.Xcalibur.HomePage.Tasks;
 using BrimerelFisher.Xcalibur.HomePage.ViewModels.Shared;
 using BrimerelFisher.Xcalibur.HomePage.Workspace;
 using BrimerelFisher.Xcalibur.InstrumentControlHost;
-using BrimerelFisher.Xcalibur.InstrumentSync;
 using BrimerelFisher.Xcalibur.Localization;
-using BrimerelFisher.Xcalibur.Scenario.Providers.Vanquish;
 using BrimerelFisher.Xcalibur.Sequence.ViewModels;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
 using BrimerelFisher.Xcalibur.Service.Contract.DataModel;
 using BrimerelFisher.Xcalibur.Service.Contract.DataModel.Auditing;
 using BrimerelFisher.Xcalibur.Utilities;
-using BrimerelFisher.Xcalibur.Utilities.Utilities;
 using BrimerelFisher.UXLibrary.Common;
 using BrimerelFisher.UXLibrary.Common.Logging;
 
 using BrimerelFisher.UXLibrary.Common.Services;
-using BrimerelFisher.UXLibrary.Controls.Extensions;
-using BrimerelFisher.UXLibrary.Utilities.Win32;
-using EInstrumentType = BrimerelFisher.Xcalibur.Service.Contract.Constants.InstrumentType;
-using LegacyRegistry = BrimerelFisher.Xcalibur.Service.Contract.LegacyRegistry;
-using Xcalibur = BrimerelFisher.Xcalibur.Framework.Xcalibur;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using IViewModelFactory = BrimerelFisher.Xcalibur.Framework.UI.ViewModel.IViewModelFactory;
-using BrimerelFisher.Xcalibur.Data;
 
 namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 {

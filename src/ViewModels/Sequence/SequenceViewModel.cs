@@ -16,14 +16,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
   using BrimerelFisher.UXLibrary.Common.Services;
   using BrimerelFisher.Xcalibur.AppLibrary.Control;
   using BrimerelFisher.Xcalibur.AppLibrary.Control.Commands;
-  using BrimerelFisher.Xcalibur.AppLibrary.Control.Dialogs.Acquisition;
-  using BrimerelFisher.Xcalibur.AppLibrary.Control.Dialogs.Batch;
   using BrimerelFisher.Xcalibur.AppLibrary.Control.Dialogs.File;
   using BrimerelFisher.Xcalibur.Framework.Common;
   using BrimerelFisher.Xcalibur.Framework.UI;
-  using BrimerelFisher.Xcalibur.Framework.UI.Commands;
   using BrimerelFisher.Xcalibur.Framework.UI.Helps;
-  using BrimerelFisher.Xcalibur.Framework.UI.InstrumentApp;
   using BrimerelFisher.Xcalibur.Framework.UI.Menu;
   using BrimerelFisher.Xcalibur.Framework.UI.ToolBar;
   using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
@@ -38,9 +34,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
   using BrimerelFisher.Xcalibur.AcquireX.Contracts;
   using BrimerelFisher.Xcalibur.HomePage.Utilities;
   using BrimerelFisher.Xcalibur.HomePage.ViewModels.ConfigurationDetails;
-  using BrimerelFisher.Xcalibur.InstrumentSync.Enums;
-  using BrimerelFisher.Xcalibur.InstrumentSync.Tasks;
-  using BrimerelFisher.Xcalibur.Live;
   using BrimerelFisher.Xcalibur.Localization;
   using BrimerelFisher.Xcalibur.MethodManagement.Contracts.Controllers;
   using BrimerelFisher.Xcalibur.MethodManagement.Contracts.ViewModels;
@@ -50,8 +43,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
   using BrimerelFisher.Xcalibur.Service.Contract;
   using BrimerelFisher.Xcalibur.Service.Contract.Experiment;
   using BrimerelFisher.Xcalibur.Service.Contract.Vial;
-  using BrimerelFisher.Xcalibur.Utilities.Security;
-  using BrimerelFisher.Xcalibur.Utilities.TestLogger;
   using AppStrings = BrimerelFisher.Xcalibur.Localization.AppStrings;
   using DialogStrings = BrimerelFisher.Xcalibur.Localization.DialogStrings;
   using IFileSystemDialogService = BrimerelFisher.UXLibrary.Common.Services.IFileSystemDialogService;

@@ -37,11 +37,4 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.Constants
         Completed = 16,
         Admin = 32
     }
-
-    /// <summary>
-    /// The kinds of instrument of a configuration. The program only names the type.
-    /// </summary>
-    public enum InstrumentType
-    {
-    }
 }
