@@ -11,8 +11,8 @@
 //       "CalibrationSettings": { "ComponentType",           absent when not calibrated
 //           "TargetCompoundSettings": { "CalibrationLevels": [ { "Name", "BaseAmount" } ],
 //                                       "QcLevels":          [ { "Name", "BaseAmount" } ] } } } ] }
-// A mass range given as one mass (Low equal to High) is widened by the tolerance of the mass
-// options the method is read with.
+// A name given without ".pmd" is looked up with it. A mass range given as one mass (Low equal to
+// High) is widened by the tolerance of the mass options the method is read with.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -157,7 +157,7 @@ namespace BrimerelFisher.CommonCore.XcaliburQuantitation
         /// <summary>
         /// The extension of processing-method files; a name given without it is looked up with it.
         /// </summary>
-        public const string FileExtension = ".pmd";
+        private const string FileExtension = ".pmd";
 
         /// <summary>
         /// Reads the method file; <paramref name="options"/> (may be null) sets how masses are
