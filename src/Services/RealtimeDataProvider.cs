@@ -585,12 +585,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                             {
                                 // Steps through all MS scans by the raw offset, without a filter.
                                 int newScanNumber = _lastMsScanNumber + offset;
+                                _rawDataPlus.SelectMsData();
 
                                 if (IsValidScanNumber(newScanNumber))
                                 {
                                     _lastMsScanNumber = newScanNumber;
                                     RemoveDetectedSpectrumDevices(Device.MS);
-                                    _rawDataPlus.SelectMsData();
 
                                     SpectrumGraphItems item = RealtimeDataProvider.CreateSpectrumItems(_rawDataPlus, _lastMsScanNumber, null, _logger);
                                     _spectrumItems.Add(item);
@@ -608,10 +608,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                             {
                                 var traceDetectorNumber = 1;
                                 int newScanNumber = LastPdaScanNumber(traceDetectorNumber) + offset;
+				                _rawDataPlus.SelectInstrument(Device.Pda, traceDetectorNumber);
 
                                 if (IsValidScanNumber(newScanNumber))
                                 {
-					                _rawDataPlus.SelectInstrument(Device.Pda, traceDetectorNumber);
 					                SetLastPdaScanNumber(traceDetectorNumber, newScanNumber);
                                     RemoveDetectedSpectrumDevices(Device.Pda);
                                     SpectrumGraphItems item = RealtimeDataProvider.CreateSpectrumItems(_rawDataPlus, LastPdaScanNumber(traceDetectorNumber), null, _logger);
@@ -929,7 +929,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 {
                     var channel = channelLabels != null && i < channelLabels.Length ? channelLabels[i] : ((char)('A' + tracesCreatedForThisDetectorType)).ToString();
                     string name = $"{traceTypeName} {channel}";
-                    var trace = new ChromatogramTraceSettings { Trace = tracesOfThisDetector[i] };
+                    var trace = new ChromatogramTraceSettings { Trace = (TraceType)tracesOfThisDetector[i] };
                     chroSettings.Add(new RealTimePlotChromatogramSettingsModel { ComponentName = name, TraceSettings = trace, TraceDevice = deviceType, TraceDetectorNumber = occurancesOfThisDetector + 1 });
                 }
 
@@ -1267,7 +1267,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             var settings1 = traceSettings.TraceSettings;
             var metricType = traceSettings.TraceMetricType;
 
-            ChromTraceType t1 = settings1.Trace;
+            ChromTraceType t1 = (ChromTraceType)settings1.Trace;
             if (t1.IsUserMetricMode())
             {
                 sb.Append(metricType);

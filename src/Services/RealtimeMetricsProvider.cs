@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using System.Diagnostics;
+using Trace = System.Diagnostics.Trace;
 using System.Linq;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.Data.Interfaces;

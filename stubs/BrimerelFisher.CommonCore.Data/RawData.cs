@@ -1,5 +1,5 @@
 // Stand-in for the raw-file reading interfaces of the instrument data library (not available
-// here); see README.md. The reader that implements them is written with the raw-data services.
+// here); see README.md. RawFileReading.cs implements them on a file format of its own.
 using System;
 using BrimerelFisher.CommonCore.Data.Business;
 
@@ -77,7 +77,8 @@ namespace BrimerelFisher.CommonCore.Data.Interfaces
         int GetInstrumentCountOfType(Device type);
 
         /// <summary>
-        /// Selects an instrument by type and 1-based number among instruments of that type.
+        /// Selects an instrument by type and 1-based number among instruments of that type; an
+        /// instrument not in the file leaves the selection as it was.
         /// </summary>
         void SelectInstrument(Device instrumentType, int instrumentIndex);
 

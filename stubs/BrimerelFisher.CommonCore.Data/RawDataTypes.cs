@@ -1,6 +1,7 @@
 // Stand-in for the raw-file data types of the instrument data library (not available here); see
-// README.md. Plain data filled by the raw-file reader.
+// README.md. Plain data filled by the raw-file reader (RawFileReading.cs).
 using System;
+using System.Linq;
 using BrimerelFisher.CommonCore.Data.Interfaces;
 
 namespace BrimerelFisher.CommonCore.Data.Business
@@ -167,12 +168,16 @@ namespace BrimerelFisher.CommonCore.Data.Business
         }
 
         /// <summary>
-        /// The value at position <paramref name="key"/> of each status-log record after record
-        /// <paramref name="endRecord"/>; <paramref name="endRecord"/> comes back as the last record read.
+        /// The value at position <paramref name="key"/> of each status-log record not read yet:
+        /// <paramref name="endRecord"/> is the number of records read before, and comes back as
+        /// the number read now (the record count).
         /// </summary>
         public StatusValueSignal StatusValueSignalFromKey(int key, DataFilter filter, ref int endRecord)
         {
-            throw new NotImplementedException("file format written with the sequence/raw-data services");
+            var records = ((RawFileAccessor)_rawData).StatusLog.Skip(endRecord).ToArray();
+            endRecord += records.Length;
+            return new StatusValueSignal(records.Select(r => r.Time).ToArray(),
+                records.Select(r => key < r.Values.Length ? r.Values[key] : 0).ToArray());
         }
     }
 }

@@ -153,7 +153,6 @@ namespace BrimerelFisher.CommonCore.Data.Business
         /// </summary>
         public SmoothingSettings()
         {
-            SmoothingPoints = 1;
             SmoothRepeat = 1;
         }
 
