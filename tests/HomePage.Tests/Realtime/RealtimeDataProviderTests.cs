@@ -94,6 +94,38 @@ namespace HomePage.Tests.Realtime
         }
 
         [Fact]
+        public void MethodComponentsGiveTracesInRetentionTimeOrderUpToTheLimit()
+        {
+            var method = Path.Combine(_folder, "quan.pmd");
+            File.WriteAllText(method, JsonConvert.SerializeObject(new
+            {
+                Components = new object[]
+                {
+                    new { Name = "Late", Location = new { UserEnteredRT = 0.3 }, AllChromatogramSettings = new { Instrument = "MS", ChroSettings = new { Trace = "MassRange", MassRanges = new[] { new { Low = 240.0, High = 260.0 } }, MassRangeCount = 1 } } },
+                    new { Name = "Early", Location = new { UserEnteredRT = 0.1 }, AllChromatogramSettings = new { Instrument = "MS", ChroSettings = new { Trace = "TIC" } } }
+                }
+            }));
+            var settings = new RealTimeDisplaySettingsModel();
+            settings.PlotOptionsData.UseMethodDefinedTraces = true;
+            settings.PlotOptionsData.MaximumNumberOfComponentTracesToAdd = 2;
+            var provider = _container.GetExportedValue<IRealtimeDataProvider>();
+            Assert.True(provider.OpenAcquisitionFile(WriteRun()));
+
+            provider.GetChromatogramSettings(settings, method, true);
+            Assert.True(provider.ReadChromatogramData(null, false));
+            var traces = provider.AccessChromatogramData().Traces;
+            AssertTrace(traces[0], new[] { 0.1, 0.2, 0.3, 0.4 }, new[] { 40.0, 6, 60, 10 });
+            AssertTrace(traces[1], new[] { 0.1, 0.2, 0.3, 0.4 }, new[] { 30.0, 1, 40, 8 });
+
+            provider.CloseAcquisitionFile();
+            settings.PlotOptionsData.MaximumNumberOfComponentTracesToAdd = 1;
+            Assert.True(provider.OpenAcquisitionFile(WriteRun()));
+            provider.GetChromatogramSettings(settings, method, false);
+            Assert.True(provider.ReadChromatogramData(null, false));
+            AssertTrace(provider.AccessChromatogramData().Traces.Single(), new[] { 0.1, 0.2, 0.3, 0.4 }, new[] { 30.0, 1, 40, 8 });
+        }
+
+        [Fact]
         public void TraceOperatorCombinesTwoChromatogramsIntoOneTrace()
         {
             var difference = Definition(Device.MS, TraceType.TIC);
