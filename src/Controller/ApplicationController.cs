@@ -21,6 +21,7 @@ using BrimerelFisher.Xcalibur.Service.Contract.Application;
 using BrimerelFisher.Xcalibur.Service.Contract.Services;
 using Brimerel.Xcalibur.Service.Utilities;
 using Brimerel.Xcalibur.Common.Models;
+using GatesheadConfiguration = Brimerel.Xcalibur.Common.Models.GatesheadConfiguration;
 
 
 namespace BrimerelFisher.Xcalibur.HomePage.Controller

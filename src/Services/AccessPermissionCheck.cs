@@ -14,7 +14,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
     /// provider at construction is seen by all of them.
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
-    [Export(typeof(IAccessPermissionCheck))]
     internal class AccessPermissionCheck : Errors, IAccessPermissionCheck
     {
         private readonly ISecurityCheckProvider _securityCheckProvider;

@@ -627,7 +627,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             // deserialization. Deserialization below uses TypeNameHandling.Objects, so it builds
             // whatever types the payload names, and this scan limits those to the types
             // IsPermittedExtensionType accepts.
-            foreach (var property in Newtonsoft.Json.Linq.JToken.Parse(json).Descendants().OfType<Newtonsoft.Json.Linq.JProperty>())
+            foreach (var property in Newtonsoft.Json.Linq.JObject.Parse(json).Descendants().OfType<Newtonsoft.Json.Linq.JProperty>())
             {
                 if (property.Name != "$type")
                 {

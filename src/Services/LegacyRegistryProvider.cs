@@ -850,6 +850,25 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             return false;
         }
 
+        /// <summary>
+        /// Reads the TuneFileName and TuneClassName values of the device's key under the devices
+        /// key; true only when a tune file is named.
+        /// </summary>
+        public bool RetrieveTuneFileInfoFromRegistry(string deviceName, out string fileName, out string className)
+        {
+            fileName = className = null;
+            using (var regdata = new RegistryDataIo(TopLevelRegistryKey.LocalMachine, RegistryConstants.DevicesKey + @"\" + deviceName, false))
+            {
+                if (regdata.IsOpened)
+                {
+                    fileName = regdata.ReadString("TuneFileName");
+                    className = regdata.ReadString("TuneClassName");
+                }
+            }
+
+            return !string.IsNullOrWhiteSpace(fileName);
+        }
+
         public DefaultFoldersSettingsModel RetrieveDefaultFoldersSettingsFromRegistry()
         {
             // Defaults come from the model built on the Xcalibur root path and are then

@@ -354,6 +354,30 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ViewModel
     /// </summary>
     public interface IApplicationControllerBase
     {
+        /// <summary>
+        /// Raised once the start-up steps that run after the main window is shown have ended.
+        /// </summary>
+        event System.EventHandler ApplicationInitialized;
+
+        /// <summary>
+        /// Raised with false to disable the application's commands and with true to enable them again.
+        /// </summary>
+        event System.EventHandler<bool> ApplicationEnabling;
+
+        /// <summary>
+        /// Raised when a start-up step that runs after the main window is shown fails.
+        /// </summary>
+        event System.EventHandler<System.Exception> ApplicationInitializationError;
+
+        /// <summary>
+        /// What the application knows of the system it runs on.
+        /// </summary>
+        BrimerelFisher.Xcalibur.Service.Contract.Application.ISystemModel SystemModel { get; }
+
+        /// <summary>
+        /// The settings of the user.
+        /// </summary>
+        BrimerelFisher.Xcalibur.Service.Contract.Application.IUserSettings UserSettings { get; }
     }
 }
 

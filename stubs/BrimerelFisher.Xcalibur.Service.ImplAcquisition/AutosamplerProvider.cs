@@ -83,6 +83,15 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
             }
         }
 
+        /// <inheritdoc />
+        public string[] GetAutosamplerTrayNames()
+        {
+            lock (_lock)
+            {
+                return _trays.Select(t => t.Name).ToArray();
+            }
+        }
+
         /// <summary>
         /// Empty without an autosampler, for an unknown tray and after the last vial of the tray.
         /// </summary>

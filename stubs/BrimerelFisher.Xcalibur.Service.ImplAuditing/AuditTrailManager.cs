@@ -1,11 +1,11 @@
 // Stand-in for the audit trail service of the instrument software (not available here); see
 // README.md. Plain stand-in: it keeps what it is given. Logged records wait until a commit moves
 // them to the committed lists, which tests can read. With IsDatabaseAvailable false, commits fail
-// and the records stay logged.
+// and the records stay logged. It is not exported: the program's start creates it and hands it to
+// the bootstrapper (Bootstrapper.Authorized), which adds it to the composition.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel.Composition;
 using System.Linq;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
@@ -16,8 +16,6 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAuditing
     /// <summary>
     /// Writes entries to the (simulated) audit trail.
     /// </summary>
-    [Export(typeof(IAuditTrailManager))]
-    [PartCreationPolicy(CreationPolicy.Shared)]
     public class AuditTrailManager : IAuditTrailManager
     {
         private readonly object _lock = new object();

@@ -50,6 +50,94 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.Application
         /// </summary>
         bool GatesheadEquilibrateLC { get; }
     }
+
+    /// <summary>
+    /// The system model the application fills in at start-up.
+    /// </summary>
+    public class SystemModel : ISystemModel
+    {
+        /// <summary>
+        /// A <see cref="Application.ClientFeatures"/> object, which the application controller sets.
+        /// </summary>
+        public IClientFeatures ClientFeatures { get; } = new ClientFeatures();
+
+        public GatesheadConfigurationModel GatesheadConfiguration { get; set; }
+
+        public InstConfigCapabilitiesEnum DeviceConfiguration { get; set; }
+
+        public bool IsGatesheadCardInserted { get; set; }
+    }
+
+    /// <summary>
+    /// The client features, set from the Gateshead configuration and the user settings. All are
+    /// off until they are set.
+    /// </summary>
+    public class ClientFeatures : IClientFeatures
+    {
+        public bool ShowRestartAcqToolBar { get; set; }
+
+        public bool ShowDefaultGhSequenceGridColumns { get; set; }
+
+        public bool ShowLcPanel { get; set; }
+
+        public bool ShowGhRecentMethods { get; set; }
+
+        public bool HideMonitorView { get; set; }
+
+        public bool GatesheadEquilibrateLC { get; set; }
+
+        public bool ShowInstrumentSetupChevron { get; set; }
+
+        public bool ShowSequenceSetupChevron { get; set; }
+
+        public bool ShowGhMenuItems { get; set; }
+
+        public bool ShowGhDownloadIcons { get; set; }
+
+        public bool ShowAcquireXItems { get; set; }
+
+        /// <summary>
+        /// True when the applications of the app store update themselves.
+        /// </summary>
+        public bool EnableXAppStoreAutoUpdate { get; set; }
+    }
+
+    /// <summary>
+    /// The settings of the user that the application keeps between runs.
+    /// </summary>
+    public interface IUserSettings
+    {
+        /// <summary>
+        /// True when the applications of the app store update themselves.
+        /// </summary>
+        bool EnableXAppStoreAutoUpdate { get; }
+
+        /// <summary>
+        /// True when the toolbar shows its large images.
+        /// </summary>
+        bool ShowLargeIcons { get; }
+
+        /// <summary>
+        /// The five headings of the user columns of a sequence.
+        /// </summary>
+        string[] UserLabels { get; }
+
+        /// <summary>
+        /// True when the next save is to write the <see cref="UserLabels"/> too.
+        /// </summary>
+        bool SaveUserLabels { get; set; }
+
+        /// <summary>
+        /// Reads the settings; failures are written to <paramref name="logger"/>.
+        /// </summary>
+        void Load(BrimerelFisher.UXLibrary.Common.Logging.ILogger logger);
+
+        /// <summary>
+        /// Writes the settings; the user labels only when <paramref name="includeUserLabels"/> and
+        /// <see cref="SaveUserLabels"/> are both set.
+        /// </summary>
+        void Save(bool includeUserLabels = true);
+    }
 }
 
 namespace Brimerel.Xcalibur.Common.Models.GatesheadConfiguration

@@ -48,5 +48,10 @@ namespace BrimerelFisher.Xcalibur.Service.Contract
         /// The range of injection volumes; null when the autosampler gives none.
         /// </summary>
         LocalLimits GetInjectionVolumeLimits();
+
+        /// <summary>
+        /// The names of the trays, the default one first; empty without an autosampler.
+        /// </summary>
+        string[] GetAutosamplerTrayNames();
     }
 }
