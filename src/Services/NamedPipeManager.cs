@@ -12,7 +12,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
     /// <summary>
     /// Passes text between processes over a named pipe of this machine: the server takes one
     /// connection at a time, reads the text the other side writes until it closes, and raises
-    /// <see cref="ReceiveString"/> with it.
+    /// <see cref="ReceiveString"/> with it. Stopping the server closes the pipe.
     /// </summary>
     [Export(typeof(INamedPipeManager))]
     internal class NamedPipeManager : INamedPipeManager
@@ -81,6 +81,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 while (!token.IsCancellationRequested)
                 {
                     using (var server = new NamedPipeServerStream(_name, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+                    using (token.Register(server.Dispose))
                     {
                         await server.WaitForConnectionAsync(token).ConfigureAwait(false);
                         string text;
@@ -93,7 +94,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     }
                 }
             }
-            catch (OperationCanceledException)
+            catch (Exception) when (token.IsCancellationRequested)
             {
             }
             catch (Exception exception)

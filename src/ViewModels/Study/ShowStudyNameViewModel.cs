@@ -48,7 +48,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Study
         public ObservableCollection<string> StudyList { get; } = new ObservableCollection<string>();
 
         /// <summary>
-        /// The chosen or typed name.
+        /// The chosen or typed name; trimmed when the dialog is confirmed.
         /// </summary>
         public string SelectedItem
         {
@@ -68,9 +68,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Study
         private void OkCommandExecute()
         {
             var name = SelectedItem?.Trim();
-            if (!string.IsNullOrEmpty(name) && !StudyList.Any(s => s.Trim() == name))
+            if (!string.IsNullOrEmpty(name))
             {
-                _newStudysList.Add(name);
+                if (!StudyList.Any(s => s.Trim() == name))
+                {
+                    _newStudysList.Add(name);
+                }
+
                 SelectedItem = name;
             }
 
