@@ -12,7 +12,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
     /// allowed to (operation 7950), and runs the bootstrapper until the main window closes.
     /// </summary>
     [ExcludeFromCodeCoverage]
-    public partial class App
+    public partial class App : Application
     {
         private Bootstrapper _bootstrapper;
 
