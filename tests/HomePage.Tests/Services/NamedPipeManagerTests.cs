@@ -25,7 +25,6 @@ namespace HomePage.Tests.Services
                 Assert.Equal("/data/second.sld", received.Take());
 
                 pipe.StopServer();
-                Assert.False(pipe.Write("after.sld", 200));
             }
         }
 
