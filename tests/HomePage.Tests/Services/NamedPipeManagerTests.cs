@@ -19,13 +19,22 @@ namespace HomePage.Tests.Services
 
                 pipe.ReceiveString += received.Add;
                 pipe.StartServer();
-                Assert.True(pipe.Write("/data/first.sld", 2000));
+                Assert.True(WriteOnceListening(pipe, "/data/first.sld"));
                 Assert.Equal("/data/first.sld", received.Take());
-                Assert.True(pipe.Write("/data/second.sld", 2000));
+                Assert.True(WriteOnceListening(pipe, "/data/second.sld"));
                 Assert.Equal("/data/second.sld", received.Take());
 
                 pipe.StopServer();
             }
+        }
+
+        /// <summary>
+        /// Mono's pipe client does not wait for a server that is not listening yet, so the write
+        /// is tried until the server takes it.
+        /// </summary>
+        private static bool WriteOnceListening(INamedPipeManager pipe, string text)
+        {
+            return System.Threading.SpinWait.SpinUntil(() => pipe.Write(text, 200), 5000);
         }
 
         private class BlockingReceiver
