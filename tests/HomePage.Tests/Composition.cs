@@ -43,7 +43,7 @@ namespace HomePage.Tests
                 typeof(SequenceEditorViewModel).Assembly,
                 typeof(MethodManagementModule).Assembly
             };
-            var types = assemblies.SelectMany(LoadableTypes).Where(t => t != typeof(WpfServiceExports) && CanBeInspected(t));
+            var types = assemblies.SelectMany(LoadableTypes).Where(t => t != typeof(WpfServiceExports));
             var container = new CompositionContainer(new TypeCatalog(types), true);
             container.ComposeExportedValue<IViewModelFactory>(new ViewModelFactory(container));
             container.ComposeExportedValue<IMessageBoxService>(null);
@@ -51,28 +51,6 @@ namespace HomePage.Tests
             container.ComposeExportedValue<IAccessPermissionCheck>(new AccessPermissionCheck(container.GetExportedValue<ISecurityCheckProvider>()));
             container.ComposeExportedValue<IAuditTrailManager>(new AuditTrailManager());
             return container;
-        }
-
-        /// <summary>
-        /// False for a type that loads but whose members name types Mono does not have (WPF,
-        /// printing), so that MEF cannot read its attributes.
-        /// </summary>
-        private static bool CanBeInspected(Type type)
-        {
-            try
-            {
-                foreach (var part in new TypeCatalog(type).Parts)
-                {
-                    part.ExportDefinitions.ToList();
-                    part.ImportDefinitions.ToList();
-                }
-
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
         }
 
         private static Type[] LoadableTypes(Assembly assembly)
