@@ -11,7 +11,7 @@ using Brimerel.Xcalibur.Common.Models.Experiment.Services;
 using BrimerelFisher.UXLibrary.Common;
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.UXLibrary.Common.Services;
-using BrimerelFisher.Xalibur.Service.ImplAcquisition;
+using BrimerelFisher.Xcalibur.Service.ImplAcquisition;
 using BrimerelFisher.Xcalibur.Framework.UI;
 using BrimerelFisher.Xcalibur.Framework.UI.Menu;
 using BrimerelFisher.Xcalibur.Framework.UI.ToolBar;
@@ -651,7 +651,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller
             {
                 //// turn all devices operation mode to "standby"
 
-                _acquisitionManager?.SetAllDevicesOperationMode(DeviceOperatingModeEnum.Standby);
+                _acquisitionManager?.SetAllDevicesOperationMode(DeviceOperatingModeEnum.StandBy);
                 _auditTrailManager.LogEventRecord(AuditTrailStrings.TurnAllDevicesStandby, string.Empty, string.Empty);
                 _auditTrailManager.CommitEvent();
             }

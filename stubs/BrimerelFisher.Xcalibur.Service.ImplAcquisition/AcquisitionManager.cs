@@ -16,6 +16,7 @@ using Brimerel.Xcalibur.Common.Models.Experiment.Constants;
 using Brimerel.Xcalibur.Common.Models.SequenceData.Models;
 using BrimerelFisher.Xcalibur.Sequence.Data;
 using BrimerelFisher.Xcalibur.Service.Contract;
+using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.Service.Contract.DataModel;
 
 namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
@@ -25,7 +26,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
     /// </summary>
     [Export(typeof(IAcquisitionManager))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class AcquisitionManager : IAcquisitionManager
+    public class AcquisitionManager : IAcquisitionManager, IDisposable
     {
         private readonly AcquisitionService _service;
         private readonly object _lock = new object();
@@ -34,6 +35,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         private bool _isMonitorServiceRunning = true;
         private bool _isAcquisitionServicePaused;
         private bool _isAcquisitionServiceStopped;
+        private bool _reconnectWhenDriversLoaded;
 
         /// <summary>
         /// Creates the manager over the shared service state.
@@ -42,6 +44,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         public AcquisitionManager(AcquisitionService service)
         {
             _service = service;
+            DeviceLoader.DriversLoadedChanged += OnDriversLoadedChanged;
         }
 
         /// <inheritdoc />
@@ -115,7 +118,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// The name of the application that submits sequences through this manager; the queue
         /// reports it as the owner of the sequences.
         /// </summary>
-        public string ClientApplicationName { get; set; } = string.Empty;
+        public string ClientApplicationName { get; set; } = AppStrings.ApplicationName;
 
         /// <summary>
         /// True when the MS of the configuration is a simulator.
@@ -373,7 +376,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                     Status = SampleRunStatus.Pending,
                     DisplayLabel = InjectionDisplayLabel.Unknown,
                     RawFileNameFull = Path.Combine(sample.Path ?? string.Empty, Path.ChangeExtension(sample.RawFileName ?? string.Empty, ".raw")),
-                    ProcessingMethodFile = sample.ProcessingMethodFile
+                    ProcessingMethodFile = sample.ProcessingMethodFile,
+                    SampleName = sample.SampleName,
+                    SampleId = sample.SampleId,
+                    Vial = sample.Vial,
+                    InstrumentMethodFile = sample.InstrumentMethodFile
                 });
                 LastUsedInstrumentMethodFile = sample.InstrumentMethodFile;
             }
@@ -386,6 +393,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
             _service.AddSequence(ActiveNamedInstrumentConfiguration, new AcquisitionSequenceInfo
             {
                 ApplicationName = ClientApplicationName,
+                WorkingSequenceFileName = sequenceData.SequenceFileName,
                 OtherSequenceData = new OtherSequenceData { StartSequenceRowNumber = startRow },
                 AcquisitionSamples = samples
             });
@@ -426,6 +434,32 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         public void RemoveSamples(Guid sequenceId, Guid[] sampleIds)
         {
             _service.RemoveSamples(sequenceId, sampleIds);
+        }
+
+        /// <summary>
+        /// Stops following the device drivers.
+        /// </summary>
+        public void Dispose()
+        {
+            DeviceLoader.DriversLoadedChanged -= OnDriversLoadedChanged;
+        }
+
+        /// <summary>
+        /// The service drops its clients while its drivers are unloaded and connects them again
+        /// once they are loaded.
+        /// </summary>
+        private void OnDriversLoadedChanged(bool loaded)
+        {
+            if (!loaded)
+            {
+                _reconnectWhenDriversLoaded |= _isConnected;
+                DisconnectFromAcquisitionService();
+            }
+            else if (_reconnectWhenDriversLoaded)
+            {
+                _reconnectWhenDriversLoaded = false;
+                ConnectToAcquisitionService(TimeSpan.Zero);
+            }
         }
 
         private DeviceState FindDevice(string name)

@@ -378,7 +378,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 DisplayLabel = sample.DisplayLabel,
                 InjectionId = sample.InjectionId,
                 RawFileNameFull = sample.RawFileNameFull,
-                ProcessingMethodFile = sample.ProcessingMethodFile
+                ProcessingMethodFile = sample.ProcessingMethodFile,
+                SampleName = sample.SampleName,
+                SampleId = sample.SampleId,
+                Vial = sample.Vial,
+                InstrumentMethodFile = sample.InstrumentMethodFile
             };
         }
 

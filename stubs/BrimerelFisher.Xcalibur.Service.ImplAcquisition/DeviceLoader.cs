@@ -30,6 +30,12 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         public event Action<string> ProgressChanged;
 
         /// <summary>
+        /// The drivers were loaded (true) or unloaded (false); the acquisition service drops its
+        /// clients while they are unloaded.
+        /// </summary>
+        public static event Action<bool> DriversLoadedChanged;
+
+        /// <summary>
         /// True while the drivers are loaded (the machine state this stand-in keeps).
         /// </summary>
         public static bool AreDriversLoaded
@@ -65,6 +71,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 _driversLoaded = false;
             }
 
+            DriversLoadedChanged?.Invoke(false);
+
             return true;
         }
 
@@ -78,6 +86,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
             {
                 _driversLoaded = true;
             }
+
+            DriversLoadedChanged?.Invoke(true);
 
             return true;
         }

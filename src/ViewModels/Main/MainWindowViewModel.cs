@@ -108,6 +108,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         public IStatusBarService StatusBar => _viewServices.StatusBarService;
 
         /// <summary>
+        /// The info panel: the acquisition queue and the run status.
+        /// </summary>
+        [Import]
+        public InfoViewModel Info { get; set; }
+
+        /// <summary>
         /// The Help menu's commands; F1 opens the home page help.
         /// </summary>
         public IMainWindowHelpController HelpController { get; }

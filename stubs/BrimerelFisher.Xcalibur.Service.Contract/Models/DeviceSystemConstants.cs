@@ -9,12 +9,7 @@ namespace Brimerel.Xcalibur.Common.Models.DeviceSystem.Constants
     {
         On,
         StandBy,
-        Off,
-
-        /// <summary>
-        /// Same as <see cref="StandBy"/>; both spellings are in use.
-        /// </summary>
-        Standby = StandBy
+        Off
     }
 
     /// <summary>

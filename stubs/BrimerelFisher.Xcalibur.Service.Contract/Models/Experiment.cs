@@ -209,6 +209,14 @@ namespace Brimerel.Xcalibur.Common.Models.SequenceData.Models
         public string RawFileNameFull { get; set; }
 
         public string ProcessingMethodFile { get; set; }
+
+        public string SampleName { get; set; }
+
+        public string SampleId { get; set; }
+
+        public string Vial { get; set; }
+
+        public string InstrumentMethodFile { get; set; }
     }
 
     /// <summary>
