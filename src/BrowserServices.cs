@@ -182,8 +182,6 @@ namespace BrimerelFisher.Xcalibur.HomePage
                 // The new id is one more than the last tab's id, not the highest id. With tabs 0,
                 // 3 and 1 the new id is 2. With no tabs it is 0.
                 customTabId = _allTabInfos.TabInfos?.LastOrDefault()?.Tab + 1 ?? 0;
-                // AddNewTab does nothing when TabInfos is null, but Current is still set and
-                // written.
                 _allTabInfos.AddNewTab(customTabId);
                 _allTabInfos.Current = customTabId;
                 var allTabInfoString = JsonConvert.SerializeObject(_allTabInfos);
@@ -191,8 +189,8 @@ namespace BrimerelFisher.Xcalibur.HomePage
             }
             else
             {
-                // With no file, the cached instance is used. A fresh instance has a null TabInfos,
-                // so only Current 0 is saved.
+                // With no file, the cached instance is used; a fresh instance starts with no tabs,
+                // so the first tab gets id 0.
                 _allTabInfos.AddNewTab(customTabId);
                 _allTabInfos.Current = customTabId;
                 var allTabInfoString = JsonConvert.SerializeObject(_allTabInfos);
@@ -375,7 +373,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
             /// All information objects of the html5 tab pages.
             /// </summary>
             [JsonProperty("tabInfos")]
-            public List<TabInfo> TabInfos { get; set; }
+            public List<TabInfo> TabInfos { get; set; } = new List<TabInfo>();
 
             /// <summary>
             /// The version of the html5 tab page control. 

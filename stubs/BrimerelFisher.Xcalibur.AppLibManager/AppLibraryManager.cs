@@ -1,9 +1,19 @@
 // Stand-in for the application library of the instrument software (not available here); see
-// README.md. It keeps the applications it is given in memory; reading the library's own file of
-// installed applications is left to the issue that defines that file.
+// README.md. A small working replacement: it reads the installed applications, web links and the
+// app store's offer from its own file, AppLibrary.txt in the program's folder, when that exists.
+// The file is plain text, one entry a line, fields separated by '|'; blank lines and lines
+// starting with '#' are skipped:
+//     place|id|name|display name|parent name|path|parameter|required
+//   place:       app (an installed program), web (a web link) or store (offered by the app store)
+//   path:        the program (relative to the file's folder) or the web address
+//   parameter:   the last-run file the program is started with (a LastRunParameter name; empty is None)
+//   required:    yes when the program must not start without its parameter
+// Trailing fields may be left out. The store's applications are not bought: they are not in the
+// library and cannot be launched until a caller adds them (AddApplication, SetAppStore).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Linq;
 using BrimerelFisher.Xcalibur.AppLibrary;
 using BrimerelFisher.Xcalibur.AppLibrary.BaseInfo;
@@ -21,6 +31,18 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         private readonly List<AppLibBaseInfo> _webLinks = new List<AppLibBaseInfo>();
         private readonly List<AppLibBaseInfo> _storeApplications = new List<AppLibBaseInfo>();
         private volatile bool _appStoreChanged;
+
+        /// <summary>
+        /// Creates the library from its file in the program's folder, if there is one.
+        /// </summary>
+        public AppLibraryManager()
+        {
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppLibrary.txt");
+            if (File.Exists(path))
+            {
+                LoadFromFile(path);
+            }
+        }
 
         /// <inheritdoc />
         public AppBaseInfo AppBaseInfo
@@ -134,11 +156,46 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         }
 
         /// <summary>
-        /// Reads the library's file of installed applications.
+        /// Reads the library's file of installed applications (format at the top of this file),
+        /// adding its entries to the library and the store.
         /// </summary>
         public void LoadFromFile(string path)
         {
-            throw new NotImplementedException("file format written with the AcquireX/home page issue");
+            var folder = Path.GetDirectoryName(Path.GetFullPath(path));
+            var store = new List<AppLibBaseInfo>();
+            foreach (var line in File.ReadAllLines(path).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+            {
+                var fields = line.Split('|').Select(f => f.Trim()).ToArray();
+                string Field(int index) => index < fields.Length ? fields[index] : string.Empty;
+                var entry = new AppLibBaseInfo
+                {
+                    Id = Field(1),
+                    Name = Field(2),
+                    DisplayName = Field(3),
+                    ParentName = Field(4),
+                    AppPath = Field(0) == "app" && Field(5).Length > 0 ? Path.Combine(folder, Field(5)) : Field(5),
+                    IsInstalled = Field(0) == "app",
+                    ParameterSource = Field(6).Length > 0 ? (LastRunParameter)Enum.Parse(typeof(LastRunParameter), Field(6)) : LastRunParameter.None,
+                    IsParameterRequired = Field(7) == "yes"
+                };
+                switch (Field(0))
+                {
+                    case "app":
+                    case "web":
+                        AddApplication(entry);
+                        break;
+                    case "store":
+                        store.Add(entry);
+                        break;
+                    default:
+                        throw new InvalidDataException($"Unknown place '{Field(0)}' in {path}: {line}");
+                }
+            }
+
+            lock (_lock)
+            {
+                _storeApplications.AddRange(store);
+            }
         }
 
         private bool RemoveEntry(string appId) =>

@@ -10,6 +10,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Almanac
     /// <summary>
     /// 'Contoller' for ActivityWindow
     /// </summary>
+    [System.ComponentModel.Composition.Export]
     internal class ActivityWindowViewModel : ViewModelBase, ITrayLogSink
     {
         public ICommand ClearCommand { get; }

@@ -50,7 +50,7 @@ namespace BrimerelFisher.Xcalibur.AppLibrary
             var roaming = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             return string.IsNullOrEmpty(roaming)
                 ? null
-                : new Uri(Path.Combine(roaming, "Brimerel", "Xcalibur", "HomePage", "UserData.json")).AbsoluteUri;
+                : new Uri(Path.Combine(roaming, "Brimerel", "Xcalibur", "HomePage", "UserData.txt")).AbsoluteUri;
         }
 
         private static string GetUserDataFolder()

@@ -1,8 +1,13 @@
 // Stand-in for the migration of the former home page's data (not available here); see README.md.
-// Reading the former home page's file is left to the issue that defines that file.
+// A small working replacement. The former home page kept its custom tabs in a plain text file,
+// one item a line, fields separated by '|':
+//     current|<id of the selected tab>
+//     version|<version of the tab page>
+//     tab|<id>|<name>|<application names, separated by ';'>|<web link names, separated by ';'>
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace BrimerelFisher.Xcalibur.AppLibrary
 {
@@ -21,7 +26,36 @@ namespace BrimerelFisher.Xcalibur.AppLibrary
                 return null;
             }
 
-            throw new NotImplementedException("file format written with the AcquireX/home page issue");
+            var legacy = new LegacyTabInfos { TabInfos = new List<LegacyTabInfo>() };
+            foreach (var fields in File.ReadAllLines(new Uri(legacyUserDataUri).LocalPath).Select(l => l.Split('|')))
+            {
+                switch (fields[0].Trim())
+                {
+                    case "current":
+                        legacy.Current = int.Parse(fields[1]);
+                        break;
+                    case "version":
+                        legacy.Version = fields[1].Trim();
+                        break;
+                    case "tab":
+                        legacy.TabInfos.Add(new LegacyTabInfo
+                        {
+                            Tab = int.Parse(fields[1]),
+                            Name = fields[2].Trim(),
+                            LibRestores = Restores(fields.ElementAtOrDefault(3)),
+                            WebRestores = Restores(fields.ElementAtOrDefault(4))
+                        });
+                        break;
+                }
+            }
+
+            return legacy;
+        }
+
+        private static List<LegacyRestore> Restores(string names)
+        {
+            return (names ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(name => new LegacyRestore { Name = name.Trim() }).ToList();
         }
     }
 
