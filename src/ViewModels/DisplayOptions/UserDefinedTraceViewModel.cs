@@ -427,7 +427,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                         userDefinedTrace.TraceTypeDisplay = value.ToDisplayString(metricName);
 
                         ChromatogramTraceSettings chroSettings1 = GetChroSettings1(userDefinedTrace.Trace);
-                        chroSettings1.Trace = value;
+                        chroSettings1.Trace = (TraceType)value;
 
 
                         // For devices other than MS or PDA the plot type is stored, but mass
@@ -555,7 +555,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                         // Choosing an operator while the second trace is ended defaults it to the
                         // first offered second plot type.
                         SelectedSecondChroPlotType = ChroSecondPlotType[0].Item1;
-                        chroSettings2.Trace = ChroSecondPlotType[0].Item1;
+                        chroSettings2.Trace = (TraceType)ChroSecondPlotType[0].Item1;
                     }
                 }
                 else
@@ -836,7 +836,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                     else
                     {                                               
                         SmoothingSettings smoothingSettings = GetSmoothingSettings(traceData.Trace);
-                        smoothingSettings.SmoothMethod = value;
+                        smoothingSettings.SmoothMethod = (SmoothMethod)value;
 
                         // A zero point count marks settings that GetSmoothingSettings has just
                         // created. They get the editor's points and repeat; existing settings keep
@@ -1317,7 +1317,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                 else
                 {
                     SmoothingSettings smoothingSettings = GetSmoothingSettings(chroDef);
-                    smoothingSettings.SmoothMethod = SelectedSmoothMethod;
+                    smoothingSettings.SmoothMethod = (SmoothMethod)SelectedSmoothMethod;
                     smoothingSettings.SmoothingPoints = SmoothingPoints;
                     smoothingSettings.SmoothRepeat = SmoothingRepeat;
                 }
@@ -1333,7 +1333,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                 traceDataViewModel.DeviceNameDisplay = (int)SelectedChroPlotType > ChannelPlotTypeStart && (int)SelectedChroPlotType < ChannelPlotTypeEnd ?
                     SelectedDetectorItem.Item2 : chroDef.ComponentChroSettings.Instrument.ToDisplayName(chroDef.TraceDetectorNumber, false);
 
-                chroSettings1.Trace = SelectedChroPlotType;
+                chroSettings1.Trace = (TraceType)SelectedChroPlotType;
                 traceDataViewModel.TraceTypeDisplay = SelectedChroPlotType.ToDisplayString("");
 
                 chroSettings.TraceOperator = SelectedChroTraceOperator;
@@ -1353,7 +1353,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                     }
                     else
                     {
-                        chroSettings2.Trace = SelectedSecondChroPlotType;
+                        chroSettings2.Trace = (TraceType)SelectedSecondChroPlotType;
                     }
                     UpdateChroSettingsMassRange(chroSettings2, null, 0.0);
 
@@ -1385,7 +1385,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                     }
                     else
                     {
-                        chroSettings2.Trace = SelectedSecondChroPlotType;
+                        chroSettings2.Trace = (TraceType)SelectedSecondChroPlotType;
 
                         if (_useSecondMassRange)
                         {
@@ -1433,7 +1433,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                 else
                 {
                     SmoothingSettings smoothingSettings = GetSmoothingSettings(chroDef);                    
-                    SelectedSmoothMethod = smoothingSettings.SmoothMethod;
+                    SelectedSmoothMethod = (SmoothMethodType)smoothingSettings.SmoothMethod;
                     SmoothingPoints = smoothingSettings.SmoothingPoints;
                     SmoothingRepeat = smoothingSettings.SmoothRepeat;
                 }
@@ -1450,7 +1450,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
 
                 // Set after the detector so that ChroPlotTypeSettings already belongs to the row's
                 // device when operators and range boxes are worked out.
-                SelectedChroPlotType = chroSettings1.Trace;
+                SelectedChroPlotType = (ChromTraceType)chroSettings1.Trace;
                 SelectedChroTraceOperator = chroTrace.TraceOperator;                
 
                 if (!IsMassSpecOrPdaDevice(selectedDevice))
@@ -1462,7 +1462,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                     ChromatogramTraceSettings chroSettings2 = GetChroSettings2(chroDef);
                     if (SelectedChroTraceOperator != TraceOperator.None)
                     {
-                        SelectedSecondChroPlotType = chroSettings2.Trace;
+                        SelectedSecondChroPlotType = (ChromTraceType)chroSettings2.Trace;
                         SecondMassRange = GetMassRangeString(chroSettings2.MassRangeCount, chroSettings2.MassRanges);                        
                     }
                     else
@@ -1494,7 +1494,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                     
                     if (SelectedChroTraceOperator != TraceOperator.None)
                     {
-                        SelectedSecondChroPlotType = chroSettings2.Trace;
+                        SelectedSecondChroPlotType = (ChromTraceType)chroSettings2.Trace;
                         SecondMassRange = GetMassRangeString(chroSettings2.MassRangeCount, chroSettings2.MassRanges);
                     }
                     else

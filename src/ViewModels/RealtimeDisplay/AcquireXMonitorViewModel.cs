@@ -176,7 +176,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             {
                 Service.Contract.Extensions.Utilities.TryCatchMessageBox(() =>
                 {
-                    Utilities.InvokeApp.Launch(app.AppPath, cmdLineParameters, false, false, true);
+                    InvokeApp.Launch(app.AppPath, cmdLineParameters, false, false, true);
                 });
             }
         }

@@ -145,7 +145,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
 
             // The heartbeat pairs the chromatogram read with the plot refresh. The two intervals
             // passed are 200 ms and 3 s.
-            _heartbeat = new Heartbeat(() => _realtimeDataProvider.ReadChromatogramData(), TimedRefreshChromatogramPlot,
+            _heartbeat = new Heartbeat(() => _realtimeDataProvider.ReadChromatogramData(null, false), TimedRefreshChromatogramPlot,
                                    new TimeSpan(0, 0, 0, 0, 200),
                                    new TimeSpan(0, 0, 0, 3));
 
