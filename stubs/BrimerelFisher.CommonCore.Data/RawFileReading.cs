@@ -605,6 +605,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
         /// <summary>
         /// The chromatograms a trace needs: the first settings alone, or, when the trace joins two
         /// chromatograms with an operator, the first and the second. Null when there are no settings.
+        /// The scan filter of the trace, when it has one, applies to each chromatogram.
         /// </summary>
         public static ChromatogramTraceSettings[] CreateChromatogramSettingsList(PeakChromatogramSettings settings)
         {
@@ -615,9 +616,12 @@ namespace BrimerelFisher.CommonCore.Data.Business
 
             bool hasSecond = settings.ChroSettings2 != null
                 && (settings.TraceOperator == TraceOperator.Plus || settings.TraceOperator == TraceOperator.Minus);
-            return hasSecond
+            var list = hasSecond
                 ? new[] { settings.ChroSettings, settings.ChroSettings2 }
                 : new[] { settings.ChroSettings };
+            return string.IsNullOrEmpty(settings.Filter)
+                ? list
+                : list.Select(s => new ChromatogramTraceSettings(s) { Filter = settings.Filter }).ToArray();
         }
 
         /// <summary>
