@@ -6,11 +6,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Views.RealtimeDisplay
 {
     /// <summary>
     /// The real time display, or the AcquireX monitor page in the browser while an AcquireX job
-    /// runs. Once loaded it hands its browser to the view model.
+    /// runs. Once loaded it hands the view model its browser host.
     /// </summary>
     [ExcludeFromCodeCoverage]
     internal partial class AcquireXMonitorView
     {
+        private BrowserHost _browserHost;
+
         public AcquireXMonitorView()
         {
             InitializeComponent();
@@ -18,7 +20,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Views.RealtimeDisplay
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            (DataContext as ISupportBrowserService)?.SetBrowserService(new ChromiumBrowserService(Browser));
+            if (_browserHost == null && DataContext is ISupportBrowserService viewModel)
+            {
+                _browserHost = new BrowserHost(viewModel.Source);
+                viewModel.SetBrowserService(_browserHost);
+            }
         }
     }
 }
