@@ -18,12 +18,7 @@ using BrimerelFisher.Xcalibur.Framework.Common;
 using BrimerelFisher.Xcalibur.Framework.UI.Menu;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
-using BrimerelFisher.Xcalibur.HomePage.Common.Services.EventArgs;
-using BrimerelFisher.Xcalibur.HomePage.Common.Utilities;
-using BrimerelFisher.Xcalibur.HomePage.Common.Utilities.BrowseForFile;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
-using BrimerelFisher.Xcalibur.HomePage.ViewModels.Common.Database;
-using BrimerelFisher.Xcalibur.HomePage.ViewModels.Experiments;
 using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.Sequence.Data;
 using BrimerelFisher.Xcalibur.Sequence.ViewModels;
@@ -171,7 +166,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 		}
 
 		private void CreateMenuCommandItem(MenuGroupItem menuGroupItem, string displayName, ICommand command, int order = 0, KeyBinding keyBinding = null, string inputGestureText = null, string tag = null,
-				bool enable = true, bool isvisible = true)
+				bool enable = true, bool visible = true)
 		{
 			MenuCommandItem menuItem = MenuService.CreateMenuCommandItem();
 			menuItem.DisplayName = displayName;
@@ -188,7 +183,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			}
 			menuItem.Tag = tag;
 			menuItem.IsEnabled = enable;
-			menuItem.IsVisible = isvisible;
+			menuItem.IsVisible = visible;
 			menuGroupItem.Items.Add(menuItem);
 		}
 
@@ -280,7 +275,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			// answers No in the confirmation dialog.
 			CallDeleteCommand(items, index, lastIndex);
 
-			if ( _autosamplerProvider.VirtualType == Constants.VirtualAutosamplerType.TandemAuto )
+			if ( _autosamplerProvider.VirtualType == Service.Contract.Constants.VirtualAutosamplerType.TandemAuto )
 			{
 				// This runs off the UI thread and is not awaited, so the delete command returns
 				// before vial revalidation finishes.

@@ -37,7 +37,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
     /// </summary>
     partial class SequenceViewModel : ProvideCommandsViewModelBase, ISavable, IGhSavable, IUseTrayName
     {
-        private void InitGhSequenceGrid(GhRunMode runMode, bool failOverMode)
+        private void InitGhSequenceGrid(GhRunMode runMode, bool failOverMode = false)
         {
             // Without a Gateshead configuration the grid keeps its default columns and no
             // capability is attached.

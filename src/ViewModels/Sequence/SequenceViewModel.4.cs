@@ -20,11 +20,7 @@ using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts.InvokeSpecification;
-using BrimerelFisher.Xcalibur.HomePage.Business.Sequence;
-using BrimerelFisher.Xcalibur.HomePage.Commands.Sequence;
 using BrimerelFisher.Xcalibur.HomePage.Models.Sequence;
-using BrimerelFisher.Xcalibur.HomePage.Models.UserLabel;
-using BrimerelFisher.Xcalibur.HomePage.Services.FileLock;
 using BrimerelFisher.Xcalibur.HomePage.Services.SequenceData;
 using BrimerelFisher.Xcalibur.HomePage.Views.Sequence;
 using BrimerelFisher.Xcalibur.Localization;
@@ -68,7 +64,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 					return;
 				}
 				bool? num = _dialogService.ShowModalDialog(newSequenceVm);
-				RefreshMainWindow();
+				RefreshMainWindow(null);
 				// Only an explicit false result takes this branch and keeps the current grid. A
 				// null dialog result falls through and still creates the sequence.
 				if (num == false)
@@ -197,6 +193,41 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				_recentFileList.RemoveFile(tag);
 				UpdateMruFileMenus();
 			}
+		}
+
+		/// <summary>
+		/// Opens a sequence file and shows it in the editor with the tray, user labels and column
+		/// arrangement it was saved with. A file another process passes in is put on the recent
+		/// file list here; the open commands do that themselves.
+		/// </summary>
+		/// <returns>false when the file cannot be read; the user is told why.</returns>
+		private bool LoadSldFile(string fileName, bool isPassedIn = false)
+		{
+			ISequenceData sequence;
+			try
+			{
+				sequence = _sequenceManager.ReadSequenceFile(fileName);
+			}
+			catch (Exception ex)
+			{
+				_logger?.LogError(ex);
+				_messageBoxService.Show(ex.Message, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
+				return false;
+			}
+			SequenceEditor.Clear();
+			_currentSequence = sequence;
+			SequenceEditor.SetSequence(_currentSequence, true);
+			SequenceEditor.SelectedTrayName = _currentSequence.Info.TrayConfiguration;
+			_isTrayNameDirty = false;
+			LoadUserLabels();
+			LoadAndApplyColumnArrangement();
+			_applicationController.CurrentApplicationTitle = $"{_applicationController.ApplicationTitle} - {fileName} [{_currentSequence.Info.Bracket}]";
+			if (isPassedIn)
+			{
+				_recentFileList.InsertFile(fileName);
+				UpdateMruFileMenus();
+			}
+			return true;
 		}
 
 		private void BrowseFileCommandExecute()
@@ -349,7 +380,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private void PrintCommandExecute()
 		{
-			if (!_accessPermissionCheck.IdCheckForUser(57607u, AuthorizationEventStrings.Print, "", isE2Protected: false))
+			if (!_accessPermissionCheck.IdCheckForUser(57607u, AuthorizationEventStrings.Print, "", false))
 			{
 				return;
 			}
@@ -454,7 +485,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 		{
 			try
 			{
-				if (!_accessPermissionCheck.IdCheckForUser(57603u, AuthorizationEventStrings.SaveAs, "", isE2Protected: false))
+				if (!_accessPermissionCheck.IdCheckForUser(57603u, AuthorizationEventStrings.SaveAs, "", false))
 				{
 					return;
 				}
@@ -572,7 +603,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								// The column arrangement is stored in the sequence info before
 								// SaveSequence, so it is written into the file.
 								SaveColumnArrangementToSequenceInfo();
-								_sequenceManager.SaveSequence(text, _currentSequence);
+								_sequenceManager.SaveSequence(text, _currentSequence, false);
 								SaveColumnArrangementToRegistry();
 								_applicationController.UserSettings.SaveUserLabels = true;
 								_applicationController.UserSettings.Save();

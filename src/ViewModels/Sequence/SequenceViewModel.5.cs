@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Win32;
+using Microsoft.VisualBasic.FileIO;
 using BrimerelFisher.UXLibrary.Common;
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.UXLibrary.Common.Services;
@@ -22,13 +23,9 @@ using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
 using BrimerelFisher.Xcalibur.Gateshead.Parts;
-using BrimerelFisher.Xcalibur.HomePage.ApplicationAdapter;
-using BrimerelFisher.Xcalibur.HomePage.Configuration;
 using BrimerelFisher.Xcalibur.HomePage.Extensions;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
-using BrimerelFisher.Xcalibur.HomePage.Service;
 using BrimerelFisher.Xcalibur.HomePage.Utilities;
-using BrimerelFisher.Xcalibur.HomePage.ViewModels.Shared;
 using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.MethodManagement.Parts;
 using BrimerelFisher.Xcalibur.Sequence.Data;
@@ -40,11 +37,9 @@ using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using Brimerel.Xcalibur.Common.Models.Extensions;
 using SampleAdaptersLib = BrimerelFisher.Xcalibur.Service.Contract.Adapters.SampleAdapters;
 using Brimerel.Xcalibur.Common.SampleList;
-using BrimerelFisher.Xcalibur.HomePage.ViewModels.Shared.StackOverflow;
 using Brimerel.Xcalibur.Service.Utilities.Common;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.Data.Interfaces;
-using BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence.BatchReprocess;
 
 namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 {
@@ -119,6 +114,95 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 }
                 ImportSequence(_importSequenceDialogViewModel);
             }
+        }
+
+        /// <summary>
+        /// Reads the sequence from a CSV file as <see cref="ExportSequence"/> writes it: a line with
+        /// the bracket type and the capabilities, the column headers, then one line per sample. The
+        /// imported sequence replaces the current one and has no file name until it is saved.
+        /// </summary>
+        /// <param name="viewModel">The dialog with the file and the columns to take.</param>
+        private void ImportSequence(ImportExportSequenceDialogViewModel viewModel)
+        {
+            var bracketType = (int)BracketType.Open;
+            var capabilities = new List<string>();
+            var userlabelStrings = _applicationController.UserSettings.UserLabels.ToArray();
+            var samples = new List<SampleInformation>();
+            try
+            {
+                using (var parser = new TextFieldParser(viewModel.ImportExportFile) { TextFieldType = FieldType.Delimited, HasFieldsEnclosedInQuotes = true })
+                {
+                    parser.SetDelimiters(",");
+                    var row = 1;
+                    var fields = parser.ReadFields();
+                    if (fields != null && fields[0].StartsWith(string.Format(CsvBracketType, string.Empty), StringComparison.Ordinal))
+                    {
+                        bracketType = ReadBracketTypeFromCsvContent(fields[0], bracketType);
+                        capabilities.AddRange(fields.Where(field => field.StartsWith(SequenceCapabilityCsvKeyString, StringComparison.Ordinal))
+                            .SelectMany(field => field.Substring(SequenceCapabilityCsvKeyString.Length).Split(new[] { CapabilityDelimiter }, StringSplitOptions.RemoveEmptyEntries)));
+                        fields = parser.ReadFields();
+                        row++;
+                    }
+
+                    if (fields == null)
+                    {
+                        return;
+                    }
+
+                    // One entry per recognised header; blank headers, as a trailing comma leaves, have none.
+                    var columnindex = new List<int>(new int[fields.Count(field => !string.IsNullOrWhiteSpace(field))]);
+                    if (!ReadHeadersFromCsvContent(fields, columnindex, ref userlabelStrings, row))
+                    {
+                        return;
+                    }
+
+                    while (!parser.EndOfData)
+                    {
+                        row++;
+                        fields = parser.ReadFields();
+                        if (fields == null || fields.All(string.IsNullOrWhiteSpace))
+                        {
+                            continue;
+                        }
+
+                        var sampleInfo = ReadFieldsFromCsvContent(columnindex, fields, viewModel, row);
+                        if (sampleInfo == null)
+                        {
+                            return;
+                        }
+
+                        samples.Add(sampleInfo);
+                    }
+                }
+            }
+            catch (Exception e) when (e is IOException || e is MalformedLineException || e is UnauthorizedAccessException)
+            {
+                _logger?.LogError(e);
+                _messageBoxService.Show(e.Message, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            SequenceEditor.Clear();
+            _currentSequence = SequenceFactory.Instance.CreateSequenceData();
+            ((ISequenceInfoEdit)_currentSequence.Info).Bracket = (BracketType)bracketType;
+            ((ISequenceInfoEdit)_currentSequence.Info).TrayConfiguration = SequenceEditor.SelectedTrayName;
+            var isGhSequence = capabilities.Contains(nameof(CapabilityTypes.GhInfoCapability));
+            if (isGhSequence)
+            {
+                InitGhSequenceGrid(Brimerel.Xcalibur.Common.Models.Experiment.Capabilities.GhInfoCapability.GhRunMode.Standard);
+            }
+
+            InitializeUserLabels(_currentSequence, userlabelStrings);
+            _currentSequence.Samples.AddRange(samples);
+            SequenceEditor.SetSequence(_currentSequence);
+            if (isGhSequence)
+            {
+                SetupGhRows();
+            }
+
+            RetrieveAndApplyColumnArrangement();
+            SequenceEditor.MarkAllItemsDirty();
+            _applicationController.CurrentApplicationTitle = $"{_applicationController.ApplicationTitle} - [{_currentSequence.Info.Bracket}]";
         }
 
         /// <summary>
@@ -828,7 +912,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 var cloneSeqData = new SequenceData { Info = _currentSequence?.Info.DeepClone(),
                     Samples = SampleAdaptersLib.ToSampleInformationList(_currentSequence?.Samples) };
 
-                viewModel.InitBatchReprocessSetupDialog(_currentSequence);
+                viewModel.Initialize(SetCurrentSequenceRowNumberBeforeSubmit(), _currentSequence.Info.Bracket == BracketType.None);
 
                 var windowOptions = new WindowOptions
                 {
@@ -840,8 +924,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
                 var result = _dialogService.ShowModalDialog(viewModel, windowOptions);
 
-                // Only an explicit false cancels. A null dialog result goes on to submit.
-                if (result == false)
+                // Only an explicit false cancels. A null dialog result goes on to submit once the
+                // dialog's rows pass its validation.
+                if (result == false || !viewModel.Validate())
                 {
                     return; /* cancel sample running */
                 }

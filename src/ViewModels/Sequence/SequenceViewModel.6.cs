@@ -25,12 +25,10 @@ using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Constants;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
 using BrimerelFisher.Xcalibur.Gateshead.ViewModels.EquilibrateLC;
-using BrimerelFisher.Xcalibur.HomePage.Controller.Sequence;
 using BrimerelFisher.Xcalibur.HomePage.Extensions;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Models;
 using BrimerelFisher.Xcalibur.HomePage.Models.Sequence;
-using BrimerelFisher.Xcalibur.HomePage.Properties;
 using BrimerelFisher.Xcalibur.HomePage.Utilities;
 using BrimerelFisher.Xcalibur.HomePage.Views.Sequence;
 using BrimerelFisher.Xcalibur.Localization;
@@ -44,8 +42,6 @@ using Brimerel.Xcalibur.Common.Models.Devices;
 
 namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 {
-    [Export, Export(typeof(ViewModelBase))]
-    [ViewMetaData("SequenceSetupViewModel", nameof(CommandStrings.View_SequenceSetupView_MenuLabel), 1, @"/Resources/Images/Toolbar_SequenceEditorView.png", @"/Resources/Images/Toolbar_SequenceEditorView_Large.png")]
     internal partial class SequenceViewModel : ProvideCommandsViewModelBase, ISavable, IGhSavable, IUseTrayName
     {
         private void ShowUserLabelsDialogCommandExecute()
@@ -376,7 +372,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private async Task SubmitSequence(IViewModelFactory viewModelFactory, IModalDialogService dialogService, int startRowNumber, int endRowNumber, int maxRowNumber)
         {
-            var gateheadHoldRows = await _gateheadHoldRowsProvider.HasUnreadyGateshead();
+            var gateheadHoldRows = await _gatesHeadCardController.HasUnreadyGateshead();
             // Submission is held back while equilibration is running or stopped, but only when the
             // equilibrate feature is on and the system is LC, isolated LC-MS, or has Gateshead
             // hold rows.
@@ -384,7 +380,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             {
                 if (!_equilibrateManager.IsEquilibrateInProgress && !_equilibrateManager.EquilibrationStopped)
                 {
-                    await ValidateInstrumentAndSubmit(new ExperimentSettingsModel(viewModelFactory, dialogService, startRowNumber, endRowNumber, maxRowNumber, await _acquisitionQueueController.IsPriorityAcceptable()));
+                    await ShowExperimentSettingsAndSubmit(viewModelFactory, dialogService, startRowNumber, endRowNumber, maxRowNumber, string.IsNullOrEmpty(_acquisitionQueueController.ValidatePriorityAcceptable()));
                 }
                 else
                 {
@@ -398,8 +394,32 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             }
             else
             {
-                await ValidateInstrumentAndSubmit(new ExperimentSettingsModel(viewModelFactory, dialogService, startRowNumber, endRowNumber, maxRowNumber, await _acquisitionQueueController.IsPriorityAcceptable()));
+                await ShowExperimentSettingsAndSubmit(viewModelFactory, dialogService, startRowNumber, endRowNumber, maxRowNumber, string.IsNullOrEmpty(_acquisitionQueueController.ValidatePriorityAcceptable()));
             }
+        }
+
+        /// <summary>
+        /// Shows the run options dialog for the rows from <paramref name="startRowNumber"/> to
+        /// <paramref name="endRowNumber"/> and submits the sequence with the options the user confirms.
+        /// </summary>
+        private async Task ShowExperimentSettingsAndSubmit(IViewModelFactory viewModelFactory, IModalDialogService dialogService, int startRowNumber, int endRowNumber, int maxRowNumber, bool isPriorityAcceptable)
+        {
+            var viewModel = viewModelFactory.GetOrCreateViewModel<ExperimentSettingsViewModel>();
+            await viewModel.InitializeDefaults();
+            viewModel.StartRowNumber = startRowNumber;
+            viewModel.EndRowNumber = endRowNumber;
+            viewModel.MaxRowNumber = maxRowNumber;
+            viewModel.IsNoneBracketType = _currentSequence.Info.Bracket == BracketType.None;
+            if (!viewModel.ForceChangeInstruments() ||
+                dialogService.ShowModalDialog(viewModel, new WindowOptions { IsUserClosable = true, IsConstrainedToContentMinMax = true }) != true)
+            {
+                return;
+            }
+
+            var experimentSettingsModel = viewModel.ExperimentSettingsModel;
+            experimentSettingsModel.MaxRowNumber = maxRowNumber;
+            experimentSettingsModel.IsPriorityAcceptable = isPriorityAcceptable;
+            await ValidateInstrumentAndSubmit(experimentSettingsModel);
         }
 
         private async Task EquilibrateLcConfirmation(IModalDialogService dialogService, ExperimentSettingsModel experimentSettingsModel)
@@ -663,7 +683,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             {
                 switch (e.CommandName)
                 {
-                    case nameof(OpenSequenceCommand):
+                    case Constants.HomePageConstants.OpenSequenceCommand:
                         if (e.CommandParameters is string fileNameToOpen)
                         {
                             var invokingFileExtension = Path.GetExtension(fileNameToOpen)?.ToLowerInvariant();

@@ -15,18 +15,8 @@ using BrimerelFisher.Xcalibur.Framework.UI.Menu;
 using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
-using BrimerelFisher.Xcalibur.HomePage.Data;
-using BrimerelFisher.Xcalibur.HomePage.Data.Gateshead;
-using BrimerelFisher.Xcalibur.HomePage.Data.Model;
-using BrimerelFisher.Xcalibur.HomePage.Domain;
-using BrimerelFisher.Xcalibur.HomePage.Events;
-using BrimerelFisher.Xcalibur.HomePage.Import.CSV;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
-using BrimerelFisher.Xcalibur.HomePage.Methods;
-using BrimerelFisher.Xcalibur.HomePage.Properties;
-using BrimerelFisher.Xcalibur.HomePage.Tasks;
-using BrimerelFisher.Xcalibur.HomePage.ViewModels.Shared;
-using BrimerelFisher.Xcalibur.HomePage.Workspace;
+using BrimerelFisher.Xcalibur.HomePage.Models;
 using BrimerelFisher.Xcalibur.InstrumentControlHost;
 using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.Sequence.ViewModels;
@@ -41,6 +31,7 @@ using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.UXLibrary.Common.Services;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using IViewModelFactory = BrimerelFisher.Xcalibur.Framework.UI.ViewModel.IViewModelFactory;
+using GhInfoCapability = Brimerel.Xcalibur.Common.Models.Experiment.Capabilities.GhInfoCapability;
 
 namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 {
@@ -52,7 +43,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// <summary>
         /// Gets the column labels.
         /// </summary>
-        private static readonly string[] ColumnLabels =
+        private readonly string[] ColumnLabels =
         {
             SampleColumns.SampleType,
             SampleColumns.FileName,
@@ -432,7 +423,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         private string GetDefaultMethodsFolder()
         {
             string result = string.Empty;
-            DefaultFoldersSettings defaultFoldersSettings = _legacyRegistryProvider.RetrieveDefaultFoldersSettingsFromRegistry();
+            DefaultFoldersSettingsModel defaultFoldersSettings = _legacyRegistryProvider.RetrieveDefaultFoldersSettingsFromRegistry();
             result = defaultFoldersSettings.MethodsFolders;
             return result;
         }

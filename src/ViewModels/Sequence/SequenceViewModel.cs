@@ -11,6 +11,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
   using System.Windows.Input;
   using System.Windows.Threading;
 
+  using BrimerelFisher.CommonCore.Data.Business;
   using BrimerelFisher.UXLibrary.Common;
   using BrimerelFisher.UXLibrary.Common.Logging;
   using BrimerelFisher.UXLibrary.Common.Services;
@@ -24,16 +25,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
   using BrimerelFisher.Xcalibur.Framework.UI.ToolBar;
   using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
   using BrimerelFisher.Xcalibur.Gateshead.Contracts;
+  using BrimerelFisher.Xcalibur.Gateshead.Contracts.InvokeSpecification;
   using BrimerelFisher.Xcalibur.Gateshead.ViewModels.EquilibrateLC;
-  using BrimerelFisher.Xcalibur.HomePage.Commands;
   using BrimerelFisher.Xcalibur.HomePage.Constants;
   using BrimerelFisher.Xcalibur.HomePage.Interfaces;
   using BrimerelFisher.Xcalibur.HomePage.Interfaces.Client;
-  using BrimerelFisher.Xcalibur.HomePage.Interfaces.Drawer;
   using BrimerelFisher.Xcalibur.HomePage.Models.Sequence;
   using BrimerelFisher.Xcalibur.AcquireX.Contracts;
   using BrimerelFisher.Xcalibur.HomePage.Utilities;
-  using BrimerelFisher.Xcalibur.HomePage.ViewModels.ConfigurationDetails;
   using BrimerelFisher.Xcalibur.Localization;
   using BrimerelFisher.Xcalibur.MethodManagement.Contracts.Controllers;
   using BrimerelFisher.Xcalibur.MethodManagement.Contracts.ViewModels;
@@ -157,14 +156,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
     private readonly ILogger _logger;
 
-    private string[] ColumnNames = { "Weight", "RIndex", "Exclude", "Bracket", "File", InstrumentMethodColumnName, "Path", "ProcMethod", "CalFile", "Barcode", "UserLabel1", "UserLabel2",
-        "UserLabel3", "UserLabel4", "UserLabel5" };
+    private string[] ColumnNames = { "SampleType", "FileName", "SampleId", "Path", InstrumentMethodColumnName, "ProcMeth", "CalibrationFile", "Position", "InjVol", "Level",
+        "SampleWeight", "SampleVolume", "IstdAmount", "DilutionFactor", "UserLabel1", "UserLabel2", "UserLabel3", "UserLabel4", "UserLabel5", "Comment", "SampleName" };
 
     private string[] CsvColumnLabels =
     {
-      "Sample Weight", "Sample RI", "FlowThrough", "Bracket Type", "File Name",
-      "Instrument Method", "Path", "Processing Method", "Calibration File",
-      "Sample ID", "User Label1", "User Label2", "User Label3", "User Label4", "User Label5"
+      "Sample Type", "File Name", "Sample ID", "Path", "Instrument Method", "Processing Method",
+      "Calibration File", "Position", "Inj Vol", "Level", "Sample Weight", "Sample Volume", "ISTD Corr Amt",
+      "Dilution Factor", "User Label1", "User Label2", "User Label3", "User Label4", "User Label5", "Comment", "Sample Name"
     };
 
     private readonly ICommand _undoTooltipOpeningCommand;
@@ -306,6 +305,131 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
     public ICommand StartAnalysisCommand { get; }
 
     public ICommand StopAnalysisCommand { get; }
+
+    #endregion
+
+    #region Constructors
+
+    /// <summary>
+    ///   Takes the services of the screen, creates its commands, builds the grid's context menu
+    ///   and subscribes to the editor, the LC panel and the controllers.
+    /// </summary>
+    [ImportingConstructor]
+    public SequenceViewModel( IViewDefaultServices viewServices, ISequenceEditorViewModel sequenceEditor, LcPanelViewModel lcPanel,
+      IAcquisitionController acquisitionController, IAcquisitionProxyController acquisitionProxyController,
+      IAcquisitionQueueController acquisitionQueueController, IAutosamplerProvider autosamplerProvider,
+      ISequenceViewController sequenceViewController, IExperimentManager experimentManager,
+      FileSummaryDialogViewModel fileSummaryDialogViewModel, IPrintSequenceService printSequenceService,
+      ISequenceDataValidator sequenceDataValidator, ISequenceManager sequenceManager, ISequenceProvider sequenceProvider,
+      ILegacyRegistryProvider legacyRegistryProvider, IDataProcessingManager dataProcessingManager,
+      IExtraColumnValueProvider extraColumnValueProvider, ICapabilityManager capabilityManager,
+      IGhCardController gatesHeadCardController, IGhSequenceController gatesHeadViewController,
+      IMethodManagementGhController methodManagementGhController, IEquilibrateLcController equilibrateLcController,
+      IEquilibrateManager equilibrateManager )
+      : base( viewServices.MenuService, viewServices.ToolBarService, viewServices.StatusBarService )
+    {
+      this._applicationController = viewServices.ApplicationController;
+      this._accessPermissionCheck = viewServices.AccessPermissionCheck;
+      this._auditTrailManager = viewServices.AuditTrailManager;
+      this._viewModelFactory = viewServices.ViewModelFactory;
+      this._dialogService = viewServices.DialogService;
+      this._messageBoxService = viewServices.MessageBoxService;
+      this._fileDialogService = viewServices.FileDialogService;
+      this._showHelpService = viewServices.ShowHelpService;
+      this._logger = viewServices.Logger;
+      this.SequenceEditor = sequenceEditor;
+      this.LcPanel = lcPanel;
+      this._acquisitionController = acquisitionController;
+      this._acquisitionProxyController = acquisitionProxyController;
+      this._acquisitionQueueController = acquisitionQueueController;
+      this._autosamplerProvider = autosamplerProvider;
+      this._sequenceViewController = sequenceViewController;
+      this._experimentManager = experimentManager;
+      this._fileSummaryDialogViewModel = fileSummaryDialogViewModel;
+      this._printSequenceService = printSequenceService;
+      this._sequenceDataValidator = sequenceDataValidator;
+      this._sequenceManager = sequenceManager;
+      this._sequenceProvider = sequenceProvider;
+      this._legacyRegistryProvider = legacyRegistryProvider;
+      this._dataProcessingManager = dataProcessingManager;
+      this._extraColumnValueProvider = extraColumnValueProvider;
+      this._capabilityManager = capabilityManager;
+      this._gatesHeadCardController = gatesHeadCardController;
+      this._gatesHeadViewController = gatesHeadViewController;
+      this._methodManagementGhController = methodManagementGhController;
+      this._equilibrateLcController = equilibrateLcController;
+      this._equilibrateManager = equilibrateManager;
+      this._dispatcher = Application.Current?.Dispatcher;
+      this._recentFileList = new MruHelper( HomePageConstants.DefaultMostRecentSldsRegistryKey );
+      this._availableColumnLabels = new ObservableCollection<string>();
+      this._displayedColumnLabels = new ObservableCollection<string>();
+      this._displayedColumnWidths = new List<int>();
+      this._displayedColumnNames = new ObservableCollection<string>();
+      this._availableColumnNames = new ObservableCollection<string>();
+      this._usedValidVials = new ConcurrentDictionary<string, string>();
+      this._userLabelsViewModel = this._viewModelFactory.GetOrCreateViewModel<UserLabelsViewModel>();
+      this._importSequenceDialogViewModel = this._viewModelFactory.GetOrCreateViewModel<ImportExportSequenceDialogViewModel>();
+      this._importSequenceDialogViewModel.IsImport = true;
+      this._exportSequenceDialogViewModel = this._viewModelFactory.GetOrCreateViewModel<ImportExportSequenceDialogViewModel>();
+      this.IsSaveSequenceWithValidationErrorsOn = legacyRegistryProvider.RetrieveSaveSequenceWithValidationErrorsOnFromRegistry();
+
+      this.ClearCommand = new RelayCommand( this.ClearCommandExecute, this.ClearCommandCanExecute );
+      this.CopyCommand = sequenceEditor.CopyCommand;
+      this.DeleteCommand = new RelayCommand( this.DeleteCommandExecute, this.DeleteCommandCanExecute );
+      this.FillDownCommand = new RelayCommand( this.FillDownCommandExecute, this.FillDownCommandCanExecute );
+      this.GotoCommand = new RelayCommand( this.GotoCommandExecute );
+      this.InitSequenceCommand = new RelayCommand<BracketType>( this.InitializeSequenceCommandExecute );
+      this.InsertCommand = new RelayCommand( this.InsertCommandExecute );
+      this.InvokeAuditTrailViewerCommand = new RelayCommand( this.InvokeAuditTrailViewerCommandExecute );
+      this.NewSequenceCommand = new RelayCommand( this.NewSequenceCommandExecute );
+      this.NewSequenceForGhCommand = new RelayCommand<MethodConfigSelections>( this.NewSequenceForGhCommandExecute );
+      this.OpenFileCommand = new RelayCommand( this.OpenFileCommandExecute );
+      this.OpenMruFileCommand = new RelayCommand<MenuCommandItem>( this.OpenMruFileCommandExecute, this.OpenMruFileCommandCanExecute );
+      this.PasteCommand = new RelayCommand( this.PasteCommandExecute, this.PasteCommandCanExecute );
+      this.PrintCommand = new RelayCommand( this.PrintCommandExecute, this.PrintCommandCanExecute );
+      this.PrintPageSetupCommand = new RelayCommand( this.PrintPageSetupCommandExecute );
+      this.PrintPreviewCommand = new RelayCommand( this.PrintPreviewCommandExecute, this.PrintPreviewCommandCanExecute );
+      this.SaveSequenceAsCommand = new RelayCommand( this.SaveSequenceAsCommandExecute, this.SaveSequenceAsCommandCanExecute );
+      this.SaveSequenceCommand = new RelayCommand( this.SaveSequenceCommandExecute, this.SaveSequenceCommandCanExecute );
+      this.ImportSequenceCommand = new RelayCommand( this.ImportSequenceCommandExecute, this.ImportSequenceCommandCanExecute );
+      this.ExportSequenceCommand = new RelayCommand( this.ExportSequenceCommandExecute, this.ExportSequenceCommandCanExecute );
+      this.ShowBatchReprocessSetupDialogCommand = new RelayCommand( this.ShowBatchReprocessSetupDialogCommandExecute, this.ShowBatchReprocessSetupDialogCommandCanExecute );
+      this.ShowColumnArrangementCommand = new RelayCommand( this.ShowColumnArrangementCommandExecute );
+      this.ShowSubmitSampleDialogCommand = new AsyncCommand( this.ShowSubmitSampleDialogCommandExecute, this.ShowSubmitSampleDialogCommandCanExecute );
+      this.ShowSubmitSequenceDialogCommand = new AsyncCommand( this.ShowSubmitSequenceDialogCommandExecute, this.ShowSubmitSequenceDialogCommandCanExecute );
+      this.ShowUserLabelsDialogCommand = new RelayCommand( this.ShowUserLabelsDialogCommandExecute );
+      this.TrayNameCommand = new RelayCommand( this.TrayNameCommandExecute );
+      this.UndoCommand = sequenceEditor.UndoCommand;
+      this.BrowseFileCommand = new RelayCommand( this.BrowseFileCommandExecute, this.BrowseFileCommandCanExecute );
+      this.OpenMethodFileCommand = new RelayCommand( this.OpenMethodFileCommandExecute, this.OpenMethodFileCommandCanExecute );
+      this.TurnSaveSequenceWithValidationErrorsOnCommand = new RelayCommand<object>( this.TurnSaveSequenceWithValidationErrorsOnCommandExecute,
+        this.TurnSaveSequenceWithValidationErrorsOnCommandCanExecute );
+      this.SequenceSetupHelpCommand = new RelayCommand( this.SequenceSetupHelpCommandExecute );
+      this.StartAnalysisCommand = acquisitionProxyController.StartCommand;
+      this.StopAnalysisCommand = acquisitionProxyController.StopCommand;
+      this._undoTooltipOpeningCommand = new RelayCommand( this.UndoTooltipOpeningCommandExecute );
+      this._undoTooltipClosingCommand = new RelayCommand( this.UndoTooltipClosingCommandExecute );
+
+      this.BuildContextMenu();
+
+      this.SequenceEditor.RequestUserProvidesFile += this.SequenceEditorRequestUserProvidesFile;
+      this.SequenceEditor.RequestUserProvidesFolder += this.SequenceEditorRequestUserProvidesFolder;
+      this.SequenceEditor.RequestShowOkayMessageBox += this.SequenceEditorRequestShowOkayMessageBox;
+      this.SequenceEditor.RowUndone += this.SequenceEditorRowUndone;
+      if ( this.SequenceEditor is IItemPropertyValueChanged sequenceEditorChanges )
+      {
+        sequenceEditorChanges.ItemPropertyValueChanged += this.EditorItemPropertyValueChanged;
+        sequenceEditorChanges.SequenceItemsCollectionChanged += this.EditorItemsCollectionChanged;
+      }
+
+      this.LcPanel.LcModeSelectionChanged += this.OnLcModeSelectionChanged;
+      this.LcPanel.SelectedMethodChanged += this.SelectedMethodChangedEvent;
+      this.LcPanel.FailOverChanged += this.OnFailOverChanged;
+      this._applicationController.ModuleCommandInvoked += this.ApplicationControllerModuleCommandInvoked;
+      this._applicationController.ApplicationInitialized += this.OnApplicationInitialized;
+      this._sequenceViewController.RequestShowErrorMessage += this.SequenceViewControllerRequestShowErrorMessage;
+      this._sequenceViewController.RequestSubmitProcessing += this.SequenceViewControllerRequestSubmitProcessing;
+    }
 
     #endregion
 
@@ -619,6 +743,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         this.SequenceEditor.RequestUserProvidesFile -= this.SequenceEditorRequestUserProvidesFile;
         this.SequenceEditor.RequestUserProvidesFolder -= this.SequenceEditorRequestUserProvidesFolder;
         this.SequenceEditor.RequestShowOkayMessageBox -= this.SequenceEditorRequestShowOkayMessageBox;
+        this.SequenceEditor.RowUndone -= this.SequenceEditorRowUndone;
+        this.LcPanel.LcModeSelectionChanged -= this.OnLcModeSelectionChanged;
+        this.LcPanel.SelectedMethodChanged -= this.SelectedMethodChangedEvent;
+        this.LcPanel.FailOverChanged -= this.OnFailOverChanged;
+        this._applicationController.ApplicationInitialized -= this.OnApplicationInitialized;
 
         this._applicationController.ModuleCommandInvoked -= this.ApplicationControllerModuleCommandInvoked;
         this._sequenceViewController.RequestShowErrorMessage -= this.SequenceViewControllerRequestShowErrorMessage;

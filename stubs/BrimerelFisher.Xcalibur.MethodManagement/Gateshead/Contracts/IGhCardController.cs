@@ -40,5 +40,10 @@ namespace BrimerelFisher.Xcalibur.Gateshead.Contracts
         /// </summary>
         /// <returns>Empty when it can, otherwise why not.</returns>
         Task<string> Validate();
+
+        /// <summary>
+        /// True while the Gateshead is not ready to run rows: no card is in the reader.
+        /// </summary>
+        Task<bool> HasUnreadyGateshead();
     }
 }

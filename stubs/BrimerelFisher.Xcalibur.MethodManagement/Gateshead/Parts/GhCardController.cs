@@ -42,6 +42,12 @@ namespace BrimerelFisher.Xcalibur.Gateshead.Parts
         /// <summary>
         /// Simulation: a card is inserted; raises <see cref="CurrentEasyCardInserted"/>.
         /// </summary>
+        /// <inheritdoc />
+        public Task<bool> HasUnreadyGateshead()
+        {
+            return Task.FromResult(!CardInserted);
+        }
+
         public void InsertCard(GhCardInsertedEventArgs e)
         {
             CardInserted = true;
