@@ -41,7 +41,6 @@ using BrimerelFisher.Xcalibur.HomePage.Models;
 using BrimerelFisher.Xcalibur.HomePage.Services.XcalService;
 using BrimerelFisher.Xcalibur.HomePage.Utilities;
 using BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence;
-using BrimerelFisher.Xcalibur.HomePage.ViewModels.Settings;
 using BrimerelFisher.Xcalibur.InstrumentControlHost;
 using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.MethodManagement.Contracts.Controllers;
@@ -509,7 +508,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                     // The realtime view is shown only after the submission task completes,
                     // including when it reported its own error in a message box.
                     await SubmitAcquireX(backEndExperiment, submissionSettings);
-                    _applicationController.ShowView(nameof(RealtimeDisplayViewModel));
+                    _applicationController.ShowView(nameof(RealtimeDisplay.RealtimeDisplayViewModel));
                 }
             }
             catch (Exception exception)
@@ -1630,7 +1629,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
 
             // Could take place when returning to iA view via AcquireXViewModel
             if (e.ModuleName == nameof(AcquireXViewModel)
-                && e.CommandName == nameof(HomePage.Interfaces.IApplicationController.ReloadAcquireXHomeCommand))
+                && e.CommandName == HomePageConstants.ReloadAcquireXHomeCommand)
             {
                 // Reloading the home page also cancels any pending request to open the recent file
                 // on load.

@@ -37,4 +37,12 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.Constants
         Completed = 16,
         Admin = 32
     }
+
+    /// <summary>
+    /// The commands whose controls are shown by permission; each value is the command's permission id.
+    /// </summary>
+    public enum CommandNameGuid : uint
+    {
+        StartAnalysis = 32859
+    }
 }
