@@ -1079,6 +1079,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                 _dialogServices.SetFileFromBrowseDialog(SelectFileFromBrowseDialog);
 
                 _loggerService = new LoggerServiceProxy(browserService, _logger,isAsync);
+                _ = new FileServiceProxy(browserService, _logger, _messageBoxService);
+                _ = new HyperLinkServiceProxy(browserService, _logger, _messageBoxService);
                 // Raised before the browser service field is assigned, so handlers cannot see it
                 // through this instance yet.
                 BrowserServiceSet?.Invoke(this, EventArgs.Empty);

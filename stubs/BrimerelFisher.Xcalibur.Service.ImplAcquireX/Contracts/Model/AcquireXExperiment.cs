@@ -3,6 +3,8 @@
 using System.Collections.Generic;
 
 using Brimerel.Xcalibur.Common.Models.Experiment;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 
 namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
 {
@@ -13,6 +15,7 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
     {
         public string ExperimentName { get; set; }
 
+        [JsonConverter(typeof(StringEnumConverter))]
         public AcquireXExperimentType ExperimentType { get; set; }
 
         /// <summary>
@@ -56,7 +59,25 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
     /// </summary>
     public class AcquireXInjection
     {
+        /// <summary>
+        /// The name of the injection's raw file, without folder and extension.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The sample type, e.g. Blank or Sample; the action configuration tells which method of
+        /// the group each sample type runs.
+        /// </summary>
+        public string SampleType { get; set; }
+
+        /// <summary>
+        /// The id of the injection group whose methods the injection runs.
+        /// </summary>
+        public string GroupId { get; set; }
+
         public string VialPosition { get; set; }
+
+        public double InjectionVolume { get; set; }
     }
 
     /// <summary>

@@ -1,8 +1,22 @@
-// Stand-in for the AcquireX experiment file helper (not available here); see README.md. Reading,
-// writing and upgrading the experiment (.xsld) files is left to the issue that defines that file.
+// Stand-in for the AcquireX experiment file helper (not available here); see README.md. A small
+// working replacement on a file format of its own: an experiment (.xsld) is the JSON of an
+// AcquireXExperiment (camel-case names, the experiment type by name) with its "schemaVersion":
+//   { "schemaVersion": "2", "experimentName": "...", "experimentType": "IPE", "storageFolder": "...",
+//     "selectedTrayName": "...", "selectPycoTemplate": false,
+//     "groupParametersDictionary": { "<group id>": { "fullScanMethod": "...", "msnTemplateMethod": "..." } },
+//     "injections": [ { "name": "...", "sampleType": "Blank", "groupId": "<group id>",
+//                       "vialPosition": "A1", "injectionVolume": 5.0 } ] }
+// Schema 1 (no "schemaVersion", or "1") had one group only: its "fullScanMethod" and
+// "msnTemplateMethod" stood at the top and the injections had no "groupId". Reading upgrades it to
+// the group "Ungrouped".
 using System;
+using System.IO;
+using Brimerel.Xcalibur.Common.Models.Experiment;
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.Xcalibur.AcquireX.Contracts.Model;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
 {
@@ -12,6 +26,14 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
     /// </summary>
     public class XsldHelper
     {
+        private const int LatestSchemaVersion = 2;
+        private const string SchemaVersionName = "schemaVersion";
+
+        private static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings
+        {
+            ContractResolver = new CamelCasePropertyNamesContractResolver()
+        });
+
         private readonly ILogger _logger;
 
         /// <summary>
@@ -25,9 +47,37 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
         /// <summary>
         /// The experiment in the given experiment text, upgraded to the latest schema.
         /// </summary>
+        /// <exception cref="InvalidDataException">The text is of a schema newer than the latest.</exception>
         public AcquireXExperiment DeserializeLatestSchemaString(string experimentText)
         {
-            throw new NotImplementedException("file format written with the AcquireX/home page issue");
+            var json = JObject.Parse(experimentText);
+            var versionToken = Property(json, SchemaVersionName);
+            var version = versionToken == null ? 1 : versionToken.Value<int>();
+            if (version > LatestSchemaVersion)
+            {
+                throw new InvalidDataException($"Experiment schema {version} is newer than {LatestSchemaVersion}.");
+            }
+
+            if (version < 2)
+            {
+                var group = new JObject
+                {
+                    ["fullScanMethod"] = Property(json, "fullScanMethod"),
+                    ["msnTemplateMethod"] = Property(json, "msnTemplateMethod")
+                };
+                json.Remove("fullScanMethod");
+                json.Remove("msnTemplateMethod");
+                json["groupParametersDictionary"] = new JObject { [ConstantStrings.Ungrouped] = group };
+                foreach (var injection in Property(json, "injections") ?? new JArray())
+                {
+                    injection["groupId"] = ConstantStrings.Ungrouped;
+                }
+
+                _logger?.LogInformation("Experiment upgraded from schema {0} to {1}", version, LatestSchemaVersion);
+            }
+
+            json.Remove(SchemaVersionName);
+            return json.ToObject<AcquireXExperiment>(Serializer);
         }
 
         /// <summary>
@@ -35,7 +85,7 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
         /// </summary>
         public AcquireXExperiment OpenFileToLatestSchema(string fileName)
         {
-            throw new NotImplementedException("file format written with the AcquireX/home page issue");
+            return DeserializeLatestSchemaString(File.ReadAllText(fileName));
         }
 
         /// <summary>
@@ -43,15 +93,23 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
         /// </summary>
         public string Serialize(AcquireXExperiment experiment)
         {
-            throw new NotImplementedException("file format written with the AcquireX/home page issue");
+            var json = JObject.FromObject(experiment, Serializer);
+            json.AddFirst(new JProperty(SchemaVersionName, GetLatestExperimentSchemaVersion()));
+            return json.ToString(Formatting.Indented);
         }
 
         /// <summary>
         /// Writes the experiment to the file in the latest schema.
         /// </summary>
+        /// <exception cref="IOException">The file exists and <paramref name="overwrite"/> is false.</exception>
         public void Persist(AcquireXExperiment experiment, string fileName, bool overwrite)
         {
-            throw new NotImplementedException("file format written with the AcquireX/home page issue");
+            if (!overwrite && File.Exists(fileName))
+            {
+                throw new IOException($"{fileName} exists.");
+            }
+
+            File.WriteAllText(fileName, Serialize(experiment));
         }
 
         /// <summary>
@@ -59,7 +117,15 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
         /// </summary>
         public string GetLatestExperimentSchemaVersion()
         {
-            throw new NotImplementedException("file format written with the AcquireX/home page issue");
+            return LatestSchemaVersion.ToString();
+        }
+
+        /// <summary>
+        /// The value of the property, its name matched in any case; null when there is none.
+        /// </summary>
+        private static JToken Property(JObject json, string name)
+        {
+            return json.GetValue(name, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
