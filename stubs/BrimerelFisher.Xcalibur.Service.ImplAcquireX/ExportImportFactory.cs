@@ -108,7 +108,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                         SelectedTrayName = values[3],
                         SelectPycoTemplate = bool.Parse(values[4]),
                         GroupParametersDictionary = tables[1].Skip(1).ToDictionary(g => g[0],
-                            g => new AcquireXGroupParameters { FullScanMethod = g[1], MsnTemplateMethod = g[2] }),
+                            g => new AcquireXGroupParameters { FullScanMethod = g[1], MsnTemplateMethod = g[2] }, StringComparer.OrdinalIgnoreCase),
                         Injections = tables[2].Skip(1).Select(i => new AcquireXInjection
                         {
                             Name = i[0],
@@ -131,6 +131,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 field = field ?? string.Empty;
                 return field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? field : "\"" + field.Replace("\"", "\"\"") + "\"";
             }
+
+            /// <summary>
+            /// The field's value; null for an empty field.
+            /// </summary>
+            private static string Field(string text) => text.Length == 0 ? null : text;
 
             /// <summary>
             /// The tables of the CSV text: the rows between empty lines, each row its fields.
@@ -167,14 +172,14 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                     }
                     else if (c == ',')
                     {
-                        row.Add(field.ToString());
+                        row.Add(Field(field.ToString()));
                         field.Clear();
                     }
                     else if (c == '\n')
                     {
-                        row.Add(field.ToString().TrimEnd('\r'));
+                        row.Add(Field(field.ToString().TrimEnd('\r')));
                         field.Clear();
-                        if (row.Count == 1 && row[0].Length == 0)
+                        if (row.Count == 1 && row[0] == null)
                         {
                             if (table.Count > 0)
                             {

@@ -1,5 +1,6 @@
 // Stand-in for the AcquireX experiment model (not available here); see README.md. It is the model
 // of an experiment (.xsld) file; the file itself is read and written by XsldHelper.
+using System;
 using System.Collections.Generic;
 
 using Brimerel.Xcalibur.Common.Models.Experiment;
@@ -31,9 +32,10 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Contracts.Model
         public bool SelectPycoTemplate { get; set; }
 
         /// <summary>
-        /// The methods of each injection group, by group id.
+        /// The methods of each injection group, by group id (in any case: the page's JSON may
+        /// camel-case the ids).
         /// </summary>
-        public Dictionary<string, AcquireXGroupParameters> GroupParametersDictionary { get; set; } = new Dictionary<string, AcquireXGroupParameters>();
+        public Dictionary<string, AcquireXGroupParameters> GroupParametersDictionary { get; set; } = new Dictionary<string, AcquireXGroupParameters>(StringComparer.OrdinalIgnoreCase);
 
         public List<AcquireXInjection> Injections { get; set; } = new List<AcquireXInjection>();
     }

@@ -1,6 +1,7 @@
 // Stand-in for the AcquireX experiment file helper (not available here); see README.md. A small
 // working replacement on a file format of its own: an experiment (.xsld) is the JSON of an
-// AcquireXExperiment (camel-case names, the experiment type by name) with its "schemaVersion":
+// AcquireXExperiment (camel-case names, group ids as they are, the experiment type by name) with
+// its "schemaVersion":
 //   { "schemaVersion": "2", "experimentName": "...", "experimentType": "IPE", "storageFolder": "...",
 //     "selectedTrayName": "...", "selectPycoTemplate": false,
 //     "groupParametersDictionary": { "<group id>": { "fullScanMethod": "...", "msnTemplateMethod": "..." } },
@@ -31,7 +32,7 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
 
         private static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
-            ContractResolver = new CamelCasePropertyNamesContractResolver()
+            ContractResolver = new DefaultContractResolver { NamingStrategy = new CamelCaseNamingStrategy { ProcessDictionaryKeys = false } }
         });
 
         private readonly ILogger _logger;
