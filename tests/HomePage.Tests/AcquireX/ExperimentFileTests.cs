@@ -10,6 +10,7 @@ using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Experiment;
 using BrimerelFisher.Xcalibur.Service.ImplAcquisition;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using Xunit;
 
 namespace HomePage.Tests.AcquireX
@@ -60,6 +61,10 @@ namespace HomePage.Tests.AcquireX
             Assert.Contains("\"schemaVersion\": \"" + _xsldHelper.GetLatestExperimentSchemaVersion() + "\"", File.ReadAllText(file));
             Assert.Contains("\"experimentType\": \"DeepScan\"", File.ReadAllText(file));
             Assert.Equal(JsonConvert.SerializeObject(experiment), JsonConvert.SerializeObject(_xsldHelper.OpenFileToLatestSchema(file)));
+
+            // The screen hands the page an imported experiment as camel-cased JSON without a schema version.
+            var page = JsonConvert.SerializeObject(experiment, new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() });
+            Assert.Equal("/m/msn.meth", _xsldHelper.DeserializeLatestSchemaString(page).GroupParametersDictionary[ConstantStrings.Ungrouped].MsnTemplateMethod);
 
             Assert.Throws<IOException>(() => _xsldHelper.Persist(experiment, file, false));
             Assert.Throws<InvalidDataException>(() => _xsldHelper.DeserializeLatestSchemaString("{ \"schemaVersion\": \"99\" }"));

@@ -1,3 +1,6 @@
+using System;
+using System.Configuration;
+using System.IO;
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.Xcalibur.BrowserSupport;
 using BrimerelFisher.Xcalibur.HomePage.Services.XcalService;
@@ -35,6 +38,21 @@ namespace HomePage.Tests.AcquireX
                 Assert.False(syncBrowser.IsAsync("dialogService") || syncBrowser.IsAsync("loggerService"));
                 Assert.NotNull(syncBrowser.GetObject("dialogService"));
             }
+        }
+
+        /// <summary>
+        /// The screen's settings, as the program ships them, name its page and the page's binding.
+        /// </summary>
+        [Fact]
+        public void ScreenSettingsNameTheShippedPage()
+        {
+            var program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BrimerelFisher.Xcalibur.HomePage.exe");
+            var settings = ConfigurationManager.OpenExeConfiguration(program).AppSettings.Settings;
+            var page = Path.Combine(Path.GetDirectoryName(program), settings["AcquireXHostAddress"].Value.Replace('\\', Path.DirectorySeparatorChar));
+
+            Assert.Contains("CefSharp.BindObjectAsync", File.ReadAllText(page));
+            Assert.True(bool.Parse(settings["AcquireXAsynch"].Value));
+            Assert.EndsWith(".wfdt", settings["AcqxWFTemplate"].Value);
         }
 
         /// <summary>

@@ -8,10 +8,11 @@
 //     "injections": [ { "name": "...", "sampleType": "Blank", "groupId": "<group id>",
 //                       "vialPosition": "A1", "injectionVolume": 5.0 } ] }
 // Schema 1 (no "schemaVersion", or "1") had one group only: its "fullScanMethod" and
-// "msnTemplateMethod" stood at the top and the injections had no "groupId". Reading upgrades it to
-// the group "Ungrouped".
+// "msnTemplateMethod" stood at the top and the injections had no "groupId". Reading upgrades it:
+// those methods become the group "Ungrouped", which the injections without a "groupId" join.
 using System;
 using System.IO;
+using System.Linq;
 using Brimerel.Xcalibur.Common.Models.Experiment;
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.Xcalibur.AcquireX.Contracts.Model;
@@ -61,23 +62,33 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
 
             if (version < 2)
             {
-                var group = new JObject
+                var groups = Property(json, "groupParametersDictionary") as JObject;
+                if (groups == null)
                 {
-                    ["fullScanMethod"] = Property(json, "fullScanMethod"),
-                    ["msnTemplateMethod"] = Property(json, "msnTemplateMethod")
-                };
-                json.Remove("fullScanMethod");
-                json.Remove("msnTemplateMethod");
-                json["groupParametersDictionary"] = new JObject { [ConstantStrings.Ungrouped] = group };
-                foreach (var injection in Property(json, "injections") ?? new JArray())
+                    groups = new JObject();
+                    json["groupParametersDictionary"] = groups;
+                }
+
+                if (Property(json, "fullScanMethod") != null || Property(json, "msnTemplateMethod") != null)
                 {
-                    injection["groupId"] = ConstantStrings.Ungrouped;
+                    groups[ConstantStrings.Ungrouped] = new JObject
+                    {
+                        ["fullScanMethod"] = Property(json, "fullScanMethod"),
+                        ["msnTemplateMethod"] = Property(json, "msnTemplateMethod")
+                    };
+                }
+
+                foreach (var injection in (Property(json, "injections") as JArray ?? new JArray()).OfType<JObject>())
+                {
+                    if (Property(injection, "groupId") == null)
+                    {
+                        injection["groupId"] = ConstantStrings.Ungrouped;
+                    }
                 }
 
                 _logger?.LogInformation("Experiment upgraded from schema {0} to {1}", version, LatestSchemaVersion);
             }
 
-            json.Remove(SchemaVersionName);
             return json.ToObject<AcquireXExperiment>(Serializer);
         }
 
