@@ -21,8 +21,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
         public short[] Arrangement { get; set; } = Enumerable.Range(0, ColumnCount).Select(i => (short)i).ToArray();
 
         /// <summary>
-        /// The width of each column; zero leaves the grid's own width.
+        /// The width of each column; zero or less hides it. By default every column is shown.
         /// </summary>
-        public short[] Grid { get; set; } = new short[ColumnCount];
+        public short[] Grid { get; set; } = Enumerable.Repeat((short)100, ColumnCount).ToArray();
     }
 }

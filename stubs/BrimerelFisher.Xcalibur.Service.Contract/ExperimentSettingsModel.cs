@@ -1,6 +1,7 @@
 // Stand-in for the run options data model of the instrument software (not available here); see
 // README.md.
 using System.Collections.Generic;
+using System.Linq;
 using BrimerelFisher.UXLibrary.Common.Services;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 
@@ -11,6 +12,8 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
     /// </summary>
     public class ExperimentSettingsModel
     {
+        private string[] _registryDevices;
+
         /// <summary>
         /// Creates empty options.
         /// </summary>
@@ -71,9 +74,16 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
         public bool UseQuantitativeSummaryProcess { get; set; }
 
         /// <summary>
-        /// Device names and their values in pairs: name, value, name, value.
+        /// Device names and their values in pairs, as the registry keeps them: name, value, name,
+        /// value. Unless set, the instruments of <see cref="InstrumentInUseModels"/> and whether
+        /// each is used ("Yes" or "No").
         /// </summary>
-        public string[] RegistryDevices { get; set; } = new string[0];
+        public string[] RegistryDevices
+        {
+            get => _registryDevices ??
+                   (InstrumentInUseModels ?? new List<InstrumentInUseModel>()).SelectMany(instrument => new[] { instrument.Name, instrument.InUse ? "Yes" : "No" }).ToArray();
+            set => _registryDevices = value;
+        }
 
         /// <summary>
         /// The value chosen for each configured device, by name.

@@ -150,11 +150,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             var message = _newSequenceValidator.ValidateSaveAsDefault(NewSequenceModel);
             if (!string.IsNullOrEmpty(message))
             {
-                _messageBoxService.Show(message, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                ShowWarning(message);
                 return;
             }
 
             _legacyRegistryProvider.WriteDefaultNewSequenceSettingsToRegistry(NewSequenceModel);
+        }
+
+        private void ShowWarning(string message)
+        {
+            _messageBoxService.Show(message, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
 
         private void SelectVialsCommandExecute()
