@@ -2,8 +2,6 @@
 // README.md.
 using System.Collections.Generic;
 using System.Linq;
-using BrimerelFisher.UXLibrary.Common.Services;
-using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 
 namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
 {
@@ -15,35 +13,9 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
         private string[] _registryDevices;
 
         /// <summary>
-        /// Creates empty options.
-        /// </summary>
-        public ExperimentSettingsModel()
-        {
-        }
-
-        /// <summary>
-        /// Creates the options of a submission of the rows from <paramref name="startRowNumber"/> to
-        /// <paramref name="endRowNumber"/> (1-based) of a sequence of <paramref name="maxRowNumber"/>
-        /// rows, noting whether the queue accepts a priority run. The view services are those of the
-        /// caller; the options keep none of them.
-        /// </summary>
-        public ExperimentSettingsModel(IViewModelFactory viewModelFactory, IModalDialogService dialogService, int startRowNumber, int endRowNumber, int maxRowNumber, bool isPriorityAcceptable)
-        {
-            StartRowNumber = startRowNumber;
-            EndRowNumber = endRowNumber;
-            MaxRowNumber = maxRowNumber;
-            IsPriorityAcceptable = isPriorityAcceptable;
-        }
-
-        /// <summary>
         /// True when the acquisition queue accepts a priority run.
         /// </summary>
         public bool IsPriorityAcceptable { get; set; }
-
-        /// <summary>
-        /// The number of rows of the sequence the rows are taken from.
-        /// </summary>
-        public int MaxRowNumber { get; set; }
 
         /// <summary>
         /// Device names and their values in pairs, as the acquisition service takes them.

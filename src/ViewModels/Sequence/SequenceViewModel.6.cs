@@ -417,7 +417,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             }
 
             var experimentSettingsModel = viewModel.ExperimentSettingsModel;
-            experimentSettingsModel.MaxRowNumber = maxRowNumber;
             experimentSettingsModel.IsPriorityAcceptable = isPriorityAcceptable;
             await ValidateInstrumentAndSubmit(experimentSettingsModel);
         }
