@@ -1,8 +1,7 @@
 // Stand-in for the run options data model of the instrument software (not available here); see
 // README.md.
 using System.Collections.Generic;
-using BrimerelFisher.UXLibrary.Common.Services;
-using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
+using System.Linq;
 
 namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
 {
@@ -11,36 +10,12 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
     /// </summary>
     public class ExperimentSettingsModel
     {
-        /// <summary>
-        /// Creates empty options.
-        /// </summary>
-        public ExperimentSettingsModel()
-        {
-        }
-
-        /// <summary>
-        /// Creates the options of a submission of the rows from <paramref name="startRowNumber"/> to
-        /// <paramref name="endRowNumber"/> (1-based) of a sequence of <paramref name="maxRowNumber"/>
-        /// rows, noting whether the queue accepts a priority run. The view services are those of the
-        /// caller; the options keep none of them.
-        /// </summary>
-        public ExperimentSettingsModel(IViewModelFactory viewModelFactory, IModalDialogService dialogService, int startRowNumber, int endRowNumber, int maxRowNumber, bool isPriorityAcceptable)
-        {
-            StartRowNumber = startRowNumber;
-            EndRowNumber = endRowNumber;
-            MaxRowNumber = maxRowNumber;
-            IsPriorityAcceptable = isPriorityAcceptable;
-        }
+        private string[] _registryDevices;
 
         /// <summary>
         /// True when the acquisition queue accepts a priority run.
         /// </summary>
         public bool IsPriorityAcceptable { get; set; }
-
-        /// <summary>
-        /// The number of rows of the sequence the rows are taken from.
-        /// </summary>
-        public int MaxRowNumber { get; set; }
 
         /// <summary>
         /// Device names and their values in pairs, as the acquisition service takes them.
@@ -71,9 +46,16 @@ namespace BrimerelFisher.Xcalibur.Service.Contract.DataModel
         public bool UseQuantitativeSummaryProcess { get; set; }
 
         /// <summary>
-        /// Device names and their values in pairs: name, value, name, value.
+        /// Device names and their values in pairs, as the registry keeps them: name, value, name,
+        /// value. Unless set, the instruments of <see cref="InstrumentInUseModels"/> and whether
+        /// each is used ("Yes" or "No").
         /// </summary>
-        public string[] RegistryDevices { get; set; } = new string[0];
+        public string[] RegistryDevices
+        {
+            get => _registryDevices ??
+                   (InstrumentInUseModels ?? new List<InstrumentInUseModel>()).SelectMany(instrument => new[] { instrument.Name, instrument.InUse ? "Yes" : "No" }).ToArray();
+            set => _registryDevices = value;
+        }
 
         /// <summary>
         /// The value chosen for each configured device, by name.
