@@ -5,15 +5,48 @@ using System.Windows.Input;
 namespace BrimerelFisher.UXLibrary.Common
 {
     /// <summary>
-    /// A command that runs an action and asks a predicate whether it can run. Its
-    /// <see cref="CanExecuteChanged"/> follows WPF's command manager, so
-    /// <c>CommandManager.InvalidateRequerySuggested</c> makes bound controls ask again.
+    /// Base of the commands: its <see cref="CanExecuteChanged"/> follows WPF's command manager, so
+    /// <c>CommandManager.InvalidateRequerySuggested</c> makes bound controls ask again, and
+    /// <see cref="RaiseCanExecuteChanged"/> makes them ask at once.
     /// </summary>
-    public class RelayCommand : ICommand
+    public abstract class CommandBase : ICommand
+    {
+        private EventHandler _canExecuteChanged;
+
+        /// <inheritdoc />
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                _canExecuteChanged += value;
+                CommandRequery.Subscribe(value);
+            }
+            remove
+            {
+                _canExecuteChanged -= value;
+                CommandRequery.Unsubscribe(value);
+            }
+        }
+
+        /// <inheritdoc />
+        public abstract bool CanExecute(object parameter);
+
+        /// <inheritdoc />
+        public abstract void Execute(object parameter);
+
+        /// <summary>
+        /// Tells the subscribers that <see cref="CanExecute"/> may answer differently now.
+        /// </summary>
+        public void RaiseCanExecuteChanged() => _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// A command that runs an action and asks a predicate whether it can run.
+    /// </summary>
+    public class RelayCommand : CommandBase
     {
         private readonly Action _execute;
         private readonly Func<bool> _canExecute;
-        private EventHandler _canExecuteChanged;
 
         /// <summary>
         /// Creates a command that runs <paramref name="execute"/>; without <paramref name="canExecute"/> it can always run.
@@ -25,40 +58,19 @@ namespace BrimerelFisher.UXLibrary.Common
         }
 
         /// <inheritdoc />
-        public event EventHandler CanExecuteChanged
-        {
-            add
-            {
-                _canExecuteChanged += value;
-                CommandRequery.Subscribe(value);
-            }
-            remove
-            {
-                _canExecuteChanged -= value;
-                CommandRequery.Unsubscribe(value);
-            }
-        }
+        public override bool CanExecute(object parameter) => _canExecute == null || _canExecute();
 
         /// <inheritdoc />
-        public bool CanExecute(object parameter) => _canExecute == null || _canExecute();
-
-        /// <inheritdoc />
-        public void Execute(object parameter) => _execute();
-
-        /// <summary>
-        /// Tells the subscribers that <see cref="CanExecute"/> may answer differently now.
-        /// </summary>
-        public void RaiseCanExecuteChanged() => _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+        public override void Execute(object parameter) => _execute();
     }
 
     /// <summary>
     /// A command whose action and predicate take the command parameter, cast to <typeparamref name="T"/>.
     /// </summary>
-    public class RelayCommand<T> : ICommand
+    public class RelayCommand<T> : CommandBase
     {
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
-        private EventHandler _canExecuteChanged;
 
         /// <summary>
         /// Creates a command that runs <paramref name="execute"/>; without <paramref name="canExecute"/> it can always run.
@@ -70,30 +82,10 @@ namespace BrimerelFisher.UXLibrary.Common
         }
 
         /// <inheritdoc />
-        public event EventHandler CanExecuteChanged
-        {
-            add
-            {
-                _canExecuteChanged += value;
-                CommandRequery.Subscribe(value);
-            }
-            remove
-            {
-                _canExecuteChanged -= value;
-                CommandRequery.Unsubscribe(value);
-            }
-        }
+        public override bool CanExecute(object parameter) => _canExecute == null || _canExecute(Cast(parameter));
 
         /// <inheritdoc />
-        public bool CanExecute(object parameter) => _canExecute == null || _canExecute(Cast(parameter));
-
-        /// <inheritdoc />
-        public void Execute(object parameter) => _execute(Cast(parameter));
-
-        /// <summary>
-        /// Tells the subscribers that <see cref="CanExecute"/> may answer differently now.
-        /// </summary>
-        public void RaiseCanExecuteChanged() => _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+        public override void Execute(object parameter) => _execute(Cast(parameter));
 
         /// <summary>
         /// A parameter of another type (e.g. null or the calling menu item when T is a value) gives default(T).

@@ -10,11 +10,10 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ViewModel
     /// A command that runs an asynchronous action. While the action runs the command cannot run
     /// again.
     /// </summary>
-    public class AsyncCommand : ICommand
+    public class AsyncCommand : CommandBase
     {
         private readonly Func<Task> _execute;
         private readonly Func<bool> _canExecute;
-        private EventHandler _canExecuteChanged;
 
         /// <summary>
         /// Creates a command that runs <paramref name="execute"/>; without <paramref name="canExecute"/> it can always run when idle.
@@ -25,33 +24,18 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ViewModel
             _canExecute = canExecute;
         }
 
-        /// <inheritdoc />
-        public event EventHandler CanExecuteChanged
-        {
-            add
-            {
-                _canExecuteChanged += value;
-                CommandRequery.Subscribe(value);
-            }
-            remove
-            {
-                _canExecuteChanged -= value;
-                CommandRequery.Unsubscribe(value);
-            }
-        }
-
         /// <summary>
         /// True while the action runs.
         /// </summary>
         public bool IsExecuting { get; private set; }
 
         /// <inheritdoc />
-        public bool CanExecute(object parameter) => !IsExecuting && (_canExecute == null || _canExecute());
+        public override bool CanExecute(object parameter) => !IsExecuting && (_canExecute == null || _canExecute());
 
         /// <summary>
         /// Starts the action; an exception it throws is raised on the calling synchronization context.
         /// </summary>
-        public async void Execute(object parameter) => await ExecuteAsync();
+        public override async void Execute(object parameter) => await ExecuteAsync();
 
         /// <summary>
         /// Runs the action unless it is already running; the task ends when the action ends.
@@ -75,11 +59,6 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ViewModel
                 RaiseCanExecuteChanged();
             }
         }
-
-        /// <summary>
-        /// Tells the subscribers that <see cref="CanExecute"/> may answer differently now.
-        /// </summary>
-        public void RaiseCanExecuteChanged() => _canExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     /// <summary>
