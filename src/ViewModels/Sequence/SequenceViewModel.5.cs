@@ -36,7 +36,6 @@ using BrimerelFisher.Xcalibur.Service.Contract.Extensions;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using Brimerel.Xcalibur.Common.Models.Extensions;
 using SampleAdaptersLib = BrimerelFisher.Xcalibur.Service.Contract.Adapters.SampleAdapters;
-using Brimerel.Xcalibur.Common.SampleList;
 using Brimerel.Xcalibur.Service.Utilities.Common;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.Data.Interfaces;
