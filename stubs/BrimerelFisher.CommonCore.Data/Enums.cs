@@ -105,10 +105,14 @@ namespace BrimerelFisher.CommonCore.Data
     /// </summary>
     public enum TraceOperator
     {
-        Undefined = -1,
         None = 0,
         Minus,
-        Plus
+        Plus,
+
+        /// <summary>
+        /// The blank entry of an operator list: no operator.
+        /// </summary>
+        Undefined = None
     }
 }
 
