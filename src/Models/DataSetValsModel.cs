@@ -5,11 +5,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
     /// </summary>
     internal class DataSetValsModel
     {
-        public string DisplayName { get; set; }
+        /// <summary>
+        /// What a data set is called in the dialog and the title; "Study" unless the registry names it.
+        /// </summary>
+        public string DisplayName { get; set; } = "Study";
 
         public bool IsBlankJobValidSelection { get; set; }
 
-        public int MaximumNumberOfJobsToDisplay { get; set; }
+        /// <summary>
+        /// How many names the dialog offers at most; 10 unless the registry says otherwise.
+        /// </summary>
+        public int MaximumNumberOfJobsToDisplay { get; set; } = 10;
 
         public bool RestrictSelectionToEnteredNames { get; set; }
     }

@@ -871,8 +871,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
         public DefaultFoldersSettingsModel RetrieveDefaultFoldersSettingsFromRegistry()
         {
-            // Defaults come from the model built on the Xcalibur root path and are then
-            // overwritten by the registry reads below.
+            // Defaults come from the model built on the Xcalibur root path; a stored folder that
+            // is not blank replaces its default.
             DefaultFoldersSettingsModel settings = new DefaultFoldersSettingsModel(this.GetXcaliburRootPath());
             RegistryDataIo regdata = null;
 
@@ -884,10 +884,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     string DataFolders = regdata.ReadString("DataFolders");
                     string MethodsFolders = regdata.ReadString("MethodsFolders");
                     string ReportTemplatesFolders = regdata.ReadString("ReportTemplatesFolders");
-
-                    settings.DataFolders = regdata.ReadString("DataFolders");
-                    settings.MethodsFolders = regdata.ReadString("MethodsFolders");
-                    settings.ReportTemplatesFolders = regdata.ReadString("ReportTemplatesFolders");
 
                     // A stored folder replaces the current setting only when it is non-blank.
                     if (!string.IsNullOrWhiteSpace(DataFolders))

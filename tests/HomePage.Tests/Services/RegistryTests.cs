@@ -127,6 +127,22 @@ namespace HomePage.Tests.Services
         }
 
         [Fact]
+        public void BlankStoredFoldersKeepTheDefaults()
+        {
+            var provider = Provider;
+            provider.WriteDefaultFoldersSettingsToRegistry(new DefaultFoldersSettingsModel(null) { DataFolders = " ", MethodsFolders = "", ReportTemplatesFolders = "" });
+            AssertSame(new DefaultFoldersSettingsModel(provider.GetXcaliburRootPath()), provider.RetrieveDefaultFoldersSettingsFromRegistry());
+        }
+
+        [Fact]
+        public void StudyNamesHaveADisplayNameAndALimitWithoutMachineKeys()
+        {
+            var study = Provider.RetrieveStudyDisplayName();
+            Assert.False(string.IsNullOrWhiteSpace(study.DisplayName));
+            Assert.True(study.MaximumNumberOfJobsToDisplay > 0);
+        }
+
+        [Fact]
         public void UserLabelsAreSavedOnlyWhenMarked()
         {
             var settings = new UserSettings(Provider);
