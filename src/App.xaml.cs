@@ -30,7 +30,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
             _bootstrapper.Initialize();
             Logger = _bootstrapper.GetLogger();
 
-            var permissionCheck = new AccessPermissionCheck(new SecurityCheckProvider());
+            var permissionCheck = new AccessPermissionCheck(_bootstrapper.GetSecurityCheckProvider());
             if (!permissionCheck.IsAllowedToRunApplication())
             {
                 Logger?.LogError(permissionCheck.ErrorMessage);

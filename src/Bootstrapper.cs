@@ -86,6 +86,15 @@ namespace BrimerelFisher.Xcalibur.HomePage
             // use the null-conditional operator.
             return _container?.GetExportedValueOrDefault<ILogger>();
         }
+
+        /// <summary>
+        /// Gets the security service that the composed parts share
+        /// </summary>
+        public ISecurityCheckProvider GetSecurityCheckProvider()
+        {
+            return _container.GetExportedValue<ISecurityCheckProvider>();
+        }
+
         /// <summary>
         /// Cleans up and shuts down the bootstrapper
         /// </summary>
