@@ -32,6 +32,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         private readonly IViewDefaultServices _viewServices;
         private readonly IApplicationController _applicationController;
         private readonly IMainWindowGhController _ghController;
+        private readonly IAcquisitionProxyController _acquisitionProxyController;
         private readonly IMainWindowStudyController _studyController;
         private readonly ICurrentExperimentController _currentExperimentController;
         private readonly IAutosamplerProvider _autosamplerProvider;
@@ -48,6 +49,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         [ImportingConstructor]
         public MainWindowViewModel(IViewDefaultServices viewServices,
             IMainWindowGhController ghController,
+            IAcquisitionProxyController acquisitionProxyController,
             IMainWindowHelpController helpController,
             IMainWindowStudyController studyController,
             ICurrentExperimentController currentExperimentController,
@@ -56,6 +58,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             _viewServices = viewServices;
             _applicationController = viewServices.ApplicationController;
             _ghController = ghController;
+            _acquisitionProxyController = acquisitionProxyController;
             _studyController = studyController;
             _currentExperimentController = currentExperimentController;
             _autosamplerProvider = autosamplerProvider;
@@ -212,7 +215,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
 
         /// <summary>
         /// The File menu's study name entry, a View menu and a toolbar button for each view, and the
-        /// Action menu's card entries.
+        /// Action menu: the acquisition and device entries with the card entries.
         /// </summary>
         private void BuildMenusAndViewButtons()
         {
@@ -262,9 +265,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 _viewButtons[metaData.Id] = button;
             }
 
-            var actionMenu = menuService.CreateMenuGroupItem();
-            actionMenu.DisplayName = CommandStrings.Action_TopMenu_MenuLabel;
-            actionMenu.Order = 20;
+            var actionMenu = _acquisitionProxyController.ActionMenu;
             actionMenu.MenuOwner = this;
             _ghController.BuildMenu(actionMenu);
 
