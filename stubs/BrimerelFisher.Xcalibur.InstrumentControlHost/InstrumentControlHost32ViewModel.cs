@@ -14,10 +14,11 @@ namespace BrimerelFisher.Xcalibur.InstrumentControlHost
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class InstrumentControlHost32ViewModel : ViewModelBase, IInstrumentControlHost32ViewModel
     {
-        private readonly Dictionary<string, string> _hostedControls = new Dictionary<string, string>();
+        private Dictionary<string, string> _hostedControls = new Dictionary<string, string>();
 
         /// <summary>
-        /// The hosted control of each device, as "view type, assembly".
+        /// The hosted control of each device, as "view type, assembly"; a new dictionary after each
+        /// change, so that the view shows it again.
         /// </summary>
         public IReadOnlyDictionary<string, string> HostedControls => _hostedControls;
 
@@ -36,7 +37,7 @@ namespace BrimerelFisher.Xcalibur.InstrumentControlHost
                 return $"No status control was given for the device {deviceName}.";
             }
 
-            _hostedControls[deviceName] = $"{viewTypeName}, {assemblyName}";
+            _hostedControls = new Dictionary<string, string>(_hostedControls) { [deviceName] = $"{viewTypeName}, {assemblyName}" };
             OnPropertyChanged(nameof(HostedControls));
             return string.Empty;
         }
@@ -44,7 +45,7 @@ namespace BrimerelFisher.Xcalibur.InstrumentControlHost
         /// <inheritdoc />
         public void UnloadAll()
         {
-            _hostedControls.Clear();
+            _hostedControls = new Dictionary<string, string>();
             OnPropertyChanged(nameof(HostedControls));
         }
     }
