@@ -1,32 +1,44 @@
 // Stand-in for the Gateshead sequence controller (not available here); see README.md.
 // Plain stand-in: it keeps the run mode, fail-over, card methods and rows it is given and answers
-// from them; the instrument's Gateshead configuration is set with the public Configure method.
+// from them; the instrument's Gateshead configuration is set with the public Configure method, and
+// as a start-up step it hands that configuration to the system model.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.Threading.Tasks;
 using Brimerel.Xcalibur.Common.Models.Experiment;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities;
 using Brimerel.Xcalibur.Common.Models.Experiment.Capabilities.GhInfoCapability;
+using Brimerel.Xcalibur.Common.Models.GatesheadConfiguration;
 using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
 using BrimerelFisher.Xcalibur.Sequence.Data;
 using BrimerelFisher.Xcalibur.Sequence.ViewModels;
+using BrimerelFisher.Xcalibur.Service.Contract.Application;
 
 namespace BrimerelFisher.Xcalibur.Gateshead.Parts
 {
     /// <summary>
-    /// Sets up the Gateshead rows of the sequence being edited.
+    /// Sets up the Gateshead rows of the sequence being edited; at start-up it fills in the
+    /// system's Gateshead configuration.
     /// </summary>
     [Export(typeof(IGhSequenceController))]
+    [Export(typeof(IApplicationInit))]
+    [ApplicationInit(100)]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class GhSequenceController : IGhSequenceController
+    public class GhSequenceController : IGhSequenceController, IApplicationInit
     {
         private const string MethodExtension = ".meth";
 
         private readonly Dictionary<string, string> _cardMethods = new Dictionary<string, string>();
         private readonly HashSet<SampleInformation> _ghSamples = new HashSet<SampleInformation>();
         private readonly List<string> _recentMethods = new List<string>();
+
+        /// <summary>
+        /// The kind of Gateshead configuration of the instrument.
+        /// </summary>
+        public GhConfigurationType ConfigurationType { get; private set; }
 
         /// <inheritdoc />
         public bool IsFullGatesheadConfiguration { get; private set; }
@@ -66,10 +78,30 @@ namespace BrimerelFisher.Xcalibur.Gateshead.Parts
         /// <summary>
         /// Simulation: the Gateshead configuration of the instrument.
         /// </summary>
-        public void Configure(bool isFullGatesheadConfiguration, bool canLcSupportTandemMode)
+        public void Configure(GhConfigurationType configurationType, bool isFullGatesheadConfiguration, bool canLcSupportTandemMode)
         {
+            ConfigurationType = configurationType;
             IsFullGatesheadConfiguration = isFullGatesheadConfiguration;
             CanLcSupportTandemMode = canLcSupportTandemMode;
+        }
+
+        /// <summary>
+        /// Sets the system's Gateshead configuration from the instrument's.
+        /// </summary>
+        public void InitCritical(ISystemModel model)
+        {
+            ((SystemModel)model).GatesheadConfiguration = new GatesheadConfigurationModel
+            {
+                GatesheadConfigurationType = ConfigurationType,
+                IsFullGatesheadConfiguration = IsFullGatesheadConfiguration,
+                CanLcSupportTandemMode = CanLcSupportTandemMode
+            };
+        }
+
+        /// <inheritdoc />
+        public Task InitNonCritical(ISystemModel model)
+        {
+            return Task.CompletedTask;
         }
 
         /// <inheritdoc />
