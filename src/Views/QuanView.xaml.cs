@@ -6,7 +6,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Views
 {
     /// <summary>
     /// The view of the Quan page: its browser shows the view model's page, and once the view is
-    /// loaded it hands the view model its browser host, so that the page's objects are registered.
+    /// loaded it hands the view model a browser host over that browser, where the page's objects
+    /// are registered.
     /// </summary>
     [ExcludeFromCodeCoverage]
     internal partial class QuanView
@@ -25,7 +26,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Views
         {
             if (_browserHost == null && DataContext is ISupportBrowserService viewModel)
             {
-                _browserHost = new BrowserHost(viewModel.Source);
+                _browserHost = new BrowserHost(Browser);
                 viewModel.SetBrowserService(_browserHost);
             }
         }

@@ -1,8 +1,9 @@
 // Stand-in for the CefSharp embedded browser (not available here); see README.md. A plain
-// stand-in: it keeps what is registered with it, the address it is told to load and the scripts
-// it is asked to run, and renders nothing.
+// stand-in: it keeps what is registered with it and the address it is told to load, reports each
+// page as loaded, runs no script and renders nothing.
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace CefSharp
 {
@@ -83,5 +84,103 @@ namespace CefSharp
         /// True when <paramref name="name"/> was registered for asynchronous calls.
         /// </summary>
         public bool IsAsync(string name) => _asyncNames.Contains(name);
+    }
+
+    /// <summary>
+    /// A browser as code drives it: the objects for the page's script, loading and reloading, and
+    /// the end of each page load.
+    /// </summary>
+    public interface IWebBrowser
+    {
+        /// <summary>
+        /// The objects the page's script can call.
+        /// </summary>
+        IJavascriptObjectRepository JavascriptObjectRepository { get; }
+
+        /// <summary>
+        /// Raised each time a page has finished loading.
+        /// </summary>
+        event EventHandler FrameLoadEnd;
+
+        /// <summary>
+        /// Loads the page at <paramref name="url"/>.
+        /// </summary>
+        void Load(string url);
+
+        /// <summary>
+        /// Reloads the current page.
+        /// </summary>
+        void Reload();
+    }
+
+    /// <summary>
+    /// The browser behind the stand-in's control: it keeps the objects registered for script and
+    /// the address of the page, and a page has finished loading as soon as it is loaded or reloaded.
+    /// </summary>
+    public class BrowserCore : IWebBrowser
+    {
+        /// <inheritdoc />
+        public IJavascriptObjectRepository JavascriptObjectRepository { get; } = new JavascriptObjectRepository();
+
+        /// <inheritdoc />
+        public event EventHandler FrameLoadEnd;
+
+        /// <summary>
+        /// The address of the page loaded last.
+        /// </summary>
+        public string Address { get; private set; }
+
+        /// <summary>
+        /// How often the page was reloaded.
+        /// </summary>
+        public int ReloadCount { get; private set; }
+
+        /// <inheritdoc />
+        public void Load(string url)
+        {
+            Address = url;
+            FrameLoadEnd?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <inheritdoc />
+        public void Reload()
+        {
+            ReloadCount++;
+            FrameLoadEnd?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// The answer of the page to a script call.
+    /// </summary>
+    public class JavascriptResponse
+    {
+        /// <summary>
+        /// True when the script ran without an error.
+        /// </summary>
+        public bool Success { get; set; }
+
+        /// <summary>
+        /// Why the script failed.
+        /// </summary>
+        public string Message { get; set; }
+
+        /// <summary>
+        /// The value the script returned.
+        /// </summary>
+        public object Result { get; set; }
+    }
+
+    /// <summary>
+    /// Script calls into the page of a browser.
+    /// </summary>
+    public static class WebBrowserExtensions
+    {
+        /// <summary>
+        /// Calls the script function <paramref name="methodName"/> with the arguments. The stand-in
+        /// runs no script, so the answer is always that the script did not run.
+        /// </summary>
+        public static Task<JavascriptResponse> EvaluateScriptAsync(this IWebBrowser browser, string methodName, params object[] args) =>
+            Task.FromResult(new JavascriptResponse { Success = false, Message = $"{methodName} did not run: this browser runs no script." });
     }
 }

@@ -1,27 +1,26 @@
 // Stand-in for the CefSharp WPF browser control (not available here); see README.md. A plain
-// stand-in: a WPF control that keeps the address it is told to load, the objects registered for
-// script and the scripts it is asked to run, and renders nothing.
+// stand-in: a WPF control over a BrowserCore, which keeps the objects registered for script and
+// reports each page as loaded once the control has shown its address; it renders nothing.
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 
 namespace CefSharp.Wpf
 {
     /// <summary>
     /// The embedded browser control placed in XAML.
     /// </summary>
-    public class ChromiumWebBrowser : ContentControl, IDisposable
+    public class ChromiumWebBrowser : ContentControl, IWebBrowser, IDisposable
     {
         /// <summary>
         /// The address of the page; setting it (e.g. by binding) loads the page.
         /// </summary>
         public static readonly DependencyProperty AddressProperty =
-            DependencyProperty.Register(nameof(Address), typeof(string), typeof(ChromiumWebBrowser));
+            DependencyProperty.Register(nameof(Address), typeof(string), typeof(ChromiumWebBrowser),
+                new PropertyMetadata((browser, e) => ((ChromiumWebBrowser)browser).LoadAddress()));
 
-        private readonly List<string> _executedScripts = new List<string>();
+        private readonly BrowserCore _core = new BrowserCore();
 
         /// <summary>
         /// The address of the page shown.
@@ -37,20 +36,15 @@ namespace CefSharp.Wpf
         /// </summary>
         public BrowserSettings BrowserSettings { get; set; } = new BrowserSettings();
 
-        /// <summary>
-        /// The objects the page's script can call.
-        /// </summary>
-        public IJavascriptObjectRepository JavascriptObjectRepository { get; } = new JavascriptObjectRepository();
+        /// <inheritdoc />
+        public IJavascriptObjectRepository JavascriptObjectRepository => _core.JavascriptObjectRepository;
 
-        /// <summary>
-        /// The scripts run in the page, in order.
-        /// </summary>
-        public ReadOnlyCollection<string> ExecutedScripts => _executedScripts.AsReadOnly();
-
-        /// <summary>
-        /// How often the page was reloaded.
-        /// </summary>
-        public int ReloadCount { get; private set; }
+        /// <inheritdoc />
+        public event EventHandler FrameLoadEnd
+        {
+            add => _core.FrameLoadEnd += value;
+            remove => _core.FrameLoadEnd -= value;
+        }
 
         /// <summary>
         /// True once the developer tools were asked for.
@@ -63,30 +57,38 @@ namespace CefSharp.Wpf
         public bool IsDisposed { get; private set; }
 
         /// <summary>
-        /// Loads the page at <paramref name="url"/>.
+        /// Loads the page at <paramref name="url"/>, from any thread; the page shown is loaded again.
         /// </summary>
-        public void Load(string url) => Address = url;
+        public void Load(string url) => Dispatcher.BeginInvoke(new Action(() =>
+        {
+            if (Address == url)
+            {
+                LoadAddress();
+            }
+            else
+            {
+                Address = url;
+            }
+        }));
 
         /// <summary>
-        /// Reloads the current page.
+        /// Reloads the current page, from any thread.
         /// </summary>
-        public void Reload() => ReloadCount++;
+        public void Reload() => Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(_core.Reload));
 
         /// <summary>
         /// Opens the developer tools.
         /// </summary>
         public void ShowDevTools() => IsDevToolsShown = true;
 
-        /// <summary>
-        /// Runs <paramref name="script"/> in the page; the stand-in records it.
-        /// </summary>
-        public Task ExecuteScriptAsync(string script)
-        {
-            _executedScripts.Add(script);
-            return Task.FromResult(0);
-        }
-
         /// <inheritdoc />
         public void Dispose() => IsDisposed = true;
+
+        /// <summary>
+        /// The page finishes loading once the view is laid out and loaded, as a browser's page
+        /// comes after its view.
+        /// </summary>
+        private void LoadAddress() =>
+            Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => _core.Load(Address)));
     }
 }

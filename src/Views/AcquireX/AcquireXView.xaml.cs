@@ -26,7 +26,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Views.AcquireX
         {
             if (_browserHost == null && DataContext is ISupportBrowserService viewModel)
             {
-                _browserHost = new BrowserHost(viewModel.Source);
+                _browserHost = new BrowserHost(Browser);
                 viewModel.SetBrowserService(_browserHost);
             }
         }

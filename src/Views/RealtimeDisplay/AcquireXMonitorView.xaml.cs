@@ -22,7 +22,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Views.RealtimeDisplay
         {
             if (_browserHost == null && DataContext is ISupportBrowserService viewModel)
             {
-                _browserHost = new BrowserHost(viewModel.Source);
+                _browserHost = new BrowserHost(Browser);
                 viewModel.SetBrowserService(_browserHost);
             }
         }

@@ -1,12 +1,9 @@
 // Stand-in for the browser-support contracts and the framework's browser host (not available
-// here); see README.md. The host is a plain stand-in: it keeps the objects registered for the
-// page, the scripts it is asked to run, the address it is told to load and its reloads, and
-// renders nothing.
+// here); see README.md. The host is a plain stand-in: it passes everything on to the browser it
+// is made over.
 using System;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
 using System.Threading.Tasks;
+using CefSharp;
 
 namespace BrimerelFisher.Xcalibur.BrowserSupport
 {
@@ -92,91 +89,45 @@ namespace BrimerelFisher.Xcalibur.BrowserSupport
     }
 
     /// <summary>
-    /// The browser host that a view hands to its <see cref="ISupportBrowserService"/> view model
-    /// once it is loaded.
+    /// The browser service that a view hands to its <see cref="ISupportBrowserService"/> view model
+    /// once it is loaded, over the view's own browser: objects are registered on that browser,
+    /// pages are loaded and scripts run there, and the loaded action runs each time it has
+    /// finished loading a page.
     /// </summary>
     public class BrowserHost : IBrowserService
     {
-        private readonly Dictionary<string, object> _objects = new Dictionary<string, object>();
-        private readonly HashSet<string> _asyncNames = new HashSet<string>();
-        private readonly List<string> _executedScripts = new List<string>();
+        private readonly IWebBrowser _browser;
         private Action _loadedAction;
 
         /// <summary>
-        /// Creates the host showing the page at <paramref name="address"/>.
+        /// Creates the service over <paramref name="browser"/>.
         /// </summary>
-        public BrowserHost(string address = null)
+        public BrowserHost(IWebBrowser browser)
         {
-            Address = address;
-        }
-
-        /// <summary>
-        /// The address of the page shown.
-        /// </summary>
-        public string Address { get; private set; }
-
-        /// <summary>
-        /// How often the page was reloaded.
-        /// </summary>
-        public int ReloadCount { get; private set; }
-
-        /// <summary>
-        /// The scripts run in the page, in order, e.g. <c>window.save("a")</c>.
-        /// </summary>
-        public IReadOnlyList<string> ExecutedScripts => _executedScripts.AsReadOnly();
-
-        /// <summary>
-        /// The object registered for the page as <paramref name="name"/>, or null.
-        /// </summary>
-        public object GetObject(string name) => _objects.TryGetValue(name, out var value) ? value : null;
-
-        /// <summary>
-        /// True when <paramref name="name"/> was registered for asynchronous calls.
-        /// </summary>
-        public bool IsAsync(string name) => _asyncNames.Contains(name);
-
-        /// <inheritdoc />
-        public void RegisterJsObject(string name, object objectToBind) => Register(name, objectToBind, false);
-
-        /// <inheritdoc />
-        public void RegisterAsyncJsObject(string name, object objectToBind) => Register(name, objectToBind, true);
-
-        /// <inheritdoc />
-        public Task<JavascriptResponse> EvaluateScriptAsync(string methodName, params object[] args)
-        {
-            var arguments = (args ?? new object[0]).Select(arg => arg is string text
-                ? "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\""
-                : Convert.ToString(arg, CultureInfo.InvariantCulture));
-            _executedScripts.Add(methodName + "(" + string.Join(", ", arguments) + ")");
-            return Task.FromResult(new JavascriptResponse { Success = true });
+            _browser = browser;
+            _browser.FrameLoadEnd += (sender, e) => _loadedAction?.Invoke();
         }
 
         /// <inheritdoc />
-        public void Navigate(string address) => Address = address;
+        public void RegisterJsObject(string name, object objectToBind) => _browser.JavascriptObjectRepository.Register(name, objectToBind, false);
 
         /// <inheritdoc />
-        public void Reload() => ReloadCount++;
+        public void RegisterAsyncJsObject(string name, object objectToBind) => _browser.JavascriptObjectRepository.Register(name, objectToBind, true);
+
+        /// <inheritdoc />
+        public async Task<JavascriptResponse> EvaluateScriptAsync(string methodName, params object[] args)
+        {
+            var response = await _browser.EvaluateScriptAsync(methodName, args);
+            return new JavascriptResponse { Success = response.Success, Message = response.Message, Result = response.Result };
+        }
+
+        /// <inheritdoc />
+        public void Navigate(string address) => _browser.Load(address);
+
+        /// <inheritdoc />
+        public void Reload() => _browser.Reload();
 
         /// <inheritdoc />
         public void SetLoadedActions(Action loadedAction) => _loadedAction = loadedAction;
-
-        /// <summary>
-        /// Runs the loaded action, as the browser does when the page has finished loading.
-        /// </summary>
-        public void RaisePageLoaded() => _loadedAction?.Invoke();
-
-        private void Register(string name, object objectToBind, bool isAsync)
-        {
-            if (_objects.ContainsKey(name))
-            {
-                throw new ArgumentException($"An object is already registered as '{name}'.", nameof(name));
-            }
-
-            _objects.Add(name, objectToBind ?? throw new ArgumentNullException(nameof(objectToBind)));
-            if (isAsync)
-            {
-                _asyncNames.Add(name);
-            }
-        }
     }
 }

@@ -8,6 +8,7 @@ using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces.Almanac;
 using BrimerelFisher.Xcalibur.HomePage.Services.AlmanacTray;
 using BrimerelFisher.Xcalibur.HomePage.Services.XcalService;
+using CefSharp;
 using log4net;
 using log4net.Appender;
 using log4net.Core;
@@ -52,15 +53,15 @@ namespace HomePage.Tests.Almanac
                 key.SetValue("ApplicationPath", "\"/opt/almanac/bin/Agent.exe\"");
             }
 
-            var browser = new BrowserHost();
-            var host = new HostServiceProxy(browser, _container.GetExportedValue<ILegacyRegistryProvider>());
+            var browser = new BrowserCore();
+            var host = new HostServiceProxy(new BrowserHost(browser), _container.GetExportedValue<ILegacyRegistryProvider>());
             var requests = new List<string>();
             host.MinimizeWindowRequested += (s, e) => requests.Add("minimize");
             host.ExitApplicationRequested += (s, e) => requests.Add("exit");
             host.StartAgentServiceRequested += (s, e) => requests.Add("restart");
             host.AgentServiceRunningChanged += (s, running) => requests.Add("running " + running);
 
-            Assert.Same(host, browser.GetObject("hostService"));
+            Assert.Same(host, ((JavascriptObjectRepository)browser.JavascriptObjectRepository).GetObject("hostService"));
             Assert.Equal("/opt/almanac/bin", host.GetHostEnvironment().ServiceRootPath);
             host.MinimizeWindow();
             host.ExitApplication();
@@ -74,8 +75,8 @@ namespace HomePage.Tests.Almanac
         [Fact]
         public void PageLogNotificationsCarryTheirErrorText()
         {
-            var browser = new BrowserHost();
-            var log = new TrayUiLogServiceProxy(browser);
+            var browser = new BrowserCore();
+            var log = new TrayUiLogServiceProxy(new BrowserHost(browser));
             log.LogNotify("Page", "unheard", ProgressNotifyColor.Blue, null);
             var notes = new List<NotifyEventArgs>();
             log.TrayUiNotifyEvent += notes.Add;
@@ -84,7 +85,7 @@ namespace HomePage.Tests.Almanac
             log.LogNotify("Page", "Loaded", ProgressNotifyColor.Gray, string.Empty);
             log.LogError("Tray", new InvalidOperationException("lost"), "Connect");
 
-            Assert.True(browser.IsAsync("trayUILogService"));
+            Assert.True(((JavascriptObjectRepository)browser.JavascriptObjectRepository).IsAsync("trayUILogService"));
             Assert.Equal(new[] { "Saved,error:'disk full'", "Loaded", "Connect,error:'lost'" }, notes.Select(n => n.Message));
             Assert.Equal(new[] { ProgressNotifyColor.Warning, ProgressNotifyColor.Gray, ProgressNotifyColor.Error }, notes.Select(n => n.Color).ToArray());
             Assert.Equal(new[] { "Page", "Page", "Tray" }, notes.Select(n => n.EventSource));
