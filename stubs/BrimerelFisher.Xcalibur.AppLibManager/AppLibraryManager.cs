@@ -45,25 +45,25 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         }
 
         /// <inheritdoc />
-        public AppBaseInfo AppBaseInfo
+        public AllAppBaseInfos AppBaseInfo
         {
             get
             {
                 lock (_lock)
                 {
-                    return new AppBaseInfo { Tab = 0, Name = "XApps", AppLibBaseInfos = _applications.ToList(), WebLinkBaseInfos = _webLinks.ToList() };
+                    return new AllAppBaseInfos { AppBaseInfos = { new AppBaseInfo { Tab = 0, Name = "XApps", AppLibBaseInfos = _applications.ToList(), WebLinkBaseInfos = _webLinks.ToList() } } };
                 }
             }
         }
 
         /// <inheritdoc />
-        public AppBaseInfo AppStoreBaseInfos
+        public AllAppBaseInfos AppStoreBaseInfos
         {
             get
             {
                 lock (_lock)
                 {
-                    return new AppBaseInfo { Tab = 0, Name = "App Store", AppLibBaseInfos = _storeApplications.ToList(), WebLinkBaseInfos = new List<AppLibBaseInfo>() };
+                    return new AllAppBaseInfos { AppBaseInfos = { new AppBaseInfo { Tab = 0, Name = "App Store", AppLibBaseInfos = _storeApplications.ToList() } } };
                 }
             }
         }

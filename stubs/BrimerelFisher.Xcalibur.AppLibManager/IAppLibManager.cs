@@ -12,14 +12,14 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
     public interface IAppLibManager
     {
         /// <summary>
-        /// The installed applications and web links of the library.
+        /// The installed applications and web links of the library, as its one page.
         /// </summary>
-        AppBaseInfo AppBaseInfo { get; }
+        AllAppBaseInfos AppBaseInfo { get; }
 
         /// <summary>
-        /// The applications the app store offers.
+        /// The applications the app store offers, as its one page.
         /// </summary>
-        AppBaseInfo AppStoreBaseInfos { get; }
+        AllAppBaseInfos AppStoreBaseInfos { get; }
 
         /// <summary>
         /// True once the app store's offer changed; the caller clears it after reloading.

@@ -1,5 +1,6 @@
 // Stand-in for the library entries of the application library (not available here); see README.md.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BrimerelFisher.Xcalibur.AppLibrary.BaseInfo
 {
@@ -22,11 +23,17 @@ namespace BrimerelFisher.Xcalibur.AppLibrary.BaseInfo
     }
 
     /// <summary>
-    /// The pages of the home page: the custom tabs and which one is selected.
+    /// The pages of the home page: the library's, the app store's or the custom tabs, and which one
+    /// is selected.
     /// </summary>
     public class AllAppBaseInfos
     {
         public List<AppBaseInfo> AppBaseInfos { get; set; } = new List<AppBaseInfo>();
+
+        /// <summary>
+        /// The applications of all the pages.
+        /// </summary>
+        public List<AppLibBaseInfo> AppLibBaseInfos => AppBaseInfos.SelectMany(page => page.AppLibBaseInfos).ToList();
 
         /// <summary>
         /// The id of the selected tab.
