@@ -1,9 +1,12 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using BrimerelFisher.UXLibrary.Common.Logging;
+using BrimerelFisher.Xcalibur.AppLibManager;
 using BrimerelFisher.Xcalibur.BrowserSupport;
 using BrimerelFisher.Xcalibur.HomePage.Services.XcalService;
+using CefSharp;
 using Xunit;
 
 namespace HomePage.Tests.AcquireX
@@ -20,23 +23,58 @@ namespace HomePage.Tests.AcquireX
             using (var container = Composition.Create())
             {
                 var logger = container.GetExportedValue<ILogger>();
-                var browser = new BrowserHost();
-                var syncBrowser = new BrowserHost();
+                var browser = new BrowserCore();
+                var syncBrowser = new BrowserCore();
+                var host = new BrowserHost(browser);
+                var syncHost = new BrowserHost(syncBrowser);
 
-                var files = new FileServiceProxy(browser, logger, null);
-                var links = new HyperLinkServiceProxy(browser, logger, null);
-                var dialogs = new DialogServicesProxy(browser, null, true);
-                var log = new LoggerServiceProxy(browser, logger, true);
-                new DialogServicesProxy(syncBrowser, null, false);
-                new LoggerServiceProxy(syncBrowser, logger, false);
+                var files = new FileServiceProxy(host, logger, null);
+                var links = new HyperLinkServiceProxy(host, logger, null);
+                var dialogs = new DialogServicesProxy(host, null, true);
+                var log = new LoggerServiceProxy(host, logger, true);
+                new DialogServicesProxy(syncHost, null, false);
+                new LoggerServiceProxy(syncHost, logger, false);
+                var objects = (JavascriptObjectRepository)browser.JavascriptObjectRepository;
+                var syncObjects = (JavascriptObjectRepository)syncBrowser.JavascriptObjectRepository;
 
-                Assert.Same(files, browser.GetObject("fileService"));
-                Assert.Same(links, browser.GetObject("webLinkService"));
-                Assert.Same(dialogs, browser.GetObject("dialogService"));
-                Assert.Same(log, browser.GetObject("loggerService"));
-                Assert.All(new[] { "fileService", "webLinkService", "dialogService", "loggerService" }, name => Assert.True(browser.IsAsync(name)));
-                Assert.False(syncBrowser.IsAsync("dialogService") || syncBrowser.IsAsync("loggerService"));
-                Assert.NotNull(syncBrowser.GetObject("dialogService"));
+                Assert.Same(files, objects.GetObject("fileService"));
+                Assert.Same(links, objects.GetObject("webLinkService"));
+                Assert.Same(dialogs, objects.GetObject("dialogService"));
+                Assert.Same(log, objects.GetObject("loggerService"));
+                Assert.All(new[] { "fileService", "webLinkService", "dialogService", "loggerService" }, name => Assert.True(objects.IsAsync(name)));
+                Assert.False(syncObjects.IsAsync("dialogService") || syncObjects.IsAsync("loggerService"));
+                Assert.NotNull(syncObjects.GetObject("dialogService"));
+            }
+        }
+
+        /// <summary>
+        /// The browser host of a view passes the page's objects and loads on to the browser that
+        /// shows the page, runs the loaded action after each load, and answers a script call with
+        /// the browser's answer: this browser runs no script. The app library answers the home page
+        /// with its pages.
+        /// </summary>
+        [Fact]
+        public void TheHostWorksOnTheShownBrowser()
+        {
+            using (var container = Composition.Create())
+            {
+                var browser = new BrowserCore();
+                var host = new BrowserHost(browser);
+                var exchange = new AcquireXExchangeProxy(host);
+                var loads = 0;
+                host.SetLoadedActions(() => loads++);
+
+                host.Navigate("file:///page.html");
+                host.Reload();
+                var answer = host.EvaluateScriptAsync("window.save").Result;
+                var library = container.GetExportedValue<IAppLibManager>();
+
+                Assert.Same(exchange, ((JavascriptObjectRepository)browser.JavascriptObjectRepository).GetObject("acquireX"));
+                Assert.Equal(new object[] { "file:///page.html", 2 }, new object[] { browser.Address, loads });
+                Assert.False(answer.Success);
+                Assert.Contains("window.save", answer.Message);
+                Assert.Contains(library.AppBaseInfo.AppBaseInfos.Single().AppLibBaseInfos, app => app.Id == "32841");
+                Assert.Single(library.AppStoreBaseInfos.AppBaseInfos);
             }
         }
 
@@ -62,7 +100,7 @@ namespace HomePage.Tests.AcquireX
         [Fact]
         public void DialogServiceAnswersFromTheScreensBrowseCalls()
         {
-            var dialogs = new DialogServicesProxy(new BrowserHost(), null, true);
+            var dialogs = new DialogServicesProxy(new BrowserHost(new BrowserCore()), null, true);
             Assert.Null(dialogs.GetOpenExperimentFileBrowse());
             Assert.Equal(string.Empty, dialogs.SaveAsAcquireXExperiment());
             Assert.Null(dialogs.GetFolderPathSaveExperiment());
