@@ -344,14 +344,28 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                         // Metric traces always force the per-detector path.
                         bool useCommonDetector = GetCommonDetector(settings, ref commonDetector, ref commonDetectorNumber, ref spectrumUpdated, _rawDataPlus);
 
+                        // Without an MS or PDA spectrum read, the common detector is selected and
+                        // the scan window taken from its run header here, before it is captured.
+                        if (useCommonDetector && !spectrumUpdated)
+                        {
+                            _rawDataPlus.SelectInstrument(commonDetector, commonDetectorNumber);
+                            RunHeader runHeader = _rawDataPlus.RunHeader;
+                            if (_startScan == -1)
+                            {
+                                _startScan = runHeader.FirstSpectrum;
+                            }
+
+                            _endScan = runHeader.LastSpectrum;
+                        }
+
                         // A dropped file keeps the -1..-1 range, so the read starts from the
                         // beginning. The dropped settings also replace the stored trace list.
                         if (!fileDropped)
                         {
-	                        // _startScan can be 0, or ahead of _endScan when no new scans arrived
-	                        // since the last poll. In that case it is clamped back to _endScan so
-	                        // the range passed to the read is never inverted.
-	                        if (_startScan == 0 || _startScan > _endScan)
+	                        // _startScan can be 0; it is then set back to _endScan. When no new
+	                        // scans arrived since the last poll it stays past _endScan, and the
+	                        // read returns nothing.
+	                        if (_startScan == 0)
 	                        {
 		                        _startScan = _endScan;
 	                        }
@@ -371,8 +385,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
                         if (useCommonDetector)
                         {
-							ReadChromatogramsFromCommonDetector(settings, _rawDataPlus, commonDetector, commonDetectorNumber,
-								spectrumUpdated, startScan, endScan);
+							ReadChromatogramsFromCommonDetector(settings, _rawDataPlus, startScan, endScan);
 						}
                         else
                         {
@@ -707,6 +720,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 _rawFileReader?.Dispose();
 
                 _realtimeMetricsProviderLifetime?.Dispose();
+                _realtimeMetricsProviderLifetime = null;
+                _realtimeMetricsProvider = null;
             }
         }
 
@@ -1761,32 +1776,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         }
 
         /// <summary>
-        /// instrumentSelected is the spectrum-updated flag. When it is true, ReadSpectrumData has
-        /// already selected a detector and set the scan window. When it is false, the window is set
-        /// here from the common detector's run header. The chromatogram read itself uses the
-        /// startScan and endScan captured by the caller.
+        /// The caller has selected the common detector and captured the scan window, startScan to
+        /// endScan, that the chromatogram read uses.
         /// </summary>
-        private void ReadChromatogramsFromCommonDetector(List<RealTimePlotChromatogramSettingsModel> settings, IRawDataPlus rawFile, Device commonDetector, int commonDetectorNumber, bool instrumentSelected, int startScan, int endScan)
+        private void ReadChromatogramsFromCommonDetector(List<RealTimePlotChromatogramSettingsModel> settings, IRawDataPlus rawFile, int startScan, int endScan)
         {
-            if (!instrumentSelected)
-            {
-                RunHeader runHeader = rawFile.RunHeader;
-
-                rawFile.SelectInstrument(commonDetector, commonDetectorNumber);
-
-                if (_startScan == -1)
-                {
-                    _startScan = runHeader.FirstSpectrum;
-                }
-                else if (_startScan > runHeader.LastSpectrum)
-                {
-	                _logger?.LogInformation($"ReadChromatogramsFromCommonDetector - A0: start scan: {_startScan}, last scan: {runHeader.LastSpectrum}");
-                    _startScan = runHeader.LastSpectrum;
-                }
-
-                _endScan = runHeader.LastSpectrum;
-            }
-
 			_commonDetectorTraceOperationsLookUp.Clear();
 			_commonDetectorChroSettings.Clear();
 			var useTraceOperator = false;
@@ -1962,13 +1956,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                         _allMetricStartRecords[deviceCount] = FirstRecordNumber;
                     }
 
+                    // A start past the last scan reads nothing.
                     var lastScan = rawFile.RunHeader.LastSpectrum;
-
-                    // beware: allScans is dynamically updated whenever we read some portion of the scans into chromatograms
-                    if (_allDetectorStartScans[deviceCount] > lastScan)
-                    {
-                        _allDetectorStartScans[deviceCount] = lastScan;
-                    }
 
                     IChromatogramData tracesChroData;
                     var yAxisLabel = instrumentData.AxisLabelY;
@@ -2059,10 +2048,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             if (_startScan == UndefinedScanNumber)
             {
                 _startScan = runHeader.FirstSpectrum;
-            }
-            else if (_startScan > runHeader.LastSpectrum)
-            {
-                _startScan = runHeader.LastSpectrum;
             }
 
 			// The file is still being written, so a detector can have a run header with no spectra

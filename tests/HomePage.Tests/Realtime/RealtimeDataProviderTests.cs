@@ -178,6 +178,52 @@ namespace HomePage.Tests.Realtime
         }
 
         [Fact]
+        public void AnIdlePollAddsNoPoint()
+        {
+            // One detector is read over a common scan window, several detector by detector.
+            foreach (var instruments in new[] { 1, 5 })
+            {
+                var provider = OpenAndRead(WriteRun(instruments: instruments), new RealTimeDisplaySettingsModel());
+                Assert.True(provider.ReadChromatogramData(null, false));
+                AssertTrace(provider.AccessChromatogramData().Traces[0], new[] { 0.1, 0.2, 0.3, 0.4 }, new[] { 40.0, 6, 60, 10 });
+                provider.CloseAcquisitionFile();
+            }
+        }
+
+        [Fact]
+        public void AUvOnlyFileThatGrowsShowsEveryScan()
+        {
+            var path = Path.Combine(_folder, "uv.raw");
+            IRealtimeDataProvider provider = null;
+            foreach (var scans in new[] { 2, 4, 5 })
+            {
+                var uv = new { Device = "UV", Scans = Enumerable.Range(1, scans).Select(i => Scan(0.2 * i, new[] { (double)i })) };
+                File.WriteAllText(path, JsonConvert.SerializeObject(new { InAcquisition = true, Instruments = new[] { uv } }));
+                if (provider == null)
+                {
+                    provider = OpenAndRead(path, new RealTimeDisplaySettingsModel());
+                }
+                else
+                {
+                    Assert.True(provider.ReadChromatogramData(null, false));
+                }
+            }
+
+            AssertTrace(provider.AccessChromatogramData().Traces.Single(), new[] { 0.2, 0.4, 0.6, 0.8, 1.0 }, new[] { 1.0, 2, 3, 4, 5 });
+        }
+
+        [Fact]
+        public void AFinishedFileOpenedAfterAnAcquiringOneListsOnlyItsOwnDetectors()
+        {
+            var provider = _container.GetExportedValue<IRealtimeDataProvider>();
+            Assert.True(provider.OpenAcquisitionFile(WriteRun()));
+            provider.CloseAcquisitionFile();
+
+            Assert.True(provider.OpenAcquisitionFile(WriteRun(inAcquisition: false)));
+            Assert.Equal(new[] { "MS", "A/D card ", "UV ", "PDA " }, provider.GetDetectorNames().Select(d => d.Item2));
+        }
+
+        [Fact]
         public void MetricTracesReadTheStatusLogRecordsAsTheyArrive()
         {
             var metric = Definition(Device.Other, (TraceType)ChromTraceType.MetricsSprayCurrent);
