@@ -919,9 +919,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
         private ToolBarTriStateCommandItem CreateLockDisplayButton()
         {
             var toolBarToggleItem = ToolbarService.CreateToolBarTriStateCommandItem();
-            // The button starts checked, which matches a locked display. Its label is set by
+            // The button starts checked, and the display locked with it. Its label is set by
             // UpdateRealtimeLockToolbarItem.
             toolBarToggleItem.IsChecked = true;
+            Interlocked.Exchange(ref _pauseRealtimeDisplay, 2);  //Lock To Acquisition
             toolBarToggleItem.RegularImageSource = "/Resources/Images/Toolbar_Lock_Realtime_Display.png";
             toolBarToggleItem.LargeImageSource = "/Resources/Images/Toolbar_Lock_Realtime_Display_Large.png";
             UpdateRealtimeLockToolbarItem(toolBarToggleItem);
