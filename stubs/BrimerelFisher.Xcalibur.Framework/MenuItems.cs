@@ -268,7 +268,7 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ToolBar
     {
         private bool _isChecked;
 
-        public bool IsChecked
+        public virtual bool IsChecked
         {
             get => _isChecked;
             set => SetProperty(ref _isChecked, value);
@@ -276,16 +276,35 @@ namespace BrimerelFisher.Xcalibur.Framework.UI.ToolBar
     }
 
     /// <summary>
-    /// A toggle button with a third state (see <see cref="TriStateButtonState"/>).
+    /// A toggle button with a third state (see <see cref="TriStateButtonState"/>): checked is the
+    /// lock, <see cref="TriStateButtonState.LockDisabled"/>, unchecked is
+    /// <see cref="TriStateButtonState.Disabled"/>, and <see cref="TriStateButtonState.LockToOffset"/>
+    /// is the partial lock between them, shown unchecked.
     /// </summary>
     public class ToolBarTriStateCommandItem : ToolBarToggleCommandItem
     {
         private TriStateButtonState _state;
 
+        public override bool IsChecked
+        {
+            get => base.IsChecked;
+            set
+            {
+                base.IsChecked = value;
+                State = value ? TriStateButtonState.LockDisabled : TriStateButtonState.Disabled;
+            }
+        }
+
         public TriStateButtonState State
         {
             get => _state;
-            set => SetProperty(ref _state, value);
+            set
+            {
+                if (SetProperty(ref _state, value) && value == TriStateButtonState.LockToOffset)
+                {
+                    base.IsChecked = false;
+                }
+            }
         }
     }
 
