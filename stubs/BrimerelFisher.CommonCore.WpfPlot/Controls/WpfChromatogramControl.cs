@@ -28,7 +28,7 @@ namespace BrimerelFisher.CommonCore.WpfPlot.Controls
         /// <summary>
         /// The traces and layout of the plot.
         /// </summary>
-        public ChromatogramPlot Chromatogram { get; private set; }
+        public ChromatogramPlot Chromatogram { get; }
 
         public bool DisplayRetentionTimeMarker { get; set; }
 
@@ -43,18 +43,16 @@ namespace BrimerelFisher.CommonCore.WpfPlot.Controls
         public int DataUpdateCount { get; private set; }
 
         /// <summary>
-        /// Starts a new, empty chromatogram that keeps the layout options of the old one.
+        /// Empties the chromatogram in place: its traces and display options go, its layout
+        /// options stay, and whoever holds it keeps the plot that is shown.
         /// </summary>
         public void InitializeChromatogram()
         {
-            var old = Chromatogram;
-            Chromatogram = new ChromatogramPlot
-            {
-                TitleAtRight = old.TitleAtRight,
-                ShowScalingRight = old.ShowScalingRight,
-                SpaceAtRight = old.SpaceAtRight,
-                TraceTopTitleLines = old.TraceTopTitleLines
-            };
+            var plot = Chromatogram;
+            plot.ClearTraceList();
+            plot.SharedPercentYScale = plot.SharedNormalMode = plot.GlobalYAxisLabel = false;
+            plot.Overlay = plot.LabelTime = plot.ShowYAxis = false;
+            plot.Elevation = 0;
         }
 
         public override void RemoveAllTraces()
