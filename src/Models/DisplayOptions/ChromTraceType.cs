@@ -47,10 +47,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models.DisplayOptions
         EndAllTraces = 36,
 
         /// <summary>
-        /// Status-log metrics, which the data library has no trace type for.
+        /// Status-log metrics, which the data library has no trace type for: the screens take a
+        /// type between 1001 and 2000 for a metric.
         /// </summary>
-        MetricsSprayCurrent = 37,
-        MetricsSprayCurrentWithUnit = 38,
-        EndMetricsTraces = 39
+        MetricsSprayCurrent = 1002,
+        MetricsSprayCurrentWithUnit = 1003,
+        EndMetricsTraces = 1004
     }
 }

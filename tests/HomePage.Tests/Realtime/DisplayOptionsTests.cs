@@ -159,6 +159,22 @@ namespace HomePage.Tests.Realtime
         }
 
         [Fact]
+        public void AMetricRowIsLabelledAsAMetric()
+        {
+            var metric = new ChromatogramDefinition
+            {
+                MetricType = "Spray Current",
+                TraceDetectorNumber = 1,
+                ComponentChroSettings = new PeakChromatogramSettings { Instrument = Device.Other, ChroSettings = new ChromatogramTraceSettings((TraceType)ChromTraceType.MetricsSprayCurrent) }
+            };
+            var settings = new RealTimeDisplaySettingsModel();
+            settings.TraceData.SetChromatogramDefinitions(new[] { metric });
+
+            _editor.LoadUserDefinedTraceSettings(settings);
+            Assert.Equal("Acquisition Metrics ", _editor.ListOfUserDefinedTraces[0].DeviceNameDisplay);
+        }
+
+        [Fact]
         public void TheDialogAppliesCheckedSettingsToTheDisplayController()
         {
             var dialog = _container.GetExportedValue<RealtimeDisplayOptionsViewModel>();
