@@ -1,13 +1,16 @@
 // Stand-in for the acquisition manager of the acquisition service client (not available here);
 // see README.md. Plain stand-in: it keeps the connection flag, the configured devices and the
 // service states it is given, queues submitted sequences in the shared AcquisitionService, and
-// answers from that state. Events the real service raises by itself are raised through the
-// public Raise... methods.
+// answers from that state. The instrument configuration (its name and devices) is read from
+// InstrumentConfiguration.txt next to the program when the program has one; each line is
+// "configuration|<name>" or "device|<name>|<kind>", and '#' starts a comment line. Events the
+// real service raises by itself are raised through the public Raise... methods.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Brimerel.Xcalibur.Common.Models.DeviceSystem.Constants;
 using Brimerel.Xcalibur.Common.Models.DeviceSystem.Models;
@@ -38,13 +41,19 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         private bool _reconnectWhenDriversLoaded;
 
         /// <summary>
-        /// Creates the manager over the shared service state.
+        /// Creates the manager over the shared service state, with the instrument configuration
+        /// next to the program (none when there is no program, as in tests).
         /// </summary>
         [ImportingConstructor]
         public AcquisitionManager(AcquisitionService service)
         {
             _service = service;
             DeviceLoader.DriversLoadedChanged += OnDriversLoadedChanged;
+            var program = Assembly.GetEntryAssembly();
+            if (program != null)
+            {
+                LoadInstrumentConfiguration(Path.Combine(Path.GetDirectoryName(program.Location), "InstrumentConfiguration.txt"));
+            }
         }
 
         /// <inheritdoc />
@@ -95,7 +104,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// <summary>
         /// The name of the instrument configuration the service runs with; empty when none is set.
         /// </summary>
-        public string ActiveNamedInstrumentConfiguration { get; set; } = string.Empty;
+        public string ActiveNamedInstrumentConfiguration
+        {
+            get => _service.ActiveNamedInstrumentConfiguration;
+            set => _service.ActiveNamedInstrumentConfiguration = value;
+        }
 
         /// <summary>
         /// The instrument method of the last row submitted.
@@ -445,13 +458,14 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         }
 
         /// <summary>
-        /// The service drops its clients while its drivers are unloaded and connects them again
-        /// once they are loaded.
+        /// The service empties its queue and drops its clients while its drivers are unloaded, and
+        /// connects them again once they are loaded.
         /// </summary>
         private void OnDriversLoadedChanged(bool loaded)
         {
             if (!loaded)
             {
+                _service.ClearQueue();
                 _reconnectWhenDriversLoaded |= _isConnected;
                 DisconnectFromAcquisitionService();
             }
@@ -459,6 +473,30 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
             {
                 _reconnectWhenDriversLoaded = false;
                 ConnectToAcquisitionService(TimeSpan.Zero);
+            }
+        }
+
+        /// <summary>
+        /// Reads the instrument configuration file, if it exists: its name and its devices, which
+        /// start On; a device of kind Autosampler is the autosampler.
+        /// </summary>
+        private void LoadInstrumentConfiguration(string path)
+        {
+            if (!File.Exists(path))
+            {
+                return;
+            }
+
+            foreach (var fields in File.ReadAllLines(path).Where(line => !line.StartsWith("#")).Select(line => line.Split('|')))
+            {
+                if (fields[0] == "configuration")
+                {
+                    ActiveNamedInstrumentConfiguration = fields[1];
+                }
+                else if (fields[0] == "device")
+                {
+                    AddDevice(fields[1], fields[2], fields[2] == "Autosampler");
+                }
             }
         }
 

@@ -1,11 +1,14 @@
 // Stand-in for the acquisition service (not available here); see README.md. It is not rebuilt:
 // it keeps the queued sequences and the experiment jobs it is given, answers from them, and
-// raises the events of the real service when its methods are called. What the real service does
-// by itself (a sample starts or ends) is driven through the Simulate... methods.
+// raises the events of the real service when its methods are called. The real service is another
+// process, so its events reach the program one after the other on another thread, never inside
+// the call that caused them; Flush waits for them. What the real service does by itself (a
+// sample starts or ends, an injection is repeated) is driven through the Simulate... methods.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.Threading.Tasks;
 using Brimerel.Xcalibur.Common.Models.Experiment;
 using Brimerel.Xcalibur.Common.Models.Experiment.Constants;
 using Brimerel.Xcalibur.Common.Models.SequenceData.Models;
@@ -23,6 +26,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         private readonly object _lock = new object();
         private readonly List<QueuedSequence> _queue = new List<QueuedSequence>();
         private readonly List<ExperimentJob> _jobs = new List<ExperimentJob>();
+        private readonly object _callbacksLock = new object();
+        private Task _callbacks = Task.CompletedTask;
         private bool _isPaused;
 
         /// <summary>
@@ -34,6 +39,16 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// The samples of the queued sequence (argument) changed.
         /// </summary>
         public event EventHandler<Guid> SampleChanged;
+
+        /// <summary>
+        /// The injection of the queued sample (argument) ended; the sample is still Running.
+        /// </summary>
+        public event EventHandler<(Guid SequenceId, Guid SampleId)> InjectionEnded;
+
+        /// <summary>
+        /// The job (argument) was started.
+        /// </summary>
+        public event EventHandler<string> JobStarted;
 
         /// <summary>
         /// The run state changed; the new state is <see cref="RunState"/>.
@@ -49,6 +64,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// The state of the last sample that ran; null when nothing has run.
         /// </summary>
         public RunStateModelInfo RunState { get; private set; }
+
+        /// <summary>
+        /// The name of the instrument configuration the service runs with; empty when none is set.
+        /// </summary>
+        public string ActiveNamedInstrumentConfiguration { get; set; } = string.Empty;
 
         public bool IsPaused
         {
@@ -85,7 +105,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 _isPaused = isPaused;
             }
 
-            PausedChanged?.Invoke(this, isPaused);
+            Post(() => PausedChanged?.Invoke(this, isPaused));
         }
 
         /// <summary>
@@ -99,7 +119,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 _queue.Add(new QueuedSequence(id, instrumentName ?? string.Empty, Copy(sequence)));
             }
 
-            SequenceListChanged?.Invoke(this, instrumentName ?? string.Empty);
+            Post(() => SequenceListChanged?.Invoke(this, instrumentName ?? string.Empty));
             return id;
         }
 
@@ -120,7 +140,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 _queue.Remove(queued);
             }
 
-            SequenceListChanged?.Invoke(this, queued.InstrumentName);
+            Post(() => SequenceListChanged?.Invoke(this, queued.InstrumentName));
             return true;
         }
 
@@ -141,8 +161,23 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 queued.Sequence.AcquisitionSamples.RemoveAll(sample => ids.Contains(sample.Id));
             }
 
-            SampleChanged?.Invoke(this, sequenceId);
+            Post(() => SampleChanged?.Invoke(this, sequenceId));
             return true;
+        }
+
+        /// <summary>
+        /// Empties the queue, as the service does when its drivers are unloaded.
+        /// </summary>
+        public void ClearQueue()
+        {
+            List<string> instrumentNames;
+            lock (_lock)
+            {
+                instrumentNames = _queue.Select(q => q.InstrumentName).Distinct().ToList();
+                _queue.Clear();
+            }
+
+            instrumentNames.ForEach(name => Post(() => SequenceListChanged?.Invoke(this, name)));
         }
 
         /// <summary>
@@ -204,84 +239,121 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// </summary>
         public void SimulateSampleStarted(Guid sequenceId, Guid sampleId)
         {
-            lock (_lock)
+            var sample = SampleOf(sequenceId, sampleId, out var sequence);
+            Post(() =>
             {
-                var sample = FindSample(sequenceId, sampleId, out var sequence)
-                    ?? throw new ArgumentException("The sample is not queued.", nameof(sampleId));
-                sample.Status = SampleRunStatus.Running;
-                InProcessSeqFile = sequence.WorkingSequenceFileName;
-                RunState = new RunStateModelInfo(sequenceId.ToString(), AcqusitionRunState.AcquiringData)
+                lock (_lock)
                 {
-                    SequenceId = sequenceId,
-                    SampleId = sampleId,
-                    AcqRunStateAlias = nameof(AcqusitionRunState.AcquiringData)
-                };
-            }
+                    sample.Status = SampleRunStatus.Running;
+                    InProcessSeqFile = sequence.WorkingSequenceFileName;
+                    RunState = new RunStateModelInfo(sequenceId.ToString(), AcqusitionRunState.AcquiringData)
+                    {
+                        SequenceId = sequenceId,
+                        SampleId = sampleId,
+                        AcqRunStateAlias = nameof(AcqusitionRunState.AcquiringData)
+                    };
+                }
 
-            SampleChanged?.Invoke(this, sequenceId);
-            RunStateChanged?.Invoke(this, RunState);
+                SampleChanged?.Invoke(this, sequenceId);
+            });
+            Post(() => RunStateChanged?.Invoke(this, RunState));
         }
 
         /// <summary>
-        /// Simulates the service ending the acquisition of the sample: it becomes Done and the run
-        /// state Completed, or Error when <paramref name="failed"/>.
+        /// Simulates the service ending the acquisition of the sample: its injection ends, then it
+        /// becomes Done and the run state Completed, or Error when <paramref name="failed"/>.
         /// </summary>
         public void SimulateSampleCompleted(Guid sequenceId, Guid sampleId, bool failed = false)
         {
-            lock (_lock)
+            var sample = SampleOf(sequenceId, sampleId, out var sequence);
+            Post(() => InjectionEnded?.Invoke(this, (sequenceId, sampleId)));
+            Post(() =>
             {
-                var sample = FindSample(sequenceId, sampleId, out var sequence)
-                    ?? throw new ArgumentException("The sample is not queued.", nameof(sampleId));
-                sample.Status = SampleRunStatus.Done;
-                LastCompletedRawFile = sample.RawFileNameFull;
-                if (sequence.AcquisitionSamples.All(s => s.Status == SampleRunStatus.Done))
+                lock (_lock)
                 {
-                    LastCompletedSeqFile = sequence.WorkingSequenceFileName;
-                    InProcessSeqFile = null;
+                    sample.Status = SampleRunStatus.Done;
+                    LastCompletedRawFile = sample.RawFileNameFull;
+                    if (sequence.AcquisitionSamples.All(s => s.Status == SampleRunStatus.Done))
+                    {
+                        LastCompletedSeqFile = sequence.WorkingSequenceFileName;
+                        InProcessSeqFile = null;
+                    }
+
+                    var state = failed ? AcqusitionRunState.Error : AcqusitionRunState.Completed;
+                    RunState = new RunStateModelInfo(sequenceId.ToString(), state)
+                    {
+                        SequenceId = sequenceId,
+                        SampleId = sampleId,
+                        AcqRunStateAlias = state.ToString()
+                    };
                 }
 
-                var state = failed ? AcqusitionRunState.Error : AcqusitionRunState.Completed;
-                RunState = new RunStateModelInfo(sequenceId.ToString(), state)
-                {
-                    SequenceId = sequenceId,
-                    SampleId = sampleId,
-                    AcqRunStateAlias = state.ToString()
-                };
-            }
-
-            SampleChanged?.Invoke(this, sequenceId);
-            RunStateChanged?.Invoke(this, RunState);
+                SampleChanged?.Invoke(this, sequenceId);
+            });
+            Post(() => RunStateChanged?.Invoke(this, RunState));
         }
 
         /// <summary>
-        /// Aborts the running sample, if any: it goes back to Pending and the run state becomes Aborted.
+        /// Simulates the service injecting the sample of the job's injection at
+        /// <paramref name="index"/> again: a Pending sample labelled Reinject follows it.
+        /// </summary>
+        public void SimulateReinjection(string jobId, int index)
+        {
+            var injectionId = GetJob(jobId).Experiment.Injections[index].Id;
+            Post(() =>
+            {
+                Guid sequenceId;
+                lock (_lock)
+                {
+                    var queued = _queue.First(q => q.Sequence.OtherSequenceData?.ExperimentJobId == jobId);
+                    sequenceId = queued.Id;
+                    var samples = queued.Sequence.AcquisitionSamples;
+                    var last = samples.FindLastIndex(s => s.InjectionId == injectionId);
+                    var again = Copy(samples[last]);
+                    again.Id = Guid.NewGuid();
+                    again.Status = SampleRunStatus.Pending;
+                    again.DisplayLabel = InjectionDisplayLabel.Reinject;
+                    samples.Insert(last + 1, again);
+                }
+
+                SampleChanged?.Invoke(this, sequenceId);
+            });
+        }
+
+        /// <summary>
+        /// Aborts the running sample, if any: its injection ends, then it goes back to Pending and
+        /// the run state becomes Aborted.
         /// </summary>
         public void AbortRunningSample()
         {
-            RunStateModelInfo state;
-            lock (_lock)
+            Post(() =>
             {
-                if (RunState == null || RunState.AcqRunState != AcqusitionRunState.AcquiringData)
+                var state = RunState;
+                if (state == null || state.AcqRunState != AcqusitionRunState.AcquiringData)
                 {
                     return;
                 }
 
-                var sample = FindSample(RunState.SequenceId, RunState.SampleId, out _);
-                if (sample != null)
+                InjectionEnded?.Invoke(this, (state.SequenceId, state.SampleId));
+                lock (_lock)
                 {
-                    sample.Status = SampleRunStatus.Pending;
+                    var sample = FindSample(state.SequenceId, state.SampleId, out _);
+                    if (sample != null)
+                    {
+                        sample.Status = SampleRunStatus.Pending;
+                    }
+
+                    RunState = new RunStateModelInfo(state.RunName, AcqusitionRunState.Aborted)
+                    {
+                        SequenceId = state.SequenceId,
+                        SampleId = state.SampleId,
+                        AcqRunStateAlias = nameof(AcqusitionRunState.Aborted)
+                    };
                 }
 
-                state = new RunStateModelInfo(RunState.RunName, AcqusitionRunState.Aborted)
-                {
-                    SequenceId = RunState.SequenceId,
-                    SampleId = RunState.SampleId,
-                    AcqRunStateAlias = nameof(AcqusitionRunState.Aborted)
-                };
-                RunState = state;
-            }
-
-            RunStateChanged?.Invoke(this, state);
+                SampleChanged?.Invoke(this, state.SequenceId);
+            });
+            Post(() => RunStateChanged?.Invoke(this, RunState));
         }
 
         /// <summary>
@@ -296,6 +368,32 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
             }
 
             return job.JobId;
+        }
+
+        /// <summary>
+        /// Adds the job and runs it: its injections are queued as one sequence of the job, and the
+        /// job starts. Returns the job's id.
+        /// </summary>
+        public string RunJob(string runType, IExperiment experiment)
+        {
+            var jobId = AddJob(runType, experiment);
+            AddSequence(ActiveNamedInstrumentConfiguration, new AcquisitionSequenceInfo
+            {
+                ApplicationName = experiment.AuditData?.ApplicationName,
+                WorkingSequenceFileName = (experiment as AcqXExperiment)?.ExperimentName,
+                OtherSequenceData = new OtherSequenceData { IsAcquireXSubmission = experiment.Settings?.IsAcquireXSubmission ?? false, ExperimentJobId = jobId },
+                AcquisitionSamples = experiment.Injections.Select((injection, i) => new SampleInformationModel
+                {
+                    Id = Guid.NewGuid(),
+                    InjectionId = injection.Id,
+                    DisplayRowNumber = i + 1,
+                    RawFileNameFull = injection.RawFileNameWithExtension,
+                    Vial = injection.VialPosition,
+                    InstrumentMethodFile = (injection as Injection)?.InstrumentMethodFile
+                }).ToList()
+            });
+            Post(() => JobStarted?.Invoke(this, jobId));
+            return jobId;
         }
 
         /// <summary>
@@ -332,13 +430,72 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         }
 
         /// <summary>
-        /// Removes the job; false for an unknown id.
+        /// Removes the job and its sequence from the queue; false for an unknown id.
         /// </summary>
         public bool RemoveJob(string jobId)
         {
+            QueuedSequence queued;
             lock (_lock)
             {
-                return _jobs.RemoveAll(j => j.JobId == jobId) > 0;
+                if (_jobs.RemoveAll(j => j.JobId == jobId) == 0)
+                {
+                    return false;
+                }
+
+                queued = _queue.FirstOrDefault(q => q.Sequence.OtherSequenceData?.ExperimentJobId == jobId);
+            }
+
+            if (queued != null)
+            {
+                RemoveSequence(queued.Id);
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Waits until the events raised so far, and those their handlers cause, have reached the
+        /// handlers.
+        /// </summary>
+        public void Flush()
+        {
+            while (true)
+            {
+                Task last;
+                lock (_callbacksLock)
+                {
+                    last = _callbacks;
+                }
+
+                ((IAsyncResult)last).AsyncWaitHandle.WaitOne();
+                lock (_callbacksLock)
+                {
+                    if (last == _callbacks)
+                    {
+                        return;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Raises an event as the service's callback: on another thread, not inside the call that
+        /// causes it, and after the events raised before it.
+        /// </summary>
+        internal void Post(Action callback)
+        {
+            lock (_callbacksLock)
+            {
+                _callbacks = _callbacks.ContinueWith(_ => callback(), TaskScheduler.Default);
+            }
+        }
+
+        private SampleInformationModel SampleOf(Guid sequenceId, Guid sampleId, out AcquisitionSequenceInfo sequence)
+        {
+            lock (_lock)
+            {
+                return FindSample(sequenceId, sampleId, out sequence)
+                    ?? throw new ArgumentException("The sample is not queued.", nameof(sampleId));
             }
         }
 

@@ -1,8 +1,9 @@
 // Stand-in for the web service clients of the acquisition service (not available here); see
-// README.md. Plain stand-ins over the shared AcquisitionService: the experiment client keeps the
-// jobs it is given, the job management client answers from them, and the sequence data client
-// reports queue changes. What the real service reports by itself (a job or an injection started
-// or ended) is raised through the public Raise... methods of the experiment client.
+// README.md. Plain stand-ins over the shared AcquisitionService: the experiment client runs the
+// jobs it is given (their injections are queued as the job's sequence), the job management client
+// answers from them, and the sequence data client reports queue changes. What the real service
+// reports by itself (a job or an injection started or ended) is raised through the public Raise...
+// methods of the experiment client.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -58,13 +59,15 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         private readonly AcquisitionService _service;
 
         /// <summary>
-        /// Creates the client; it reports the queue's run events of the service.
+        /// Creates the client; it reports the queue's run events and the started jobs of the service.
         /// </summary>
         public ExperimentClient(AcquisitionService service)
         {
             _service = service;
             _service.RunStateChanged += OnRunStateChanged;
+            _service.InjectionEnded += OnInjectionEnded;
             _service.PausedChanged += OnPausedChanged;
+            _service.JobStarted += (sender, jobId) => RaiseExperimentStarted(jobId);
         }
 
         /// <inheritdoc />
@@ -115,7 +118,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// <inheritdoc />
         public Task<string> RunWorkflow(string runType, IExperiment experiment)
         {
-            return Task.FromResult(_service.AddJob(runType, experiment));
+            return Task.FromResult(_service.RunJob(runType, experiment));
         }
 
         /// <inheritdoc />
@@ -154,7 +157,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         }
 
         /// <summary>
-        /// Stops the job: it is aborted, ends and is removed; false for an unknown job.
+        /// Stops the job: it is aborted, ends and is removed with its sequence; false for an unknown job.
         /// </summary>
         public Task<bool> Stop(string jobId)
         {
@@ -163,8 +166,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 return Task.FromResult(false);
             }
 
-            RaiseExperimentAborted(jobId);
-            RaiseExperimentEnded(jobId);
+            _service.Post(() => RaiseExperimentAborted(jobId));
+            _service.Post(() => RaiseExperimentEnded(jobId));
             return Task.FromResult(true);
         }
 
@@ -177,7 +180,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         }
 
         /// <summary>
-        /// Raises the end of the job, as when the service has run it; the job is removed.
+        /// Raises the end of the job, as when the service has run it; the job and its sequence are removed.
         /// </summary>
         public void RaiseExperimentEnded(string jobId)
         {
@@ -282,7 +285,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
             }
 
             job.IsPaused = isPaused;
-            ExperimentRunStatusEventRaised?.Invoke(this, RunStatusOf(job));
+            _service.Post(() => ExperimentRunStatusEventRaised?.Invoke(this, RunStatusOf(job)));
             return true;
         }
 
@@ -331,38 +334,21 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
 
         private void OnRunStateChanged(object sender, RunStateModelInfo state)
         {
-            switch (state.AcqRunState)
+            if (state.AcqRunState == AcqusitionRunState.AcquiringData)
             {
-                case AcqusitionRunState.AcquiringData:
-                    ExperimentAcqRunEventNotifyEventRaised?.Invoke(this, new ExperimentAcqRunEventNotifyEventArgs
-                    {
-                        AcqRunEvent = AcquisitionRunEvent.StartInjection,
-                        SequenceId = state.SequenceId,
-                        SampleId = state.SampleId
-                    });
-                    InjectionAcquireStartEventRaised?.Invoke(this, new InjectionAcquireStartEventArgs
-                    {
-                        SequenceId = state.SequenceId,
-                        SampleId = state.SampleId,
-                        AcqRunState = state.AcqRunState,
-                        AcqRunStateAlias = state.AcqRunStateAlias
-                    });
-                    break;
-                case AcqusitionRunState.Completed:
-                case AcqusitionRunState.Error:
-                case AcqusitionRunState.Aborted:
-                    ExperimentAcqRunEventNotifyEventRaised?.Invoke(this, new ExperimentAcqRunEventNotifyEventArgs
-                    {
-                        AcqRunEvent = AcquisitionRunEvent.EndInjection,
-                        SequenceId = state.SequenceId,
-                        SampleId = state.SampleId
-                    });
-                    InjectionAcquireEndEventRaised?.Invoke(this, new InjectionAcquireEndEventArgs
-                    {
-                        SequenceId = state.SequenceId,
-                        SampleId = state.SampleId
-                    });
-                    break;
+                ExperimentAcqRunEventNotifyEventRaised?.Invoke(this, new ExperimentAcqRunEventNotifyEventArgs
+                {
+                    AcqRunEvent = AcquisitionRunEvent.StartInjection,
+                    SequenceId = state.SequenceId,
+                    SampleId = state.SampleId
+                });
+                InjectionAcquireStartEventRaised?.Invoke(this, new InjectionAcquireStartEventArgs
+                {
+                    SequenceId = state.SequenceId,
+                    SampleId = state.SampleId,
+                    AcqRunState = state.AcqRunState,
+                    AcqRunStateAlias = state.AcqRunStateAlias
+                });
             }
 
             ExperimentAcqRunStateChangedEventRaised?.Invoke(this, new ExperimentAcqRunStateChangedEventArgs
@@ -370,6 +356,21 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 AcqRunState = state.AcqRunState,
                 SequenceId = state.SequenceId,
                 SampleId = state.SampleId
+            });
+        }
+
+        private void OnInjectionEnded(object sender, (Guid SequenceId, Guid SampleId) ended)
+        {
+            ExperimentAcqRunEventNotifyEventRaised?.Invoke(this, new ExperimentAcqRunEventNotifyEventArgs
+            {
+                AcqRunEvent = AcquisitionRunEvent.EndInjection,
+                SequenceId = ended.SequenceId,
+                SampleId = ended.SampleId
+            });
+            InjectionAcquireEndEventRaised?.Invoke(this, new InjectionAcquireEndEventArgs
+            {
+                SequenceId = ended.SequenceId,
+                SampleId = ended.SampleId
             });
         }
 

@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Brimerel.Xcalibur.Common.Models.Experiment;
 using Brimerel.Xcalibur.Common.Models.Experiment.Constants;
 using Brimerel.Xcalibur.Common.Models.SequenceData.Events;
 using Brimerel.Xcalibur.Common.Models.SequenceData.Models;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces.Client;
 using BrimerelFisher.Xcalibur.HomePage.Models.AcquisitionInformation;
 using BrimerelFisher.Xcalibur.Service.Contract;
+using BrimerelFisher.Xcalibur.Service.Contract.Experiment;
 using BrimerelFisher.Xcalibur.Service.Contract.Services;
 using BrimerelFisher.Xcalibur.Service.ImplAcquisition;
 using Xunit;
@@ -47,11 +52,13 @@ namespace HomePage.Tests.Acquisition
                 Assert.Equal("b.sld", model.SequenceQueueStatus[second].WorkingSequenceFileName);
 
                 var third = service.AddSequence("LC-MS", Sequence("c.sld", Guid.NewGuid()));
+                service.Flush();
                 Assert.True(updater.UpdateSequenceList("LC-MS", listChanged));
                 Assert.Equal(new[] { first, second, third }, model.SequenceQueueGuids);
                 Assert.False(updater.UpdateSequenceList("LC-MS", listChanged));
 
                 service.RemoveSequence(first);
+                service.Flush();
                 Assert.False(updater.UpdateSequenceList("LC-MS", listChanged));
                 Assert.Equal(new[] { second, third }, model.SequenceQueueGuids);
                 Assert.False(model.SequenceQueueStatus.ContainsKey(first));
@@ -62,9 +69,55 @@ namespace HomePage.Tests.Acquisition
 
                 service.RemoveSequence(second);
                 service.RemoveSequence(third);
+                service.Flush();
                 Assert.False(updater.UpdateSequenceList("LC-MS", listChanged));
                 Assert.Empty(model.SequenceQueueGuids);
                 Assert.Empty(model.SequenceQueueStatus);
+            }
+        }
+
+        /// <summary>
+        /// The service reports a deleted row after the call that deletes it, so the queue's count of
+        /// deleted rows does not hold it yet when the queue decides whether the whole sequence goes.
+        /// A run AcquireX job is queued as its own sequence, which deleting the job removes.
+        /// </summary>
+        [Fact]
+        public async Task ADeletedRowIsReportedAfterTheCallAndARunAcquireXJobIsItsOwnSequence()
+        {
+            using (var container = Composition.Create())
+            {
+                var acquisition = container.GetExportedValue<IAcquisitionManager>();
+                var service = container.GetExportedValue<AcquisitionService>();
+                var manager = container.GetExportedValue<IExperimentManager>();
+                var client = container.GetExportedValue<IServiceClientFactory>().GetSequenceDataClient();
+                var updater = container.GetExportedValue<IAcquisitionQueueModelUpdater>();
+                var model = new AcquisitionQueueModel();
+                updater.SetAcquisitionQueueModel(model);
+                client.SequenceListChangedEventRaised += (sender, e) => updater.UpdateSequenceList(e.InstrumentName, e);
+                var rows = Sequence("a.sld", Guid.NewGuid());
+                rows.AcquisitionSamples.Add(new SampleInformationModel { Id = Guid.NewGuid() });
+                var sequenceId = service.AddSequence(string.Empty, rows);
+                var returned = new ManualResetEventSlim();
+                var reportedAfterReturn = false;
+                client.SampleChangedEventRaised += (sender, e) => reportedAfterReturn = returned.Wait(TimeSpan.FromSeconds(5));
+
+                acquisition.RemoveSample(sequenceId, rows.AcquisitionSamples[0].Id);
+                returned.Set();
+                service.Flush();
+                Assert.True(reportedAfterReturn);
+
+                var experiment = new AcqXExperiment { ExperimentName = "Caffeine", Settings = new AcquisitionSettings { IsAcquireXSubmission = true } };
+                experiment.Injections.Add(new Injection());
+                experiment.Injections.Add(new Injection());
+                var jobId = await manager.SubmitExperiment(experiment);
+                service.Flush();
+                var queued = model.SequenceQueueStatus[model.SequenceQueueGuids[1]];
+                Assert.Equal((true, jobId, "Caffeine"), (queued.OtherSequenceData.IsAcquireXSubmission, queued.OtherSequenceData.ExperimentJobId, queued.WorkingSequenceFileName));
+                Assert.Equal(experiment.Injections.Select(i => i.Id), queued.AcquisitionSamples.Select(s => s.InjectionId));
+
+                Assert.True(await manager.Delete(jobId));
+                service.Flush();
+                Assert.Equal(new[] { sequenceId }, model.SequenceQueueGuids);
             }
         }
     }

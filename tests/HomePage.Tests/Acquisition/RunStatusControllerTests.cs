@@ -79,13 +79,16 @@ namespace HomePage.Tests.Acquisition
                 });
 
                 service.SimulateSampleStarted(sequenceId, sample.Id);
+                service.Flush();
                 Assert.Equal("AcquiringData", controller.RunningStatus[0].Status);
                 Assert.Equal(new[] { "Seq: [AcquireX]seq.sld", "Sample ID: S7", "Working On: Sequence Row #2", "Position: A2", "Raw File: run02.raw", "Inst. Method: inst" },
                     controller.RunningStatus[0].RunStatusNodeModel.Select(row => row.Name));
 
                 acquisition.Pause();
+                service.Flush();
                 Assert.Equal("AcquiringData PAUSED", controller.RunningStatus[0].Status);
                 service.SimulateSampleCompleted(sequenceId, sample.Id);
+                service.Flush();
                 Assert.Equal("Completed PAUSED", controller.RunningStatus[0].Status);
             }
         }

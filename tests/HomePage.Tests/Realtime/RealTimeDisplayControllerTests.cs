@@ -36,10 +36,12 @@ namespace HomePage.Tests.Realtime
             Assert.False(controller.ZoomInYCommand.CanExecute(null));
 
             service.SimulateSampleStarted(sequenceId, sample.Id);
+            service.Flush();
             Assert.Equal((sequenceId, sample.Id, AcqusitionRunState.AcquiringData), (started.SequenceId, started.SampleId, started.AcqRunState));
             Assert.True(controller.IsInAcquisitionState() && controller.ZoomInYCommand.CanExecute(null));
 
             service.SimulateSampleCompleted(sequenceId, sample.Id);
+            service.Flush();
             Assert.Equal(1, completed);
             Assert.False(controller.IsInAcquisitionState() || controller.ShowNextScanCommand.CanExecute(null));
         }
