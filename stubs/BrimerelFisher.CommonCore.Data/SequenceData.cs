@@ -172,7 +172,6 @@ namespace BrimerelFisher.Xcalibur.Sequence.Data
         {
             Samples = new List<SampleInformation>();
             Info = new SequenceInfo();
-            SequenceFileName = string.Empty;
             Description = string.Empty;
             LastSavedby = string.Empty;
         }
@@ -195,7 +194,7 @@ namespace BrimerelFisher.Xcalibur.Sequence.Data
 
         public void SetSequenceFileName(string sequenceFileName)
         {
-            SequenceFileName = sequenceFileName ?? string.Empty;
+            SequenceFileName = sequenceFileName;
         }
 
         /// <summary>

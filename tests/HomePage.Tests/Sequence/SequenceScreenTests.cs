@@ -65,6 +65,7 @@ namespace HomePage.Tests.Sequence
 
             var sequence = _files.Get<ISequenceProvider>().CreateSequenceData(dialog.NewSequenceModel, "A1").SequenceData;
             Assert.Equal(4, sequence.Samples.Count);
+            Assert.Null(sequence.SequenceFileName);
             Assert.Equal("Tray1", sequence.Info.TrayConfiguration);
             Assert.Equal(BracketType.None, sequence.Info.Bracket);
         }
