@@ -22,6 +22,7 @@ using BrimerelFisher.UXLibrary.Common.Services;
 using BrimerelFisher.Xcalibur.Framework.Common;
 using BrimerelFisher.Xcalibur.Framework.UI.Menu;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
+using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Sequence.Data;
 
 namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
@@ -48,6 +49,7 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
         private readonly Dictionary<string, string[]> _extraColumnOptions = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
         private readonly ObservableCollection<SequenceItemViewModel> _selectedItems = new ObservableCollection<SequenceItemViewModel>();
         private readonly List<EditorCommand> _commands = new List<EditorCommand>();
+        private readonly IAutosamplerProvider _autosamplerProvider;
         private List<Dictionary<string, object>> _copiedRows = new List<Dictionary<string, object>>();
         private List<CellChange> _batch;
         private ISequenceData _sequence;
@@ -71,10 +73,12 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
         private string _userLabel5;
 
         /// <summary>
-        /// Creates an empty editor.
+        /// Creates an empty editor whose rows are checked against the autosampler.
         /// </summary>
-        public SequenceEditorViewModel()
+        [ImportingConstructor]
+        public SequenceEditorViewModel(IAutosamplerProvider autosamplerProvider)
         {
+            _autosamplerProvider = autosamplerProvider;
             Items.CollectionChanged += OnItemsCollectionChanged;
             _selectedItems.CollectionChanged += (s, e) => RaiseCommandsChanged();
             InsertCommand = CreateCommand(p => InsertRow(p is int index ? index : -1), p => true);
@@ -155,10 +159,15 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
         public bool IsNavigating { get; set; }
 
         /// <inheritdoc />
+        /// <remarks>The rows' vial positions are checked again in the new tray.</remarks>
         public string SelectedTrayName
         {
             get => _selectedTrayName;
-            set => SetProperty(ref _selectedTrayName, value);
+            set
+            {
+                SetProperty(ref _selectedTrayName, value);
+                RefreshColumnOnGrid(nameof(SequenceItemViewModel.Position));
+            }
         }
 
         /// <inheritdoc />
@@ -287,7 +296,7 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
                 Items.Clear();
                 foreach (var sample in sequence?.Samples ?? new List<SampleInformation>())
                 {
-                    Items.Add(new SequenceItemViewModel(sample));
+                    Items.Add(CheckedRow(sample));
                 }
             }
             finally
@@ -526,7 +535,7 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
 
         private void InsertRow(int index)
         {
-            var row = new SequenceItemViewModel(new SampleInformation());
+            var row = CheckedRow(new SampleInformation());
             index = AddRow(index, row);
             PushUndo($"Insert row {index + 1}", string.Empty, () => RemoveRow(row));
         }
@@ -590,7 +599,7 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
             var pasted = new List<SequenceItemViewModel>();
             foreach (var values in _copiedRows)
             {
-                var row = new SequenceItemViewModel(new SampleInformation());
+                var row = CheckedRow(new SampleInformation());
                 foreach (var pair in values)
                 {
                     row.SetValue(pair.Key, pair.Value);
@@ -767,6 +776,24 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
 
             var digits = text.Length - start;
             return text.Substring(0, start) + (number + step).ToString(CultureInfo.InvariantCulture).PadLeft(digits, '0');
+        }
+
+        /// <summary>
+        /// The row of a sample, with the autosampler's injection volume limits and its check of the
+        /// vial position in the selected tray (an empty position passes).
+        /// </summary>
+        private SequenceItemViewModel CheckedRow(SampleInformation sample)
+        {
+            return new SequenceItemViewModel(sample)
+            {
+                InjectionVolumeLow = _autosamplerProvider.GetInjectionVolumeLowLimit(),
+                InjectionVolumeHigh = _autosamplerProvider.GetInjectionVolumeHighLimit(),
+                PositionCheck = position =>
+                {
+                    var errors = new List<string>();
+                    return _autosamplerProvider.ValidateVial(position, SelectedTrayName, true, errors) ? null : string.Join(" ", errors);
+                }
+            };
         }
 
         private static Dictionary<string, object> TakeValues(SequenceItemViewModel row)

@@ -49,6 +49,7 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
         private readonly Dictionary<string, string> _errors = new Dictionary<string, string>();
         private double _injectionVolumeLow;
         private double _injectionVolumeHigh;
+        private Func<string, string> _positionCheck;
         private bool _isDirty;
 
         /// <summary>
@@ -119,6 +120,20 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
             {
                 _injectionVolumeHigh = value;
                 Validate(nameof(InjVol));
+            }
+        }
+
+        /// <summary>
+        /// Checks a vial position: gives its error, or null when the position is valid. No check
+        /// applies while it is null.
+        /// </summary>
+        public Func<string, string> PositionCheck
+        {
+            get => _positionCheck;
+            set
+            {
+                _positionCheck = value;
+                Validate(nameof(Position));
             }
         }
 
@@ -366,6 +381,11 @@ namespace BrimerelFisher.Xcalibur.Sequence.ViewModels
                 }
 
                 return value.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0 ? $"'{value}' is not a valid file name." : null;
+            }
+
+            if (column == nameof(Position))
+            {
+                return PositionCheck?.Invoke(value);
             }
 
             if (column == nameof(Path))

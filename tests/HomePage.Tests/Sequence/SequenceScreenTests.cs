@@ -11,6 +11,8 @@ using BrimerelFisher.Xcalibur.HomePage.Models.Sequence;
 using BrimerelFisher.Xcalibur.HomePage.Utilities;
 using BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence;
 using BrimerelFisher.Xcalibur.Localization;
+using BrimerelFisher.Xcalibur.Sequence.Data;
+using BrimerelFisher.Xcalibur.Sequence.ViewModels;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
 using BrimerelFisher.Xcalibur.Service.Contract.Vial;
@@ -68,6 +70,23 @@ namespace HomePage.Tests.Sequence
             Assert.Null(sequence.SequenceFileName);
             Assert.Equal("Tray1", sequence.Info.TrayConfiguration);
             Assert.Equal(BracketType.None, sequence.Info.Bracket);
+        }
+
+        [Fact]
+        public void TheGridFlagsVialsOutsideTheTrayAndVolumesOutsideTheLimits()
+        {
+            var sequence = SequenceFactory.Instance.CreateSequenceData();
+            sequence.Samples.AddRange(new[] { "A1", "A1", "Z9" }.Select(vial => new SampleInformation { Vial = vial, InjectionVolume = 5 }));
+            sequence.Samples[1].InjectionVolume = 500;
+            var editor = _files.Get<ISequenceEditorViewModel>();
+            editor.SetSequence(sequence, true);
+            editor.SelectedTrayName = "Tray1";
+
+            Assert.Equal(new[] { false, false, true }, editor.Items.Select(row => row.HasError("Position", out _)));
+            Assert.Equal(new[] { false, true, false }, editor.Items.Select(row => row.HasError("InjVol", out _)));
+            editor.InsertCommand.Execute(0);
+            editor.Items[0].InjVol = "101";
+            Assert.True(editor.Items[0].HasError("InjVol", out _));
         }
 
         [Fact]
