@@ -17,8 +17,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// </summary>
         public string Create(string originalSequenceFileName, string path, int startRowNumber, int endRowNumber)
         {
-            // The copy keeps the source file name but goes in the given folder. If path is the
-            // source folder, the new file is the source file itself.
+            // The copy goes in the given folder under a name of its own, so the source file is
+            // never overwritten, even when it sits in that folder.
             var tempFileName = CreateTempFileName(originalSequenceFileName, path);
             using (var seqWriter = SequenceFileWriterFactory.CreateSequenceFileWriter(tempFileName, false))
             {
@@ -55,7 +55,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         private static string CreateTempFileName(string originalSequenceFileName, string path)
         {
             var fileName = Path.GetFileName(originalSequenceFileName);
-            return fileName == null ? string.Empty : Path.Combine(path, fileName);
+            return fileName == null ? string.Empty
+                : Path.Combine(path, $"{Path.GetFileNameWithoutExtension(fileName)}_{Guid.NewGuid():N}{Path.GetExtension(fileName)}");
         }
 
         private static bool HasSamples(ISequenceFileAccess seqReader, out string errorMessage)

@@ -907,9 +907,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 // as it was then, even if edits follow.
                 var viewModel = _viewModelFactory.CreateOrGetExistingViewModel<BatchReprocessSetupViewModel>();
 
-                // Cloning the sequence data
-                var cloneSeqData = new SequenceData { Info = _currentSequence?.Info.DeepClone(),
-                    Samples = SampleAdaptersLib.ToSampleInformationList(_currentSequence?.Samples) };
+                // Cloning the sequence data, with its file name
+                var cloneSeqData = ((BrimerelFisher.CommonCore.Data.IDeepCloneable<ISequenceData>)_currentSequence).DeepClone();
 
                 viewModel.Initialize(SetCurrentSequenceRowNumberBeforeSubmit(), _currentSequence.Info.Bracket == BracketType.None);
 

@@ -169,6 +169,10 @@ namespace HomePage.Tests.Sequence
                 Assert.Equal(sequence.Samples.Skip(1).Select(s => s.RawFileName), jobs.Select(j => j.RawFileName));
                 Assert.True(jobs.All(j => j.IsBatchReprocess && j.QualPeakDetect && j.QualLibrarySearch && !j.QuanPeakDetect && j.OutFileGroup == sequence.SequenceFileName));
                 Assert.Equal(new[] { false, true }, jobs.Select(j => j.IsLast));
+                // The temporary file of the chosen rows sits beside the user's file, which stays whole.
+                Assert.Equal(_files.Folder, Path.GetDirectoryName(jobs[0].SequenceFileName));
+                Assert.NotEqual(sequence.SequenceFileName, jobs[0].SequenceFileName);
+                Assert.Equal(3, _files.Get<ISequenceManager>().ReadSequenceFile(sequence.SequenceFileName).Samples.Count);
             }
         }
 
