@@ -929,6 +929,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                     return; /* cancel sample running */
                 }
 
+                // No autosampler takes part in a reprocess, so its vials are not checked.
+                if (!await AreRowsValid(cloneSeqData, viewModel.StartRowNumber, viewModel.EndRowNumber, viewModel.UseQuan, viewModel.UseQual,
+                        viewModel.IsQuanSummaryEnabled && viewModel.IsCreateQuanSummarySpreadSheetChecked, null, SequenceEditor.SelectedTrayName, true))
+                {
+                    return;
+                }
+
                 _auditTrailManager.CommitEvent();
 
                 ShowBatchReprocessSetupDialogCommandExecuteHelper(viewModel, cloneSeqData);

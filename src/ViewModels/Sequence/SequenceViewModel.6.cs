@@ -489,6 +489,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                     trayNameToSubmit = _autosamplerProvider.HasAutosampler ? _autosamplerProvider.GetAutosamplerDefaultTrayName() : string.Empty;
                 }
 
+                if (!await AreRowsValid(clonedSequenceData, experimentSettingsModel.StartRowNumber, experimentSettingsModel.EndRowNumber,
+                        experimentSettingsModel.UseQuantitativeProcess, experimentSettingsModel.UseQualitativeProcess,
+                        experimentSettingsModel.UseQuantitativeSummaryProcess, experimentSettingsModel.IsAutosamplerInUse, trayNameToSubmit, false))
+                {
+                    return;
+                }
+
                 //Check priority condition
                 var priorityNotAccepted = experimentSettingsModel.Priority ? _acquisitionQueueController.ValidatePriorityAcceptable() : string.Empty;
                 if (!string.IsNullOrWhiteSpace(priorityNotAccepted))
@@ -547,6 +554,37 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 // The error is logged and then rethrown, so callers still see the failure.
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Checks the rows from <paramref name="startRowNumber"/> to <paramref name="endRowNumber"/>
+        /// before they are run or reprocessed and shows the problems of the first failing row.
+        /// </summary>
+        /// <returns>true when the rows may go on.</returns>
+        private async Task<bool> AreRowsValid(ISequenceData sequence, int startRowNumber, int endRowNumber, bool useQuantitativeProcess,
+            bool useQualitativeProcess, bool checkQuantitationSummary, bool? autosamplerInUse, string trayName, bool checkReprocess)
+        {
+            var error = await _sequenceDataValidator.Validate(sequence, startRowNumber, endRowNumber, useQuantitativeProcess, GetLevels,
+                autosamplerInUse, trayName, useQuantitativeProcess || useQualitativeProcess,
+                useQuantitativeProcess && sequence.Info.Bracket == BracketType.None, checkQuantitationSummary, checkReprocess);
+            if (string.IsNullOrWhiteSpace(error.ErrorMessage))
+            {
+                return true;
+            }
+
+            _messageBoxService.Show(error.ErrorMessage, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+            return false;
+        }
+
+        /// <summary>
+        /// The levels of a processing method that a sample of the given type may take: the
+        /// calibration levels for standards, the QC levels for QCs and none for other samples.
+        /// </summary>
+        private IList<string> GetLevels(string processingMethodFile, SampleType sampleType)
+        {
+            var levels = _processingMethodProvider.GetLevels(processingMethodFile);
+            var index = sampleType == SampleType.QC ? 1 : sampleType == SampleType.Unknown || sampleType == SampleType.Blank ? -1 : 0;
+            return index >= 0 && index < levels.Count && levels[index] != null ? levels[index] : new List<string>();
         }
 
         private async Task<string> SubmitAcquisition(ExperimentSettingsModel experimentSettingsModel, ISequenceData clonedSequenceData, string trayNameToSubmit)

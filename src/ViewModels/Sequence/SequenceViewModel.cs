@@ -144,6 +144,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
     private readonly ISequenceDataValidator _sequenceDataValidator;
 
+    private readonly IProcessingMethodProvider _processingMethodProvider;
+
     private readonly ISequenceManager _sequenceManager;
 
     private readonly ISequenceProvider _sequenceProvider;
@@ -325,7 +327,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
       IExtraColumnValueProvider extraColumnValueProvider, ICapabilityManager capabilityManager,
       IGhCardController gatesHeadCardController, IGhSequenceController gatesHeadViewController,
       IMethodManagementGhController methodManagementGhController, IEquilibrateLcController equilibrateLcController,
-      IEquilibrateManager equilibrateManager )
+      IEquilibrateManager equilibrateManager, IProcessingMethodProvider processingMethodProvider )
       : base( viewServices.MenuService, viewServices.ToolBarService, viewServices.StatusBarService )
     {
       this._applicationController = viewServices.ApplicationController;
@@ -348,6 +350,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
       this._fileSummaryDialogViewModel = fileSummaryDialogViewModel;
       this._printSequenceService = printSequenceService;
       this._sequenceDataValidator = sequenceDataValidator;
+      this._processingMethodProvider = processingMethodProvider;
       this._sequenceManager = sequenceManager;
       this._sequenceProvider = sequenceProvider;
       this._legacyRegistryProvider = legacyRegistryProvider;
