@@ -17,6 +17,7 @@ using BrimerelFisher.Xcalibur.HomePage.Extensions;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces.Client;
 using BrimerelFisher.Xcalibur.HomePage.Models.AcquisitionInformation;
+using BrimerelFisher.Xcalibur.HomePage.Models.Sequence;
 using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
@@ -58,6 +59,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
         private readonly ICurrentExperimentController _currentExperimentController;
         private readonly ISequenceDataClient _sequenceDataClient;
         private readonly IExperimentClient _experimentClient;
+        private readonly ISequenceViewController _sequenceViewController;
+        private readonly ILegacyRegistryProvider _legacyRegistryProvider;
         private bool _enablePriority;
         private string _name;
 
@@ -71,7 +74,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
             ICurrentExperimentController currentExperimentController,
             IExperimentManager experimentManager,
             ILogger logger,
-            IServiceClientFactory serviceClientFactory)
+            IServiceClientFactory serviceClientFactory,
+            ISequenceViewController sequenceViewController,
+            ILegacyRegistryProvider legacyRegistryProvider)
         {
             // Null when there is no WPF Application, for example in unit tests; DispatcherInvoker
             // handles that case.
@@ -83,6 +88,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
             _logger = logger;
             _experimentManager = experimentManager;
             _currentExperimentController = currentExperimentController;
+            _sequenceViewController = sequenceViewController;
+            _legacyRegistryProvider = legacyRegistryProvider;
             RunSequenceList = new ObservableBindingList<RunSequenceItemsViewModel>()
             {
                 new RunSequenceItemsViewModel(AppStrings.AcquisitionQueueRootNodeName)
@@ -304,11 +311,52 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
                 case AcqusitionRunState.Completed:
                 case AcqusitionRunState.Error:
                     UpdateRunSamplesStatus(AcquisitionQueueUpdateType.SampleIsInAcquiring, e.SequenceId, e.SampleId);
+                    HandleMySampleDone(e.AcqRunState, e.SequenceId, e.SampleId);
                     break;
                 case AcqusitionRunState.Aborted:
                     MarkAbortedSampleAsStopIfAcquireX(e.SequenceId, e.SampleId);
                     break;
             }
+        }
+
+        /// <summary>
+        /// When a sample of a sequence this program submitted is done, asks the sequence view to
+        /// process it as last chosen in the run dialog; when it ended in error, the sequence view
+        /// shows that instead.
+        /// </summary>
+        private void HandleMySampleDone(AcqusitionRunState runState, Guid sequenceId, Guid sampleId)
+        {
+            if (!_model.SequenceQueueStatus.TryGetValue(sequenceId, out var sequence) || !sequence.ApplicationName.IsMySequence())
+            {
+                return;
+            }
+
+            var sample = sequence.AcquisitionSamples?.FirstOrDefault(s => s != null && s.Id == sampleId);
+            if (sample == null || sample.Status != SampleRunStatus.Done || sample.IsStartUpMethod || sample.IsShutDownMethod)
+            {
+                return;
+            }
+
+            if (runState == AcqusitionRunState.Error)
+            {
+                _sequenceViewController.ShowErrorMessage(string.Format(ErrorStrings.AcquisitionSampleFailedError, sample.RawFileNameFull));
+                return;
+            }
+
+            var choices = _legacyRegistryProvider.RetrieveExperimentLastSettingsFromRegistry(true);
+            _sequenceViewController.SubmitProcessing(new DataProcessSettings
+            {
+                RawFileNameFull = sample.RawFileNameFull,
+                WorkingSequenceFileName = sequence.WorkingSequenceFileName,
+                OriginalSequenceFileName = sequence.WorkingSequenceFileName, // the service keeps the file this program submitted
+                CurrentRowNumber = sample.DisplayRowNumber,
+                EndRowNumber = sequence.AcquisitionSamples.Max(s => s?.DisplayRowNumber ?? 0),
+                IsQuantitativeProcessChecked = choices.UseQuantitativeProcess,
+                IsQualitativeProcessChecked = choices.UseQualitativeProcess,
+                IsReportsChecked = choices.ReportsChecked,
+                IsProgramsChecked = choices.UsePrograms,
+                IsQuantitativeSummaryChecked = choices.UseQuantitativeProcess && choices.CreateSummary
+            });
         }
 
         /// <summary>

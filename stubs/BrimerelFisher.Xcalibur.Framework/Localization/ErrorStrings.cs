@@ -24,6 +24,8 @@ namespace BrimerelFisher.Xcalibur.Localization
 
         public static string AcqXSubmitError => Get(nameof(AcqXSubmitError));
 
+        public static string AcquisitionSampleFailedError => Get(nameof(AcquisitionSampleFailedError));
+
         public static string AcqxExport_DefaultExportError => Get(nameof(AcqxExport_DefaultExportError));
 
         public static string AcqxImport_DefaultImportError => Get(nameof(AcqxImport_DefaultImportError));
