@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing.Printing;
 using System.Printing;
@@ -11,7 +13,9 @@ using BrimerelFisher.CommonCore.Data.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Extensions;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
+using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.Sequence.Data;
+using BrimerelFisher.Xcalibur.Sequence.ViewModels;
 using Brushes = System.Windows.Media.Brushes;
 using MessageBox = System.Windows.MessageBox;
 using Orientation = System.Windows.Controls.Orientation;
@@ -26,6 +30,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
     {
         private const int HeaderFooterSpacing = 10;
 
+        private readonly ISequenceEditorViewModel _sequenceEditor;
+
         /// <summary>
         /// Zero margins by default, so headers, grids and footers start at the paper edge until the
         /// page setup dialog changes them.
@@ -34,6 +40,15 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         {
             Margins = new System.Drawing.Printing.Margins {Bottom = 0, Top = 0, Right = 0, Left = 0}
         };
+
+        /// <summary>
+        /// Creates the service; the grid editor tells which columns are shown.
+        /// </summary>
+        [ImportingConstructor]
+        public PrintSequenceService(ISequenceEditorViewModel sequenceEditor)
+        {
+            _sequenceEditor = sequenceEditor;
+        }
 
         public void ShowPageSetupDialog()
         {
@@ -142,9 +157,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     BuildVialPositionListDoc(doc, sequence);
                     break;
                 case PrintSequenceEnum.PrintOptions.AllColumns:
-                    // These two options return a document with no pages.
+                    BuildColumnsDoc(doc, sequence, SequenceItemViewModel.ColumnNames);
                     break;
                 case PrintSequenceEnum.PrintOptions.DisplayedColumns:
+                    BuildColumnsDoc(doc, sequence, _sequenceEditor.Columns);
                     break;
             }
 
@@ -192,6 +208,63 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 var syringeRow = vial;
                 // Row numbers restart at 1 on each page because row 0 is the heading.
                 currentPos = AddDataRow(syringeGrid, currentPos, rowCount, syringeRow);
+            }
+        }
+
+        /// <summary>
+        /// A table of the rows with the given columns, one grid a page as in the vial list; a cell
+        /// shows the text the grid shows.
+        /// </summary>
+        private void BuildColumnsDoc(FixedDocument fixedDocument, ISequenceData sequence, IReadOnlyList<string> columns)
+        {
+            var pageCount = 0;
+            var currentPos = -1D;
+            var pageEnd = -1D;
+            var grid = (Grid) null!;
+            var rowCount = 0;
+            var title = $"Sequence---{sequence.SequenceFileName}";
+            foreach (var sample in sequence.Samples)
+            {
+                if (currentPos < 0 || currentPos > pageEnd)
+                {
+                    pageCount++;
+                    rowCount = 0;
+                    var (fixedPage, start, end) = NewPage(fixedDocument, pageCount, title);
+                    grid = new Grid();
+                    for (var column = 0; column < columns.Count; column++)
+                    {
+                        grid.ColumnDefinitions.Add(new ColumnDefinition {Width = GridLength.Auto});
+                    }
+
+                    AddCells(grid, 0, columns.Select(column => SampleColumns.ResourceManager.GetString(column) ?? column).ToList(), true);
+                    pageEnd = end;
+                    currentPos = start;
+                    FixedPage.SetTop(grid, currentPos);
+                    FixedPage.SetLeft(grid, _pageSettings.Margins.Left);
+                    fixedPage.Children.Add(grid);
+
+                    var pageContent = new PageContent();
+                    ((IAddChild) pageContent).AddChild(fixedPage);
+                    fixedDocument.Pages.Add(pageContent);
+                }
+
+                rowCount++;
+                currentPos += 20.0 / 96 * 100;
+                var row = _sequenceEditor.Items.FirstOrDefault(item => ReferenceEquals(item.Sample, sample)) ?? new SequenceItemViewModel(sample);
+                AddCells(grid, rowCount, columns.Select(column => Convert.ToString(row.GetValue(column))).ToList());
+            }
+        }
+
+        /// <summary>
+        /// Adds a row of bordered cells with the given texts to the grid.
+        /// </summary>
+        private void AddCells(Grid grid, int rowNum, IList<string> texts, bool bold = false)
+        {
+            grid.RowDefinitions.Add(new RowDefinition {Height = new GridLength(20)});
+            for (var column = 0; column < texts.Count; column++)
+            {
+                AddText(grid, rowNum, column, texts[column], bold);
+                AddBorder(grid, rowNum, column);
             }
         }
 

@@ -74,6 +74,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 					_accessPermissionCheck.IsControlVisible((uint)Constants.AccessControlIds.Import));
 			CreateMenuCommandItem(fileMenu, CommandStrings.File_ExportSequence_MenuLabel, ExportSequenceCommand, 80, new KeyBinding() { Key = Key.E, Modifiers = ModifierKeys.Control }, "Ctrl+E", null, true,
 					_accessPermissionCheck.IsControlVisible((uint)Constants.AccessControlIds.Export));
+			CreateSeparator(fileMenu, 85);
+			CreateMenuCommandItem(fileMenu, CommandStrings.File_PageSetup_MenuLabel, PrintPageSetupCommand, 90);
+			CreateMenuCommandItem(fileMenu, CommandStrings.File_PrintPreview_MenuLabel, PrintPreviewCommand, 92);
+			CreateMenuCommandItem(fileMenu, CommandStrings.File_Print_MenuLabel, PrintCommand, 94, new KeyBinding() { Key = Key.P, Modifiers = ModifierKeys.Control }, "Ctrl+P");
 			CreateSeparator(fileMenu, 100);
 			CreateMenuCommandItem(fileMenu, CommandStrings.File_ViewAuditTrail_MenuLabel, InvokeAuditTrailViewerCommand, 110);
 

@@ -90,6 +90,12 @@ namespace BrimerelFisher.Xcalibur.Localization
 
         public static string File_Open_MenuLabel => Get(nameof(File_Open_MenuLabel));
 
+        public static string File_PageSetup_MenuLabel => Get(nameof(File_PageSetup_MenuLabel));
+
+        public static string File_PrintPreview_MenuLabel => Get(nameof(File_PrintPreview_MenuLabel));
+
+        public static string File_Print_MenuLabel => Get(nameof(File_Print_MenuLabel));
+
         public static string File_RecentFile_MenuLabel => Get(nameof(File_RecentFile_MenuLabel));
 
         public static string File_SaveAs_MenuLabel => Get(nameof(File_SaveAs_MenuLabel));
