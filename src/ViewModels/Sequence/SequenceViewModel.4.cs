@@ -96,6 +96,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			_isTrayNameDirty = true;
 			// Without an autosampler, the sequence is created with an empty starting vial.
 			string nextVialPosition = (_autosamplerProvider.HasAutosampler ? _autosamplerProvider.GetNextAutosamplerVial(string.Empty, newSequenceVm.SelectedTrayName) : string.Empty);
+			// The rows start from the tray's first vial when the template names none.
+			if (string.IsNullOrWhiteSpace(newSequenceVm.NewSequenceModel.InitialVialPosition))
+			{
+				newSequenceVm.NewSequenceModel.InitialVialPosition = nextVialPosition;
+			}
 			SequenceDataResult sequenceDataResult = _sequenceProvider.CreateSequenceData(newSequenceVm.NewSequenceModel, nextVialPosition);
 			SequenceDataError sequenceDataError = sequenceDataResult.SequenceDataError;
 			_currentSequence = sequenceDataResult.SequenceData;
