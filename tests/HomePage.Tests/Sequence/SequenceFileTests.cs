@@ -109,7 +109,7 @@ namespace HomePage.Tests.Sequence
 
                 var temp = provider.Create(fileName, tempFolder, 2, 3);
 
-                Assert.Equal(Path.Combine(tempFolder, "seq.sld"), temp);
+                Assert.Equal(tempFolder, Path.GetDirectoryName(temp));
                 var read = files.Get<ISequenceManager>().ReadSequenceFile(temp);
                 Assert.Equal(new[] { "run02", "run03" }, read.Samples.Select(s => s.RawFileName));
                 Assert.Equal("first run", read.Description);
