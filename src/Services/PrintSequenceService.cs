@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
+using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.Data.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Extensions;
@@ -169,6 +170,39 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
         private void BuildVialPositionListDoc(FixedDocument fixedDocument, ISequenceData sequence)
         {
+            BuildTableDoc(fixedDocument, sequence, $"Vial List---{sequence.SequenceFileName}", PrintHeading, AddDataRow);
+        }
+
+        /// <summary>
+        /// A table of the rows with the given columns; a cell shows the text the grid shows.
+        /// </summary>
+        private void BuildColumnsDoc(FixedDocument fixedDocument, ISequenceData sequence, IReadOnlyList<string> columns)
+        {
+            BuildTableDoc(fixedDocument, sequence, $"Sequence---{sequence.SequenceFileName}", () =>
+            {
+                var grid = new Grid();
+                for (var column = 0; column < columns.Count; column++)
+                {
+                    grid.ColumnDefinitions.Add(new ColumnDefinition {Width = GridLength.Auto});
+                }
+
+                AddCells(grid, 0, columns.Select(column => SampleColumns.ResourceManager.GetString(column) ?? column).ToList(), true);
+                return grid;
+            }, (grid, currentPos, rowNum, sample) =>
+            {
+                var row = _sequenceEditor.Items.FirstOrDefault(item => ReferenceEquals(item.Sample, sample)) ?? new SequenceItemViewModel(sample);
+                AddCells(grid, rowNum, columns.Select(column => Convert.ToString(row.GetValue(column))).ToList());
+                return currentPos + 20.0 / 96 * 100;
+            });
+        }
+
+        /// <summary>
+        /// A table of the rows under <paramref name="title"/>: a grid a page, begun by
+        /// <paramref name="heading"/>, with a row added by <paramref name="addRow"/> for each sample.
+        /// </summary>
+        private void BuildTableDoc(FixedDocument fixedDocument, ISequenceData sequence, string title, Func<Grid> heading,
+            Func<Grid, double, int, SampleInformation, double> addRow)
+        {
             var pageCount = 0;
 
             // A negative position forces a new page before the first vial.
@@ -179,7 +213,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             var rowCount = 0;
 
             var allVials = sequence.Samples;
-            var title = $"Vial List---{sequence.SequenceFileName}";
             foreach (var vial in allVials)
             {
                 // A page is closed only after a row has pushed the position past the footer line,
@@ -189,7 +222,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     pageCount++;
                     rowCount = 0;
                     var (fixedPage, start, end) = NewPage(fixedDocument, pageCount, title);
-                    syringeGrid = PrintHeading();
+                    syringeGrid = heading();
 
                     pageStart = start;
                     pageEnd = end;
@@ -207,51 +240,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 rowCount++;
                 var syringeRow = vial;
                 // Row numbers restart at 1 on each page because row 0 is the heading.
-                currentPos = AddDataRow(syringeGrid, currentPos, rowCount, syringeRow);
-            }
-        }
-
-        /// <summary>
-        /// A table of the rows with the given columns, one grid a page as in the vial list; a cell
-        /// shows the text the grid shows.
-        /// </summary>
-        private void BuildColumnsDoc(FixedDocument fixedDocument, ISequenceData sequence, IReadOnlyList<string> columns)
-        {
-            var pageCount = 0;
-            var currentPos = -1D;
-            var pageEnd = -1D;
-            var grid = (Grid) null!;
-            var rowCount = 0;
-            var title = $"Sequence---{sequence.SequenceFileName}";
-            foreach (var sample in sequence.Samples)
-            {
-                if (currentPos < 0 || currentPos > pageEnd)
-                {
-                    pageCount++;
-                    rowCount = 0;
-                    var (fixedPage, start, end) = NewPage(fixedDocument, pageCount, title);
-                    grid = new Grid();
-                    for (var column = 0; column < columns.Count; column++)
-                    {
-                        grid.ColumnDefinitions.Add(new ColumnDefinition {Width = GridLength.Auto});
-                    }
-
-                    AddCells(grid, 0, columns.Select(column => SampleColumns.ResourceManager.GetString(column) ?? column).ToList(), true);
-                    pageEnd = end;
-                    currentPos = start;
-                    FixedPage.SetTop(grid, currentPos);
-                    FixedPage.SetLeft(grid, _pageSettings.Margins.Left);
-                    fixedPage.Children.Add(grid);
-
-                    var pageContent = new PageContent();
-                    ((IAddChild) pageContent).AddChild(fixedPage);
-                    fixedDocument.Pages.Add(pageContent);
-                }
-
-                rowCount++;
-                currentPos += 20.0 / 96 * 100;
-                var row = _sequenceEditor.Items.FirstOrDefault(item => ReferenceEquals(item.Sample, sample)) ?? new SequenceItemViewModel(sample);
-                AddCells(grid, rowCount, columns.Select(column => Convert.ToString(row.GetValue(column))).ToList());
+                currentPos = addRow(syringeGrid, currentPos, rowCount, syringeRow);
             }
         }
 
