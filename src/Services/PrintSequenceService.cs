@@ -1,17 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
+using BrimerelFisher.CommonCore.Data.Business;
 using BrimerelFisher.CommonCore.Data.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Extensions;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
+using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.Sequence.Data;
+using BrimerelFisher.Xcalibur.Sequence.ViewModels;
 using Brushes = System.Windows.Media.Brushes;
 using MessageBox = System.Windows.MessageBox;
 using Orientation = System.Windows.Controls.Orientation;
@@ -26,6 +31,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
     {
         private const int HeaderFooterSpacing = 10;
 
+        private readonly ISequenceEditorViewModel _sequenceEditor;
+
         /// <summary>
         /// Zero margins by default, so headers, grids and footers start at the paper edge until the
         /// page setup dialog changes them.
@@ -34,6 +41,15 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         {
             Margins = new System.Drawing.Printing.Margins {Bottom = 0, Top = 0, Right = 0, Left = 0}
         };
+
+        /// <summary>
+        /// Creates the service; the grid editor tells which columns are shown.
+        /// </summary>
+        [ImportingConstructor]
+        public PrintSequenceService(ISequenceEditorViewModel sequenceEditor)
+        {
+            _sequenceEditor = sequenceEditor;
+        }
 
         public void ShowPageSetupDialog()
         {
@@ -142,9 +158,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     BuildVialPositionListDoc(doc, sequence);
                     break;
                 case PrintSequenceEnum.PrintOptions.AllColumns:
-                    // These two options return a document with no pages.
+                    BuildColumnsDoc(doc, sequence, SequenceItemViewModel.ColumnNames);
                     break;
                 case PrintSequenceEnum.PrintOptions.DisplayedColumns:
+                    BuildColumnsDoc(doc, sequence, _sequenceEditor.Columns);
                     break;
             }
 
@@ -152,6 +169,39 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         }
 
         private void BuildVialPositionListDoc(FixedDocument fixedDocument, ISequenceData sequence)
+        {
+            BuildTableDoc(fixedDocument, sequence, $"Vial List---{sequence.SequenceFileName}", PrintHeading, AddDataRow);
+        }
+
+        /// <summary>
+        /// A table of the rows with the given columns; a cell shows the text the grid shows.
+        /// </summary>
+        private void BuildColumnsDoc(FixedDocument fixedDocument, ISequenceData sequence, IReadOnlyList<string> columns)
+        {
+            BuildTableDoc(fixedDocument, sequence, $"Sequence---{sequence.SequenceFileName}", () =>
+            {
+                var grid = new Grid();
+                for (var column = 0; column < columns.Count; column++)
+                {
+                    grid.ColumnDefinitions.Add(new ColumnDefinition {Width = GridLength.Auto});
+                }
+
+                AddCells(grid, 0, columns.Select(column => SampleColumns.ResourceManager.GetString(column) ?? column).ToList(), true);
+                return grid;
+            }, (grid, currentPos, rowNum, sample) =>
+            {
+                var row = _sequenceEditor.Items.FirstOrDefault(item => ReferenceEquals(item.Sample, sample)) ?? new SequenceItemViewModel(sample);
+                AddCells(grid, rowNum, columns.Select(column => Convert.ToString(row.GetValue(column))).ToList());
+                return currentPos + 20.0 / 96 * 100;
+            });
+        }
+
+        /// <summary>
+        /// A table of the rows under <paramref name="title"/>: a grid a page, begun by
+        /// <paramref name="heading"/>, with a row added by <paramref name="addRow"/> for each sample.
+        /// </summary>
+        private void BuildTableDoc(FixedDocument fixedDocument, ISequenceData sequence, string title, Func<Grid> heading,
+            Func<Grid, double, int, SampleInformation, double> addRow)
         {
             var pageCount = 0;
 
@@ -163,7 +213,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             var rowCount = 0;
 
             var allVials = sequence.Samples;
-            var title = $"Vial List---{sequence.SequenceFileName}";
             foreach (var vial in allVials)
             {
                 // A page is closed only after a row has pushed the position past the footer line,
@@ -173,7 +222,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     pageCount++;
                     rowCount = 0;
                     var (fixedPage, start, end) = NewPage(fixedDocument, pageCount, title);
-                    syringeGrid = PrintHeading();
+                    syringeGrid = heading();
 
                     pageStart = start;
                     pageEnd = end;
@@ -191,7 +240,20 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 rowCount++;
                 var syringeRow = vial;
                 // Row numbers restart at 1 on each page because row 0 is the heading.
-                currentPos = AddDataRow(syringeGrid, currentPos, rowCount, syringeRow);
+                currentPos = addRow(syringeGrid, currentPos, rowCount, syringeRow);
+            }
+        }
+
+        /// <summary>
+        /// Adds a row of bordered cells with the given texts to the grid.
+        /// </summary>
+        private void AddCells(Grid grid, int rowNum, IList<string> texts, bool bold = false)
+        {
+            grid.RowDefinitions.Add(new RowDefinition {Height = new GridLength(20)});
+            for (var column = 0; column < texts.Count; column++)
+            {
+                AddText(grid, rowNum, column, texts[column], bold);
+                AddBorder(grid, rowNum, column);
             }
         }
 

@@ -11,6 +11,8 @@ using BrimerelFisher.Xcalibur.HomePage.Models.Sequence;
 using BrimerelFisher.Xcalibur.HomePage.Utilities;
 using BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence;
 using BrimerelFisher.Xcalibur.Localization;
+using BrimerelFisher.Xcalibur.Sequence.Data;
+using BrimerelFisher.Xcalibur.Sequence.ViewModels;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
 using BrimerelFisher.Xcalibur.Service.Contract.Vial;
@@ -65,8 +67,26 @@ namespace HomePage.Tests.Sequence
 
             var sequence = _files.Get<ISequenceProvider>().CreateSequenceData(dialog.NewSequenceModel, "A1").SequenceData;
             Assert.Equal(4, sequence.Samples.Count);
+            Assert.Null(sequence.SequenceFileName);
             Assert.Equal("Tray1", sequence.Info.TrayConfiguration);
             Assert.Equal(BracketType.None, sequence.Info.Bracket);
+        }
+
+        [Fact]
+        public void TheGridFlagsVialsOutsideTheTrayAndVolumesOutsideTheLimits()
+        {
+            var sequence = SequenceFactory.Instance.CreateSequenceData();
+            sequence.Samples.AddRange(new[] { "A1", "A1", "Z9" }.Select(vial => new SampleInformation { Vial = vial, InjectionVolume = 5 }));
+            sequence.Samples[1].InjectionVolume = 500;
+            var editor = _files.Get<ISequenceEditorViewModel>();
+            editor.SetSequence(sequence, true);
+            editor.SelectedTrayName = "Tray1";
+
+            Assert.Equal(new[] { false, false, true }, editor.Items.Select(row => row.HasError("Position", out _)));
+            Assert.Equal(new[] { false, true, false }, editor.Items.Select(row => row.HasError("InjVol", out _)));
+            editor.InsertCommand.Execute(0);
+            editor.Items[0].InjVol = "101";
+            Assert.True(editor.Items[0].HasError("InjVol", out _));
         }
 
         [Fact]
@@ -149,6 +169,10 @@ namespace HomePage.Tests.Sequence
                 Assert.Equal(sequence.Samples.Skip(1).Select(s => s.RawFileName), jobs.Select(j => j.RawFileName));
                 Assert.True(jobs.All(j => j.IsBatchReprocess && j.QualPeakDetect && j.QualLibrarySearch && !j.QuanPeakDetect && j.OutFileGroup == sequence.SequenceFileName));
                 Assert.Equal(new[] { false, true }, jobs.Select(j => j.IsLast));
+                // The temporary file of the chosen rows sits beside the user's file, which stays whole.
+                Assert.Equal(_files.Folder, Path.GetDirectoryName(jobs[0].SequenceFileName));
+                Assert.NotEqual(sequence.SequenceFileName, jobs[0].SequenceFileName);
+                Assert.Equal(3, _files.Get<ISequenceManager>().ReadSequenceFile(sequence.SequenceFileName).Samples.Count);
             }
         }
 
