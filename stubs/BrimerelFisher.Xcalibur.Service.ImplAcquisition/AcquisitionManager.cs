@@ -3,8 +3,9 @@
 // service states it is given, queues submitted sequences in the shared AcquisitionService, and
 // answers from that state. The instrument configuration (its name and devices) is read from
 // InstrumentConfiguration.txt next to the program when the program has one; each line is
-// "configuration|<name>" or "device|<name>|<kind>", and '#' starts a comment line. Events the
-// real service raises by itself are raised through the public Raise... methods.
+// "configuration|<name>" or "device|<name>|<kind>" (AutosamplerProvider reads the autosampler
+// lines), and '#' starts a comment line. Events the real service raises by itself are raised
+// through the public Raise... methods.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -1,11 +1,15 @@
 // Stand-in for the autosampler of the acquisition service (not available here); see README.md.
 // Plain stand-in: it keeps the trays and injection volumes it is configured with and computes
-// vials from them (positions "A1", "A2", ... row by row, see TrayLayout). Without a tray it
-// stands for a system with no autosampler hardware.
+// vials from them (positions "A1", "A2", ... row by row, see TrayLayout). It is set up at start
+// from the autosampler lines of InstrumentConfiguration.txt next to the program, when there are
+// any. Without a tray it stands for a system with no autosampler hardware.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
 using BrimerelFisher.Xcalibur.Service.Contract.Vial;
@@ -25,6 +29,19 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         private LocalLimits _volumeLimits;
         private double _defaultVolume;
 
+        /// <summary>
+        /// Creates the autosampler of the instrument configuration next to the program (none when
+        /// there is no program, as in tests).
+        /// </summary>
+        public AutosamplerProvider()
+        {
+            var program = Assembly.GetEntryAssembly();
+            if (program != null)
+            {
+                LoadConfiguration(Path.Combine(Path.GetDirectoryName(program.Location), "InstrumentConfiguration.txt"));
+            }
+        }
+
         /// <inheritdoc />
         public bool HasAutosampler
         {
@@ -38,7 +55,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         }
 
         /// <summary>
-        /// NoHardware until <see cref="Configure"/> is called.
+        /// NoHardware until the autosampler is set up.
         /// </summary>
         public VirtualAutosamplerType VirtualType
         {
@@ -69,6 +86,31 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                 _volumeLimits = new LocalLimits(lowLimit, highLimit);
                 _trays.Clear();
                 _trays.AddRange(trays);
+            }
+        }
+
+        /// <summary>
+        /// Sets up the autosampler from an instrument configuration file, if it exists and has a line
+        /// "autosampler|&lt;kind&gt;|&lt;default volume&gt;|&lt;low limit&gt;|&lt;high limit&gt;"; each line
+        /// "tray|&lt;name&gt;|&lt;rows&gt;|&lt;columns&gt;" adds a tray, the first being the default.
+        /// </summary>
+        public void LoadConfiguration(string path)
+        {
+            if (!File.Exists(path))
+            {
+                return;
+            }
+
+            var lines = File.ReadAllLines(path).Where(line => !line.StartsWith("#")).Select(line => line.Split('|')).ToList();
+            var autosampler = lines.FirstOrDefault(fields => fields[0] == "autosampler");
+            if (autosampler != null)
+            {
+                Configure(
+                    (VirtualAutosamplerType)Enum.Parse(typeof(VirtualAutosamplerType), autosampler[1]),
+                    double.Parse(autosampler[2], CultureInfo.InvariantCulture),
+                    double.Parse(autosampler[3], CultureInfo.InvariantCulture),
+                    double.Parse(autosampler[4], CultureInfo.InvariantCulture),
+                    lines.Where(fields => fields[0] == "tray").Select(fields => new TrayLayout(fields[1], int.Parse(fields[2]), int.Parse(fields[3]))).ToArray());
             }
         }
 
