@@ -50,10 +50,18 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         {
             _service = service;
             DeviceLoader.DriversLoadedChanged += OnDriversLoadedChanged;
-            var program = Assembly.GetEntryAssembly();
-            if (program != null)
+            LoadInstrumentConfiguration(InstrumentConfigurationPath);
+        }
+
+        /// <summary>
+        /// The instrument configuration file next to the program; null when there is no program.
+        /// </summary>
+        internal static string InstrumentConfigurationPath
+        {
+            get
             {
-                LoadInstrumentConfiguration(Path.Combine(Path.GetDirectoryName(program.Location), "InstrumentConfiguration.txt"));
+                var program = Assembly.GetEntryAssembly();
+                return program == null ? null : Path.Combine(Path.GetDirectoryName(program.Location), "InstrumentConfiguration.txt");
             }
         }
 
@@ -483,12 +491,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// </summary>
         private void LoadInstrumentConfiguration(string path)
         {
-            if (!File.Exists(path))
-            {
-                return;
-            }
-
-            foreach (var fields in File.ReadAllLines(path).Where(line => !line.StartsWith("#")).Select(line => line.Split('|')))
+            foreach (var fields in ReadInstrumentConfiguration(path))
             {
                 if (fields[0] == "configuration")
                 {
@@ -499,6 +502,17 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
                     AddDevice(fields[1], fields[2], fields[2] == "Autosampler");
                 }
             }
+        }
+
+        /// <summary>
+        /// The fields of each line of an instrument configuration file, comment lines left out; none
+        /// when the file does not exist.
+        /// </summary>
+        internal static List<string[]> ReadInstrumentConfiguration(string path)
+        {
+            return File.Exists(path)
+                ? File.ReadAllLines(path).Where(line => !line.StartsWith("#")).Select(line => line.Split('|')).ToList()
+                : new List<string[]>();
         }
 
         private DeviceState FindDevice(string name)

@@ -7,9 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
 using BrimerelFisher.Xcalibur.Service.Contract.Vial;
@@ -35,11 +33,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// </summary>
         public AutosamplerProvider()
         {
-            var program = Assembly.GetEntryAssembly();
-            if (program != null)
-            {
-                LoadConfiguration(Path.Combine(Path.GetDirectoryName(program.Location), "InstrumentConfiguration.txt"));
-            }
+            LoadConfiguration(AcquisitionManager.InstrumentConfigurationPath);
         }
 
         /// <inheritdoc />
@@ -96,12 +90,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquisition
         /// </summary>
         public void LoadConfiguration(string path)
         {
-            if (!File.Exists(path))
-            {
-                return;
-            }
-
-            var lines = File.ReadAllLines(path).Where(line => !line.StartsWith("#")).Select(line => line.Split('|')).ToList();
+            var lines = AcquisitionManager.ReadInstrumentConfiguration(path);
             var autosampler = lines.FirstOrDefault(fields => fields[0] == "autosampler");
             if (autosampler != null)
             {
