@@ -26,10 +26,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         new UIPropertyMetadata(null));
 
         public static readonly DependencyProperty AutoFocusProperty = DependencyProperty.Register("AutoFocus", typeof(bool), typeof(DoubleRangeControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(false));
 
         public static readonly DependencyProperty AutoValidateProperty = DependencyProperty.Register("AutoValidate", typeof(bool), typeof(DoubleRangeControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(false));
 
         public static readonly DependencyProperty FormatProperty = DependencyProperty.Register("Format", typeof(string), typeof(DoubleRangeControl),
             new FrameworkPropertyMetadata(SetValues));
@@ -44,16 +44,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             new FrameworkPropertyMetadata(SetValues));
         
         public static readonly DependencyProperty ErrorStyleProperty = DependencyProperty.Register("ErrorStyle", typeof(ErrorStyle), typeof(DoubleRangeControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(ErrorStyle)));
 
         public static readonly DependencyProperty MaxNumberOfRangesProperty = DependencyProperty.Register("MaxNumberOfRanges", typeof(int), typeof(DoubleRangeControl),
             new UIPropertyMetadata(0, MaxNumberOfRangesCallback));
 
         public static readonly DependencyProperty ZeroRangesValidProperty = DependencyProperty.Register("ZeroRangesValid", typeof(bool), typeof(DoubleRangeControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(false));
 
         public static readonly DependencyProperty ShowStarRangeProperty = DependencyProperty.Register("ShowStarRange", typeof(bool), typeof(DoubleRangeControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(false));
 
 
         /// <summary>
