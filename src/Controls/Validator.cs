@@ -54,13 +54,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                 return true;
             }
             // Only sign handling depends on the bounds: both signs when the range spans zero, only
-            // '-' when both are negative, none when min is non-negative. Other combinations, such
-            // as max of 0, leave exp empty and every non-control key is rejected.
+            // '-' when min is negative and max is at most 0, none when min is non-negative. Other
+            // combinations, such as min non-negative with max 0, leave exp empty and every
+            // non-control key is rejected.
             if (min < 0 && max > 0)
             {
                 exp = "^([-+]?\\d*)$";
             }
-            else if (min < 0 && max < 0)
+            else if (min < 0 && max <= 0)
             {
                 exp = "^([-]?\\d*)$";
             }
@@ -131,7 +132,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                     regEx = negIntExp;
                     regExForRange = negIntRangeExp;
                 }
-                else if (min < 0 && max < 0)
+                else if (min < 0 && max <= 0)
                 {
                     regEx = "^([-]?\\d*|[*])$";
                     regExForRange = "^([-]?\\d*|[*])-(([-]?\\d*)?|[*])$";
@@ -364,7 +365,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                         regEx = NegDoubleRangeExp;
                     }
                 }
-                else if (min < 0d && max < 0d)
+                else if (min < 0d && max <= 0d)
                 {
                     regExForRange = "\\A(?:([-]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength + 
                             "})|([0-9]+)|\\" + DecimalSeparator + @"\d{0,"+ decimalLength +

@@ -56,6 +56,11 @@ namespace HomePage.Tests.Controls
             Assert.False(Validator.ValidateKeyForIntegerRange('.', "1.", 0, 10, int.MaxValue, 1, 1));
             Assert.False(Validator.ValidateKeyForInteger('-', "-1", 0, 10));
             Assert.True(Validator.ValidateKeyForInteger('-', "-1", -10, 10));
+
+            // A negative range that ends at zero still takes a minus sign and digits.
+            Assert.True(Validator.ValidateKeyForInteger('5', "-5", -10, 0));
+            Assert.True(Validator.ValidateKeyForIntegerRange('5', "-5", -10, 0, int.MaxValue, 1, 2));
+            Assert.True(Validator.ValidateKeyForDoubleRange('5', "-5", -10, 0, int.MaxValue, 1, 2, true, "F2"));
         }
 
         private static bool DoubleKey(char key, string text, int selectionStart)
