@@ -35,7 +35,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.AlmanacTray
 
         /// <summary>
         /// Returns early when the service is running or starting; otherwise launches the restart
-        /// utility and blocks until Running, with no timeout.
+        /// utility and blocks until Running, for up to 15 seconds.
         /// </summary>
         public void Start()
         {
@@ -62,9 +62,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.AlmanacTray
                 StartInfo = new ProcessStartInfo { FileName = restartUtilMenuFile, UseShellExecute = true },
             };
             restartUtilProcess.Start();
-            // WaitForStatus without a timeout can block the caller indefinitely if the service
-            // never reaches Running.
-            almanacService.WaitForStatus(ServiceControllerStatus.Running);
+            // WaitForStatus throws System.ServiceProcess.TimeoutException if the service does not
+            // reach Running within 15 seconds.
+            almanacService.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 15));
         }
   
         /// <summary>
