@@ -118,6 +118,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
             DataProcessSettings dataSettings = dataProcessSettings;
             var securitySignature = _auditTrailManager.GetFileTrackData();
+            var reportsVisible = !_accessPermissionCheck.IsControlForbidden(ReportControlId);
             using (var rpcConnect = new RpcConnect())
             {
                 // The quantitative flag drives peak detection, calibration and quantitation
@@ -127,7 +128,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     dataSettings.IsQuantitativeProcessChecked, dataSettings.IsQualitativeProcessChecked, false,
                     dataSettings.IsQuantitativeProcessChecked, dataSettings.IsQuantitativeProcessChecked,
                     dataSettings.IsQualitativeProcessChecked, dataSettings.IsQualitativeProcessChecked,
-                    dataSettings.IsReportsChecked, dataSettings.IsReportsChecked, dataSettings.IsProgramsChecked,
+                    reportsVisible && dataSettings.IsReportsChecked, reportsVisible && dataSettings.IsReportsChecked, dataSettings.IsProgramsChecked,
                     false, dataSettings.IsQuantitativeSummaryChecked, dataSettings.WorkingSequenceFileName,
                     dataSettings.OriginalSequenceFileName, dataSettings.CurrentRowNumber - 1, false,
                     dataSettings.CurrentRowNumber == dataSettings.EndRowNumber);

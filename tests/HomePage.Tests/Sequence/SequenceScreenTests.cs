@@ -17,6 +17,7 @@ using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.Constants;
 using BrimerelFisher.Xcalibur.Service.Contract.Vial;
 using BrimerelFisher.Xcalibur.Service.ImplAcquisition;
+using BrimerelFisher.Xcalibur.Service.ImplAuditing;
 using LegacyRpcConnect;
 using Microsoft.Win32;
 using Xunit;
@@ -182,14 +183,17 @@ namespace HomePage.Tests.Sequence
             lock (RpcConnect.SyncRoot)
             {
                 RpcConnect.Jobs.Clear();
+                // Reports are left out while the user may not make them.
+                ((SecurityCheckProvider)_files.Get<ISecurityCheckProvider>()).Forbid(57607);
                 _files.Get<IDataProcessingManager>().SubmitSampleProcess(new DataProcessSettings
                 {
-                    RawFileNameFull = "run3.raw", IsQuantitativeProcessChecked = true, CurrentRowNumber = 3, EndRowNumber = 3,
+                    RawFileNameFull = "run3.raw", IsQuantitativeProcessChecked = true, IsReportsChecked = true, CurrentRowNumber = 3, EndRowNumber = 3,
                     WorkingSequenceFileName = "work.sld", OriginalSequenceFileName = "run.sld"
                 });
                 var job = RpcConnect.Jobs.Single();
                 Assert.Equal(("run3.raw", 2, "work.sld", "run.sld"), (job.RawFileName, job.SortOrder, job.SequenceFileName, job.OutFileGroup));
                 Assert.True(job.IsLast && job.QuanPeakDetect && job.QuanQuantitation && !job.QualPeakDetect && !job.IsBatchReprocess);
+                Assert.False(job.SampleReports || job.SummaryReports);
             }
         }
 
