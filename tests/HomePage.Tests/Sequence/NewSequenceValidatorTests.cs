@@ -47,6 +47,8 @@ namespace HomePage.Tests.Sequence
 
                 model.CalibrationFile = "cal";
                 Assert.EndsWith(Lines(ErrorStrings.NewSequenceCalibrationDirectoryNotExistError), validator.Validate(model));
+                model.CalibrationFile = Path.Combine(missing, "cal");
+                Assert.EndsWith(Lines(ErrorStrings.NewSequenceCalibrationDirectoryNotExistError), validator.Validate(model));
                 model.SelectedBracketType = BracketType.Open;
                 Assert.DoesNotContain(ErrorStrings.NewSequenceCalibrationDirectoryNotExistError, validator.Validate(model));
                 Assert.Equal(string.Empty, validator.Validate(null));
