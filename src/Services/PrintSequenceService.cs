@@ -122,10 +122,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                                 (int) printDialog.PrintTicket.PageMediaSize.Width,
                                 (int) printDialog.PrintTicket.PageMediaSize.Height);
                     
-                    // The document is generated from the stored page settings, not from the clone
-                    // above.
-                    FixedDocument document = GenerateSequenceDocument(sequence, options, _pageSettings);
-                    printDialog.PrintDocument(document.DocumentPaginator, "A document.");
+                    // The document is generated from the clone above.
+                    FixedDocument document = GenerateSequenceDocument(sequence, options, userPageSettings);
+                    DocumentPaginator paginator = document.DocumentPaginator;
+                    if (printDialog.PageRangeSelection == PageRangeSelection.UserPages)
+                        paginator = new PageRangePaginator(paginator, printDialog.PageRange);
+                    printDialog.PrintDocument(paginator, "A document.");
                 }
             }
         }
@@ -135,15 +137,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         {
             var doc = new FixedDocument();
 
-            // In landscape, paper height becomes page width. Only the first dimension comes from
-            // the argument; the second always comes from the field.
+            // In landscape, paper height becomes page width. Both dimensions come from the argument.
             if (pageSettings.Landscape)
                 doc.DocumentPaginator.PageSize =
-                    new Size(pageSettings.PaperSize.Height, _pageSettings.PaperSize.Width);
+                    new Size(pageSettings.PaperSize.Height, pageSettings.PaperSize.Width);
             else
             {
                 doc.DocumentPaginator.PageSize =
-                    new Size(pageSettings.PaperSize.Width, _pageSettings.PaperSize.Height);
+                    new Size(pageSettings.PaperSize.Width, pageSettings.PaperSize.Height);
             }
 
             // Page count is computed before any page is added.
@@ -375,6 +376,38 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             FixedPage.SetTop(footer, endScroll);
             page.Children.Add(footer);
             return new Tuple<double, double>(beginScroll, endScroll);
+        }
+
+        /// <summary>
+        /// Hands on only the pages of the range chosen in the print dialog.
+        /// </summary>
+        private class PageRangePaginator : DocumentPaginator
+        {
+            private readonly DocumentPaginator _inner;
+            private readonly int _first;
+            private readonly int _count;
+
+            public PageRangePaginator(DocumentPaginator inner, PageRange range)
+            {
+                _inner = inner;
+                _inner.ComputePageCount();
+                _first = Math.Max(range.PageFrom, 1) - 1;
+                _count = Math.Max(0, Math.Min(Math.Max(range.PageTo, range.PageFrom), _inner.PageCount) - _first);
+            }
+
+            public override DocumentPage GetPage(int pageNumber) => _inner.GetPage(pageNumber + _first);
+
+            public override bool IsPageCountValid => true;
+
+            public override int PageCount => _count;
+
+            public override Size PageSize
+            {
+                get => _inner.PageSize;
+                set => _inner.PageSize = value;
+            }
+
+            public override IDocumentPaginatorSource Source => _inner.Source;
         }
     }
 }
