@@ -46,8 +46,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
             IQuanComponentAccess firstComponent =
                 components.FirstOrDefault(
-                    x => (x.CalibrationSettings?.TargetCompoundSettings.CalibrationLevels.Count > 0 ||
-                          x.CalibrationSettings?.TargetCompoundSettings.QcLevels.Count > 0) &&
+                    x => (x.CalibrationSettings?.TargetCompoundSettings.CalibrationLevels?.Count > 0 ||
+                          x.CalibrationSettings?.TargetCompoundSettings.QcLevels?.Count > 0) &&
                          x.CalibrationSettings.ComponentType == ComponentType.TargetCompound);
 
             if (firstComponent?.CalibrationSettings == null)
