@@ -31,8 +31,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             if (string.Compare(_fileName, fileName, StringComparison.InvariantCultureIgnoreCase) != 0)
             {
                 _threadManager?.Dispose();
-                _fileName = fileName;
+                _threadManager = null;
+                _fileName = string.Empty;
                 _threadManager = RawFileReaderFactory.CreateThreadManager(fileName);
+                _fileName = fileName;
             }
 
             if (_threadManager == null)
