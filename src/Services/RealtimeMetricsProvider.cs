@@ -151,9 +151,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// </returns>
         public int GetTotalRecordCountForMetric(int detectorNumber)
         {
-            // Device.Other is checked here, not MS, and the count returned is the file-wide status
+            // The MS detector is checked here, and the count returned is the file-wide status
             // log count from the run header, not a per-device count.
-            return HasStatusLog(Device.Other, detectorNumber) ? _rawDataPlus.RunHeaderEx.StatusLogCount : 0;
+            return HasStatusLog(Device.MS, detectorNumber) ? _rawDataPlus.RunHeaderEx.StatusLogCount : 0;
         }
 
         /// <summary>
@@ -178,13 +178,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             // put back once the headers are read.
             var curSelectedInst = GetCurrentSelectedInst(_rawDataPlus);
             _logger?.LogInformation("RealtimeMetricsProvider - GetMetricsLogHeaderInfo");
-            // Acts as a cache: if any entry already belongs to this device, the stored list is
-            // returned and nothing is reread.
+            // Acts as a cache: if any entry already belongs to this device, the stored entries of
+            // this device are returned and nothing is reread.
             if (_logHeaderList?.Find(x => x.DeviceIndexNumber == deviceIndexNumber) != null)
             {
                 _logger?.LogInformation("RealtimeMetricsProvider - GetStatusLogHeader cache - device = " +
                     Device.Other + ", deviceNum = " + deviceIndexNumber);
-                return _logHeaderList;
+                return _logHeaderList.FindAll(x => x.DeviceIndexNumber == deviceIndexNumber);
             }
 
             var mSMetrics = GetMetricsLogHeaderInformation(Device.MS, _msMetricNames, deviceIndexNumber);
@@ -204,13 +204,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             // one detector are not lost when a later detector has none.
             if (metrics.Count > 0)
             {
-                // The whole list is replaced by this device's metrics sorted by display name, so
-                // entries from earlier devices are dropped.
+                // This device's metrics are added to the list, sorted by display name, so
+                // entries from earlier devices are kept.
                 _logHeaderList =
-                    metrics.OrderBy(x => x.DisplayName).ToList();
+                    _logHeaderList.Concat(metrics).OrderBy(x => x.DisplayName).ToList();
             }
 
-            return _logHeaderList;
+            return _logHeaderList.FindAll(x => x.DeviceIndexNumber == deviceIndexNumber);
         }
 
         /// <summary>
