@@ -41,8 +41,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
                 SampleWeight = 0,
                 SampleVolume = 0,
                 SampleId =
-                    !_newSequenceModel.NotSetSampleId && ((_newSequenceModel.CalibAddStandards && _newSequenceModel.CalibFillInSampleIdForStandards) ||
-                                                          (_newSequenceModel.QualityAddQCs && _newSequenceModel.QualityFillInSampleIdForQCs) ||
+                    !_newSequenceModel.NotSetSampleId && ((_newSequenceModel.CalibAddStandards && _newSequenceModel.CalibFillInSampleIdForStandards &&
+                                                           (sampleType == SampleType.StdClbr ||
+                                                            sampleType == SampleType.StdBracket || sampleType == SampleType.StdBracketStart ||
+                                                            sampleType == SampleType.StdBracketEnd)) ||
+                                                          (_newSequenceModel.QualityAddQCs && _newSequenceModel.QualityFillInSampleIdForQCs && sampleType == SampleType.QC) ||
                                                           sampleType == SampleType.Unknown)
                         ? _newSequenceModel.BaseSampleId + nextVial
                         : string.Empty,

@@ -93,7 +93,8 @@ namespace HomePage.Tests.Sequence
                     "09 Blank A1", "10 StdClbr A2 L1", "11 StdBracket A3 L2", "12 Blank A1", "13 Unknown B3"
                 }, Rows(result));
                 Assert.All(result.SequenceData.Samples, s => Assert.Equal(model.CalibrationFile, s.CalibrationFile));
-                Assert.Equal("SA1", result.SequenceData.Samples[0].SampleId);
+                Assert.Equal(string.Empty, result.SequenceData.Samples[0].SampleId);
+                Assert.Equal("SA2", result.SequenceData.Samples[1].SampleId);
             }
         }
 
