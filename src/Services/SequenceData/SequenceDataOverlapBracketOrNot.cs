@@ -8,8 +8,8 @@ using BrimerelFisher.Xcalibur.Sequence.Data;
 namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
 {
     /// <summary>
-    /// Builds overlapped and non-overlapped bracket sequences; the two differ only in standard type
-    /// and closing standards.
+    /// Builds overlapped and non-overlapped bracket sequences; the two differ only in closing
+    /// standards.
     /// </summary>
     internal class SequenceDataOverlapBracketOrNot : ISequenceDataPreparer
     {
@@ -60,10 +60,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             int injectionsPerLevel = NewSequenceModel.CalibInjectionsPerLevel;
             int count = NewSequenceModel.StartNumber;
 
-            // Non-overlapped brackets mark their opening standards as bracket end; overlapped ones
-            // mark them as bracket start.
+            // Both non-overlapped and overlapped brackets mark their opening standards as bracket
+            // start.
             var level = NewSequenceModel.SelectedBracketType == BracketType.NonOverlapped
-                ? SampleType.StdBracketEnd
+                ? SampleType.StdBracketStart
                 : SampleType.StdBracketStart;
 
             // One pass per bracket; stops once any row has been rejected.
@@ -108,7 +108,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
         }
 
         /// <summary>
-        /// Closing standards use the Program type and reuse the same level-to-vial map, so with
+        /// Closing standards use the bracket-end type and reuse the same level-to-vial map, so with
         /// reuse they return to the opening vials.
         /// </summary>
         private void AddCalibrationLevelsEnd(
@@ -121,7 +121,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
         {
             count = calSampleInfo.AddLevels(
                 sequenceDataResult, 
-                SampleType.Program, 
+                SampleType.StdBracketEnd, 
                 count, 
                 ref tempVial,
                 ref nextVial, 

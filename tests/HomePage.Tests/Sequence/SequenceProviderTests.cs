@@ -157,10 +157,10 @@ namespace HomePage.Tests.Sequence
 
                 Assert.Equal(new[]
                 {
-                    "01 Blank A1", "02 StdBracketEnd A2 L1", "03 StdBracketEnd A3 L2", "04 Blank A1", "05 Unknown A4",
-                    "06 Blank A1", "07 Program A2 L1", "08 Program A3 L2", "09 Blank A1",
-                    "10 Blank A1", "11 StdBracketEnd A2 L1", "12 StdBracketEnd A3 L2", "13 Blank A1", "14 Unknown A5",
-                    "15 Blank A1", "16 Program A2 L1", "17 Program A3 L2", "18 Blank A1"
+                    "01 Blank A1", "02 StdBracketStart A2 L1", "03 StdBracketStart A3 L2", "04 Blank A1", "05 Unknown A4",
+                    "06 Blank A1", "07 StdBracketEnd A2 L1", "08 StdBracketEnd A3 L2", "09 Blank A1",
+                    "10 Blank A1", "11 StdBracketStart A2 L1", "12 StdBracketStart A3 L2", "13 Blank A1", "14 Unknown A5",
+                    "15 Blank A1", "16 StdBracketEnd A2 L1", "17 StdBracketEnd A3 L2", "18 Blank A1"
                 }, Rows(Create(files, model)));
             }
         }
