@@ -59,7 +59,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             var sequenceFileHeader = new SequenceHeader();
 
             IFileHeader fileHeader = FileHeaderReaderFactory.ReadFile(sequenceFileName);
-            sequenceFileHeader.LastSavedby = fileHeader.WhoCreatedLogon;
+            sequenceFileHeader.LastSavedby = fileHeader.WhoModifiedLogon;
             sequenceFileHeader.CreatedDate = fileHeader.CreationDate;
             sequenceFileHeader.ModifiedDate = fileHeader.ModifiedDate;
             sequenceFileHeader.NumberofSaves = fileHeader.NumberOfTimesModified;
