@@ -224,9 +224,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
         {
             var serializerSettings = new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() };
             string jsonArgs = JsonConvert.SerializeObject(args, serializerSettings);
-            // The JSON is passed without EncodeStringForJavaScript, unlike the other injection
+            // The JSON is passed through EncodeStringForJavaScript, like the other injection
             // notifications.
-            JavascriptResponse r = await _browser.EvaluateScriptAsync("window.onExperimentInjectionSkipped", jsonArgs);
+            JavascriptResponse r = await _browser.EvaluateScriptAsync("window.onExperimentInjectionSkipped", EncodeStringForJavaScript(jsonArgs));
             if (r.Success == false)
             {
                 throw new Exception("NotifyCurrentExperimentInjectionSkipped failed, job: " + args.JobId + ": " + r.Message);
