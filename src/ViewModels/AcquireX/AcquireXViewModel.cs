@@ -492,9 +492,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                     var backEndExperiment = _xsldFileManager.BuildExperimentForSubmit(acqXExperiment, submissionSettings,
                         _supportedFamily, _supportedDevice, _supportedModel, _allMyConfig);
 
-                    // Each injection is checked against the default tray before anything is
-                    // submitted; the first bad vial stops the submission, and the message uses the
-                    // selected tray name.
+                    // Each injection is checked against the selected tray (the default tray when
+                    // none is selected) before anything is submitted; the first bad vial stops the
+                    // submission, and the message uses the selected tray name.
                     foreach (var injection in backEndExperiment.Injections)
                     {
                         if (!ValidateVial(injection.VialPosition))
@@ -870,8 +870,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
 
         private bool ValidateVial(string vial)
         {
-            // Vials are always validated against the default tray, not the tray the user selected.
-            return _autosamplerProvider.ValidateVial(vial, _autosamplerProvider.GetAutosamplerDefaultTrayName(), false);
+            // Vials are validated against the tray the user selected, or the default tray when none is selected.
+            var trayName = string.IsNullOrWhiteSpace(SelectedTrayName) ? _autosamplerProvider.GetAutosamplerDefaultTrayName() : SelectedTrayName;
+            return _autosamplerProvider.ValidateVial(vial, trayName, false);
         }
         
         private void OnDataExchangeServiceOnClearGridDirty(object s, EventArgs e)
@@ -1584,8 +1585,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             var fullscanMethodValid = false;
             var msnMethodValid = false;
             var ionizationMethodValid = false;
-            // Only the last group with both method files present decides the method results;
-            // groups with a missing file are skipped.
+            // Every group with both method files present must be valid; the first invalid one
+            // ends the check; groups with a missing file are skipped.
             foreach (var groupParameters in acqXExperiment.GroupParametersDictionary.Values)
             {
                 if (File.Exists(groupParameters.FullScanMethod) && File.Exists(groupParameters.MsnTemplateMethod))
@@ -1608,6 +1609,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                             fullscanMethodValid = IsMethodValid(groupParameters.FullScanMethod, false, false, false);
                             msnMethodValid = IsMethodValid(groupParameters.MsnTemplateMethod, true, false, false);
                             break;
+                    }
+                    if (!fullscanMethodValid || !msnMethodValid)
+                    {
+                        break;
                     }
                 }
             }
