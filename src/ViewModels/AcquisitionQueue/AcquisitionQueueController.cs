@@ -522,8 +522,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
         /// <summary>
         /// Polls the service queue until it holds no more than totalSequencesBeforeDeletion -
         /// numDeletedSeqExp sequences. For example, with 5 before and 2 deleted it stops once 3 or
-        /// fewer remain. Each poll sleeps 2 seconds with Thread.Sleep, which blocks the calling
-        /// thread. There are at most 30 polls, but the counter resets whenever the count drops, so
+        /// fewer remain. Each poll waits 2 seconds with Task.Delay, which does not block the
+        /// calling thread. There are at most 30 polls, but the counter resets whenever the count drops, so
         /// a queue that keeps shrinking extends the wait. Unit tests, and a zero deleted count,
         /// skip the wait entirely.
         /// </summary>
@@ -537,7 +537,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
                 var prevNumSeqs = totalSequencesBeforeDeletion;
                 for (int wait = 0; wait < 30; wait++)
                 {
-                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(2));
+                    await Task.Delay(TimeSpan.FromSeconds(2));
                     var seqs = (await _acquisitionManager.GetSequenceQueue(string.Empty))?.Length ?? 0;
                     if (seqs <= 0 || seqs <= shouldRemainSeqs)
                     {
@@ -849,6 +849,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
                                 }
                                 else if (selectedSampleInfo.Status == SampleRunStatus.Done)
                                 {
+                                    var wasAlreadyDone = matchedSampleSearch.Status == SampleRunStatus.Done;
                                     matchedSampleSearch.Status = SampleRunStatus.Done;
                                     matchedSampleSearch.ShowCheckBoxImage = true;
                                     matchedSampleSearch.IsChecked = false;
@@ -857,7 +858,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
                                     // Counts done rows toward NumCompletedAndDeleted;
                                     // IsSamplesCompleted below compares that total with the row
                                     // count.
-                                    matchedSequenceItemSearch.NumCompletedAndDeleted += 1;
+                                    if (!wasAlreadyDone)
+                                    {
+                                        matchedSequenceItemSearch.NumCompletedAndDeleted += 1;
+                                    }
                                     matchedSequenceItemSearch.HasAnyCompletedSample = true;
                                     matchedSequenceItemSearch.HasActiveSample = runSeqVM.HasActiveSample = false;
                                 }
