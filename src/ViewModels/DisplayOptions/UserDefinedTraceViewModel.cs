@@ -1442,9 +1442,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
 
                 var selectedDevice = chroTrace.Instrument;
                 var selectedDeviceNumber = traceDataViewModel.Trace.TraceDetectorNumber;
-                // Null when the saved detector is no longer available. Here the
-                // SelectedDetectorItem setter dereferences its value.
-                SelectedDetectorItem = CheckIsDetectorInList(Detectors, selectedDevice, selectedDeviceNumber);
+                // Null when the saved detector is no longer available. The current
+                // detector is then kept, because the setter dereferences its value.
+                var detectorItem = CheckIsDetectorInList(Detectors, selectedDevice, selectedDeviceNumber);
+                if (detectorItem != null)
+                {
+                    SelectedDetectorItem = detectorItem;
+                }
 
                 ScanFilterString = (SelectedDetectorItem?.Item1 == Device.MS) ? chroTrace.Filter : string.Empty;
 
