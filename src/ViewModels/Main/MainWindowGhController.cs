@@ -416,9 +416,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 return;
             }
 
-            // With checkAcquisition the user is warned during a run, but execution then falls
-            // through and the window is queued regardless of the answer; a Yes answer queues a
-            // second open, which the shown-window check in OpenGhCardWindow absorbs.
+            // With checkAcquisition the user is warned during a run, and the window is queued
+            // only when the user answers Yes.
             if (checkAcquisition && IsInAcquisitionState())
             {
                 var cardPosition = ConvertCardIdToCardPos(cardId);
@@ -427,6 +426,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 var messagePrompt = prompt1 + " " + DialogStrings.GhCardInsertedIgnorePrompt;
 
                 ShowGhCardPromptMessage(cardId, messagePrompt);
+                return;
             }
 
             _dispatcher?.BeginInvoke(new Action(() =>
