@@ -575,6 +575,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 					string text = saveFileDialog.FileName;
 					if (!string.IsNullOrWhiteSpace(text))
 					{
+						string backupFile = null;
 						try
 						{
 							string extension = Path.GetExtension(text);
@@ -587,12 +588,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								text += ".sld";
 							}
 							overwritten = false;
-							// Any existing file at the target path is deleted before the new one
-							// is written. The overwritten flag records this so the audit entry can
-							// be marked as Overwritten.
+							// Any existing file at the target path is moved aside before the new
+							// one is written, and removed once the save completes. The overwritten
+							// flag records this so the audit entry can be marked as Overwritten.
 							if (File.Exists(text))
 							{
-								File.Delete(text);
+								string candidate = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(text)), Path.GetRandomFileName());
+								File.Move(text, candidate);
+								backupFile = candidate;
 								overwritten = true;
 							}
 							if (_currentSequence != null)
@@ -614,6 +617,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								_applicationController.UserSettings.Save();
 								_applicationController.CurrentApplicationTitle = $"{_applicationController.ApplicationTitle} - {text} [{_currentSequence.Info.Bracket}]";
 							}
+							if (backupFile != null)
+							{
+								string previousFile = backupFile;
+								backupFile = null;
+								File.Delete(previousFile);
+							}
 							SequenceEditor.ResetDirty();
 							_recentFileList.InsertFile(text);
 							UpdateMruFileMenus();
@@ -622,8 +631,23 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 						}
 						catch (Exception ex)
 						{
-							// Any failure while deleting or saving is shown to the user, and the
-							// method returns false.
+							// Any failure while moving or saving puts the earlier file back, is shown
+							// to the user, and the method returns false.
+							if (backupFile != null && File.Exists(backupFile))
+							{
+								try
+								{
+									if (File.Exists(text))
+									{
+										File.Delete(text);
+									}
+									File.Move(backupFile, text);
+								}
+								catch (Exception restoreEx)
+								{
+									_logger?.LogError(restoreEx);
+								}
+							}
 							_messageBoxService.Show(Application.Current.MainWindow, ex.Message, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
 							result = false;
 							return result;
