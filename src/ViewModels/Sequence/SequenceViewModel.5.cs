@@ -106,7 +106,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 if (input)
                 {
                     var sequenceName = _currentSequence?.SequenceFileName ?? "Untitled";
-                    if (_messageBoxService.Show(string.Format(DialogStrings.SequenceSaveChangesMessage, sequenceName), AppStrings.ApplicationTitle, MessageBoxButton.YesNoCancel, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    var answer = _messageBoxService.Show(string.Format(DialogStrings.SequenceSaveChangesMessage, sequenceName), AppStrings.ApplicationTitle, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                    if (answer == MessageBoxResult.Cancel)
+                    {
+                        return;
+                    }
+                    if (answer == MessageBoxResult.Yes)
                     {
                         SaveSequenceCommandExecute();
                     }
@@ -522,12 +527,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         private int ReadBracketTypeFromCsvContent(string line, int ibrackettype)
         {
             // The first line has the form "Bracket Type=N,...", which is what the export writes.
-            // Everything after the first '=' is parsed, so the capability part that follows the
-            // comma makes int.TryParse fail. The out parameter is then set to 0, not to the
-            // passed-in default.
+            // Only the text between the first '=' and the next comma is parsed. If that text does
+            // not parse, the out parameter is set to 0, not to the passed-in default.
             if ((line != null) && (line.Contains("Bracket Type=")))
             {
-                int.TryParse(line.Substring(line.IndexOf("=", StringComparison.Ordinal) + 1), out ibrackettype);
+                int.TryParse(line.Substring(line.IndexOf("=", StringComparison.Ordinal) + 1).Split(',')[0], out ibrackettype);
             }
             return ibrackettype;
         }
@@ -698,16 +702,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 AppendToCsv(sb, viewModel.ImportExportProcMethod, ParseString(sample.ProcessingMethodFile ?? string.Empty) + ",");
                 AppendToCsv(sb, viewModel.ImportExportCalibrationFile, ParseString(sample.CalibrationFile ?? string.Empty) + ",");
                 AppendToCsv(sb, viewModel.ImportExportPosition, ParseString(sample.Vial ?? string.Empty) + ",");
-                // Numbers go through the current culture's default ToString. A culture whose
-                // decimal separator is a comma will therefore split the field when read back.
-                AppendToCsv(sb, viewModel.ImportExportInjVolume, sample.InjectionVolume + ",");
+                // Numbers go through the current culture's default ToString. A value holding a
+                // comma decimal separator is quoted, so it stays one field.
+                AppendToCsv(sb, viewModel.ImportExportInjVolume, ParseString(sample.InjectionVolume.ToString()) + ",");
                 // CalibrationLevel is written without ParseString, so a comma inside it shifts the
                 // later columns.
                 AppendToCsv(sb, viewModel.ImportExportLevel, (sample.CalibrationLevel ?? string.Empty) + ",");
-                AppendToCsv(sb, viewModel.ImportExportSampleWeight, sample.SampleWeight + ",");
-                AppendToCsv(sb, viewModel.ImportExportSampleVolume, sample.SampleVolume + ",");
-                AppendToCsv(sb, viewModel.ImportExportIstdCorrAmt, sample.IstdAmount + ",");
-                AppendToCsv(sb, viewModel.ImportExportDilutionFactor, sample.DilutionFactor + ",");
+                AppendToCsv(sb, viewModel.ImportExportSampleWeight, ParseString(sample.SampleWeight.ToString()) + ",");
+                AppendToCsv(sb, viewModel.ImportExportSampleVolume, ParseString(sample.SampleVolume.ToString()) + ",");
+                AppendToCsv(sb, viewModel.ImportExportIstdCorrAmt, ParseString(sample.IstdAmount.ToString()) + ",");
+                AppendToCsv(sb, viewModel.ImportExportDilutionFactor, ParseString(sample.DilutionFactor.ToString()) + ",");
                 AppendToCsv(sb, viewModel.ImportExportUserLabel1, ParseString(sample.UserText[0] ?? string.Empty) + ",");
                 AppendToCsv(sb, viewModel.ImportExportUserLabel2, ParseString(sample.UserText[1] ?? string.Empty) + ",");
                 AppendToCsv(sb, viewModel.ImportExportUserLabel3, ParseString(sample.UserText[2] ?? string.Empty) + ",");
