@@ -513,11 +513,15 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 if (SequenceEditor.IsGatesHeadSequence && _gatesHeadCardController != null)
                 {
                     var Message = await _gatesHeadCardController.Validate();
-                    // A Gateshead validation message is not shown. It only skips the experiment
-                    // check, which leaves the error text empty, so submission goes on.
+                    // A Gateshead validation message skips the experiment check and becomes the
+                    // error text shown below.
                     if (string.IsNullOrWhiteSpace(Message))
                     {
                         validateErrorMessage = _experimentManager.Validate();
+                    }
+                    else
+                    {
+                        validateErrorMessage = Message;
                     }
                 }
                 else
