@@ -60,7 +60,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             return await Task.Run(() => ValidateSequenceRows(sequenceData, startRowNumber, endRowNumber, useQuantitativeProcess, getLevels, autosamplerInUse, trayName, checkProcessingFile, checkCalibrationFile, checkQuantitationSummary, checkReprocess));
         }
 
-        private bool CalibrationFileExist(string calibrationFile)
+        private bool CalibrationFileMissing(string calibrationFile)
         {
             return !File.Exists(calibrationFile + ".xcal");
         }
@@ -300,7 +300,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// </summary>
         private ValidationError ValidateSequenceRows(ISequenceData sequenceData, int startRowNumber, int endRowNumber, bool useQuantitativeProcess, Func<string, SampleType, IList<string>> getLevels, bool? autosamplerInUse, string trayName, bool checkProcessingFile, bool checkCalibrationFile, bool checkQuantitationSummary, bool checkReprocess)
         {
-            bool calibrationFileExist = false;
+            bool calibrationFileMissing = false;
             if (startRowNumber > sequenceData.Samples.Count || endRowNumber > sequenceData.Samples.Count || startRowNumber > endRowNumber)
             {
                 return new ValidationError(string.Empty, false);
@@ -354,7 +354,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     // point decides the value returned.
                     if (string.IsNullOrWhiteSpace(calibrationFileError))
                     {
-                        calibrationFileExist = CalibrationFileExist(sample.CalibrationFile);
+                        calibrationFileMissing = CalibrationFileMissing(sample.CalibrationFile);
                     }
                 }
 
@@ -391,7 +391,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 }
             }
 
-            return new ValidationError(result.ToString(), calibrationFileExist);
+            return new ValidationError(result.ToString(), calibrationFileMissing);
         }
 
         /// <summary>
