@@ -445,15 +445,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     // returning an array even when the value is missing.
                     var arrangement = regdata.ReadBinaryShort("Arrangement");
                     var grid = regdata.ReadBinaryShort("Grid");
-                    // Each layout array is accepted only when it holds exactly 21 shorts. Any
-                    // other length, including an empty array, leaves the model's default in place.
-                    // So if the column count changes, this number and the model have to change
-                    // with it.
-                    if (arrangement.Length == 21)
+                    // Each layout array is accepted only when it holds exactly one short per
+                    // column. Any other length, including an empty array, leaves the model's
+                    // default in place.
+                    if (arrangement.Length == HomePageLayoutModel.ColumnCount)
                     {
                         layout.Arrangement = arrangement;
                     }
-                    if (grid.Length == 21)
+                    if (grid.Length == HomePageLayoutModel.ColumnCount)
                     {
                         layout.Grid = grid;
                     }

@@ -350,7 +350,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                         {
                             _rawDataPlus.SelectInstrument(commonDetector, commonDetectorNumber);
                             RunHeader runHeader = _rawDataPlus.RunHeader;
-                            if (_startScan == -1)
+                            if (_startScan == UndefinedScanNumber)
                             {
                                 _startScan = runHeader.FirstSpectrum;
                             }
@@ -373,7 +373,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 	                        // which the read treats as undefined.
 	                        if (_startScan == 0 && _endScan == 0)
 	                        {
-		                        _startScan = _endScan = -1;
+		                        _startScan = _endScan = UndefinedScanNumber;
 	                        }
 	                        startScan = _startScan;
 	                        endScan = _endScan;

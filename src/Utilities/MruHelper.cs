@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using Microsoft.Win32;
 
 namespace BrimerelFisher.Xcalibur.HomePage.Utilities
@@ -11,7 +12,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Utilities
     /// </summary>
     internal class MruHelper
     {
-        private const int MaxFiles = 4;
+        private const int MaxFiles = SequenceConstants.MaximumMruFiles;
 
         private const string ValuePrefix = "File";
 

@@ -1,3 +1,4 @@
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.Sequence.Data;
 
 namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
@@ -41,7 +42,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             }
 
             // Caps a sequence at 4000 rows; the 4001st row is refused and generation stops.
-            if (sampleCount >= 4000)
+            if (sampleCount >= SequenceConstants.MaximumRowsAllowed)
             {
                 SequenceDataError = SequenceDataError.MaximumRowError;
                 _generateFlags |= 0x02;

@@ -231,7 +231,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             _isLegacySettings = false;
 
             // Added MRU (recently used) for iA experiments here
-            _recentIaExperiments = new MruHelper(@"Software\Daltelix\Xcalibur\Home Page\Recent IA Experiments");
+            _recentIaExperiments = new MruHelper(HomePageConstants.MostRecentIaExperimentsRegistryKey);
 
             _pycoAlgo = new PycoAlgoHelper();
 

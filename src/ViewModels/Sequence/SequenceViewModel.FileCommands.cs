@@ -20,6 +20,7 @@ using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts.InvokeSpecification;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Models.Sequence;
 using BrimerelFisher.Xcalibur.HomePage.Services.SequenceData;
 using BrimerelFisher.Xcalibur.HomePage.Views.Sequence;
@@ -300,7 +301,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			else if (sequenceDataError.Equals(SequenceDataError.MaximumRowError))
 			{
 				// The limit shown in this message is 4000 rows.
-				_messageBoxService.Show(string.Format(ErrorStrings.NewSequenceMaximumRowsError, 4000), AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				_messageBoxService.Show(string.Format(ErrorStrings.NewSequenceMaximumRowsError, SequenceConstants.MaximumRowsAllowed), AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 			}
 		}
 

@@ -23,6 +23,7 @@ using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
 using BrimerelFisher.Xcalibur.Gateshead.Parts;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Extensions;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Utilities;
@@ -645,9 +646,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 }
             }
 
-            if (!fileName.EndsWith(".csv", StringComparison.InvariantCultureIgnoreCase))
+            if (!fileName.EndsWith(SequenceConstants.CsvFileExtension, StringComparison.InvariantCultureIgnoreCase))
             {
-                fileName += ".csv";
+                fileName += SequenceConstants.CsvFileExtension;
             }
 
             // _currentSequence and its Info must be non-null here, since there is no guard.
