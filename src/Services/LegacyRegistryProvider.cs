@@ -40,7 +40,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// Kept public so other code can reach the Almanac install key.
         /// </summary>
         public const string AlmanacRootSection = @"SOFTWARE\WOW6432Node\Brimerel Scientific\Installed Version Info\Almanac";
-        private const string Tngmethodxmlminversion = "TNGMethodXmlMinVersion";
+        private const string TngMethodXmlMinVersion = "TNGMethodXmlMinVersion";
         private const string SupportAcqX = "SupportAcqX";
         private const string VersionKey = "Version";
         /// <summary>
@@ -194,9 +194,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                         // Support requires SupportAcqX = "1" and also a TNGMethodXmlMinVersion
                         // value. The minimum version is compared against the MethodXMLInterface
                         // assembly that sits beside the entry executable.
-                        if (device.GetValue(SupportAcqX)?.ToString() == "1" && valueNames.Contains(Tngmethodxmlminversion))
+                        if (device.GetValue(SupportAcqX)?.ToString() == "1" && valueNames.Contains(TngMethodXmlMinVersion))
                         {
-                            var minTngMethodXmlVersion = device.GetValue(Tngmethodxmlminversion).ToString();
+                            var minTngMethodXmlVersion = device.GetValue(TngMethodXmlMinVersion).ToString();
                             if (!string.IsNullOrEmpty(minTngMethodXmlVersion))
                             {
                                 // Assembly.GetEntryAssembly can return null when hosted from
@@ -228,14 +228,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
             // Reached when no device passes the version check. The TNG-Calcium Version value is
             // read as a second way to report the driver as installed.
-            var versionTngCalciumKey = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Daltelix\Xcalibur\Devices\TNG-Calcium")
+            var tngCalciumVersion = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Daltelix\Xcalibur\Devices\TNG-Calcium")
                 ?.GetValue(VersionKey);
             // Check for if legacy POC TNG Calcium is installed to bypass the Calcium version Check
-            if (versionTngCalciumKey != null)
+            if (tngCalciumVersion != null)
             {
                 // The cast assumes Version is stored as a string. A non-string value type makes
                 // the cast throw.
-                if (Version.TryParse((string)versionTngCalciumKey, out var version) && version.Major >= 3 && version.Minor >= 1)
+                if (Version.TryParse((string)tngCalciumVersion, out var version) && version.Major >= 3 && version.Minor >= 1)
                 {
                     return true;
                 }
@@ -250,7 +250,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// <returns> A list of strings from the registry.</returns>
         public ExperimentLastSettingsModel RetrieveExperimentLastSettingsFromRegistry(bool isLegacySettings = true)
         {
-            var experimentInfomration = new ExperimentLastSettingsModel();
+            var experimentSettings = new ExperimentLastSettingsModel();
             RegistryDataIo regdata = null;
 
             try
@@ -269,35 +269,35 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     // missing. A null return would be caught and logged as an information message.
                     if (keys.Length != 0)
                     {
-                        experimentInfomration.RegistryDevices = keys;
+                        experimentSettings.RegistryDevices = keys;
 
-                        experimentInfomration.SelectedStartInstrumentName = regdata.ReadString(SubmitSequenceKeyName.StartDevice.GetDescription());
-                        experimentInfomration.StartupInstrumentMethod = regdata.ReadString(SubmitSequenceKeyName.StartUpInletMethod.GetDescription());
-                        experimentInfomration.ShutdownInstrumentMethod = regdata.ReadString(SubmitSequenceKeyName.ShutDownInletMethod.GetDescription());
-                        experimentInfomration.PreAcquisitionProgram = regdata.ReadString(SubmitSequenceKeyName.PreAcqExe.GetDescription());
-                        experimentInfomration.PostAcquisitionProgram = regdata.ReadString(SubmitSequenceKeyName.PostAcqExe.GetDescription());
+                        experimentSettings.SelectedStartInstrumentName = regdata.ReadString(SubmitSequenceKeyName.StartDevice.GetDescription());
+                        experimentSettings.StartupInstrumentMethod = regdata.ReadString(SubmitSequenceKeyName.StartUpInletMethod.GetDescription());
+                        experimentSettings.ShutdownInstrumentMethod = regdata.ReadString(SubmitSequenceKeyName.ShutDownInletMethod.GetDescription());
+                        experimentSettings.PreAcquisitionProgram = regdata.ReadString(SubmitSequenceKeyName.PreAcqExe.GetDescription());
+                        experimentSettings.PostAcquisitionProgram = regdata.ReadString(SubmitSequenceKeyName.PostAcqExe.GetDescription());
 
                         // Flags are stored as 32-bit binary values, and any positive value reads
                         // as true. A missing value, read as 0 or negative, gives false.
-                        experimentInfomration.StartWhenReady = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseStartWhenReady.GetDescription()) > 0;
-                        experimentInfomration.PreAcquisitionSynchronous = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseRunSynchronouslyPre.GetDescription()) > 0;
-                        experimentInfomration.PostAcquisitionSynchronous = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseRunSynchronouslyPost.GetDescription()) > 0;
+                        experimentSettings.StartWhenReady = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseStartWhenReady.GetDescription()) > 0;
+                        experimentSettings.PreAcquisitionSynchronous = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseRunSynchronouslyPre.GetDescription()) > 0;
+                        experimentSettings.PostAcquisitionSynchronous = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseRunSynchronouslyPost.GetDescription()) > 0;
                         // The stored integer is cast straight to the enum, so values with no
                         // SystemOption member pass through unchanged.
-                        experimentInfomration.SystemPowerScheme = (SystemOption)regdata.ReadBinaryInt32(SubmitSequenceKeyName.ChangeDeviceMode.GetDescription());
+                        experimentSettings.SystemPowerScheme = (SystemOption)regdata.ReadBinaryInt32(SubmitSequenceKeyName.ChangeDeviceMode.GetDescription());
 
                         // Priority is read and written only in legacy mode, so new-mode callers
                         // keep the model default and leave the stored value untouched.
                         if (isLegacySettings)
                         {
-                            experimentInfomration.Priority = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UsePrioritySample.GetDescription()) > 0;
+                            experimentSettings.Priority = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UsePrioritySample.GetDescription()) > 0;
                         }
 
-                        experimentInfomration.UseQuantitativeProcess = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseQuanProcessThisSampList.GetDescription()) > 0;
-                        experimentInfomration.UseQualitativeProcess = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseQualProcessThisSampList.GetDescription()) > 0;
-                        experimentInfomration.ReportsChecked = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseReports.GetDescription()) > 0;
-                        experimentInfomration.UsePrograms = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UsePrograms.GetDescription()) > 0;
-                        experimentInfomration.CreateSummary = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseCreateSummary.GetDescription()) > 0;
+                        experimentSettings.UseQuantitativeProcess = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseQuanProcessThisSampList.GetDescription()) > 0;
+                        experimentSettings.UseQualitativeProcess = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseQualProcessThisSampList.GetDescription()) > 0;
+                        experimentSettings.ReportsChecked = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseReports.GetDescription()) > 0;
+                        experimentSettings.UsePrograms = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UsePrograms.GetDescription()) > 0;
+                        experimentSettings.CreateSummary = regdata.ReadBinaryInt32(SubmitSequenceKeyName.UseCreateSummary.GetDescription()) > 0;
                     }
                 }
             }
@@ -312,7 +312,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 regdata?.Dispose();
             }
 
-            return experimentInfomration;
+            return experimentSettings;
         }
 
         /// <summary>
@@ -598,7 +598,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         public DataSetList RetrieveDataSetList()
         {
             DataSetList dataSetList = new DataSetList();
-            const string dataSetDisplayNameKey = @"SOFTWARE\Wow6432Node\Daltelix\XCalibur\DataSetList\DataSetListDlg";
+            const string dataSetListKey = @"SOFTWARE\Wow6432Node\Daltelix\XCalibur\DataSetList\DataSetListDlg";
 
             RegistryDataIo regdata = null;
 
@@ -606,7 +606,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             {
                 // The data-set list lives under HKLM and is read-only here. Only the selected name
                 // is written back, by UpdateSelectedDataSetName.
-                regdata = new RegistryDataIo(TopLevelRegistryKey.LocalMachine, dataSetDisplayNameKey, false);
+                regdata = new RegistryDataIo(TopLevelRegistryKey.LocalMachine, dataSetListKey, false);
 
                 if (regdata.IsOpened)
                 {
@@ -661,12 +661,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// </summary>
         public void UpdateSelectedDataSetName(string selectedItem)
         {
-            const string dataSetDisplayNameKey = @"SOFTWARE\Wow6432Node\Daltelix\XCalibur\DataSetList\DataSetListDlg";
+            const string dataSetListKey = @"SOFTWARE\Wow6432Node\Daltelix\XCalibur\DataSetList\DataSetListDlg";
             RegistryDataIo regdata = null;
 
             try
             {
-                regdata = new RegistryDataIo(TopLevelRegistryKey.LocalMachine, dataSetDisplayNameKey, true);
+                regdata = new RegistryDataIo(TopLevelRegistryKey.LocalMachine, dataSetListKey, true);
 
                 if (regdata.IsOpened)
                 {
@@ -880,24 +880,24 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 regdata = new RegistryDataIo(TopLevelRegistryKey.CurrentUser, @"DefaultFolders", false);
                 if (regdata.IsOpened)
                 {
-                    string DataFolders = regdata.ReadString("DataFolders");
-                    string MethodsFolders = regdata.ReadString("MethodsFolders");
-                    string ReportTemplatesFolders = regdata.ReadString("ReportTemplatesFolders");
+                    string dataFolders = regdata.ReadString("DataFolders");
+                    string methodsFolders = regdata.ReadString("MethodsFolders");
+                    string reportTemplatesFolders = regdata.ReadString("ReportTemplatesFolders");
 
                     // A stored folder replaces the current setting only when it is non-blank.
-                    if (!string.IsNullOrWhiteSpace(DataFolders))
+                    if (!string.IsNullOrWhiteSpace(dataFolders))
                     {
-                        settings.DataFolders = DataFolders;
+                        settings.DataFolders = dataFolders;
                     }
 
-                    if (!string.IsNullOrWhiteSpace(MethodsFolders))
+                    if (!string.IsNullOrWhiteSpace(methodsFolders))
                     {
-                        settings.MethodsFolders = MethodsFolders;
+                        settings.MethodsFolders = methodsFolders;
                     }
 
-                    if (!string.IsNullOrWhiteSpace(ReportTemplatesFolders))
+                    if (!string.IsNullOrWhiteSpace(reportTemplatesFolders))
                     {
-                        settings.ReportTemplatesFolders = ReportTemplatesFolders;
+                        settings.ReportTemplatesFolders = reportTemplatesFolders;
                     }
                 }
             }
