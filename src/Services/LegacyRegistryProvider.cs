@@ -123,8 +123,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
             // Surrounding quotes are removed before taking the folder. Path.GetDirectoryName would
             // otherwise keep a stray quote, or throw on characters that are not allowed in a path.
-            var removeDoubleQuotes = almanacPath?.ToString().Trim('"');
-            string almanacAppPath = removeDoubleQuotes;
+            string almanacAppPath = almanacPath?.ToString().Trim('"');
             // Returns null when the key or value is missing, because GetDirectoryName(null)
             // returns null.
             return Path.GetDirectoryName(almanacAppPath);
@@ -321,8 +320,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// <param name="experimentLastSettingsModel"></param>
         public void WriteExperimentLastSettingsToRegistry(ExperimentLastSettingsModel experimentLastSettingsModel, bool isLegacySettings = true)
         {
-            // The model is read and not modified.
-            var experimentInfomration = experimentLastSettingsModel;
             RegistryDataIo regdata = null;
 
             try
@@ -333,28 +330,28 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 {
                     // RegistryDevices must not be null. Writing an empty list would make the
                     // reader ignore every other value on the next load.
-                    regdata.WriteMultiStrings(SubmitSequenceKeyName.ConfiguredDeviceNames.GetDescription(), experimentInfomration.RegistryDevices.ToArray());
+                    regdata.WriteMultiStrings(SubmitSequenceKeyName.ConfiguredDeviceNames.GetDescription(), experimentLastSettingsModel.RegistryDevices.ToArray());
 
-                    regdata.WriteString(SubmitSequenceKeyName.StartDevice.GetDescription(), experimentInfomration.SelectedStartInstrumentName);
-                    regdata.WriteString(SubmitSequenceKeyName.StartUpInletMethod.GetDescription(), experimentInfomration.StartupInstrumentMethod);
-                    regdata.WriteString(SubmitSequenceKeyName.ShutDownInletMethod.GetDescription(), experimentInfomration.ShutdownInstrumentMethod);
-                    regdata.WriteString(SubmitSequenceKeyName.PreAcqExe.GetDescription(), experimentInfomration.PreAcquisitionProgram);
-                    regdata.WriteString(SubmitSequenceKeyName.PostAcqExe.GetDescription(), experimentInfomration.PostAcquisitionProgram);
-                    regdata.WriteBinary(SubmitSequenceKeyName.UseRunSynchronouslyPre.GetDescription(), experimentInfomration.PreAcquisitionSynchronous);
-                    regdata.WriteBinary(SubmitSequenceKeyName.UseRunSynchronouslyPost.GetDescription(), experimentInfomration.PostAcquisitionSynchronous);
-                    regdata.WriteBinary(SubmitSequenceKeyName.ChangeDeviceMode.GetDescription(), (int)experimentInfomration.SystemPowerScheme);
-                    regdata.WriteBinary(SubmitSequenceKeyName.UseStartWhenReady.GetDescription(), experimentInfomration.StartWhenReady);
+                    regdata.WriteString(SubmitSequenceKeyName.StartDevice.GetDescription(), experimentLastSettingsModel.SelectedStartInstrumentName);
+                    regdata.WriteString(SubmitSequenceKeyName.StartUpInletMethod.GetDescription(), experimentLastSettingsModel.StartupInstrumentMethod);
+                    regdata.WriteString(SubmitSequenceKeyName.ShutDownInletMethod.GetDescription(), experimentLastSettingsModel.ShutdownInstrumentMethod);
+                    regdata.WriteString(SubmitSequenceKeyName.PreAcqExe.GetDescription(), experimentLastSettingsModel.PreAcquisitionProgram);
+                    regdata.WriteString(SubmitSequenceKeyName.PostAcqExe.GetDescription(), experimentLastSettingsModel.PostAcquisitionProgram);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UseRunSynchronouslyPre.GetDescription(), experimentLastSettingsModel.PreAcquisitionSynchronous);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UseRunSynchronouslyPost.GetDescription(), experimentLastSettingsModel.PostAcquisitionSynchronous);
+                    regdata.WriteBinary(SubmitSequenceKeyName.ChangeDeviceMode.GetDescription(), (int)experimentLastSettingsModel.SystemPowerScheme);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UseStartWhenReady.GetDescription(), experimentLastSettingsModel.StartWhenReady);
 
                     if (isLegacySettings)
                     {
-                        regdata.WriteBinary(SubmitSequenceKeyName.UsePrioritySample.GetDescription(), experimentInfomration.Priority);
+                        regdata.WriteBinary(SubmitSequenceKeyName.UsePrioritySample.GetDescription(), experimentLastSettingsModel.Priority);
                     }
 
-                    regdata.WriteBinary(SubmitSequenceKeyName.UseQuanProcessThisSampList.GetDescription(), experimentInfomration.UseQuantitativeProcess);
-                    regdata.WriteBinary(SubmitSequenceKeyName.UseQualProcessThisSampList.GetDescription(), experimentInfomration.UseQualitativeProcess);
-                    regdata.WriteBinary(SubmitSequenceKeyName.UseReports.GetDescription(), experimentInfomration.ReportsChecked);
-                    regdata.WriteBinary(SubmitSequenceKeyName.UsePrograms.GetDescription(), experimentInfomration.UsePrograms);
-                    regdata.WriteBinary(SubmitSequenceKeyName.UseCreateSummary.GetDescription(), experimentInfomration.CreateSummary);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UseQuanProcessThisSampList.GetDescription(), experimentLastSettingsModel.UseQuantitativeProcess);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UseQualProcessThisSampList.GetDescription(), experimentLastSettingsModel.UseQualitativeProcess);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UseReports.GetDescription(), experimentLastSettingsModel.ReportsChecked);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UsePrograms.GetDescription(), experimentLastSettingsModel.UsePrograms);
+                    regdata.WriteBinary(SubmitSequenceKeyName.UseCreateSummary.GetDescription(), experimentLastSettingsModel.CreateSummary);
                 }
             }
             catch (Exception exception)
