@@ -923,11 +923,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// are passed by ref so the caller's running totals advance.
         /// </summary>
         private static void AddTraceForMultiChannelDetector(IRawDataPlus rawFile, List<RealTimePlotChromatogramSettingsModel> chroSettings,
-            ref int occurancesOfThisDetector, ref int tracesCreatedForThisDetectorType,
+            ref int occurrencesOfThisDetector, ref int tracesCreatedForThisDetectorType,
             ChromTraceType[] tracesOfThisDetector, Device deviceType, string traceTypeName)
         {
             int numberOfChannels = 1;
-            rawFile.SelectInstrument(deviceType, occurancesOfThisDetector + 1);
+            rawFile.SelectInstrument(deviceType, occurrencesOfThisDetector + 1);
             string[] channelLabels = rawFile.GetInstrumentData().ChannelLabels;
 
             RunHeader runHeader = rawFile.RunHeader;
@@ -945,13 +945,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     var channel = channelLabels != null && i < channelLabels.Length ? channelLabels[i] : ((char)('A' + tracesCreatedForThisDetectorType)).ToString();
                     string name = $"{traceTypeName} {channel}";
                     var trace = new ChromatogramTraceSettings { Trace = (TraceType)tracesOfThisDetector[i] };
-                    chroSettings.Add(new RealTimePlotChromatogramSettingsModel { ComponentName = name, TraceSettings = trace, TraceDevice = deviceType, TraceDetectorNumber = occurancesOfThisDetector + 1 });
+                    chroSettings.Add(new RealTimePlotChromatogramSettingsModel { ComponentName = name, TraceSettings = trace, TraceDevice = deviceType, TraceDetectorNumber = occurrencesOfThisDetector + 1 });
                 }
 
                 tracesCreatedForThisDetectorType++;
             }
 
-            occurancesOfThisDetector++;
+            occurrencesOfThisDetector++;
         }
 
         private static void AddUserDefinedTraces(RealTimeDisplaySettingsModel realTimeDisplaySettings, ICollection<ChromatogramDefinition> definitions)
@@ -1631,10 +1631,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         {
 	        IList<double>[] chroTimes = _chroTimes.Clone() as IList<double>[];
 	        IList<int>[] chroScans = _chroScans.Clone() as IList<int>[];
-	        IList<double>[] chroInnstensities = _chroIntensities.Clone() as IList<double>[];
+	        IList<double>[] chroIntensities = _chroIntensities.Clone() as IList<double>[];
 
 			List<RealTimePlotChromatogramSettingsModel> chroSettings = _chroSettings;
-			if (!CheckData(chroTimes, chroInnstensities, chroScans))
+			if (!CheckData(chroTimes, chroIntensities, chroScans))
             {
                 return null;
             }
@@ -1650,9 +1650,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 modes[i] = (singleChromSetting.TraceDevice == Device.MS ? NormalMode.Relative : NormalMode.Fixed);
                 var sample = singleChromSetting.ComponentName;
 
-                this.SmoothDataForTrace(singleChromSetting, i, chroInnstensities); // this smooths the data if necessary
+                this.SmoothDataForTrace(singleChromSetting, i, chroIntensities); // this smooths the data if necessary
 
-                TraceWithThreeArrays oneTrace = RealtimeDataProvider.FormatTraceData(chroTimes, chroInnstensities, chroScans, i);
+                TraceWithThreeArrays oneTrace = RealtimeDataProvider.FormatTraceData(chroTimes, chroIntensities, chroScans, i);
 
                 var title = RealtimeDataProvider.BuildTraceTitle(singleChromSetting);
 
