@@ -823,7 +823,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     var analogCount = 1;
                     var pdaCount = 1;
                     var uvCount = 1;
-					var traceCount = 1;
+					var metricDetectorNumber = 1;
 
 					// Metric detectors are numbered by their position among Device.Other entries,
 					// even when they have no metrics and are left out. This keeps the number
@@ -858,12 +858,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
                             case Device.Other:
 
-                                if (_realtimeMetricsProvider != null && _realtimeMetricsProvider.HasAnyMetric(traceCount))
+                                if (_realtimeMetricsProvider != null && _realtimeMetricsProvider.HasAnyMetric(metricDetectorNumber))
                                 {
-                                    outList.Add(new Tuple<Device, string, int>(Device.Other, "Acquisition Metrics " + (traceCount > 1 ? traceCount.ToString(CultureInfo.CurrentCulture) : string.Empty), traceCount));
+                                    outList.Add(new Tuple<Device, string, int>(Device.Other, "Acquisition Metrics " + (metricDetectorNumber > 1 ? metricDetectorNumber.ToString(CultureInfo.CurrentCulture) : string.Empty), metricDetectorNumber));
                                 }
 
-                                traceCount++;
+                                metricDetectorNumber++;
                                 break;
                         }
                     }
@@ -1479,7 +1479,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// </summary>
         private double FindLongestRunTime()
         {
-            double ert = 0.0;
+            double expectedRunTime = 0.0;
             _runTimeUnknown = true;
 
             try
@@ -1523,16 +1523,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                         }
                         if (include)
                         {
-                            ert = Math.Max(_rawDataPlus.RunHeader.ExpectedRuntime, ert);
+                            expectedRunTime = Math.Max(_rawDataPlus.RunHeader.ExpectedRuntime, expectedRunTime);
                         }
                     }
 
-                    // If ert is zero, read what can be read from file,
+                    // If expectedRunTime is zero, read what can be read from file,
                     // Else figure out the excepted run time
-                    if (ert <= 0.0)
+                    if (expectedRunTime <= 0.0)
                     {
 	                    _runTimeUnknown = true;
-	                    ert = 1;
+	                    expectedRunTime = 1;
                     }
                     else
                     {
@@ -1543,10 +1543,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             catch
             {
                 _runTimeUnknown = true;
-                ert = 1;
+                expectedRunTime = 1;
             }
 
-            return ert;
+            return expectedRunTime;
         }
 
         /// <summary>
@@ -1648,7 +1648,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 // MS traces are normalized relative to their own maximum. Other detectors keep a
                 // fixed scale.
                 modes[i] = (singleChromSetting.TraceDevice == Device.MS ? NormalMode.Relative : NormalMode.Fixed);
-                var sample = singleChromSetting.ComponentName;
+                var componentName = singleChromSetting.ComponentName;
 
                 this.SmoothDataForTrace(singleChromSetting, i, chroIntensities); // this smooths the data if necessary
 
@@ -1661,7 +1661,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     TraceArray = oneTrace,
                     TraceNumber = i,
                     Title = title,
-                    TopTitle = sample,
+                    TopTitle = componentName,
                     Device = singleChromSetting.TraceDevice,
                     DataUnits = _dataUnits[i]
                 };
@@ -1882,13 +1882,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         private void ReadChromatogramsFromMultipleDetectors(IRawDataPlus rawFile, List<RealTimePlotChromatogramSettingsModel> settings)
         {
 	        int numberOfChros = settings.Count;
-	        int laterChro = numberOfChros - 1;
+	        int lastTraceIndex = numberOfChros - 1;
 
             System.Diagnostics.Trace.WriteLine("ReadChroFromMulti begin");
             int lastStartIndex;
             MyChromatogram chroDataToAddTo;
             int startingIndex;
-            int deviceCount;
+            int traceIndex;
             // The per-trace start positions survive between polls and are reset only when the
             // number of traces changes. -1 means the first spectrum or record has not been reached
             // yet.
@@ -1910,7 +1910,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 }
             }
 
-            deviceCount = 0;
+            traceIndex = 0;
             chroDataToAddTo = new MyChromatogram(numberOfChros);
 			_multiDetectorTraceOperationsLookUp.Clear();
             _multiDetectorChroSettings.Clear();
@@ -1935,25 +1935,25 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
                     var op = setting.TraceOperator;
                     FillSettingsBeforeReadingChromatogram(op, _multiDetectorTraceOperationsLookUp,
-                        _multiDetectorChroSettings, setting, deviceCount, false);
+                        _multiDetectorChroSettings, setting, traceIndex, false);
 
-                    // The next trace uses the same detector, so reading is deferred. deviceCount
+                    // The next trace uses the same detector, so reading is deferred. traceIndex
                     // still moves on, and the start position used by the combined read is the one
                     // stored at the last trace of the group.
-                    if (deviceType != Device.Other && deviceCount < laterChro && settings[deviceCount + 1].TraceDevice == deviceType && settings[deviceCount + 1].TraceDetectorNumber == detectorNumber)
+                    if (deviceType != Device.Other && traceIndex < lastTraceIndex && settings[traceIndex + 1].TraceDevice == deviceType && settings[traceIndex + 1].TraceDetectorNumber == detectorNumber)
                     {
-                        deviceCount++;
+                        traceIndex++;
                         continue;
                     }
 
-                    if (_allDetectorStartScans[deviceCount] == UndefinedScanNumber)
+                    if (_allDetectorStartScans[traceIndex] == UndefinedScanNumber)
                     {
-                        _allDetectorStartScans[deviceCount] = rawFile.RunHeader.FirstSpectrum;
+                        _allDetectorStartScans[traceIndex] = rawFile.RunHeader.FirstSpectrum;
                     }
 
-                    if (selectedInstr.DeviceType == Device.Other && _allMetricStartRecords[deviceCount] == UndefinedRecordNumber)
+                    if (selectedInstr.DeviceType == Device.Other && _allMetricStartRecords[traceIndex] == UndefinedRecordNumber)
                     {
-                        _allMetricStartRecords[deviceCount] = FirstRecordNumber;
+                        _allMetricStartRecords[traceIndex] = FirstRecordNumber;
                     }
 
                     // A start past the last scan reads nothing.
@@ -1961,11 +1961,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
                     IChromatogramData tracesChroData;
                     var yAxisLabel = instrumentData.AxisLabelY;
-                    int laterLen;
+                    int chromatogramCount;
                     if (deviceType == Device.Other)
                     {
                         // For this type, do a special read
-                        var startRecord = _allMetricStartRecords[deviceCount];
+                        var startRecord = _allMetricStartRecords[traceIndex];
                         System.Diagnostics.Trace.WriteLine(" BeforeStatusLog, nextStartRecord=" + startRecord.ToString());
                         var readData = ReadStatusLogFromOtherDetector(setting, _rawDataPlus, deviceType, detectorNumber, startRecord);
                         yAxisLabel = readData.Item1.DataUnits[0];
@@ -1974,24 +1974,24 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                         tracesChroData = readData.Item1;
 						startRecord = readData.Item2;
 
-                        _allMetricStartRecords[deviceCount] = startRecord;
+                        _allMetricStartRecords[traceIndex] = startRecord;
                     }
                     else
                     {
-                        tracesChroData = rawFile.GetChromatogramData(_multiDetectorChroSettings.ToArray(), _allDetectorStartScans[deviceCount], lastScan);
+                        tracesChroData = rawFile.GetChromatogramData(_multiDetectorChroSettings.ToArray(), _allDetectorStartScans[traceIndex], lastScan);
 
                         // increment this next one, so that we won't read from same scan number twice
-                        _allDetectorStartScans[deviceCount] = lastScan + 1;
+                        _allDetectorStartScans[traceIndex] = lastScan + 1;
                     }
 
                     // A metric read always yields exactly one trace and is not padded.
-                    laterLen = 1;
+                    chromatogramCount = 1;
                     if (deviceType != Device.Other)
                     {
-                        laterLen = FixEmptyChroData(_multiDetectorChroSettings.Count, ref tracesChroData);
+                        chromatogramCount = FixEmptyChroData(_multiDetectorChroSettings.Count, ref tracesChroData);
                     }
 
-                    for (var i = 0; i < laterLen; ++i)
+                    for (var i = 0; i < chromatogramCount; ++i)
                     {
                         // startingIndex walks the lookup built for this poll. It moves two steps
                         // for an operator pair and one otherwise, so it stays in step with the
@@ -2018,7 +2018,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     // unfilled, so later traces keep their positions.
                     lastStartIndex++;
                 }
-                deviceCount++;
+                traceIndex++;
                 // The settings are cleared only after the group is read. Settings from a deferred
                 // trace carry over into the next iteration's read.
                 _multiDetectorChroSettings.Clear();
