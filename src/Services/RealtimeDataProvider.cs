@@ -1321,7 +1321,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             ++i;
             var intensityArray = chromData.IntensitiesArray[i];
 
-            ChromatogramReader.ApplyTraceOperator((IList<double>)allData.IntensitiesArray[lastStartIndex],
+            ChromatogramReader.ApplyTraceOperator(allData.IntensitiesArray[lastStartIndex],
                 intensityArray, settings[lookUp.Item2].TraceOperator);
             allData.DataUnits[lastStartIndex] = label;
 
@@ -1789,8 +1789,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 			var startingChroIndex = 0;
 			foreach (RealTimePlotChromatogramSettingsModel setting in settings)
             {
-	            TraceOperator to = setting.TraceOperator;
-	            useTraceOperator = FillSettingsBeforeReadingChromatogram(to,
+	            useTraceOperator = FillSettingsBeforeReadingChromatogram(setting.TraceOperator,
 		            _commonDetectorTraceOperationsLookUp, _commonDetectorChroSettings, setting, startingChroIndex, useTraceOperator);
 				startingChroIndex++;
             }
@@ -1933,8 +1932,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 {
                     InstrumentData instrumentData = rawFile.GetInstrumentData();
 
-                    var op = setting.TraceOperator;
-                    FillSettingsBeforeReadingChromatogram(op, _multiDetectorTraceOperationsLookUp,
+                    FillSettingsBeforeReadingChromatogram(setting.TraceOperator, _multiDetectorTraceOperationsLookUp,
                         _multiDetectorChroSettings, setting, traceIndex, false);
 
                     // The next trace uses the same detector, so reading is deferred. traceIndex
