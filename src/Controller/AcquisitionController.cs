@@ -454,12 +454,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller
                 // display an error message.
                 else
                 {
-                    // Despite its name, cancellationResult holds the result of
-                    // IsAcquisitionPaused. When true, nothing more is done here. When false, an
-                    // error is shown and logged, and acquisition is not started.
-                    var cancellationResult = await _equilibrateManager.IsAcquisitionPaused();
+                    var isAcquisitionPaused = await _equilibrateManager.IsAcquisitionPaused();
 
-                    if (!cancellationResult)
+                    if (!isAcquisitionPaused)
                     {
                         _messageBoxService.Show(EquilibrateLC.AcquisitionRunningError,
                             AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Error);
