@@ -74,7 +74,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller
         /// <summary>
         /// Time span for 1 seconds.
         /// </summary>
-        private readonly TimeSpan _1SecondsTimeSpan = TimeSpan.FromSeconds(1);
+        private readonly TimeSpan _oneSecond = TimeSpan.FromSeconds(1);
 
         /// <summary>
         /// The acquisition manager.
@@ -605,7 +605,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller
             {
                 // A checkable item has already flipped IsChecked when the command runs, so this
                 // reads the new value. A parameter that is not a MenuCommandItem gives false.
-                IsAutomaticDevicesOn = (bool)(menuCommandItem?.IsChecked ?? false);
+                IsAutomaticDevicesOn = menuCommandItem?.IsChecked ?? false;
                 // Persisted only when the permission check passes. Otherwise the in-memory value
                 // is left unchanged.
                 _legacyRegistryProvider.WriteDevicesAutomaticOnToRegistry(IsAutomaticDevicesOn);
@@ -883,7 +883,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller
                         break;
                     }
 
-                    Thread.Sleep(_1SecondsTimeSpan);
+                    Thread.Sleep(_oneSecond);
                 }
 
                 // On success the tray support program is stopped (false), and any text it returns
@@ -977,9 +977,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller
                     // even when the later steps fail.
                     _legacyRegistryProvider?.ClearAcquisitionQueueCount();
                     var stop = await StopAcquisitionService();
-                    Thread.Sleep(_1SecondsTimeSpan);
+                    Thread.Sleep(_oneSecond);
                     var start = await StartAcquisitionService();
-                    Thread.Sleep(_1SecondsTimeSpan);
+                    Thread.Sleep(_oneSecond);
                     // Both steps must succeed. A failed stop is not retried here, and the start
                     // still runs after it.
                     successfulRestart = stop && start;
