@@ -326,9 +326,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller
         /// </summary>
         private void NamedPipeManagerReceiveString(string received)
         {
-            // Copied into a local so the closure keeps the received value.
-            var filename = received;
-            var args = new ChangeViewCommandArgs(SequenceSetupViewId, _ => InvokeModuleCommand(SequenceSetupViewId, HomePageConstants.OpenSequenceCommand, filename));
+            var args = new ChangeViewCommandArgs(SequenceSetupViewId, _ => InvokeModuleCommand(SequenceSetupViewId, HomePageConstants.OpenSequenceCommand, received));
             ShowViewAndExecuteCommandRequested?.Invoke(this, args);
         }
 
