@@ -133,7 +133,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller {
         }
 
         private void ExperimentInjectionSkippedEventRaised( object sender, ExperimentInjectionSkippedEventArgs e ) {
-            UpdatedSkipped( e.SkippedTo );
+            MarkSkippedInjections( e.SkippedTo );
             CurrentExperimentInjectionSkipped?.Invoke( this, e );
         }
 
@@ -154,7 +154,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller {
 
         private void InjectionEndEventRaised( object sender, InjectionEndEventArgs e ) {
             CurrentInjectionId = Guid.Empty;
-            // -1 marks that no injection is running; UpdatedSkipped then starts marking from index
+            // -1 marks that no injection is running; MarkSkippedInjections then starts marking from index
             // 0.
             CurrentIndex = -1;
             CurrentInjectionChanged?.Invoke( this, e );
@@ -262,7 +262,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller {
         /// Marks injections strictly between the current one and the target, e.g. current 2 and
         /// skippedTo 5 marks 3 and 4. Needs CurrentExperiment loaded.
         /// </summary>
-        private void UpdatedSkipped( int skippedTo) {
+        private void MarkSkippedInjections( int skippedTo) {
             for (int i = CurrentIndex + 1; i < skippedTo; i++) {
                 CurrentExperiment.Injections[i].Status = InjectionStatus.Skipped;
             }
