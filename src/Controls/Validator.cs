@@ -350,10 +350,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                 // leave both patterns empty and the key is rejected.
                 if (min < 0d && max > 0d)
                 {
-                    regExForRange = "\\A(?:([-+]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
+                    regEx = "\\A(?:([-+]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})|([0-9]+)|\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})([eE][-+]?\\d{0,3})?)?|[*]))\\z";
-                    regEx = "\\A(?:([-+]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
+                    regExForRange = "\\A(?:([-+]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                             "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                             "})(([eE][-+]?\\d{0,3})?)|[*])-?(([-+]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                             "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
@@ -361,46 +361,44 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
                     if (!precisionLock)
                     {
-                        regExForRange = NegDoubleExp;
-                        regEx = NegDoubleRangeExp;
+                        regEx = NegDoubleExp;
+                        regExForRange = NegDoubleRangeExp;
                     }
                 }
                 else if (min < 0d && max <= 0d)
                 {
-                    regExForRange = "\\A(?:([-]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength + 
+                    regEx = "\\A(?:([-]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength + 
                             "})|([0-9]+)|\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                             "})([eE][-+]?\\d{0,3})?)?|[*]))\\z";
-                    regEx = "\\A(?:([-]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
+                    regExForRange = "\\A(?:([-]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "})(([eE][-+]?\\d{0,3})?)|[*])-?(([-]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "})(([eE][-+]?\\d{0,3})?))?|[-]|[*]))\\z";
                     if (!precisionLock)
                     {
-                        regExForRange ="\\A(?:(([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[-]))|[*])\\z";
-                        regEx ="\\A(?:([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[*])-?((([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3}))?|[-])|[*]))\\z";
+                        regEx ="\\A(?:(([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[-]))|[*])\\z";
+                        regExForRange ="\\A(?:([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[*])-?((([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3}))?|[-])|[*]))\\z";
                     }
                 }
                 else if (min >= 0d && max > 0d)
                 {
-                    regExForRange = "\\A(?:(((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
+                    regEx = "\\A(?:(((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})|([0-9]+)|\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})([eE][-+]?\\d{0,3})?)?|[*]))\\z";
-                    regEx = "\\A(?:(([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength+
+                    regExForRange = "\\A(?:(([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength+
                                 "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                 "})(([eE][-+]?\\d{0,3})?)|[*])-?((([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                 "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                 "})(([eE][-+]?\\d{0,3})?))?|[*]))\\z";
                     if (!precisionLock)
                     {
-                        regExForRange = PosDoubleExp;
-                        regEx = PosDoubleRangeExp;
+                        regEx = PosDoubleExp;
+                        regExForRange = PosDoubleRangeExp;
                     }
                 }
-                // Here regEx holds the two-value pattern and regExForRange the single-value one.
-                // ExpectedValue's parameter order hands them to GetRegEx in matching roles.
                 exp = ExpectedValue(maxLength, exp, actualPosition, numberToTest,
-                             splittedString, index, regEx, regExForRange);
+                             splittedString, index, regExForRange, regEx);
 
                 valid = RegEval(exp, numberToTest);
             }
