@@ -29,7 +29,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
         T _lowerLimit;
         T _upperLimit;
-        char _maxvalue;
+        char _wildcard;
         #endregion
 
         #region CTOR
@@ -47,7 +47,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             _delimiter = _textInfo.ListSeparator.ToCharArray()[0];
 
             // For handling "*" 
-            _maxvalue = Convert.ToChar("*", _cultureInfo);
+            _wildcard = Convert.ToChar("*", _cultureInfo);
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                                 // or "*", so a leading minus is read as a sign. For example,
                                 // "-5--3" splits at index 2 into "-5" and "-3", and index 0 is
                                 // never tested.
-                                if (Char.IsDigit(tempString[index - 1]) || (tempString[index - 1] == _maxvalue))
+                                if (Char.IsDigit(tempString[index - 1]) || (tempString[index - 1] == _wildcard))
                                 {
                                     lowerValue = tempString.Substring(0, index);
                                     dataRange.MinValue = Resolve(lowerValue, true);
@@ -509,7 +509,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                 _delimiter = _textInfo.ListSeparator.ToCharArray()[0];
 
                 // For handling "*" 
-                _maxvalue = Convert.ToChar("*", _cultureInfo);
+                _wildcard = Convert.ToChar("*", _cultureInfo);
                 // This must run after the separator, delimiter and "*" characters are set, because
                 // parsing depends on all three.
                 SetMinMaxDataRange();

@@ -18,7 +18,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// than one character makes the type initializer throw.
         /// </summary>
         private static readonly char ListSeparator = Convert.ToChar(CultureInfo.CurrentCulture.TextInfo.ListSeparator, CurrentCultureInfo);
-        private static readonly char Maxvalue = Convert.ToChar("*", CurrentCultureInfo);
+        private static readonly char WildcardChar = Convert.ToChar("*", CurrentCultureInfo);
         private static readonly char DecimalSeparator = Convert.ToChar(NumberFormat.NumberDecimalSeparator, CurrentCultureInfo);
         private static readonly char ExponentChar = Convert.ToChar("e", CurrentCultureInfo);
         /// <summary>
@@ -219,7 +219,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 			{
                 if (j != 0 && text[j].Equals(Separator))
 			    {
-                    if (char.IsDigit(text[j - 1]) || text[j - 1].Equals(Maxvalue))
+                    if (char.IsDigit(text[j - 1]) || text[j - 1].Equals(WildcardChar))
                     {
                         numbers[0] = text.Substring(0, j);
                         int index = j;
@@ -456,7 +456,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             {
                 if (j != 0 && numberToTest[j].Equals(Separator))
                 {
-                    if (char.IsDigit(numberToTest[j - 1]) || numberToTest[j - 1].Equals(Maxvalue))
+                    if (char.IsDigit(numberToTest[j - 1]) || numberToTest[j - 1].Equals(WildcardChar))
                     {
                         exp = regexForRange;
                         isFind = true;
