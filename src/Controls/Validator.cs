@@ -171,14 +171,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             // selectionStart 7 give numberToTest "10-20" and actualPosition 3, because the first
             // item plus its separator takes 4 characters. A caret past the end falls back to the
             // first item, with actualPosition equal to selectionStart.
-            string[] strList = GetRangeSeparator(text);
+            string[] items = SplitListItems(text);
             int actPos = 0;
             actualPosition = 0;
             numberToTest = string.Empty;
             bool isFind = false;
-            if (strList != null)
+            if (items != null)
             {
-                foreach (string s in strList)
+                foreach (string s in items)
                 {
                     actPos += s.Length;
                     if (selectionStart <= actPos)
@@ -194,9 +194,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             }
             if (!isFind)
             {
-                if (strList != null)
+                if (items != null)
                 {
-                    numberToTest = strList[0];
+                    numberToTest = items[0];
                 }
                 actualPosition = selectionStart;
             }
@@ -240,19 +240,19 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             }
             return numbers;
         }
-        private static string[] GetRangeSeparator(string strText)
+        private static string[] SplitListItems(string text)
         {
-            string[] strList;
-            if (strText.Contains(ListSeparator.ToString()))
+            string[] items;
+            if (text.Contains(ListSeparator.ToString()))
             {
-                strList = strText.Split(ListSeparator);
+                items = text.Split(ListSeparator);
             }
             else
             {
-                strList = new string[1];
-                strList[0] = strText;
+                items = new string[1];
+                items[0] = text;
             }
-            return strList;
+            return items;
         }
         /// <summary>
         /// evaluates expected pattern to validate Double.
