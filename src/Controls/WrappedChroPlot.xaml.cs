@@ -123,21 +123,21 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             var control = d as WrappedChroPlot;
             if (control != null)
             {
-                var chroDTO = control.ChroData;
-                if (chroDTO?.Traces != null)
+                var chroData = control.ChroData;
+                if (chroData?.Traces != null)
                 {
-                    var numChroms = chroDTO.NumberOfChromatograms;
+                    var numberOfChromatograms = chroData.NumberOfChromatograms;
 
-                    if (numChroms > 0)
+                    if (numberOfChromatograms > 0)
                     {
                         // Only the first non-null entry is searched for. UpdateChromatogram then
                         // reads the whole model, so the loop just checks that something is worth
                         // drawing. Traces must hold at least NumberOfChromatograms entries.
-                        for (var ncIndex = 0; ncIndex < numChroms; ++ncIndex)
+                        for (var ncIndex = 0; ncIndex < numberOfChromatograms; ++ncIndex)
                         {
-                            if (chroDTO.Traces[ncIndex] != null)
+                            if (chroData.Traces[ncIndex] != null)
                             {
-                                control.UpdateChromatogram(chroDTO);
+                                control.UpdateChromatogram(chroData);
                                 return;
                             }
                         }
@@ -374,7 +374,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             // ClearChromatogramGraph below reinitializes the control and would lose them.
             var selectActivated = this.ChroPlot.ActiveSelection;
 
-            var chroMe = chromatogram.SelectedTraceId();
+            var previouslySelectedTraceId = chromatogram.SelectedTraceId();
 
             this.ClearChromatogramGraph();
 
@@ -389,7 +389,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
             var hasData = false;
 
-            string headerText2;
+            string timeRangeText;
 
             if (chroData.NumberOfChromatograms > 0)
             {
@@ -399,7 +399,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                 this._hasData = true;
                 rawfile = chroData.RawFileName;
 
-                var numchroms = chroData.NumberOfChromatograms;
+                var numberOfChromatograms = chroData.NumberOfChromatograms;
                 displayRange = chroData.DisplayTimeRange;
 
                 var modes = chroData.Modes;
@@ -408,44 +408,44 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                 // modes stay aligned with the traces actually added. For example, if traces 0 and
                 // 2 are present and 1 is null, trace 2 uses slot 1.
                 var usedIdx = 0;
-                mode = new NormalMode[numchroms];
+                mode = new NormalMode[numberOfChromatograms];
 
                 chromatogram.SharedPercentYScale = false;
                 // The Y-axis label stays global only when every added trace is from the MS device.
                 // Any other device turns on per-trace axis names.
                 var global = true;
 
-                for (var idx = 0; idx < numchroms; idx++)
+                for (var idx = 0; idx < numberOfChromatograms; idx++)
                 {
-                    var chroVar = chroData.Traces[idx];
-                    if (chroVar != null)
+                    var trace = chroData.Traces[idx];
+                    if (trace != null)
                     {
-                        if (chroVar.TraceArray?.Length > 0)
+                        if (trace.TraceArray?.Length > 0)
                         {
                             hasData = true;
                         }
 
                         // idx is compared with the previously selected trace id so that the
                         // selection highlight survives the redraw.
-                        chromatogram.AddChromatogramTrace(chroVar.TraceArray, chroVar.TraceNumber, idx == chroMe, chroVar.Title, chroVar.TopTitle);
+                        chromatogram.AddChromatogramTrace(trace.TraceArray, trace.TraceNumber, idx == previouslySelectedTraceId, trace.Title, trace.TopTitle);
 
                         mode[usedIdx] = modes[idx];
 
-                        var isAbsolute = chroVar.Device == Device.MS;
+                        var isMsTrace = trace.Device == Device.MS;
 
-                        if (isAbsolute)
+                        if (isMsTrace)
                         {
                             chromatogram.SetCustomAxisName(usedIdx, "Realtive Abundance");
                         }
                         else
                         {
                             global = false;
-                            var units = chroVar.DataUnits;
+                            var units = trace.DataUnits;
                             if (string.IsNullOrWhiteSpace(units))
                             {
                                 // When the trace gives no units, Pda and UV traces fall back to
                                 // "µAU" and every other non-MS device falls back to "Counts".
-                                units = chroVar.Device == Device.Pda || chroVar.Device == Device.UV ? "µAU" : "Counts";
+                                units = trace.Device == Device.Pda || trace.Device == Device.UV ? "µAU" : "Counts";
                             }
 
                             chromatogram.SetCustomAxisName(usedIdx, units);
@@ -453,7 +453,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
                         // MS traces are plotted on a percent scale and other devices on their own
                         // units. The post-increment moves to the next compacted slot.
-                        chromatogram.SetPercentYScale(isAbsolute, usedIdx++);
+                        chromatogram.SetPercentYScale(isMsTrace, usedIdx++);
                     }
                 }
 
@@ -470,15 +470,15 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
             if (hasData)
             {
-                headerText2 = chromatogram.Range.Low.ToString("F2", CultureInfo.CurrentCulture.NumberFormat) + "-"
+                timeRangeText = chromatogram.Range.Low.ToString("F2", CultureInfo.CurrentCulture.NumberFormat) + "-"
                               + chromatogram.Range.High.ToString("F2", CultureInfo.CurrentCulture.NumberFormat);
             }
             else
             {
-                headerText2 = "No Data";
+                timeRangeText = "No Data";
             }
 
-            headerText.Append(headerText2, 0.5, PlotColor.Blue, true);
+            headerText.Append(timeRangeText, 0.5, PlotColor.Blue, true);
 
             this.ChroPlot.SetHeading(HeadingManager.HeaderPosition.Top, headerText);
 
