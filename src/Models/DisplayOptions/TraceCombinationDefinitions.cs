@@ -34,11 +34,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models.DisplayOptions
         {
             _noneOperator = new Tuple<TraceOperator, string>(TraceOperator.Undefined, string.Empty);
             _minusOperator = new Tuple<TraceOperator, string>(TraceOperator.Minus, DisplayOptionsStrings.Minus);
-            var _plusOperator = new Tuple<TraceOperator, string>(TraceOperator.Plus, DisplayOptionsStrings.Plus);
+            var plusOperator = new Tuple<TraceOperator, string>(TraceOperator.Plus, DisplayOptionsStrings.Plus);
             // A one-item list holding only the empty operator, offered where only a single trace
             // can be shown.
             NoneTraceOperator = new[] { _noneOperator };
-            _allOperators = new[] { _noneOperator, _minusOperator, _plusOperator };
+            _allOperators = new[] { _noneOperator, _minusOperator, plusOperator };
             // EndAllTraces with an empty name stands for "no trace type" in a picklist.
             _noTraceTypeList = new[] { new Tuple<ChromTraceType, string>(ChromTraceType.EndAllTraces, string.Empty) };
 
@@ -67,9 +67,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models.DisplayOptions
         public void BuildChannelNumList(Tuple<Device, string, int>[] detectors, IRealtimeDataProvider realtimeDataProvider)
         {
             _channelNumList.Clear();
-            foreach (var device in detectors)
+            foreach (var detector in detectors)
             {
-                switch (device.Item1)
+                switch (detector.Item1)
                 {
                     case Device.MSAnalog:
                     case Device.UV:
@@ -80,9 +80,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models.DisplayOptions
                         continue;
                 }
 
-                var deviceNumber = device.Item3;
-                var numberOfChannels = realtimeDataProvider.GetNumberOfChannels(device.Item1, deviceNumber);
-                _channelNumList[device] = numberOfChannels;
+                var deviceNumber = detector.Item3;
+                var numberOfChannels = realtimeDataProvider.GetNumberOfChannels(detector.Item1, deviceNumber);
+                _channelNumList[detector] = numberOfChannels;
             }
         }
 
@@ -96,23 +96,23 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models.DisplayOptions
 
             var deviceType = selectedDetector.Item1;
             // A detector never seen by BuildChannelNumList counts as having no channels.
-            if (!_channelNumList.TryGetValue(selectedDetector, out int numberOfTraceTypes))
+            if (!_channelNumList.TryGetValue(selectedDetector, out int numberOfChannels))
             {
-                numberOfTraceTypes = 0;
+                numberOfChannels = 0;
             }
 
             switch (deviceType)
             {
                 case Device.UV:
-                    plotTypeSettings = UvPlotTypeSettings.Take(numberOfTraceTypes).ToArray();
+                    plotTypeSettings = UvPlotTypeSettings.Take(numberOfChannels).ToArray();
                     break;
 
                 case Device.Analog:
-                    plotTypeSettings = AnalogPlotTypeSettings.Take(numberOfTraceTypes).ToArray();
+                    plotTypeSettings = AnalogPlotTypeSettings.Take(numberOfChannels).ToArray();
                     break;
 
                 case Device.MSAnalog:
-                    plotTypeSettings = MassSpecAnalogPlotTypeSettings.Take(numberOfTraceTypes).ToArray();
+                    plotTypeSettings = MassSpecAnalogPlotTypeSettings.Take(numberOfChannels).ToArray();
                     break;
             }
 
@@ -121,7 +121,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models.DisplayOptions
             if (plotTypeSettings != null && plotTypeSettings.Any())
             {
                 // only one channel always has a no Operator
-                plotTypeSettings[0].Item3.Operators = numberOfTraceTypes == 1 ? NoneTraceOperator : AllTraceOperators;
+                plotTypeSettings[0].Item3.Operators = numberOfChannels == 1 ? NoneTraceOperator : AllTraceOperators;
             }
             else
             {
