@@ -158,33 +158,33 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// * case 1: Only the star case
         /// * case 2: Value equals the Lower limit / Upper limit of scan or rt
         /// </summary>
-        /// <param name="dataRange"></param>
-        /// <param name="flgInt"></param>
+        /// <param name="value"></param>
+        /// <param name="isInt"></param>
         ///<param name="bound"></param>
-        private static string AssignStarValue(object dataRange, bool flgInt, object bound)
+        private static string AssignStarValue(object value, bool isInt, object bound)
         {
             var numberFormatInfo = CultureInfo.CurrentCulture.NumberFormat;
 
-            if (flgInt)
+            if (isInt)
             {
                 // The value and its bound are compared as ints. A match prints "*", and anything
                 // else prints the value's own ToString text.
-                if (Convert.ToInt32(dataRange, numberFormatInfo) == Convert.ToInt32(bound, numberFormatInfo))
+                if (Convert.ToInt32(value, numberFormatInfo) == Convert.ToInt32(bound, numberFormatInfo))
                 {
                     return "*";
                 }
-                return dataRange.ToString();
+                return value.ToString();
             }
             else
             {
-                double display = Convert.ToDouble(dataRange, numberFormatInfo);
+                double display = Convert.ToDouble(value, numberFormatInfo);
                 double upper = Convert.ToDouble(bound, numberFormatInfo);
                 // use Epsilon for floating point comparisons
                 if (Math.Abs(display - upper) < double.Epsilon)
                 {
                     return "*";
                 }
-                return dataRange.ToString();
+                return value.ToString();
             }
         }
 
@@ -326,7 +326,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                     DataRange<T> dataRange = new DataRange<T>();
                     if (tempString.Contains(_separator.ToString()))
                     {
-                        bool breakFlg = false;
+                        bool separatorFound = false;
                         for (int index = 0; index < tempString.Length; index++)
                         {
                             if (index == 0)
@@ -351,13 +351,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                                         dataRange.MaxValue = Resolve(upperValue, false);
                                     }
 
-                                    breakFlg = true;
+                                    separatorFound = true;
                                     break;
                                 }
                             }
                         }
 
-                        if (!breakFlg)
+                        if (!separatorFound)
                         {
                             // No separator qualified, e.g. "-5", so the whole text is one value
                             // and the range is min = max = -5.
@@ -398,8 +398,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// Resolves the range value
         /// </summary>
         /// <param name="value">Value within the range</param>
-        /// <param name="minValue">Lower value bool</param>
-        private T Resolve(string value, bool minValue)
+        /// <param name="isMinSide">Lower value bool</param>
+        private T Resolve(string value, bool isMinSide)
         {
             T dataValue;
             dataValue = default(T);
@@ -425,7 +425,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                 // Without the limits constructor, both limits are default(T), which is 0.
                 if (value == "*")
                 {
-                    if (minValue)
+                    if (isMinSide)
                     {
                         return _lowerLimit;
                     }
