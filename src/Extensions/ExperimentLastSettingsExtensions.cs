@@ -68,16 +68,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.Extensions
         /// </summary>
         private static Dictionary<string, string> ToConfiguredDeviceList(this IEnumerable<string> registryDevices)
         {
-            var reSubmit = new Dictionary<string, string>();
+            var configuredDevices = new Dictionary<string, string>();
             var devices = registryDevices.ToArray();
             // With an odd count the first item is left unpaired and dropped; duplicate keys make
             // Add throw, and a null list fails in ToArray.
             for (var i = devices.Length; i > 1 ; i = i - 2)
             {
-                reSubmit.Add(devices[i - 2], devices[i - 1]);
+                configuredDevices.Add(devices[i - 2], devices[i - 1]);
             }
 
-            return reSubmit;
+            return configuredDevices;
         }
     }
 }
