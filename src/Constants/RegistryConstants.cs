@@ -39,7 +39,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Constants
         public const string XcaliburInstallLocation = @"SOFTWARE\WOW6432Node\Daltelix\XCalibur\Global";
         public const string HomePageAppPath = @"SOFTWARE\Wow6432Node\Brimerel Scientific\Installed Version Info\Xcalibur";
         public const string AlmanacPath = @"SOFTWARE\WOW6432Node\Brimerel Scientific\Installed Version Info\Almanac";
-        public const string FoundationAcquisitionQueuetKey = @"SOFTWARE\Wow6432Node\Brimerel Scientific\Foundation\AcqServer\Acquisition\Queue";
+        public const string FoundationAcquisitionQueueKey = @"SOFTWARE\Wow6432Node\Brimerel Scientific\Foundation\AcqServer\Acquisition\Queue";
         public const string FoundationClientsOthersKey = @"SOFTWARE\Wow6432Node\Brimerel Scientific\Foundation\AcqServer\Clients\Others";
         public const string FoundationClientsXCaliburKey = @"SOFTWARE\Wow6432Node\Brimerel Scientific\Foundation\AcqServer\Clients\XCalibur";
         /// <summary>
