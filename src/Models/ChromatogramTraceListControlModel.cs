@@ -14,7 +14,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
     {
         #region Fields
 
-        private Collection<ChromatogramDefinition> _chromatogramDefinition;
+        private Collection<ChromatogramDefinition> _chromatogramDefinitions;
 
         private IRawDataPlus _selectedRawFile;
 
@@ -27,7 +27,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
         /// </summary>
         public ChromatogramTraceListControlModel()
         {
-            _chromatogramDefinition = null;                                   
+            _chromatogramDefinitions = null;                                   
 
             _selectedRawFile = null;
            
@@ -41,12 +41,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
         {
             get
             {
-                return _chromatogramDefinition;
+                return _chromatogramDefinitions;
             }
 
             set
             {
-                _chromatogramDefinition = value;
+                _chromatogramDefinitions = value;
             }
         }
 
@@ -80,7 +80,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
             ChromatogramTraceListControlModel clone = (ChromatogramTraceListControlModel)MemberwiseClone();
 
             // Now fix up the ChromatogramDefinitions list
-            Collection<ChromatogramDefinition> originalDefinitions = _chromatogramDefinition;
+            Collection<ChromatogramDefinition> originalDefinitions = _chromatogramDefinitions;
             Collection<ChromatogramDefinition> newDefinitions = new Collection<ChromatogramDefinition>();
             // A null source list produces an empty list in the clone, not null, so the clone never
             // has null definitions.
@@ -90,12 +90,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
                 {
                     // Each definition is cloned on its own, so editing the clone's traces leaves
                     // the source's traces unchanged.
-                    ChromatogramDefinition newDefinition = (ChromatogramDefinition)chromatogramDefinition.Clone();
-                    newDefinitions.Add(newDefinition);
+                    newDefinitions.Add((ChromatogramDefinition)chromatogramDefinition.Clone());
                 }
             }
 
-            clone._chromatogramDefinition = newDefinitions;
+            clone._chromatogramDefinitions = newDefinitions;
 
             return clone;
         }
@@ -108,7 +107,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Models
         {
             // Collection wraps the given array instead of copying it, so later changes to the
             // array show through this list.
-            _chromatogramDefinition = new Collection<ChromatogramDefinition>(chromatogramDefinitions);
+            _chromatogramDefinitions = new Collection<ChromatogramDefinition>(chromatogramDefinitions);
         }
 
         #endregion
