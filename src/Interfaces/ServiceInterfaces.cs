@@ -102,7 +102,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Interfaces
         /// </summary>
         ExperimentLastSettingsModel RetrieveExperimentLastSettingsFromRegistry(bool isLegacySettings);
 
-        void WriteExperimentLastSettingsToRegistry(ExperimentLastSettingsModel experimentSettingsModel, bool isLegacySettings);
+        void WriteExperimentLastSettingsToRegistry(ExperimentLastSettingsModel experimentLastSettingsModel, bool isLegacySettings);
 
         HomePageLayoutModel RetrieveHomePageLayoutFromRegistry();
 
@@ -112,7 +112,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Interfaces
 
         void WriteSequenceEditorColumnsAndWidthsToRegistry(HomePageLayoutModel layout);
 
-        void WriteHomePageLayoutToRegistry(HomePageLayoutModel userSettings);
+        void WriteHomePageLayoutToRegistry(HomePageLayoutModel layout);
 
         DefaultFoldersSettingsModel RetrieveDefaultFoldersSettingsFromRegistry();
 
