@@ -132,7 +132,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
             var appBaseInfos = new List<AppBaseInfo>();
             // The whole file is read on every call. A file containing only "null" would make
             // allTabInfos null here.
-            var allTabInfos = (AllTabInfos)JsonConvert.DeserializeObject(ReadAllTextFromFile(), typeof(AllTabInfos));
+            var allTabInfos = JsonConvert.DeserializeObject<AllTabInfos>(ReadAllTextFromFile());
 
             // Tabs and version are copied into the cached instance while its Current value is
             // kept. The returned Current still comes from the file.
@@ -177,15 +177,13 @@ namespace BrimerelFisher.Xcalibur.HomePage
 
             if (!string.IsNullOrEmpty(_userDataPath) && File.Exists(_userDataPath))
             {
-                var customAllTabInfos = ReadAllTextFromFile();
-                _allTabInfos = (AllTabInfos)JsonConvert.DeserializeObject(customAllTabInfos, typeof(AllTabInfos));
+                _allTabInfos = JsonConvert.DeserializeObject<AllTabInfos>(ReadAllTextFromFile());
                 // The new id is one more than the last tab's id, not the highest id. With tabs 0,
                 // 3 and 1 the new id is 2. With no tabs it is 0.
                 customTabId = _allTabInfos.TabInfos?.LastOrDefault()?.Tab + 1 ?? 0;
                 _allTabInfos.AddNewTab(customTabId);
                 _allTabInfos.Current = customTabId;
-                var allTabInfoString = JsonConvert.SerializeObject(_allTabInfos);
-                WriteAllTextToFile(allTabInfoString);
+                WriteAllTextToFile(JsonConvert.SerializeObject(_allTabInfos));
             }
             else
             {
@@ -193,8 +191,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
                 // so the first tab gets id 0.
                 _allTabInfos.AddNewTab(customTabId);
                 _allTabInfos.Current = customTabId;
-                var allTabInfoString = JsonConvert.SerializeObject(_allTabInfos);
-                WriteAllTextToFile(allTabInfoString);
+                WriteAllTextToFile(JsonConvert.SerializeObject(_allTabInfos));
             }
 
             return customTabId;
@@ -236,8 +233,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
             // After a removal the selection always falls back to tab 0, whether or not a tab with
             // that id exists.
             _allTabInfos.Current = 0;
-            var allTabInfoString = JsonConvert.SerializeObject(_allTabInfos);
-            WriteAllTextToFile(allTabInfoString);
+            WriteAllTextToFile(JsonConvert.SerializeObject(_allTabInfos));
         }
 
         [ExcludeFromCodeCoverage]
@@ -263,8 +259,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
             }
 
             _allTabInfos.Current = tabId;
-            var allTabInfoString = JsonConvert.SerializeObject(_allTabInfos);
-            WriteAllTextToFile(allTabInfoString);
+            WriteAllTextToFile(JsonConvert.SerializeObject(_allTabInfos));
         }
 
         public void UpdateLib(int tabId, string restores)
@@ -290,8 +285,7 @@ namespace BrimerelFisher.Xcalibur.HomePage
             currentTab.WebRestores = tabInfo.WebRestores;
 
             _allTabInfos.Current = tabId;
-            var allTabInfoString = JsonConvert.SerializeObject(_allTabInfos);
-            WriteAllTextToFile(allTabInfoString);
+            WriteAllTextToFile(JsonConvert.SerializeObject(_allTabInfos));
         }
 
         private void MigrateDataFromLegacy()
