@@ -138,12 +138,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
 		private static void ZoomSpectrumPlotCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var wrapCtl = d as WrappedSpecPlot;
-			if (wrapCtl == null)
+			var plotControl = d as WrappedSpecPlot;
+			if (plotControl == null)
 				return;
 
 			var zoom = (ZoomAction) e.NewValue;
-			var specPlot = wrapCtl.SpectrumPlot;
+			var specPlot = plotControl.SpectrumPlot;
 			// Zoom requests are ignored unless the plot has an active selection.
 			if (specPlot.ActiveSelection)
 				switch (zoom)
@@ -198,7 +198,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 			// Without precision data the label decimals fall back to the PrecisionSettings
 			// default.
 			var precisionSettings =
-				data.PrecisionData != null ? (PrecisionSettings) data.PrecisionData : new PrecisionSettings();
+				data.PrecisionData != null ? data.PrecisionData : new PrecisionSettings();
 			SpectrumPlot.LabelDecimals = precisionSettings.MassPrecision;
 
 			//extend to modest use of UV - plot vals rather than abundance
@@ -299,9 +299,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 			InteractiveMode = true;
 
 			// Stop automatic updates when region selected
-			if (DataContext is RealtimeDisplayViewModel rtv &&
-				rtv.StopAutomaticSpectrumUpdateCommand.CanExecute(null))
-				rtv.StopAutomaticSpectrumUpdateCommand.Execute(null);
+			if (DataContext is RealtimeDisplayViewModel viewModel &&
+				viewModel.StopAutomaticSpectrumUpdateCommand.CanExecute(null))
+				viewModel.StopAutomaticSpectrumUpdateCommand.Execute(null);
 		}
 		#endregion
 
