@@ -531,8 +531,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             // This builds the text as it would read after the keystroke, with the key replacing
             // the selected text. For example, Text "1.5-3" with SelectionStart 2 and
             // SelectionLength 1 and key '7' gives "1.7-3".
-            string tmpString = Text.Remove(SelectionStart, SelectionLength);
-            stringBuilder.Append(tmpString);
+            stringBuilder.Append(Text.Remove(SelectionStart, SelectionLength));
             stringBuilder.Insert(SelectionStart, key);
             // The candidate text, the limits, the caret position and the precision lock together
             // decide whether the single key is accepted.
@@ -564,17 +563,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         public DoubleRangeControlData LoadObject()
         {
             DoubleRangeControlData dblRangeControlData = new DoubleRangeControlData();
-            DataRangeController<double> dataRangeControl = new DataRangeController<double>();
+            DataRangeController<double> rangeController = new DataRangeController<double>();
             // With no stored text, the saved object holds an empty controller instead of trying to
             // parse an empty string.
             if (!string.IsNullOrEmpty(_value))
             {
-                dataRangeControl = new DataRangeController<double>(_value, Minimum, Maximum);
+                rangeController = new DataRangeController<double>(_value, Minimum, Maximum);
             }
-            dblRangeControlData.RangeController = dataRangeControl;
+            dblRangeControlData.RangeController = rangeController;
             // The saved format is the one actually in effect, which comes from the delegate when a
             // delegate is set.
-            dblRangeControlData.Format = FormatToUse(dataRangeControl);
+            dblRangeControlData.Format = FormatToUse(rangeController);
             dblRangeControlData.Minimum = Minimum;
             dblRangeControlData.Maximum = Maximum;
             dblRangeControlData.AutoFocus = AutoFocus;
@@ -893,7 +892,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
           
             // A Button whose Tag converts to true lets focus leave without any validation. A Tag
             // of "True" or true counts, and a Tag of null or "False" does not.
-            if (e.NewFocus is Button && ((Button) e.NewFocus).Tag != null && Convert.ToBoolean(((Button)e.NewFocus).Tag))
+            if (e.NewFocus is Button button && button.Tag != null && Convert.ToBoolean(button.Tag))
             {
                 return;
             }
