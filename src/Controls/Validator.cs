@@ -476,10 +476,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// </summary>
         private static bool RegEval(string pattern, string range)
         {
-            Regex regEx = new System.Text.RegularExpressions.Regex(pattern);
             // An empty pattern matches every string, so the second test is what turns an unset
             // pattern into a rejected key.
-            return regEx.IsMatch(range) && !string.IsNullOrEmpty(pattern);
+            return new System.Text.RegularExpressions.Regex(pattern).IsMatch(range) && !string.IsNullOrEmpty(pattern);
         }
     }
 } 
