@@ -18,7 +18,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// than one character makes the type initializer throw.
         /// </summary>
         private static readonly char ListSeparator = Convert.ToChar(CultureInfo.CurrentCulture.TextInfo.ListSeparator, CurrentCultureInfo);
-        private static readonly char Maxvalue = Convert.ToChar("*", CurrentCultureInfo);
+        private static readonly char WildcardChar = Convert.ToChar("*", CurrentCultureInfo);
         private static readonly char DecimalSeparator = Convert.ToChar(NumberFormat.NumberDecimalSeparator, CurrentCultureInfo);
         private static readonly char ExponentChar = Convert.ToChar("e", CurrentCultureInfo);
         /// <summary>
@@ -171,14 +171,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             // selectionStart 7 give numberToTest "10-20" and actualPosition 3, because the first
             // item plus its separator takes 4 characters. A caret past the end falls back to the
             // first item, with actualPosition equal to selectionStart.
-            string[] strList = GetRangeSeparator(text);
+            string[] items = SplitListItems(text);
             int actPos = 0;
             actualPosition = 0;
             numberToTest = string.Empty;
             bool isFind = false;
-            if (strList != null)
+            if (items != null)
             {
-                foreach (string s in strList)
+                foreach (string s in items)
                 {
                     actPos += s.Length;
                     if (selectionStart <= actPos)
@@ -194,9 +194,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             }
             if (!isFind)
             {
-                if (strList != null)
+                if (items != null)
                 {
-                    numberToTest = strList[0];
+                    numberToTest = items[0];
                 }
                 actualPosition = selectionStart;
             }
@@ -219,7 +219,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 			{
                 if (j != 0 && text[j].Equals(Separator))
 			    {
-                    if (char.IsDigit(text[j - 1]) || text[j - 1].Equals(Maxvalue))
+                    if (char.IsDigit(text[j - 1]) || text[j - 1].Equals(WildcardChar))
                     {
                         numbers[0] = text.Substring(0, j);
                         int index = j;
@@ -240,19 +240,19 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             }
             return numbers;
         }
-        private static string[] GetRangeSeparator(string strText)
+        private static string[] SplitListItems(string text)
         {
-            string[] strList;
-            if (strText.Contains(ListSeparator.ToString()))
+            string[] items;
+            if (text.Contains(ListSeparator.ToString()))
             {
-                strList = strText.Split(ListSeparator);
+                items = text.Split(ListSeparator);
             }
             else
             {
-                strList = new string[1];
-                strList[0] = strText;
+                items = new string[1];
+                items[0] = text;
             }
-            return strList;
+            return items;
         }
         /// <summary>
         /// evaluates expected pattern to validate Double.
@@ -350,10 +350,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                 // leave both patterns empty and the key is rejected.
                 if (min < 0d && max > 0d)
                 {
-                    regExForRange = "\\A(?:([-+]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
+                    regEx = "\\A(?:([-+]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})|([0-9]+)|\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})([eE][-+]?\\d{0,3})?)?|[*]))\\z";
-                    regEx = "\\A(?:([-+]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
+                    regExForRange = "\\A(?:([-+]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                             "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                             "})(([eE][-+]?\\d{0,3})?)|[*])-?(([-+]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                             "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
@@ -361,46 +361,44 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
                     if (!precisionLock)
                     {
-                        regExForRange = NegDoubleExp;
-                        regEx = NegDoubleRangeExp;
+                        regEx = NegDoubleExp;
+                        regExForRange = NegDoubleRangeExp;
                     }
                 }
                 else if (min < 0d && max <= 0d)
                 {
-                    regExForRange = "\\A(?:([-]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength + 
+                    regEx = "\\A(?:([-]?((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength + 
                             "})|([0-9]+)|\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                             "})([eE][-+]?\\d{0,3})?)?|[*]))\\z";
-                    regEx = "\\A(?:([-]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
+                    regExForRange = "\\A(?:([-]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "})(([eE][-+]?\\d{0,3})?)|[*])-?(([-]?([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                        "})(([eE][-+]?\\d{0,3})?))?|[-]|[*]))\\z";
                     if (!precisionLock)
                     {
-                        regExForRange ="\\A(?:(([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[-]))|[*])\\z";
-                        regEx ="\\A(?:([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[*])-?((([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3}))?|[-])|[*]))\\z";
+                        regEx ="\\A(?:(([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[-]))|[*])\\z";
+                        regExForRange ="\\A(?:([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3})|[*])-?((([-]?([0-9]*\\" + DecimalSeparator + "[0-9]*" + "|" + "[0-9]+" + "|" + "\\" + DecimalSeparator + "[0-9]+)(([eE][-+]?)?\\d{0,3}))?|[-])|[*]))\\z";
                     }
                 }
                 else if (min >= 0d && max > 0d)
                 {
-                    regExForRange = "\\A(?:(((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
+                    regEx = "\\A(?:(((([0-9]*\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})|([0-9]+)|\\" + DecimalSeparator + @"\d{0,"+ decimalLength +
                                        "})([eE][-+]?\\d{0,3})?)?|[*]))\\z";
-                    regEx = "\\A(?:(([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength+
+                    regExForRange = "\\A(?:(([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength+
                                 "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                 "})(([eE][-+]?\\d{0,3})?)|[*])-?((([0-9]*\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                 "}|[0-9]+|\\" + DecimalSeparator + @"[0-9]{0,"+ decimalLength +
                                 "})(([eE][-+]?\\d{0,3})?))?|[*]))\\z";
                     if (!precisionLock)
                     {
-                        regExForRange = PosDoubleExp;
-                        regEx = PosDoubleRangeExp;
+                        regEx = PosDoubleExp;
+                        regExForRange = PosDoubleRangeExp;
                     }
                 }
-                // Here regEx holds the two-value pattern and regExForRange the single-value one.
-                // ExpectedValue's parameter order hands them to GetRegEx in matching roles.
                 exp = ExpectedValue(maxLength, exp, actualPosition, numberToTest,
-                             splittedString, index, regEx, regExForRange);
+                             splittedString, index, regExForRange, regEx);
 
                 valid = RegEval(exp, numberToTest);
             }
@@ -458,7 +456,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             {
                 if (j != 0 && numberToTest[j].Equals(Separator))
                 {
-                    if (char.IsDigit(numberToTest[j - 1]) || numberToTest[j - 1].Equals(Maxvalue))
+                    if (char.IsDigit(numberToTest[j - 1]) || numberToTest[j - 1].Equals(WildcardChar))
                     {
                         exp = regexForRange;
                         isFind = true;
@@ -478,10 +476,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// </summary>
         private static bool RegEval(string pattern, string range)
         {
-            Regex regEx = new System.Text.RegularExpressions.Regex(pattern);
             // An empty pattern matches every string, so the second test is what turns an unset
             // pattern into a rejected key.
-            return regEx.IsMatch(range) && !string.IsNullOrEmpty(pattern);
+            return new System.Text.RegularExpressions.Regex(pattern).IsMatch(range) && !string.IsNullOrEmpty(pattern);
         }
     }
 } 
