@@ -57,29 +57,29 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
             using (var rpcConnect = new RpcConnect())
             {
-                int softRowIndex = dataReprocessSettings.StartRowNumber - 1;
+                int startRowIndex = dataReprocessSettings.StartRowNumber - 1;
                 int endRowIndex = dataReprocessSettings.EndRowNumber - 1;
                 // A temporary run-list file holding the chosen rows is what the queued jobs refer
                 // to.
-                var temSequenceFileName = _tempSequenceProvider.Create(sequenceData.SequenceFileName, sequenceData.Samples[0]?.Path, dataReprocessSettings.StartRowNumber, dataReprocessSettings.EndRowNumber);
-                var securitySignature = _auditTrailManager.GetFileTrackData();
+                var tempSequenceFileName = _tempSequenceProvider.Create(sequenceData.SequenceFileName, sequenceData.Samples[0]?.Path, dataReprocessSettings.StartRowNumber, dataReprocessSettings.EndRowNumber);
+                var fileTrackData = _auditTrailManager.GetFileTrackData();
                 var sortOrder = 0;
                 var outFileGroup = sequenceData.SequenceFileName;
                 var reportsVisible = !_accessPermissionCheck.IsControlForbidden(ReportControlId);
-                for (var softRow = softRowIndex; softRow <= endRowIndex; softRow++)
+                for (var rowIndex = startRowIndex; rowIndex <= endRowIndex; rowIndex++)
                 {
-                    var sample = sequenceData.Samples[softRow];
+                    var sample = sequenceData.Samples[rowIndex];
 
                     // Sort order counts up from 0 within the batch. The final flag is true only
                     // for the last row, which marks the end of the batch.
-                    rpcConnect.Add(sample.RawFileName, _accessPermissionCheck.GetSecuritySignature(), securitySignature, true,
+                    rpcConnect.Add(sample.RawFileName, _accessPermissionCheck.GetSecuritySignature(), fileTrackData, true,
                         dataReprocessSettings.QuanPeakDetectOn, dataReprocessSettings.QualPeakDetectOn,
                         dataReprocessSettings.ReplaceSampleInfoOn, dataReprocessSettings.QuanCalibrationOn,
                         dataReprocessSettings.QuanQuantitationOn, dataReprocessSettings.QualSpectrumEnhancementOn,
                         dataReprocessSettings.QualLibrarySearchOn, reportsVisible && dataReprocessSettings.SampleReportsOn,
                         reportsVisible && dataReprocessSettings.SummaryReportsOn, dataReprocessSettings.IsProgramsChecked,
-                        false, dataReprocessSettings.QuantitativeSummaryOn, temSequenceFileName, outFileGroup,
-                        sortOrder++, false, softRow == endRowIndex);
+                        false, dataReprocessSettings.QuantitativeSummaryOn, tempSequenceFileName, outFileGroup,
+                        sortOrder++, false, rowIndex == endRowIndex);
                 }
 
                 BrimerelFisher.Xcalibur.Service.Contract.Extensions.Utilities.TryCatchMessageBox(
@@ -94,11 +94,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 {
                     // The temporary run-list file is deleted once the jobs are queued. A failure
                     // is only logged.
-                    rpcConnect.DeleteFile(temSequenceFileName, true);
+                    rpcConnect.DeleteFile(tempSequenceFileName, true);
                 }
                 catch (Exception ex)
                 {
-                    _logger.LogError($"Delete temporary sequence file failed, file not found - {temSequenceFileName} - {ex}");
+                    _logger.LogError($"Delete temporary sequence file failed, file not found - {tempSequenceFileName} - {ex}");
                 }
 
                 _acquisitionManager.LastReprocessedSeqFile = outFileGroup;
@@ -117,14 +117,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             }
 
             DataProcessSettings dataSettings = dataProcessSettings;
-            var securitySignature = _auditTrailManager.GetFileTrackData();
+            var fileTrackData = _auditTrailManager.GetFileTrackData();
             var reportsVisible = !_accessPermissionCheck.IsControlForbidden(ReportControlId);
             using (var rpcConnect = new RpcConnect())
             {
                 // The quantitative flag drives peak detection, calibration and quantitation
                 // together. The qualitative flag drives detection, spectrum enhancement and
                 // library search.
-                rpcConnect.Add(dataSettings.RawFileNameFull, _accessPermissionCheck.GetSecuritySignature(), securitySignature, false,
+                rpcConnect.Add(dataSettings.RawFileNameFull, _accessPermissionCheck.GetSecuritySignature(), fileTrackData, false,
                     dataSettings.IsQuantitativeProcessChecked, dataSettings.IsQualitativeProcessChecked, false,
                     dataSettings.IsQuantitativeProcessChecked, dataSettings.IsQuantitativeProcessChecked,
                     dataSettings.IsQualitativeProcessChecked, dataSettings.IsQualitativeProcessChecked,
