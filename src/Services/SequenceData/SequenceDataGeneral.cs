@@ -22,8 +22,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             AutosamplerProvider = autosamplerProvider;
             // Only the second entry of levels is used as the QC level list; a null list or one
             // with fewer than two entries gives no QC levels rather than failing.
-            IList<string> allLevels = levels != null && levels.Count >= 2 ? levels[1] : new List<string>();
-            QcLevels = allLevels;
+            QcLevels = levels != null && levels.Count >= 2 ? levels[1] : new List<string>();
             SequenceData = SequenceFactory.Instance.CreateSequenceData();
             // A null model leaves bracket and tray unset; Create then returns an empty result
             // without touching SequenceData.
@@ -70,7 +69,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             string nextVial = NewSequenceModel.InitialVialPosition;
 
             string temp = string.Empty;
-            string lastLevel = string.Empty;
+            string blankVial = string.Empty;
 
             SampleInfoQc qualitySampleInfo;
             SampleInjection sampleInjection;
@@ -80,7 +79,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
 
             // QC rows are added before any sample rows, and the returned count carries the
             // numbering on so sample rows continue after them.
-            count = qualitySampleInfo.AddQcs(result, SampleType.QC, ref count, ref lastLevel, ref nextVial, true);
+            count = qualitySampleInfo.AddQcs(result, SampleType.QC, ref count, ref blankVial, ref nextVial, true);
 
             // Stops at the first recorded error, so a vial or row limit hit inside one sample ends
             // the whole loop.
