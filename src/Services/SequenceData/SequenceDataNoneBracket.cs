@@ -91,7 +91,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             out SampleTracker sampleTracker,
             out SampleInjection sampleInjection)
         {
-            var SequenceDataResult = new SequenceDataResult
+            var sequenceDataResult = new SequenceDataResult
             {
                 SequenceData = SequenceData
             };
@@ -104,7 +104,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             sampleTracker = new SampleTracker(NewSequenceModel.NumSamples, NewSequenceModel.CalibNumCalibSets);
             sampleInjection = new SampleInjection(AutosamplerProvider, NewSequenceModel, firstVialPosition);
 
-            return SequenceDataResult;
+            return sequenceDataResult;
         }
     }
 }

@@ -97,7 +97,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             out InjectionTracker injectionTracker,
             out SampleInjection sampleInjection)
         {
-            var SequenceDataResult = new SequenceDataResult
+            var sequenceDataResult = new SequenceDataResult
             {
                 SequenceData = SequenceData
             };
@@ -109,7 +109,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             injectionTracker = new InjectionTracker(NewSequenceModel.CalibInjectionsPerLevel);
             sampleInjection = new SampleInjection(AutosamplerProvider, NewSequenceModel, firstVialPosition);
 
-            return SequenceDataResult;
+            return sequenceDataResult;
         }
     }
 }

@@ -173,7 +173,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             out SampleTracker sampleTracker,
             out SampleInjection sampleInjection)
         {
-            var SequenceDataResult = new SequenceDataResult
+            var sequenceDataResult = new SequenceDataResult
             {
                 SequenceData = SequenceData
             };
@@ -187,7 +187,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             sampleTracker = new SampleTracker(NewSequenceModel.NumSamples, NewSequenceModel.CalibNumBrackets);
             sampleInjection = new SampleInjection(AutosamplerProvider, NewSequenceModel, firstVialPosition);
 
-            return SequenceDataResult;
+            return sequenceDataResult;
         }
     }
 }
