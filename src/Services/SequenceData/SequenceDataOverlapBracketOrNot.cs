@@ -62,9 +62,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
 
             // Both non-overlapped and overlapped brackets mark their opening standards as bracket
             // start.
-            var level = NewSequenceModel.SelectedBracketType == BracketType.NonOverlapped
-                ? SampleType.StdBracketStart
-                : SampleType.StdBracketStart;
+            var openingStandardType = SampleType.StdBracketStart;
 
             // One pass per bracket; stops once any row has been rejected.
             for (int i = 0; i < NewSequenceModel.CalibNumBrackets && !sequenceDataResult.HasAnyError; i++)
@@ -73,7 +71,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
                 // numbering.
                 sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
 
-                count = sampleInfoCal.AddLevels(sequenceDataResult, level, count, ref tempVial, ref initialVial, injectionsPerLevel,
+                count = sampleInfoCal.AddLevels(sequenceDataResult, openingStandardType, count, ref tempVial, ref initialVial, injectionsPerLevel,
                     NewSequenceModel.ReuseVialPosition);
 
                 sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
