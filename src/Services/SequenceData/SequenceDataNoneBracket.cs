@@ -73,8 +73,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
                 // QCs for later sets depend on the after-every-calibration setting.
                 count = sampleInfoQc.AddQcs(sequenceDataResult, SampleType.QC, ref count, ref blankVial, ref initialVial, i == 0);
 
-                int number = sampleTracker.GetNumberOfSamples();
-                for (int j = 0; j < number && !sequenceDataResult.HasAnyError; j++)
+                int samplesInSet = sampleTracker.GetNumberOfSamples();
+                for (int j = 0; j < samplesInSet && !sequenceDataResult.HasAnyError; j++)
                 {
                     // The default flag leaves tempVial untouched between injections.
                     sampleInjection.AddInjectionsPerSample(sequenceDataResult, ref tempVial, ref initialVial, ref count);

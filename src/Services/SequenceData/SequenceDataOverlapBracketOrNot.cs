@@ -79,8 +79,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
                 // every calibration.
                 count = sampleInfoQc.AddQcs(sequenceDataResult, SampleType.QC, ref count, ref blankVial, ref initialVial,i == 0);
 
-                int number = sampleTracker.GetNumberOfSamples();
-                for (int j = 0; j < number && !sequenceDataResult.HasAnyError; j++)
+                int samplesInBracket = sampleTracker.GetNumberOfSamples();
+                for (int j = 0; j < samplesInBracket && !sequenceDataResult.HasAnyError; j++)
                 {
                     // Here the getNewVialFirst flag is true, so tempVial is advanced before each
                     // injection; the rows still use the shared cursor.
