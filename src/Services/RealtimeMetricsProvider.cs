@@ -187,13 +187,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 return _logHeaderList.FindAll(x => x.DeviceIndexNumber == deviceIndexNumber);
             }
 
-            var mSMetrics = GetMetricsLogHeaderInformation(Device.MS, _msMetricNames, deviceIndexNumber);
+            var msMetrics = GetMetricsLogHeaderInformation(Device.MS, _msMetricNames, deviceIndexNumber);
 
             var metrics = new List<LogItem>();
 
-            if (mSMetrics != null)
+            if (msMetrics != null)
             {
-                metrics.AddRange(mSMetrics);
+                metrics.AddRange(msMetrics);
             }
 
             // The helper and HasStatusLog switch the selected instrument, so it is restored here
@@ -401,19 +401,20 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
             var previousRecord = endRecord;
             // endRecord is passed in as the last record already read and comes back advanced. Only
-            // the records in between are copied. Example: 40 in and 55 out gives n = 15.
-            var di = _analyticAccess.StatusValueSignalFromKey(metric.Index, DataFilter.NoFilter, ref endRecord);
+            // the records in between are copied. Example: 40 in and 55 out gives
+            // newRecordCount = 15.
+            var statusSignal = _analyticAccess.StatusValueSignalFromKey(metric.Index, DataFilter.NoFilter, ref endRecord);
             Trace.WriteLine("previousRecord=" + previousRecord + " endRecord=" + endRecord);
-            var n = endRecord - previousRecord;
+            var newRecordCount = endRecord - previousRecord;
             var i = 0;
-            metricData.PositionsArray[i] = new double[n];
-            metricData.IntensitiesArray[i] = new double[n];
-            metricData.ScanNumbersArray[i] = new int[n];
+            metricData.PositionsArray[i] = new double[newRecordCount];
+            metricData.IntensitiesArray[i] = new double[newRecordCount];
+            metricData.ScanNumbersArray[i] = new int[newRecordCount];
             metricData.DataUnits[i] = metric.DisplayName;
-            for (var j = 0; j < n; j++)
+            for (var j = 0; j < newRecordCount; j++)
             {
-                metricData.PositionsArray[i][j] = di.Times[j];
-                metricData.IntensitiesArray[i][j] = di.Intensities[j];
+                metricData.PositionsArray[i][j] = statusSignal.Times[j];
+                metricData.IntensitiesArray[i][j] = statusSignal.Intensities[j];
                 // Status records are not tied to scans, so every point gets the placeholder scan
                 // number 1.
                 metricData.ScanNumbersArray[i][j] = 1;
