@@ -23,7 +23,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
         /// </summary>
         public static bool IsMethodValid(string methodFilePath, bool needInclusion, bool needExclusion, bool isFragmentInjection, string supportedDevice, ILogger logger = null)
         {
-            var globalAccquireXOption = false;
+            var globalAcquireXOption = false;
             var foundTargetInclusionHeader = false;
             var foundTargetExclusionHeader = false;
             var foundDataDependentHeader = false;
@@ -52,17 +52,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
                     // "true" is case-insensitive and can hit anywhere on the line.
                     if (methodLine.Contains(GlobalAcquireXOption))
                     {
-                        globalAccquireXOption = methodLine.ToLower().Contains("true");
-                        if (!globalAccquireXOption)
+                        globalAcquireXOption = methodLine.ToLower().Contains("true");
+                        if (!globalAcquireXOption)
                         {
                             logger?.LogInformation("Global Flag is not on");
-                            return globalAccquireXOption;
+                            return globalAcquireXOption;
                         }
                     }
 
                     // An experiment line reached before the global option was seen ends the scan,
                     // so a method without that option keeps its initial pass values.
-                    if (methodLine.ToLower().Contains("experiment") && !globalAccquireXOption)
+                    if (methodLine.ToLower().Contains("experiment") && !globalAcquireXOption)
                     {
                         break;
                     }
@@ -250,7 +250,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
         /// True only when the global AcquireX option line appears before any experiment line and
         /// says true.
         /// </summary>
-        public static bool IsGloablAutoMsEnabled(string methodFilePath, string supportedDevice, ILogger logger = null)
+        public static bool IsGlobalAutoMsEnabled(string methodFilePath, string supportedDevice, ILogger logger = null)
         {
             var globalAcquireXOption = false;
             try

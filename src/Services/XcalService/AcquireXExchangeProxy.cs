@@ -31,7 +31,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
         private Func<Task<AcquireXSubmissionSettings>> _getAcquireXSubmissionSettings;
         private Func<string, bool> _validateVial;
         private Func<string, string> _openInstMethodEditor;
-        private Func<string, bool> _isGloablAutoMsEnabled;
+        private Func<string, bool> _isGlobalAutoMsEnabled;
         private Func<string, bool, bool, bool, bool> _isMethodValid;
         private Func<string[]> _getPreferedIonsList;
         private Func<AcqXExperiment> _getCurrentExperiment;
@@ -377,7 +377,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
 
         public bool IsGlobalAutoMsEnabled(string method)
         {
-            return _isGloablAutoMsEnabled(method);
+            return _isGlobalAutoMsEnabled(method);
         }
 
         public bool IsExclusionWindowValid(double value, string method)
@@ -522,7 +522,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
 
         public void SetIsGlobalAutoMsEnabled(Func<string, bool> isGlobalAutoMsEnabled)
         {
-            _isGloablAutoMsEnabled = isGlobalAutoMsEnabled;
+            _isGlobalAutoMsEnabled = isGlobalAutoMsEnabled;
         }
 
         public void SetIsMethodValid(Func<string, bool, bool, bool, bool> isMethodValid)

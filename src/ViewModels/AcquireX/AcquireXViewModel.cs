@@ -1138,7 +1138,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
         private bool IsGlobalAutoMsEnabled(string method)
         {
             return _acquisitionManager.IsMsSimulatorConfigured() || _acquisitionManager.IsSiiSimulationConfigured()
-                                                                 || AcqXMethodValidator.IsGloablAutoMsEnabled(method, _supportedDevice, _logger);
+                                                                 || AcqXMethodValidator.IsGlobalAutoMsEnabled(method, _supportedDevice, _logger);
         }
 
         private bool IsMethodValid(string method, bool needInclusion, bool needExclusion, bool isFragmentInjection)

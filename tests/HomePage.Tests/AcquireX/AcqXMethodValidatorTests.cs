@@ -73,10 +73,10 @@ namespace HomePage.Tests.AcquireX
         [Fact]
         public void GlobalFlagCountsOnlyBeforeTheFirstExperiment()
         {
-            Assert.True(AcqXMethodValidator.IsGloablAutoMsEnabled(Write(new[] { "Method", Flag, "Experiment 1" }), Device));
-            Assert.False(AcqXMethodValidator.IsGloablAutoMsEnabled(Write(new[] { "Experiment 1", Flag }), Device));
-            Assert.False(AcqXMethodValidator.IsGloablAutoMsEnabled(Write(new[] { Flag.Replace("True", "False") }), Device));
-            Assert.False(AcqXMethodValidator.IsGloablAutoMsEnabled(Write(new[] { Flag }), "Other-Device"));
+            Assert.True(AcqXMethodValidator.IsGlobalAutoMsEnabled(Write(new[] { "Method", Flag, "Experiment 1" }), Device));
+            Assert.False(AcqXMethodValidator.IsGlobalAutoMsEnabled(Write(new[] { "Experiment 1", Flag }), Device));
+            Assert.False(AcqXMethodValidator.IsGlobalAutoMsEnabled(Write(new[] { Flag.Replace("True", "False") }), Device));
+            Assert.False(AcqXMethodValidator.IsGlobalAutoMsEnabled(Write(new[] { Flag }), "Other-Device"));
         }
 
         [Fact]
