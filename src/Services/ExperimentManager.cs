@@ -231,9 +231,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 // manager maps to the generic submission error.
                 return success ? string.Empty : ErrorStrings.RunSequenceSubmissionFalseError;
             }
-            catch (AggregateException aggegateException)
+            catch (AggregateException aggregateException)
             {
-                return "Sequence Submission" + Environment.NewLine + aggegateException.ToFlatten();
+                return "Sequence Submission" + Environment.NewLine + aggregateException.ToFlatten();
             }
             catch (Exception ex)
             {
@@ -329,10 +329,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     ? new Tuple<string, string>(jobId, string.Empty)
                     : new Tuple<string, string>(null, ErrorStrings.RunSequenceSubmissionFalseError);
             }
-            catch (AggregateException aggegateException)
+            catch (AggregateException aggregateException)
             {
                 return new Tuple<string, string>(null,
-                    "Sequence Submission" + Environment.NewLine + aggegateException.ToFlatten());
+                    "Sequence Submission" + Environment.NewLine + aggregateException.ToFlatten());
             }
             catch (Exception ex)
             {
@@ -414,10 +414,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
         public async Task<string> GetCurrentJob()
         {
-            var currentService = await _jobManagementClient.GetCurrentJobs();
+            var currentJobs = await _jobManagementClient.GetCurrentJobs();
             // When several jobs are current, only the first is returned, and null is returned when
             // there are none.
-            return currentService.FirstOrDefault();
+            return currentJobs.FirstOrDefault();
         }
 
         public Task<ExperimentRunStatusEventArgs> GetCurrentRunStatus()
@@ -487,24 +487,24 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             // is no ExtraColumns capability.
             if (capabilities.ContainsKey(CapabilityTypes.ExtraColumns))
             {
-                var ec = (ExtraColumnsCapability)capabilities[CapabilityTypes.ExtraColumns];
-                foreach (var k in capabilities.Keys)
+                var extraColumnsCapability = (ExtraColumnsCapability)capabilities[CapabilityTypes.ExtraColumns];
+                foreach (var capabilityType in capabilities.Keys)
                 {
-                    if (k == CapabilityTypes.ExtraColumns)
+                    if (capabilityType == CapabilityTypes.ExtraColumns)
                     {
                         continue;
                     }
 
-                    var entry = capabilities[k] as ISupportExtraColumns;
+                    var entry = capabilities[capabilityType] as ISupportExtraColumns;
                     if (entry == null)
                     {
                         continue;
                     }
 
-                    foreach (var itm in entry.DefaultExtraColumns)
+                    foreach (var extraColumn in entry.DefaultExtraColumns)
                     {
-                        var key = itm.Value.Owner + "_" + itm.Value.Name;
-                        ec.ExtraColumns.Add(key, itm.Value);
+                        var key = extraColumn.Value.Owner + "_" + extraColumn.Value.Name;
+                        extraColumnsCapability.ExtraColumns.Add(key, extraColumn.Value);
                     }
                 }
             }
