@@ -299,8 +299,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             // Reset the flag for new sequence
             ClearHasShownInstrumentStandbyOffWarning?.Invoke();
 
-            var submitSequenceAsync = await SubmitSequenceAsync(sequenceData, selectedTrayName);
-            return new Tuple<string, string>(null, submitSequenceAsync);
+            return new Tuple<string, string>(null, await SubmitSequenceAsync(sequenceData, selectedTrayName));
         }
 
         public async Task<Tuple<string, string>> SubmitGateshead(
@@ -569,14 +568,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         {
             // The audit record pairs the Windows logon captured at construction with the user name
             // from the experiment settings.
-            var cfr21AuditRecord = new Cfr21AuditData(
+            return new Cfr21AuditData(
                 _windowsUserLogonName,
                 userName,
                 Environment.MachineName,
                 AppStrings.ApplicationName,
                 _auditTrailManager.DatasetName,
                 string.Empty);
-            return cfr21AuditRecord;
         }
 
         private bool IsStandardSequenceSubmission(ISequenceData sequenceData)
