@@ -208,9 +208,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             {
                 // Only an exact "No" entry blocks a device here, so an autosampler missing from
                 // the saved list, or saved with any other value, is taken as the first new one.
-                var firstOrDefault = experimentSettings.ConfiguredDeviceList.Any(
+                var isTurnedOff = experimentSettings.ConfiguredDeviceList.Any(
                     x => x.Key.Equals(device.Description) && x.Value.Equals("No"));
-                if (!firstOrDefault)
+                if (!isTurnedOff)
                 {
                     _firstNewAutosampler = device.Description;
                     // Stops at the first match, so a later autosampler never replaces it.
