@@ -34,10 +34,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             // "Null" only marks a null tray name in the log line below.
             var initialTrayName = trayName ?? "Null";
             var winPositionOnScreen = Control.MousePosition;
-            var r = false;
+            var vialsSelected = false;
             if (GetSelectedAutosampler())
             {
-                r = _autoSamplerHostProxy.VialSelection(ref vialPositions, ref vialTypes, ref trayName,
+                vialsSelected = _autoSamplerHostProxy.VialSelection(ref vialPositions, ref vialTypes, ref trayName,
                     _configuredAutosamplerName, winPositionOnScreen);
 
                 // The host's error is logged but does not change the returned result.
@@ -54,7 +54,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
             _logger?.LogInformation(
                 $"AutoSamplerManager.SelectVials : tray name - prev [{initialTrayName}], cur [{trayName}]");
-            return r;
+            return vialsSelected;
         }
 
         /// <summary>
