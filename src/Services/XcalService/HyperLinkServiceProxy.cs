@@ -55,13 +55,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.XcalService
             }
             catch (Exception)
             {
-                var debugMessageFormat = ErrorStrings.WebLinkLaunchError;
                 // Trailing line breaks are removed so they do not appear in the logged and
                 // displayed message.
                 webLink = webLink?.TrimEnd('\r', '\n');
-                var debugMessage = string.Format(debugMessageFormat, productName, webLink, string.Empty);
-                _logger.LogError(debugMessage);
-                _messageBoxService.Show(debugMessage, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                var errorMessage = string.Format(ErrorStrings.WebLinkLaunchError, productName, webLink, string.Empty);
+                _logger.LogError(errorMessage);
+                _messageBoxService.Show(errorMessage, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
 
             // Process.Start may return null when an existing handler takes the link, and then the
