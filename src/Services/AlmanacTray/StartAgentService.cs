@@ -49,17 +49,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.AlmanacTray
 
             _logger.Log($"Agent service status: {almanacService.Status}, running restart utility ...",
                 LogCategory.Info);
-            var restartUtilMenuFile = Path.Combine(_agentServicePath, AgentServiceRestartName);
+            var restartUtilityPath = Path.Combine(_agentServicePath, AgentServiceRestartName);
             // Unlike RestartAgentService, a missing utility throws here instead of falling back to
             // ServiceController.Start.
-            if (!File.Exists(restartUtilMenuFile))
+            if (!File.Exists(restartUtilityPath))
             {
-                throw new Exception($"Agent Service restart utility not found at '{restartUtilMenuFile}'");
+                throw new Exception($"Agent Service restart utility not found at '{restartUtilityPath}'");
             }
 
             var restartUtilProcess = new Process
             {
-                StartInfo = new ProcessStartInfo { FileName = restartUtilMenuFile, UseShellExecute = true },
+                StartInfo = new ProcessStartInfo { FileName = restartUtilityPath, UseShellExecute = true },
             };
             restartUtilProcess.Start();
             // WaitForStatus throws System.ServiceProcess.TimeoutException if the service does not
@@ -108,20 +108,20 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.AlmanacTray
                 // Refresh is needed because ServiceController caches Status until told to
                 // re-query.
                 agentService.Refresh();
-                var restartUtilMenuFile = Path.Combine(_agentServicePath, AgentServiceRestartName);
-                if (File.Exists(restartUtilMenuFile))
+                var restartUtilityPath = Path.Combine(_agentServicePath, AgentServiceRestartName);
+                if (File.Exists(restartUtilityPath))
                 {
                     _logger.Log($"Agent service status: {agentService.Status}, running restart utility ...",
                         LogCategory.Info);
                     var restartUtilProcess = new Process
                     {
-                        StartInfo = new ProcessStartInfo { FileName = restartUtilMenuFile, UseShellExecute = true },
+                        StartInfo = new ProcessStartInfo { FileName = restartUtilityPath, UseShellExecute = true },
                     };
                     restartUtilProcess.Start();
                 }
                 else
                 {
-                    _logger.Log($"Agent Service restart utility not found at '{restartUtilMenuFile}'",
+                    _logger.Log($"Agent Service restart utility not found at '{restartUtilityPath}'",
                         LogCategory.Warning);
                     agentService.Start();
                 }
