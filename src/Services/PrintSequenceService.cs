@@ -54,18 +54,18 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         public void ShowPageSetupDialog()
         {
             var pageSetupDialog = new System.Windows.Forms.PageSetupDialog();
-            var pSettings = new System.Drawing.Printing.PrinterSettings();
+            var defaultPrinterSettings = new System.Drawing.Printing.PrinterSettings();
             // Printer settings are replaced when the default printer has changed since the last
             // setup, so the dialog opens on the current default.
             if (_pageSettings.PrinterSettings == null)
             {
-                _pageSettings.PrinterSettings = pSettings;
+                _pageSettings.PrinterSettings = defaultPrinterSettings;
             }
             else
             {
-                if (_pageSettings.PrinterSettings.PrinterName != pSettings.PrinterName)
+                if (_pageSettings.PrinterSettings.PrinterName != defaultPrinterSettings.PrinterName)
                 {
-                    _pageSettings.PrinterSettings = pSettings;
+                    _pageSettings.PrinterSettings = defaultPrinterSettings;
                 }
             }
 
@@ -210,11 +210,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             var currentPos = -1D;
             var pageEnd = -1D;
             var pageStart = currentPos;
-            var syringeGrid = (Grid) null!;
+            Grid pageGrid = null!;
             var rowCount = 0;
 
-            var allVials = sequence.Samples;
-            foreach (var vial in allVials)
+            foreach (var vial in sequence.Samples)
             {
                 // A page is closed only after a row has pushed the position past the footer line,
                 // so the last row on a page can overlap the footer.
@@ -223,15 +222,15 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                     pageCount++;
                     rowCount = 0;
                     var (fixedPage, start, end) = NewPage(fixedDocument, pageCount, title);
-                    syringeGrid = heading();
+                    pageGrid = heading();
 
                     pageStart = start;
                     pageEnd = end;
                     currentPos = pageStart;
                     // The grid sits at the content start below the header and at the left margin.
-                    FixedPage.SetTop(syringeGrid, currentPos);
-                    FixedPage.SetLeft(syringeGrid, _pageSettings.Margins.Left);
-                    fixedPage.Children.Add(syringeGrid);
+                    FixedPage.SetTop(pageGrid, currentPos);
+                    FixedPage.SetLeft(pageGrid, _pageSettings.Margins.Left);
+                    fixedPage.Children.Add(pageGrid);
 
                     var pageContent = new PageContent();
                     ((IAddChild) pageContent).AddChild(fixedPage);
@@ -239,9 +238,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 }
 
                 rowCount++;
-                var syringeRow = vial;
                 // Row numbers restart at 1 on each page because row 0 is the heading.
-                currentPos = addRow(syringeGrid, currentPos, rowCount, syringeRow);
+                currentPos = addRow(pageGrid, currentPos, rowCount, vial);
             }
         }
 
@@ -292,11 +290,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
 
         private void AddBorder(Grid grid, int rowNum, int columnNum)
         {
-            var textBlock = new Border
+            var border = new Border
                 {BorderThickness = new Thickness(1), BorderBrush = Brushes.Black};
-            textBlock.SetValue(Grid.RowProperty, rowNum);
-            textBlock.SetValue(Grid.ColumnProperty, columnNum);
-            grid.Children.Add(textBlock);
+            border.SetValue(Grid.RowProperty, rowNum);
+            border.SetValue(Grid.ColumnProperty, columnNum);
+            grid.Children.Add(border);
         }
 
         /// <summary>
@@ -314,10 +312,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             var area = new Size(fixedDocument.DocumentPaginator.PageSize.Width,
                 fixedDocument.DocumentPaginator.PageSize.Height);
 
-            var (bs, se) = AddHeaderAndFooter(area, fixedDocument.DocumentPaginator, HeaderFooterSpacing, pageNo,
+            var (contentTop, contentBottom) = AddHeaderAndFooter(area, fixedDocument.DocumentPaginator, HeaderFooterSpacing, pageNo,
                 fixedPage, title, _pageSettings);
 
-            return new Tuple<FixedPage, double, double>(fixedPage, bs, se);
+            return new Tuple<FixedPage, double, double>(fixedPage, contentTop, contentBottom);
         }
 
         private Grid PrintHeading()
@@ -350,7 +348,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         }
 
         private Tuple<double, double> AddHeaderAndFooter(Size area, DocumentPaginator paginator,
-            int headerFooterHeight, int pageNo, FixedPage page, string title, PageSettings pageSettings)
+            int headerFooterSpacing, int pageNo, FixedPage page, string title, PageSettings pageSettings)
         {
             var header = new TextBlock
             {
@@ -361,7 +359,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             page.Children.Add(header);
             // Content starts below the 20-point title, the top margin and the spacing: with zero
             // margins and spacing 10, 20 / 96 * 100 + 0 + 10 ≈ 30.83.
-            var beginScroll = header.FontSize / 96.0 * 100.0 + pageSettings.Margins.Top + headerFooterHeight;
+            var beginScroll = header.FontSize / 96.0 * 100.0 + pageSettings.Margins.Top + headerFooterSpacing;
 
 
             var footer = new TextBlock
@@ -371,7 +369,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             };
             // The footer is placed where content must stop; on a page 1056 high with zero margins,
             // 1056 - 0 - 10 - 10 / 96 * 100 ≈ 1035.58.
-            var endScroll = area.Height - pageSettings.Margins.Bottom - headerFooterHeight -
+            var endScroll = area.Height - pageSettings.Margins.Bottom - headerFooterSpacing -
                             footer.FontSize / 96.0 * 100.0;
             FixedPage.SetTop(footer, endScroll);
             page.Children.Add(footer);
