@@ -73,8 +73,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
                 // QCs for later sets depend on the after-every-calibration setting.
                 count = sampleInfoQc.AddQcs(sequenceDataResult, SampleType.QC, ref count, ref blankVial, ref initialVial, i == 0);
 
-                int number = sampleTracker.GetNumberOfSamples();
-                for (int j = 0; j < number && !sequenceDataResult.HasAnyError; j++)
+                int samplesInSet = sampleTracker.GetNumberOfSamples();
+                for (int j = 0; j < samplesInSet && !sequenceDataResult.HasAnyError; j++)
                 {
                     // The default flag leaves tempVial untouched between injections.
                     sampleInjection.AddInjectionsPerSample(sequenceDataResult, ref tempVial, ref initialVial, ref count);
@@ -91,7 +91,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             out SampleTracker sampleTracker,
             out SampleInjection sampleInjection)
         {
-            var SequenceDataResult = new SequenceDataResult
+            var sequenceDataResult = new SequenceDataResult
             {
                 SequenceData = SequenceData
             };
@@ -104,7 +104,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             sampleTracker = new SampleTracker(NewSequenceModel.NumSamples, NewSequenceModel.CalibNumCalibSets);
             sampleInjection = new SampleInjection(AutosamplerProvider, NewSequenceModel, firstVialPosition);
 
-            return SequenceDataResult;
+            return sequenceDataResult;
         }
     }
 }

@@ -62,9 +62,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
 
             // Both non-overlapped and overlapped brackets mark their opening standards as bracket
             // start.
-            var level = NewSequenceModel.SelectedBracketType == BracketType.NonOverlapped
-                ? SampleType.StdBracketStart
-                : SampleType.StdBracketStart;
+            var openingStandardType = SampleType.StdBracketStart;
 
             // One pass per bracket; stops once any row has been rejected.
             for (int i = 0; i < NewSequenceModel.CalibNumBrackets && !sequenceDataResult.HasAnyError; i++)
@@ -73,7 +71,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
                 // numbering.
                 sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
 
-                count = sampleInfoCal.AddLevels(sequenceDataResult, level, count, ref tempVial, ref initialVial, injectionsPerLevel,
+                count = sampleInfoCal.AddLevels(sequenceDataResult, openingStandardType, count, ref tempVial, ref initialVial, injectionsPerLevel,
                     NewSequenceModel.ReuseVialPosition);
 
                 sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
@@ -81,8 +79,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
                 // every calibration.
                 count = sampleInfoQc.AddQcs(sequenceDataResult, SampleType.QC, ref count, ref blankVial, ref initialVial,i == 0);
 
-                int number = sampleTracker.GetNumberOfSamples();
-                for (int j = 0; j < number && !sequenceDataResult.HasAnyError; j++)
+                int samplesInBracket = sampleTracker.GetNumberOfSamples();
+                for (int j = 0; j < samplesInBracket && !sequenceDataResult.HasAnyError; j++)
                 {
                     // Here the getNewVialFirst flag is true, so tempVial is advanced before each
                     // injection; the rows still use the shared cursor.
@@ -173,7 +171,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             out SampleTracker sampleTracker,
             out SampleInjection sampleInjection)
         {
-            var SequenceDataResult = new SequenceDataResult
+            var sequenceDataResult = new SequenceDataResult
             {
                 SequenceData = SequenceData
             };
@@ -187,7 +185,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             sampleTracker = new SampleTracker(NewSequenceModel.NumSamples, NewSequenceModel.CalibNumBrackets);
             sampleInjection = new SampleInjection(AutosamplerProvider, NewSequenceModel, firstVialPosition);
 
-            return SequenceDataResult;
+            return sequenceDataResult;
         }
     }
 }
