@@ -58,11 +58,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             int count = NewSequenceModel.StartNumber;
             int samples = NewSequenceModel.NumSamples;
             // Both opening and closing standards use the bracket start type.
-            SampleType openingStandardType = SampleType.StdBracketStart;
+            SampleType standardType = SampleType.StdBracketStart;
 
             sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
             // The opening bracket takes the larger half of the injections per level.
-            count = sampleInfoCal.AddLevels(sequenceDataResult, openingStandardType, count, ref tempVial, ref initialVial, injectionTracker.InjectionsBracket1, NewSequenceModel.ReuseVialPosition);
+            count = sampleInfoCal.AddLevels(sequenceDataResult, standardType, count, ref tempVial, ref initialVial, injectionTracker.InjectionsBracket1, NewSequenceModel.ReuseVialPosition);
 
             sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
             count = sampleInfoQc.AddQcs(sequenceDataResult, SampleType.QC, ref count, ref blankVial, ref initialVial, true);
@@ -83,7 +83,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services.SequenceData
             sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
             // Reuses the same level-to-vial map, so with reuse on the closing standards come from
             // the opening vials.
-            count = sampleInfoCal.AddLevels(sequenceDataResult, openingStandardType, count, ref tempVial, ref initialVial, injectionTracker.InjectionsBracket2, NewSequenceModel.ReuseVialPosition);
+            count = sampleInfoCal.AddLevels(sequenceDataResult, standardType, count, ref tempVial, ref initialVial, injectionTracker.InjectionsBracket2, NewSequenceModel.ReuseVialPosition);
 
             sampleInfoBlank.AddCalBlank(sequenceDataResult, ref count, ref initialVial, ref blankVial);
 
