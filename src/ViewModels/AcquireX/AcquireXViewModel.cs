@@ -399,12 +399,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             helpTopMenuItem.DisplayName = "_Help";
 
             //  Help Command
-            MenuCommandItem AutoMsHelpItem = MenuService.CreateMenuCommandItem();
-            AutoMsHelpItem.DisplayName = CommandStrings.Help_AutoMS_MenuLabel;
-            AutoMsHelpItem.KeyBinding = new KeyBinding { Command = AutoMsHelpCommand, Key = Key.F1 };
-            AutoMsHelpItem.Command = AutoMsHelpCommand;
-            AutoMsHelpItem.Order = 12;  // As even groups separate, and odd ones build on main list
-            helpTopMenuItem.Items.Add(AutoMsHelpItem);
+            MenuCommandItem autoMsHelpItem = MenuService.CreateMenuCommandItem();
+            autoMsHelpItem.DisplayName = CommandStrings.Help_AutoMS_MenuLabel;
+            autoMsHelpItem.KeyBinding = new KeyBinding { Command = AutoMsHelpCommand, Key = Key.F1 };
+            autoMsHelpItem.Command = AutoMsHelpCommand;
+            autoMsHelpItem.Order = 12;  // As even groups separate, and odd ones build on main list
+            helpTopMenuItem.Items.Add(autoMsHelpItem);
             MenuItems.Add(helpTopMenuItem);
 
         }
@@ -590,7 +590,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                 // written to StorageFolder\Name\Name.xsld.
                 if (!string.IsNullOrWhiteSpace(acqXExperiment?.StorageFolder) && !string.IsNullOrWhiteSpace(acqXExperiment.ExperimentName))
                 {
-                    string filePath = acqXExperiment.StorageFolder;
+                    string storageFolder = acqXExperiment.StorageFolder;
                     string experimentName = acqXExperiment.ExperimentName;
                     string fileNameWithUniqueExtension = string.Empty;
 
@@ -601,7 +601,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                         fileNameWithUniqueExtension = $"{experimentName}{@".xsld"}";
                     }
 
-                    var directory = Path.Combine(filePath, experimentName);
+                    var directory = Path.Combine(storageFolder, experimentName);
                     var pathRoot = Path.GetPathRoot(directory);
 
                     // A missing drive is reported as a message rather than letting CreateDirectory
@@ -766,10 +766,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
 
                 if (string.IsNullOrWhiteSpace(validationErr))
                 {
-                    var submitErr = await _experimentManager.SubmitExperiment(acqXExperiment);
+                    var jobId = await _experimentManager.SubmitExperiment(acqXExperiment);
                     // An empty result from SubmitExperiment is treated as failure, so a non-empty
                     // string signals success here.
-                    if (string.IsNullOrWhiteSpace(submitErr))
+                    if (string.IsNullOrWhiteSpace(jobId))
                     {
                         error = ErrorStrings.RunAcquireXSubmissionFalseError;
                     }
@@ -788,8 +788,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                         MessageBoxButton.OKCancel, MessageBoxImage.Warning);
                     if (userChoice == MessageBoxResult.OK)
                     {
-                        var submitErr = await _experimentManager.SubmitExperiment(acqXExperiment);
-                        if (string.IsNullOrWhiteSpace(submitErr))
+                        var jobId = await _experimentManager.SubmitExperiment(acqXExperiment);
+                        if (string.IsNullOrWhiteSpace(jobId))
                         {
                             error = ErrorStrings.RunAcquireXSubmissionFalseError;
                         }
@@ -804,9 +804,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             {
                 error = $"{ErrorStrings.RunAcquireXADSSubmissionError}{Environment.NewLine}{ex.ResponseContent.TrimEnd('\"').TrimStart('"')}.";
             }
-            catch (Exception error1)
+            catch (Exception exception)
             {
-                _logger?.LogError(error1.Message);
+                _logger?.LogError(exception.Message);
                 error = ErrorStrings.RunAcquireXSubmissionFalseError;
             }
             finally
@@ -960,12 +960,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
         [ExcludeFromCodeCoverage]
         private string OpenMethod(string program)
         {
-            string mruFile = _legacyRegistryProvider.RetrieveInstEditorMruFile();
+            string mruFileBefore = _legacyRegistryProvider.RetrieveInstEditorMruFile();
 
-            var start = DateTime.MinValue;
-            if (!string.IsNullOrWhiteSpace(mruFile) && File.Exists(mruFile))
+            var lastWriteBefore = DateTime.MinValue;
+            if (!string.IsNullOrWhiteSpace(mruFileBefore) && File.Exists(mruFileBefore))
             {
-                start = File.GetLastWriteTime(mruFile);
+                lastWriteBefore = File.GetLastWriteTime(mruFileBefore);
             }
 
             // Blocks until the editor closes, so the recent file read afterwards reflects what the
@@ -974,21 +974,21 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                 Path.Combine(_legacyRegistryProvider.GetHomePageAppPath(), program),
                 "\"\"");
 
-            var end = DateTime.MinValue;
-            string mrufile = _legacyRegistryProvider.RetrieveInstEditorMruFile();
-            if (!string.IsNullOrWhiteSpace(mrufile) && File.Exists(mrufile))
+            var lastWriteAfter = DateTime.MinValue;
+            string mruFileAfter = _legacyRegistryProvider.RetrieveInstEditorMruFile();
+            if (!string.IsNullOrWhiteSpace(mruFileAfter) && File.Exists(mruFileAfter))
             {
-                end = File.GetLastWriteTime(mrufile);
+                lastWriteAfter = File.GetLastWriteTime(mruFileAfter);
             }
 
             // An unchanged editor recent file means the user saved nothing new, so no method path
             // is returned.
-            if (File.Exists(mrufile) && mruFile != null && mruFile.Equals(mrufile) && start == end)
+            if (File.Exists(mruFileAfter) && mruFileBefore != null && mruFileBefore.Equals(mruFileAfter) && lastWriteBefore == lastWriteAfter)
             {
                 return String.Empty;
             }
 
-            return mrufile;
+            return mruFileAfter;
         }
         private void OpenRoadMapView()
         {
@@ -1013,8 +1013,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                 }
                 // Entries are formatted as "number path"; GetExperimentType splits on the first
                 // space to get the path back.
-                string edited_line = string.Format("{0} {1}", file.Number, file.Filepath);
-                recentFilesList.Add(edited_line);
+                string entry = string.Format("{0} {1}", file.Number, file.Filepath);
+                recentFilesList.Add(entry);
             }
             _logger?.LogInformation("GetMostRecentlyUsedSldxFiles returns");
             return recentFilesList.ToArray();
@@ -1221,9 +1221,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             // Only the last folder name of the installed path is used to build the ProgramData
             // location; the file shipped next to this assembly is read only when that file is
             // absent.
-            var strCDInstalledFolder = Path.GetFileName(_legacyRegistryProvider.GetCompoundDiscovererInstalledFolder());
+            var installedFolderName = Path.GetFileName(_legacyRegistryProvider.GetCompoundDiscovererInstalledFolder());
             string windowsPath =
-                string.Format(FolderProgramDataBrimerel, strCDInstalledFolder);
+                string.Format(FolderProgramDataBrimerel, installedFolderName);
             string[] approvedPreferredList = null;
             if (File.Exists(windowsPath))
             {
@@ -1304,10 +1304,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                                 // For a counted element such as "2H" the digits are stripped to
                                 // find the adduct name "H" and the leading number 2 scales its
                                 // charge; with H at charge 1, "M+2H" sums to +2.
-                                string numberOfApparition = Regex.Replace(element, "[\\d-]", string.Empty);
-                                int numberOfApparitionValue = Convert.ToInt32(Regex.Match(element, "^\\d+").ToString());
-                                var charges = adductsCharges.Where(name => name.name == numberOfApparition).Select(adductAndCharge => adductAndCharge.charge);
-                                charge += Convert.ToInt32(charges.First())* numberOfApparitionValue* sign;
+                                string adductName = Regex.Replace(element, "[\\d-]", string.Empty);
+                                int adductCount = Convert.ToInt32(Regex.Match(element, "^\\d+").ToString());
+                                var charges = adductsCharges.Where(name => name.name == adductName).Select(adductAndCharge => adductAndCharge.charge);
+                                charge += Convert.ToInt32(charges.First())* adductCount* sign;
                             }
                         }
                         
@@ -1455,31 +1455,31 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             {
                 // Produces a default name like "Exp_<date>_<HHmmss>" with slashes, spaces and
                 // colons removed so it is a valid file name.
-                string fileName = $"{expName}_{DateTime.Now.ToShortDateString().Replace("/", string.Empty)}_{DateTime.Now.ToString("HH:mm:ss").Replace(" ", string.Empty).Replace(":", string.Empty)}"; 
-                var filename = _fileDialogService.ShowFileSaveDialog(null, new FileSaveDialogOptions
+                string defaultFileName = $"{expName}_{DateTime.Now.ToShortDateString().Replace("/", string.Empty)}_{DateTime.Now.ToString("HH:mm:ss").Replace(" ", string.Empty).Replace(":", string.Empty)}"; 
+                var exportFile = _fileDialogService.ShowFileSaveDialog(null, new FileSaveDialogOptions
                 {
                     CheckPathExists = true,
                     AddExtension = true,
                     Title = "Export",
                     DefaultExtension = "*.csv",
-                    FileName = fileName,
+                    FileName = defaultFileName,
                     OverwritePrompt = true,
                     Filter = "CSV File(.csv) | *.csv"
                 });
 
-                if (string.IsNullOrEmpty(filename) || filename.Length == 0)
+                if (string.IsNullOrEmpty(exportFile) || exportFile.Length == 0)
                 {
                     return string.Empty;
                 }
 		
                 // An existing file is not overwritten; a timestamp is appended to its name
                 // instead, even after the overwrite prompt.
-                if (File.Exists(filename))
+                if (File.Exists(exportFile))
                 {
-                    var tempName = Path.GetFileNameWithoutExtension(filename);
+                    var tempName = Path.GetFileNameWithoutExtension(exportFile);
                     var newExpName = $"{tempName}_{DateTime.Now.ToShortDateString().Replace("/", string.Empty)}_{DateTime.Now.ToString("HH:mm:ss").Replace(" ", string.Empty).Replace(":", string.Empty)}"; 
-                    filename = Path.Combine(Path.GetDirectoryName(filename) ?? string.Empty,
-                        newExpName + Path.GetExtension(filename));
+                    exportFile = Path.Combine(Path.GetDirectoryName(exportFile) ?? string.Empty,
+                        newExpName + Path.GetExtension(exportFile));
                 }
 
                 var experiment = JsonConvert.DeserializeObject<AcquireXExperiment>(jsonData);
@@ -1488,11 +1488,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
                     return ErrorStrings.AcqxExport_DefaultExportError;
                 }
 
-                var returnMsg = _exportImportFactory.GetAcquireXExportManager(ExportFormat.Excel).ExportExperiment(filename, experiment);
+                var returnMsg = _exportImportFactory.GetAcquireXExportManager(ExportFormat.Excel).ExportExperiment(exportFile, experiment);
                 // Only the exact string "ExportSuccess" counts as success for the audit trail.
                 if (returnMsg.Equals("ExportSuccess"))
                 {
-                    _auditTrailManager.LogEventRecordAndCommit(AuditTrailStrings.AxExportExperiment, "", String.Format(AuditTrailStrings.FileNameComment, filename));
+                    _auditTrailManager.LogEventRecordAndCommit(AuditTrailStrings.AxExportExperiment, "", String.Format(AuditTrailStrings.FileNameComment, exportFile));
                 }
                 return returnMsg;
             }
@@ -1584,7 +1584,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             var acqXExperiment = _xsldHelper.DeserializeLatestSchemaString(jsonExperiment);
             var fullscanMethodValid = false;
             var msnMethodValid = false;
-            var ionizationMethodValid = false;
+            var vialsValid = false;
             // Every group with both method files present must be valid; the first invalid one
             // ends the check; groups with a missing file are skipped.
             foreach (var groupParameters in acqXExperiment.GroupParametersDictionary.Values)
@@ -1620,14 +1620,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             // No injections leaves the vial result false, so the whole check fails.
             foreach (var injection in acqXExperiment.Injections)
             {
-                ionizationMethodValid = ValidateVial(injection.VialPosition);
-                if (!ionizationMethodValid)
+                vialsValid = ValidateVial(injection.VialPosition);
+                if (!vialsValid)
                 {
                     break;
                 }
             }
             // Non-short-circuit AND; all three were already computed above.
-            return fullscanMethodValid & msnMethodValid & ionizationMethodValid;
+            return fullscanMethodValid & msnMethodValid & vialsValid;
 
         }
 
