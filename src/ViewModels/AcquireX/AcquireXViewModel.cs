@@ -117,7 +117,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
         private bool _isDirty;
         private string _currentStudyName;
         private IBrowserService _browserService;
-        private Policy _retryPolly;
+        private Policy _retryPolicy;
         private string _allMyConfig;
         private bool _isLegacySettings;
 
@@ -148,7 +148,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
         internal AcquireXExchangeProxy DataExchangeProxy { get; private set; }
 
         private string SelectedTrayName { get; set; }
-        private string CurrentlyUserName { get; set; }
+        private string CurrentUserName { get; set; }
 
         [ImportingConstructor]
         public AcquireXViewModel(IExperimentManager experimentManager, IXsldFileManager xsldFileManager,
@@ -224,7 +224,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             _dialogService = viewServices.DialogService;
             _viewModelFactory = viewServices.ViewModelFactory;
 
-            CurrentlyUserName = userNameProvider.GetUserName();
+            CurrentUserName = userNameProvider.GetUserName();
 
             _acquireXSubmissionSettings = new AcquireXSubmissionSettings();
 
@@ -428,7 +428,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             //  NOTE: Only read config contents once per view creation
             if (_allMyConfig == string.Empty)
             {
-                _retryPolly.Execute(() =>
+                _retryPolicy.Execute(() =>
                 {
                     //  1.) Ensure Resources folder exists as part of current app
                     if (Directory.Exists(SharedFolderPath))
@@ -465,7 +465,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             var waitTime = TimeSpan.FromMilliseconds(500);
             // Three retries half a second apart, so a failing config read is tried four times in
             // all before the last exception leaves OnInitialize.
-            _retryPolly = Policy.Handle<Exception>().WaitAndRetry(3,
+            _retryPolicy = Policy.Handle<Exception>().WaitAndRetry(3,
                 _ => waitTime, (result, timeSpan, context) =>
                 {
                     //  Code not covered in unit tests
@@ -858,7 +858,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             _acquireXSubmissionSettings.SelectedStartInstrumentName = _currentExperimentSettingsModel.SelectedStartInstrumentName ?? string.Empty;
             _acquireXSubmissionSettings.NewDevicesAvailable = instrumentSettings?.NewDevicesAvailable ?? false;
             _acquireXSubmissionSettings.MissingPreviousDevices = instrumentSettings?.UsedDevicesFailed ?? false;
-            _acquireXSubmissionSettings.UserName = CurrentlyUserName;
+            _acquireXSubmissionSettings.UserName = CurrentUserName;
             _acquireXSubmissionSettings.Priority = _currentExperimentSettingsModel.Priority;
             _acquireXSubmissionSettings.StartupInstrumentMethod = _currentExperimentSettingsModel.StartupInstrumentMethod;
             _acquireXSubmissionSettings.ShutdownInstrumentMethod = _currentExperimentSettingsModel.ShutdownInstrumentMethod;
@@ -1429,7 +1429,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             {
                 var settings = acqAcqXExperimentSettings;
 
-                _currentExperimentSettingsModel.UserName = CurrentlyUserName = settings.UserName;
+                _currentExperimentSettingsModel.UserName = CurrentUserName = settings.UserName;
                 _currentExperimentSettingsModel.InstrumentInUseModels = availableInstrumentSettingsModels;
                 _currentExperimentSettingsModel.SelectedStartInstrumentName = settings.SelectedStartInstrumentName;
                 _currentExperimentSettingsModel.StartupInstrumentMethod = settings.StartupInstrumentMethod;
