@@ -263,7 +263,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             base.CreateMenu(); // Not necessary - but good practice - and sets required menu region properties
             // Add 'File' drop-down menu with 'Audit Trail'
             BuildFileMenu();
-            // SID 'Change' menu
+            // Add 'Change' drop-down menu with 'Tray Name'
             BuildChangeMenu();
 
             BuildHelpMenu();
@@ -379,7 +379,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
         }
         private void BuildChangeMenu()
         {
-            // Sequence 'Change' menu as per SP1/SP2 - change trayname
+            // 'Change' menu with a single item that opens the tray name dialog
             var sequenceChangeMenu = MenuService.CreateMenuGroupItem();
             sequenceChangeMenu.DisplayName = CommandStrings.Change_TopMenu_MenuLabel;
             sequenceChangeMenu.Order = 17; // As even groups separate, and odd ones build on main list
