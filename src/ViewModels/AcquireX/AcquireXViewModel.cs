@@ -691,10 +691,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             string auditViewerAppNameWithPath = Path.Combine(_legacyRegistryProvider.GetFoundationInstalledPath(), "Audit_Viewer.exe");
 
             // Pass the current running applications display name, to facilitate detection by AuditViewer
-            var appToInvoke = auditViewerAppNameWithPath;
             BrimerelFisher.Xcalibur.Service.Contract.Extensions.Utilities.TryCatchMessageBox(() =>
             {
-                InvokeApp.Launch(appToInvoke, $"/App \"{AppStrings.ApplicationName}\"");
+                InvokeApp.Launch(auditViewerAppNameWithPath, $"/App \"{AppStrings.ApplicationName}\"");
             });
         }
 
@@ -833,9 +832,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
         private async Task<AcquireXSubmissionSettings> GetAcquireXSubmissionSettings()
         {
             //  Get the latest instrument settings information
-            var settings = await _experimentSettingsProvider.Load(_isLegacySettings).ConfigureAwait(false);
-
-            _currentExperimentSettingsModel = settings;
+            _currentExperimentSettingsModel = await _experimentSettingsProvider.Load(_isLegacySettings).ConfigureAwait(false);
 
             var instrumentSettings = _currentExperimentSettingsModel.ExperimentInstrumentSettingsModel;
 
@@ -1423,22 +1420,20 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             return string.Empty;
         }
 
-        private void SaveSubmissionSettings(InstrumentInUseModel[] availableInstrumentSettingsModels, AcquisitionSettings acqAcqXExperimentSettings)
+        private void SaveSubmissionSettings(InstrumentInUseModel[] availableInstrumentSettingsModels, AcquisitionSettings experimentSettings)
         {
             if (_currentExperimentSettingsModel != null)
             {
-                var settings = acqAcqXExperimentSettings;
-
-                _currentExperimentSettingsModel.UserName = CurrentUserName = settings.UserName;
+                _currentExperimentSettingsModel.UserName = CurrentUserName = experimentSettings.UserName;
                 _currentExperimentSettingsModel.InstrumentInUseModels = availableInstrumentSettingsModels;
-                _currentExperimentSettingsModel.SelectedStartInstrumentName = settings.SelectedStartInstrumentName;
-                _currentExperimentSettingsModel.StartupInstrumentMethod = settings.StartupInstrumentMethod;
-                _currentExperimentSettingsModel.ShutdownInstrumentMethod = settings.ShutdownInstrumentMethod;
-                _currentExperimentSettingsModel.Priority = settings.Priority;
-                _currentExperimentSettingsModel.SystemPowerScheme = settings.SystemPowerScheme;
-                _currentExperimentSettingsModel.IsAutosamplerInUse = settings.IsAutosamplerInUse;
+                _currentExperimentSettingsModel.SelectedStartInstrumentName = experimentSettings.SelectedStartInstrumentName;
+                _currentExperimentSettingsModel.StartupInstrumentMethod = experimentSettings.StartupInstrumentMethod;
+                _currentExperimentSettingsModel.ShutdownInstrumentMethod = experimentSettings.ShutdownInstrumentMethod;
+                _currentExperimentSettingsModel.Priority = experimentSettings.Priority;
+                _currentExperimentSettingsModel.SystemPowerScheme = experimentSettings.SystemPowerScheme;
+                _currentExperimentSettingsModel.IsAutosamplerInUse = experimentSettings.IsAutosamplerInUse;
                 _currentExperimentSettingsModel.NamedInstConfgSelectedIndex =
-                    settings.NamedInstConfgSelectedIndex;
+                    experimentSettings.NamedInstConfgSelectedIndex;
 
                 _experimentSettingsProvider.Write(_currentExperimentSettingsModel, _isLegacySettings);
             }
