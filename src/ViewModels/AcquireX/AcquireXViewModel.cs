@@ -56,9 +56,9 @@ using Action = System.Action;
 namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
 {
     [Export, Export(typeof(ViewModelBase))]
-    [ViewMetaData(nameof(AcquireXViewModel), "View_AutoMSView_MenuLabel", EnumRelativeMenuPosition.Home,
-        "/Resources/Images/Toolbar_AcquireXView.png",
-        "/Resources/Images/Toolbar_AcquireXView_Large.png", null)]
+    [ViewMetaData(nameof(AcquireXViewModel), ViewDisplayNameKey, EnumRelativeMenuPosition.Home,
+        RegularImageSource,
+        LargeImageSource, null)]
     internal class AcquireXViewModel : ProvideCommandsViewModelBase, ISupportBrowserService, ISavable, IGhSavable, IUseTrayName
     {
         private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
@@ -189,7 +189,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
 
             _auditTrailManager = auditTrailManager;
 
-            _currentStudyName = "AcquireX";
+            _currentStudyName = ViewTemplates.AcquireX;
             _methodManagementGhController = methodManagementGhController;
             _xsldHelper = new XsldHelper(_logger);
             _showHelpService = viewServices.ShowHelpService;
@@ -688,7 +688,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
         [ExcludeFromCodeCoverage]
         private void InvokeAuditTrailViewerCommandExecute()
         {
-            string auditViewerAppNameWithPath = Path.Combine(_legacyRegistryProvider.GetFoundationInstalledPath(), "Audit_Viewer.exe");
+            string auditViewerAppNameWithPath = Path.Combine(_legacyRegistryProvider.GetFoundationInstalledPath(), HomePageConstants.AuditViewerAppName);
 
             // Pass the current running applications display name, to facilitate detection by AuditViewer
             BrimerelFisher.Xcalibur.Service.Contract.Extensions.Utilities.TryCatchMessageBox(() =>
@@ -1194,9 +1194,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX
             var defaultWorkflowTemplate = "Gsh.wfdt";
             // The configured template applies only to the "AcquireX" study; an empty setting falls
             // back to "Acqx.wfdt".
-            if (studyName == "AcquireX")
+            if (studyName == ViewTemplates.AcquireX)
             {
-                defaultWorkflowTemplate = ConfigurationManager.AppSettings["AcqxWFTemplate"];
+                defaultWorkflowTemplate = ConfigurationManager.AppSettings[ViewTemplates.AcqxWfTemplate];
             }
 
             if (string.IsNullOrWhiteSpace(defaultWorkflowTemplate))
