@@ -40,11 +40,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
         private const double MinMassValue = 0.0;
         private const string DefaultMassRangeFormat = "F2";
         /// <summary>
-        /// Plot type values strictly between this and ChannelPlotTypeEnd are treated as channel
+        /// Plot type values strictly between this and MetricPlotTypeEnd are treated as metric
         /// plot types, which changes how the device name is shown.
         /// </summary>
-        private const int ChannelPlotTypeStart = 1001;
-        private const int ChannelPlotTypeEnd = 2000;
+        private const int MetricPlotTypeStart = 1001;
+        private const int MetricPlotTypeEnd = 2000;
         private readonly IRealtimeDataProvider _realtimeDataProvider;
         private readonly TraceCombinationDefinitions _traceCombinationDef;
         private BindingList<TraceDataViewModel> _listOfUserDefinedTraces;
@@ -1328,9 +1328,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                 chroSettings.Instrument = detectorType;
                 chroDef.TraceDetectorNumber = detectorNumber;
 
-                // For a channel plot type the detector's own name is shown. Otherwise the name is
+                // For a metric plot type the detector's own name is shown. Otherwise the name is
                 // built from the instrument and detector number.
-                traceDataViewModel.DeviceNameDisplay = (int)SelectedChroPlotType > ChannelPlotTypeStart && (int)SelectedChroPlotType < ChannelPlotTypeEnd ?
+                traceDataViewModel.DeviceNameDisplay = (int)SelectedChroPlotType > MetricPlotTypeStart && (int)SelectedChroPlotType < MetricPlotTypeEnd ?
                     SelectedDetectorItem.Item2 : chroDef.ComponentChroSettings.Instrument.ToDisplayName(chroDef.TraceDetectorNumber, false);
 
                 chroSettings1.Trace = (TraceType)SelectedChroPlotType;
@@ -1421,7 +1421,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                 ChromatogramTraceSettings chroSettings1 = chroTrace.ChroSettings;
 
                 traceDataViewModel.DeviceNameDisplay = chroTrace.Instrument.ToDisplayName(
-                    chroDef.TraceDetectorNumber, (int)chroSettings1.Trace > ChannelPlotTypeStart && (int)chroSettings1.Trace < ChannelPlotTypeEnd
+                    chroDef.TraceDetectorNumber, (int)chroSettings1.Trace > MetricPlotTypeStart && (int)chroSettings1.Trace < MetricPlotTypeEnd
                 );
 
                 TraceTitle = chroDef.Title;
