@@ -123,7 +123,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
             _realtimeDataProvider = realtimeDataProvider;            
             _traceCombinationDef = new TraceCombinationDefinitions();
 
-            SmoothMethods = GetSmoothMethds();
+            SmoothMethods = GetSmoothMethods();
             SelectedSmoothMethod = SmoothMethodType.None;
 
             SmoothingPoints = MinSmoothingPoints;
@@ -1252,7 +1252,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
             return resultRange;
         }
 
-        private Tuple<SmoothMethodType, string>[] GetSmoothMethds()
+        private Tuple<SmoothMethodType, string>[] GetSmoothMethods()
         {
             return new[]
             {
