@@ -111,9 +111,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         {
             // Returns at the first item that saves, so later items are not saved. GH-aware
             // savables decide for themselves based on the switch direction.
-            foreach (ISavable c in toSaveList)
+            foreach (ISavable savable in toSaveList)
             {
-                var ghSavable = c as IGhSavable;
+                var ghSavable = savable as IGhSavable;
                 if (ghSavable != null)
                 {
                     if (ghSavable.SaveByGhSourceChange(switchToGh))
@@ -124,7 +124,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                     continue;
                 }
 
-                if (c.Save())
+                if (savable.Save())
                 {
                     return true;
                 }
@@ -195,13 +195,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             // hides it.
             _gatesHeadCardSeparatorMenuItem.IsVisible = _gatesHeadCardController.CardInserted;
 
-            var acquisitionType = _viewServices.ApplicationController.SystemModel.GatesheadConfiguration.GatesheadConfigurationType;
+            var configurationType = _viewServices.ApplicationController.SystemModel.GatesheadConfiguration.GatesheadConfigurationType;
             var configurationCanSupportTandemMode = _viewServices.ApplicationController.SystemModel.GatesheadConfiguration.CanLcSupportTandemMode;
 
             // Gradient-only systems never prompt. In tandem mode a card reported as "1" is ignored
             // when the LC cannot support tandem mode.
-            if (acquisitionType == GhConfigurationType.GradientOnly
-                || (acquisitionType == GhConfigurationType.TandemWorking && !configurationCanSupportTandemMode && e.CardId == "1"))
+            if (configurationType == GhConfigurationType.GradientOnly
+                || (configurationType == GhConfigurationType.TandemWorking && !configurationCanSupportTandemMode && e.CardId == "1"))
             {
                 return;
             }
@@ -422,8 +422,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             {
                 var cardPosition = ConvertCardIdToCardPos(cardId);
 
-                var prompt1 = string.Format(DialogStrings.GhCardInsertedChildPrompt, cardPosition, DialogStrings.GhCardDisplayName);
-                var messagePrompt = prompt1 + " " + DialogStrings.GhCardInsertedIgnorePrompt;
+                var detectPrompt = string.Format(DialogStrings.GhCardInsertedChildPrompt, cardPosition, DialogStrings.GhCardDisplayName);
+                var messagePrompt = detectPrompt + " " + DialogStrings.GhCardInsertedIgnorePrompt;
 
                 ShowGhCardPromptMessage(cardId, messagePrompt);
                 return;
@@ -453,11 +453,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 Name = "GhCard"
             };
 
-            var res =_viewServices.DialogService.ShowModalDialog(dataContext, windowOptions);
+            var dialogResult =_viewServices.DialogService.ShowModalDialog(dataContext, windowOptions);
 
             // ShowModalDialog returns a nullable result; only an explicit true (accepted dialog)
             // leads to launching a target application.
-            if (res != null && (bool)res)
+            if (dialogResult != null && (bool)dialogResult)
             {
                 var invokeSpecification = dataContext.GetInvokeSpecification();
                 if (invokeSpecification != null)
