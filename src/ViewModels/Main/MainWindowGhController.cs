@@ -162,9 +162,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             // early and no dialog is opened.
             if (Application.Current != null)
             {
-                // Detection relies on the window name "GhCard" set in OpenGhCardWindow; changing
-                // either string breaks the check and allows stacked dialogs.
-                if (!Application.Current.Windows.OfType<Window>().Any(n => n.Name == "GhCard"))
+                // Detection relies on the window name WindowNames.GhCard set in OpenGhCardWindow;
+                // naming the window differently breaks the check and allows stacked dialogs.
+                if (!Application.Current.Windows.OfType<Window>().Any(n => n.Name == WindowNames.GhCard))
                 {
                     return false;
                 }
@@ -450,7 +450,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             var windowOptions = new WindowOptions
             {
                 WindowStyle = WindowStyle.None,
-                Name = "GhCard"
+                Name = WindowNames.GhCard
             };
 
             var dialogResult =_viewServices.DialogService.ShowModalDialog(dataContext, windowOptions);
@@ -476,12 +476,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                     // The new-sequence command is issued from the view-change callback so it runs
                     // only after the sequence setup view is active.
                     var changeViewCommandArgs = new ChangeViewCommandArgs(
-                        "SequenceSetupViewModel",
+                        ViewNames.SequenceSetupView,
                         (a) =>
                         {
                             _viewServices.ApplicationController.InvokeModuleCommand(
-                                "SequenceSetupViewModel",
-                                "NewSequenceForGhCommand",
+                                ViewNames.SequenceSetupView,
+                                HomePageConstants.NewSequenceForGhCommand,
                                 invokeSpecification.Selections);
                         });
 
@@ -491,7 +491,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 {
                     // Fixed app id looked up in the app library to find the setup tool's program
                     // path.
-                    const string instCalAppId = "7331";
+                    const string instCalAppId = HomePageConstants.InstrumentSetupId;
 
                     // Lookup happens outside the try, so a failure here is not caught by the
                     // launch error handler.
@@ -557,8 +557,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         {
             // Lets other modules open the target application by name without a reference to this
             // controller.
-            if (e.ModuleName == "GhCardViewModel"
-                && e.CommandName == "OpenGhCardTargetApplication")
+            if (e.ModuleName == ViewNames.GhCardView
+                && e.CommandName == HomePageConstants.OpenGhCardTargetApplication)
             {
                 OpenGhCardTargetApplicationCommand.Execute(e.CommandParameters);
             }
