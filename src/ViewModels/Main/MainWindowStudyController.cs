@@ -89,7 +89,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
 
         private bool ShowStudyDialog(bool isStartUp, out string displayTitle, out string selectedName)
         {
-            var handled = false;
+            var closeApplication = false;
             displayTitle = selectedName = string.Empty;
 
             var studyWindowOptions = new WindowOptions
@@ -110,27 +110,27 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
 
             //Construct the lists of dataset names to display
 
-            List<string> dataSetListTodisplay = new List<string>();
+            List<string> dataSetListToDisplay = new List<string>();
             // The current selection goes first so the dropdown preselects it, and it counts
             // towards MaximumNumberOfJobsToDisplay like every other entry.
-            if (dataSetListTodisplay.Count < studyWindowDisplayModel.MaximumNumberOfJobsToDisplay
+            if (dataSetListToDisplay.Count < studyWindowDisplayModel.MaximumNumberOfJobsToDisplay
                     && !string.IsNullOrWhiteSpace(studyWindowModel.SelectedName))
             {
-                    dataSetListTodisplay.Add(studyWindowModel.SelectedName.Trim());
+                    dataSetListToDisplay.Add(studyWindowModel.SelectedName.Trim());
             }
 
             // The blank entry sits right after the current selection, so with a limit of 1 and a
             // selected name, no blank entry is offered.
-            if (dataSetListTodisplay.Count < studyWindowDisplayModel.MaximumNumberOfJobsToDisplay
+            if (dataSetListToDisplay.Count < studyWindowDisplayModel.MaximumNumberOfJobsToDisplay
                                         && studyWindowDisplayModel.IsBlankJobValidSelection)
-                                        dataSetListTodisplay.Add(blankDataSetNameToDisplay);
+                                        dataSetListToDisplay.Add(blankDataSetNameToDisplay);
 
             // Names from ItemList come before the database names, so when the limit is reached the
             // database names are the ones dropped.
             foreach (var name in studyWindowModel.ItemList)
             {
-                if (dataSetListTodisplay.Count >= studyWindowDisplayModel.MaximumNumberOfJobsToDisplay) break;
-                AddItemToDataSetDisplayList(name, dataSetListTodisplay);
+                if (dataSetListToDisplay.Count >= studyWindowDisplayModel.MaximumNumberOfJobsToDisplay) break;
+                AddItemToDataSetDisplayList(name, dataSetListToDisplay);
             }
             
             // Database names are only offered when selection is not restricted to entered names.
@@ -139,13 +139,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 var dbNames = _auditTrailManager.GetDbDatasetNames();
                 foreach (var name in dbNames)
                 { 
-                    if (dataSetListTodisplay.Count >= studyWindowDisplayModel.MaximumNumberOfJobsToDisplay) break;
-                    AddItemToDataSetDisplayList(name, dataSetListTodisplay);
+                    if (dataSetListToDisplay.Count >= studyWindowDisplayModel.MaximumNumberOfJobsToDisplay) break;
+                    AddItemToDataSetDisplayList(name, dataSetListToDisplay);
                 }
             }
 
             //Add the dataset list strings to the dialog item list
-            viewModel.StudyList.AddRange(dataSetListTodisplay);
+            viewModel.StudyList.AddRange(dataSetListToDisplay);
 
             if (viewModel.StudyList.Count > 0)
             {
@@ -179,10 +179,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             }
             else if (isStartUp)
             {
-                handled = true;
+                closeApplication = true;
             }
 
-            return handled;
+            return closeApplication;
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         /// </summary>
         private bool StartupHandler()
         {
-            var handled = false;
+            var closeApplication = false;
             string displayName;
             string selectedName;
             // The dialog appears only when authorization is on and control 10973 is allowed;
@@ -200,7 +200,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 !_accessPermissionCheck.IsControlForbidden(10973u))
             {
                 // display the change study name dialog
-                handled = ShowStudyDialog(true, out displayName, out selectedName);
+                closeApplication = ShowStudyDialog(true, out displayName, out selectedName);
             }
             else
             {
@@ -223,7 +223,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             _auditTrailManager.DatasetName = selectedName;
             _accessPermissionCheck.SetAuditDataSetName(selectedName, _auditTrailManager.ApplicationAuditSessionObject);
 
-            return handled;
+            return closeApplication;
         }
 
         private void ChangeMenuItemTextCommandExecute(MenuCommandItem item)
@@ -237,12 +237,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         /// The duplicate check compares the trimmed name, but the untrimmed name is what gets
         /// added.
         /// </summary>
-        private void AddItemToDataSetDisplayList(string item, List<string> dataSetListTodisplay)
+        private void AddItemToDataSetDisplayList(string item, List<string> dataSetListToDisplay)
         {
             // Blank names are skipped, so they never take up one of the limited display slots.
             if (!string.IsNullOrWhiteSpace(item) &&
-                            !dataSetListTodisplay.Contains(item.Trim()))
-                dataSetListTodisplay.Add(item);
+                            !dataSetListToDisplay.Contains(item.Trim()))
+                dataSetListToDisplay.Add(item);
         }
     }
 }
