@@ -106,8 +106,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
 
             var studyWindowModel = _legacyRegistryProvider.RetrieveDataSetList();
 
-            var blankDataSetNameToDisplay = DialogStrings.ShowStudyNameBlankStudyItem;
-
             //Construct the lists of dataset names to display
 
             List<string> dataSetListToDisplay = new List<string>();
@@ -123,7 +121,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             // selected name, no blank entry is offered.
             if (dataSetListToDisplay.Count < studyWindowDisplayModel.MaximumNumberOfJobsToDisplay
                                         && studyWindowDisplayModel.IsBlankJobValidSelection)
-                                        dataSetListToDisplay.Add(blankDataSetNameToDisplay);
+                                        dataSetListToDisplay.Add(DialogStrings.ShowStudyNameBlankStudyItem);
 
             // Names from ItemList come before the database names, so when the limit is reached the
             // database names are the ones dropped.
