@@ -155,9 +155,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
         /// <summary>
         /// On custom eluent request, restart Realtime Display
         /// </summary>
-        /// <param name="o"></param>
-        /// <param name="s"></param>
-        private void AcquisitionManagerOnRequestConnectFinishedNotification(object o, string s)
+        /// <param name="sender"></param>
+        /// <param name="errorMessage"></param>
+        private void AcquisitionManagerOnRequestConnectFinishedNotification(object sender, string errorMessage)
         {
             // This blocks until the run state is known. A null state is still passed on, and
             // RunSample ignores it.
@@ -240,14 +240,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             try
             {
                 var isRealtimeLocked = _realTimeDisplayController.IsRealTimeDisplayLocked;
-                var inAcq = _realTimeDisplayController.IsInAcquisitionState();
+                var isInAcquisition = _realTimeDisplayController.IsInAcquisitionState();
 
                 var plotOptionsData = settings.PlotOptionsData;
 
                 // Heartbeats are stopped before the settings are swapped and restarted at the end,
                 // but only while acquiring and locked. Otherwise they are left in whatever state
                 // they were in.
-                if (inAcq && isRealtimeLocked)
+                if (isInAcquisition && isRealtimeLocked)
                 {
                     _heartbeat.StopHeartbeats();
                 }
@@ -290,7 +290,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
                     InteractiveModeForSpectrumPlot = false;
                     RetentionTimeMarker = new RetentionTimeMarkerSettings(false, 0);
                 }
-                if (inAcq && isRealtimeLocked)
+                if (isInAcquisition && isRealtimeLocked)
                 {
                     _heartbeat.StartHeartbeats();
                 }
@@ -397,12 +397,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
                 _curSelectedTraceId = value;
             }
         }
-        private void ShowScanOccurred(object sender, int data)
+        private void ShowScanOccurred(object sender, int scanOffset)
         {
             _realtimeDataProvider.AutoUpdateSpectrum = false;
             // Item1 tells whether a spectrum was found at the scan offset, and Item2 is its
             // retention time. Auto-update is switched off first, whatever the result.
-            var result = _realtimeDataProvider.CreateSpectrumAtOffset(SelectedPlot, _curSelectedTraceId, data);
+            var result = _realtimeDataProvider.CreateSpectrumAtOffset(SelectedPlot, _curSelectedTraceId, scanOffset);
             if (result.Item1)
             {
                 StopUpdatingSpectrum();
@@ -690,9 +690,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
 
         private bool StartNewSample(IAcquisitionSampleStatusInfo sampleStatusInfo)
         {
-            var res = _realtimeDataProvider.OpenAcquisitionFile(sampleStatusInfo.RawFileNameFull);
+            var isFileOpen = _realtimeDataProvider.OpenAcquisitionFile(sampleStatusInfo.RawFileNameFull);
 
-            if (res)
+            if (isFileOpen)
             {
 
                 StartAcquisition(sampleStatusInfo.ProcessingMethodFile);
@@ -812,10 +812,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
         #region - Commands -
         private void DisplaySettingsCommandExecute()
         {
-            var model = _viewModelFactory.GetOrCreateViewModel<RealtimeDisplayOptionsViewModel>();
-            model.LoadRealTimeDisplaySettings();
+            var displayOptions = _viewModelFactory.GetOrCreateViewModel<RealtimeDisplayOptionsViewModel>();
+            displayOptions.LoadRealTimeDisplaySettings();
 
-            _dialogService.ShowModalDialog(model);
+            _dialogService.ShowModalDialog(displayOptions);
         }
         private bool DisplaySettingsCommandCanExecute()
         {
@@ -1182,13 +1182,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             var helpMenu = MenuService.CreateMenuGroupItem();
             helpMenu.DisplayName = CommandStrings.Help_TopMenu_MenuLabel;
 
-            var item2 = MenuService.CreateMenuCommandItem();
-            item2.DisplayName = CommandStrings.Help_RealtimePlotView_MenuLabel;
+            var helpItem = MenuService.CreateMenuCommandItem();
+            helpItem.DisplayName = CommandStrings.Help_RealtimePlotView_MenuLabel;
             // F1 is bound to the same help command the menu item runs.
-            item2.KeyBinding = new KeyBinding { Command = RealTimePlotViewHelpCommand, Key = Key.F1 };
-            item2.Command = RealTimePlotViewHelpCommand;
-            item2.Order = 12;
-            helpMenu.Items.Add(item2);
+            helpItem.KeyBinding = new KeyBinding { Command = RealTimePlotViewHelpCommand, Key = Key.F1 };
+            helpItem.Command = RealTimePlotViewHelpCommand;
+            helpItem.Order = 12;
+            helpMenu.Items.Add(helpItem);
 
             MenuItems.Add(helpMenu);
 
