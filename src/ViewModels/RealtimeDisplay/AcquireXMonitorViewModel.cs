@@ -64,7 +64,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
         private readonly IAppLibManager _appLibManager;
         private readonly ILogger _logger;
 
-        private readonly ManualResetEvent _me = new ManualResetEvent(false);
+        private readonly ManualResetEvent _firstActivationSignal = new ManualResetEvent(false);
 
         private AcquireXExchangeProxy _dataExchangeService;
 
@@ -115,7 +115,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             {
                 // Set before the delayed first refresh starts; once set it is never reset, so
                 // later waits in the experiment handlers never block.
-                _me.Set();
+                _firstActivationSignal.Set();
 
                 // delay to enlarge the time gap to give the browser enough time to run the javascript 'window.load'
                 Task.Delay(DelayTime * 20).ContinueWith(_ =>
@@ -193,9 +193,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             // do not update the view until the view finishes loading
             if (!_firstActivated) return;
 
-            // _me is only ever set by the first activation, so this wait returns at once for every
-            // call that got past the _firstActivated check.
-            _me.WaitOne();
+            // _firstActivationSignal is only ever set by the first activation, so this wait returns
+            // at once for every call that got past the _firstActivated check.
+            _firstActivationSignal.WaitOne();
 
             try
             {
@@ -217,7 +217,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             // do not update the view until the view finishes loading
             if (!_firstActivated) return;
 
-            _me.WaitOne();
+            _firstActivationSignal.WaitOne();
 
             try
             {
