@@ -18,6 +18,7 @@ using BrimerelFisher.Xcalibur.AppLibrary.BaseInfo;
 using BrimerelFisher.Xcalibur.BrowserSupport;
 using BrimerelFisher.Xcalibur.Framework.UI.ToolBar;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Services.XcalService;
 using BrimerelFisher.Xcalibur.Localization;
@@ -34,7 +35,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
 {
     [Export]
     [Export(typeof(ViewModelBase))]
-    [ViewMetaData("RealtimeDisplayViewModel", "View_RealtimePlotView_MenuLabel", 2,
+    [ViewMetaData(ViewNames.RealTimeDisplayView, ViewDisplayNameKey, 2,
         RegularImageSource, LargeImageSource, null)]
     internal class AcquireXMonitorViewModel : ProvideCommandsViewModelBase, ISupportBrowserService
     {
