@@ -63,8 +63,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
 
             // The embedded page's address is fixed once at construction, and Source has no change
             // notification, so a later change would not reach a bound view.
-            string homePageUrl = DataDirectoryLocator.GetUserHomePageUrl();
-            Source = homePageUrl;
+            Source = DataDirectoryLocator.GetUserHomePageUrl();
         }
 
         public IAppLibManager AppLibManager => _appLibManager;
@@ -190,12 +189,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
                     // When no card is inserted, the not-implemented text is replaced by a message
                     // asking for a card.
                     default:
-                        string exChoices = appInfo.DisplayName + " feature is not implemented.";
+                        string message = appInfo.DisplayName + " feature is not implemented.";
                         if (!IsAnyEasyCardInserted())
                         {
-                            exChoices = string.Format(DialogStrings.GhCardNeedForMethod, DialogStrings.GhCardDisplayName);
+                            message = string.Format(DialogStrings.GhCardNeedForMethod, DialogStrings.GhCardDisplayName);
                         }
-                        _messageBoxService.Show(exChoices, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation, null);
+                        _messageBoxService.Show(message, AppStrings.ApplicationTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation, null);
                         break;
                 }
             }
