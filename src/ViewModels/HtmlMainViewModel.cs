@@ -15,6 +15,7 @@ using BrimerelFisher.Xcalibur.AppLibManager;
 using BrimerelFisher.Xcalibur.Framework.UI.Utilities;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
 using BrimerelFisher.Xcalibur.Gateshead.Contracts;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquireX;
 using BrimerelFisher.Xcalibur.HomePage.ViewModels.GhCard;
@@ -71,13 +72,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
         // Gets the study name passed to the AcquireX view for the given application id
         private static string GetCurrentStudyName(string applicationId)
         {
-            string studyName = "AcquireX";
+            string studyName = ViewTemplates.AcquireX;
 
             if (applicationId == "32843" ||
                 applicationId == "32844" ||
                  applicationId == "32845")
             {
-                studyName = "GatesHead";
+                studyName = ViewTemplates.GatesHead;
             }
             return studyName;
         }
@@ -98,7 +99,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
         {
             if (Application.Current != null)
             {
-                return Application.Current.Windows.OfType<Window>().Any(n => n.Name == "GhCard");
+                return Application.Current.Windows.OfType<Window>().Any(n => n.Name == WindowNames.GhCard);
             }
             // UI is in a bad state, return false to prevent actions which might make it worse
             return true;
@@ -108,7 +109,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
         {
             // Id 32839 opens the sequence setup view in the main window and never goes through the
             // app library.
-            if (applicationId == "32839")
+            if (applicationId == HomePageConstants.SequenceSetupId)
             {
                 _mainWindowViewModel = _viewModelFactory.GetOrCreateViewModel<MainWindowViewModel>();
                 _mainWindowViewModel.OpenSequenceSetupView();
@@ -231,7 +232,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
                         WindowOptions windowOptions = new WindowOptions
                         {
                             WindowStyle = WindowStyle.None, 
-                            Name = "GhCard",
+                            Name = WindowNames.GhCard,
                         };
 
                         bool? dialogResult = _dialogService.ShowModalDialog(ghCardViewModel, windowOptions);
@@ -250,7 +251,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
 
                         // The target application is opened through a module command, not started
                         // directly here.
-                        _viewServices.ApplicationController.InvokeModuleCommand("GhCardViewModel", "OpenGhCardTargetApplication", target);
+                        _viewServices.ApplicationController.InvokeModuleCommand(ViewNames.GhCardView, HomePageConstants.OpenGhCardTargetApplication, target);
                     }));
         }
 
