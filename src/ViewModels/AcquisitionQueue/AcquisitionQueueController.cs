@@ -1081,18 +1081,18 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
 
             // Prefers the last running sample. The Abort check on the last done sample applies
             // only when nothing is running and acquisition is paused.
-            var lastCompletedSample = samples.LastOrDefault(s => s.Status == SampleRunStatus.Running);
-            if (lastCompletedSample == null)
+            var lastStartedSample = samples.LastOrDefault(s => s.Status == SampleRunStatus.Running);
+            if (lastStartedSample == null)
             {
-                lastCompletedSample = samples.LastOrDefault(s => s.Status == SampleRunStatus.Done);
+                lastStartedSample = samples.LastOrDefault(s => s.Status == SampleRunStatus.Done);
                 // Result blocks this thread until the service answers.
-                if (lastCompletedSample != null && _acquisitionManager.IsPaused().Result)
+                if (lastStartedSample != null && _acquisitionManager.IsPaused().Result)
                 {
                     var injections = _currentExperimentController?.CurrentExperiment?.Injections;
-                    var injection = injections?.FirstOrDefault(i => i != null && i.Id == lastCompletedSample.InjectionId);
+                    var injection = injections?.FirstOrDefault(i => i != null && i.Id == lastStartedSample.InjectionId);
                     if (injection != null && injection.Status == InjectionStatus.Aborted)
                     {
-                        lastCompletedSample.DisplayLabel = InjectionDisplayLabel.Abort;
+                        lastStartedSample.DisplayLabel = InjectionDisplayLabel.Abort;
                     }
                 }
             }
