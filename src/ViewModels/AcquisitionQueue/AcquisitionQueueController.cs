@@ -830,7 +830,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
                             if (selectedSampleInfo != null)
                             {
                                 matchedSampleSearch.Sample = selectedSampleInfo;
-                                var runSeqVM = RunSequenceList[0] as RunSequenceItemsViewModel;
+                                var runSeqVM = RunSequenceList[0];
                                 if (selectedSampleInfo.Status == SampleRunStatus.Running)
                                 {
                                     matchedSampleSearch.Status = SampleRunStatus.Running;
@@ -1005,7 +1005,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
             // Priority is decided after the list matches the service queue.
             SetPriorityEnable(runningSequences);
             // For now, there's always one and only one node in the collection.
-            var runSeqVM = (RunSequenceItemsViewModel)RunSequenceList[0];
+            var runSeqVM = RunSequenceList[0];
             runSeqVM.Initialize();
             runSeqVM.HasActiveSample = hasActiveSample;
             runSeqVM.IsExpanded = runSeqVM.IsExpanded;
