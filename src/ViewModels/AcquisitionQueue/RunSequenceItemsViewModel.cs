@@ -15,7 +15,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
         private RunSequenceItemsViewModel _parent;
         private bool _isExpanded;
         private bool _isInitiallySelected;
-        private string _sampleDescription;
+        private string _name;
         private bool _showCheckBoxImage;
         private string _sampleStateImagePath;
 
@@ -61,8 +61,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
         }
         public string Name
         {
-            get { return _sampleDescription; }
-            internal set { SetProperty(ref _sampleDescription, value); }
+            get { return _name; }
+            internal set { SetProperty(ref _name, value); }
         }
 
         public Brimerel.Xcalibur.Common.Models.Experiment.Constants.SampleRunStatus Status { get; internal set; }
