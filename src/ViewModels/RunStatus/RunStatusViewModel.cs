@@ -42,7 +42,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RunStatus
 
         private bool _showTurnDeviceOn;
         private bool _showTurnDeviceOff;
-        private bool _showDeviceStandby;
+        private bool _showTurnDeviceStandby;
 
         #endregion
 
@@ -141,9 +141,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RunStatus
         /// </summary>
         public bool ShowTurnDeviceStandby
         {
-            get { return _showDeviceStandby; }
+            get { return _showTurnDeviceStandby; }
 
-            set { SetProperty(ref _showDeviceStandby, value); }
+            set { SetProperty(ref _showTurnDeviceStandby, value); }
         }
         #endregion
 
