@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Brimerel.Xcalibur.Common.Models.DeviceSystem.Constants;
 using Brimerel.Xcalibur.Common.Models.DeviceSystem.Models;
 using BrimerelFisher.Xcalibur.Framework.Common;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces.Client;
 using BrimerelFisher.Xcalibur.Localization;
@@ -66,7 +67,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RunStatus
 
             // Runs before the handler is attached, so any instrument message raised during
             // initialisation is not shown by this view model.
-            _controller.Initialization("Sequence: ",true,true);
+            _controller.Initialization(AcquisitionConstants.SequenceLabel,true,true);
             // The subscription is never removed in the shown code, so the controller keeps this
             // instance reachable while it lives.
             _controller.DisplayMessageSendFromInstrumentHandler += DisplayMessageSendFromInstrument;
