@@ -111,9 +111,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         {
             // Returns at the first item that saves, so later items are not saved. GH-aware
             // savables decide for themselves based on the switch direction.
-            foreach (ISavable c in toSaveList)
+            foreach (ISavable savable in toSaveList)
             {
-                var ghSavable = c as IGhSavable;
+                var ghSavable = savable as IGhSavable;
                 if (ghSavable != null)
                 {
                     if (ghSavable.SaveByGhSourceChange(switchToGh))
@@ -124,7 +124,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                     continue;
                 }
 
-                if (c.Save())
+                if (savable.Save())
                 {
                     return true;
                 }
@@ -162,9 +162,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             // early and no dialog is opened.
             if (Application.Current != null)
             {
-                // Detection relies on the window name "GhCard" set in OpenGhCardWindow; changing
-                // either string breaks the check and allows stacked dialogs.
-                if (!Application.Current.Windows.OfType<Window>().Any(n => n.Name == "GhCard"))
+                // Detection relies on the window name WindowNames.GhCard set in OpenGhCardWindow;
+                // naming the window differently breaks the check and allows stacked dialogs.
+                if (!Application.Current.Windows.OfType<Window>().Any(n => n.Name == WindowNames.GhCard))
                 {
                     return false;
                 }
@@ -195,13 +195,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             // hides it.
             _gatesHeadCardSeparatorMenuItem.IsVisible = _gatesHeadCardController.CardInserted;
 
-            var acquisitionType = _viewServices.ApplicationController.SystemModel.GatesheadConfiguration.GatesheadConfigurationType;
+            var configurationType = _viewServices.ApplicationController.SystemModel.GatesheadConfiguration.GatesheadConfigurationType;
             var configurationCanSupportTandemMode = _viewServices.ApplicationController.SystemModel.GatesheadConfiguration.CanLcSupportTandemMode;
 
             // Gradient-only systems never prompt. In tandem mode a card reported as "1" is ignored
             // when the LC cannot support tandem mode.
-            if (acquisitionType == GhConfigurationType.GradientOnly
-                || (acquisitionType == GhConfigurationType.TandemWorking && !configurationCanSupportTandemMode && e.CardId == "1"))
+            if (configurationType == GhConfigurationType.GradientOnly
+                || (configurationType == GhConfigurationType.TandemWorking && !configurationCanSupportTandemMode && e.CardId == "1"))
             {
                 return;
             }
@@ -422,8 +422,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             {
                 var cardPosition = ConvertCardIdToCardPos(cardId);
 
-                var prompt1 = string.Format(DialogStrings.GhCardInsertedChildPrompt, cardPosition, DialogStrings.GhCardDisplayName);
-                var messagePrompt = prompt1 + " " + DialogStrings.GhCardInsertedIgnorePrompt;
+                var detectPrompt = string.Format(DialogStrings.GhCardInsertedChildPrompt, cardPosition, DialogStrings.GhCardDisplayName);
+                var messagePrompt = detectPrompt + " " + DialogStrings.GhCardInsertedIgnorePrompt;
 
                 ShowGhCardPromptMessage(cardId, messagePrompt);
                 return;
@@ -450,14 +450,14 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
             var windowOptions = new WindowOptions
             {
                 WindowStyle = WindowStyle.None,
-                Name = "GhCard"
+                Name = WindowNames.GhCard
             };
 
-            var res =_viewServices.DialogService.ShowModalDialog(dataContext, windowOptions);
+            var dialogResult =_viewServices.DialogService.ShowModalDialog(dataContext, windowOptions);
 
             // ShowModalDialog returns a nullable result; only an explicit true (accepted dialog)
             // leads to launching a target application.
-            if (res != null && (bool)res)
+            if (dialogResult != null && (bool)dialogResult)
             {
                 var invokeSpecification = dataContext.GetInvokeSpecification();
                 if (invokeSpecification != null)
@@ -476,12 +476,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                     // The new-sequence command is issued from the view-change callback so it runs
                     // only after the sequence setup view is active.
                     var changeViewCommandArgs = new ChangeViewCommandArgs(
-                        "SequenceSetupViewModel",
+                        ViewNames.SequenceSetupView,
                         (a) =>
                         {
                             _viewServices.ApplicationController.InvokeModuleCommand(
-                                "SequenceSetupViewModel",
-                                "NewSequenceForGhCommand",
+                                ViewNames.SequenceSetupView,
+                                HomePageConstants.NewSequenceForGhCommand,
                                 invokeSpecification.Selections);
                         });
 
@@ -491,7 +491,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
                 {
                     // Fixed app id looked up in the app library to find the setup tool's program
                     // path.
-                    const string instCalAppId = "7331";
+                    const string instCalAppId = HomePageConstants.InstrumentSetupId;
 
                     // Lookup happens outside the try, so a failure here is not caught by the
                     // launch error handler.
@@ -557,8 +557,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Main
         {
             // Lets other modules open the target application by name without a reference to this
             // controller.
-            if (e.ModuleName == "GhCardViewModel"
-                && e.CommandName == "OpenGhCardTargetApplication")
+            if (e.ModuleName == ViewNames.GhCardView
+                && e.CommandName == HomePageConstants.OpenGhCardTargetApplication)
             {
                 OpenGhCardTargetApplicationCommand.Execute(e.CommandParameters);
             }

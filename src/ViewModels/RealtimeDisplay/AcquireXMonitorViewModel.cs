@@ -18,6 +18,7 @@ using BrimerelFisher.Xcalibur.AppLibrary.BaseInfo;
 using BrimerelFisher.Xcalibur.BrowserSupport;
 using BrimerelFisher.Xcalibur.Framework.UI.ToolBar;
 using BrimerelFisher.Xcalibur.Framework.UI.ViewModel;
+using BrimerelFisher.Xcalibur.HomePage.Constants;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces;
 using BrimerelFisher.Xcalibur.HomePage.Services.XcalService;
 using BrimerelFisher.Xcalibur.Localization;
@@ -34,7 +35,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
 {
     [Export]
     [Export(typeof(ViewModelBase))]
-    [ViewMetaData("RealtimeDisplayViewModel", "View_RealtimePlotView_MenuLabel", 2,
+    [ViewMetaData(ViewNames.RealTimeDisplayView, ViewDisplayNameKey, 2,
         RegularImageSource, LargeImageSource, null)]
     internal class AcquireXMonitorViewModel : ProvideCommandsViewModelBase, ISupportBrowserService
     {
@@ -64,7 +65,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
         private readonly IAppLibManager _appLibManager;
         private readonly ILogger _logger;
 
-        private readonly ManualResetEvent _me = new ManualResetEvent(false);
+        private readonly ManualResetEvent _firstActivationSignal = new ManualResetEvent(false);
 
         private AcquireXExchangeProxy _dataExchangeService;
 
@@ -115,7 +116,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             {
                 // Set before the delayed first refresh starts; once set it is never reset, so
                 // later waits in the experiment handlers never block.
-                _me.Set();
+                _firstActivationSignal.Set();
 
                 // delay to enlarge the time gap to give the browser enough time to run the javascript 'window.load'
                 Task.Delay(DelayTime * 20).ContinueWith(_ =>
@@ -193,9 +194,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             // do not update the view until the view finishes loading
             if (!_firstActivated) return;
 
-            // _me is only ever set by the first activation, so this wait returns at once for every
-            // call that got past the _firstActivated check.
-            _me.WaitOne();
+            // _firstActivationSignal is only ever set by the first activation, so this wait returns
+            // at once for every call that got past the _firstActivated check.
+            _firstActivationSignal.WaitOne();
 
             try
             {
@@ -217,7 +218,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.RealtimeDisplay
             // do not update the view until the view finishes loading
             if (!_firstActivated) return;
 
-            _me.WaitOne();
+            _firstActivationSignal.WaitOne();
 
             try
             {
