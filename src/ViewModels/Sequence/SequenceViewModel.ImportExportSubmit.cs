@@ -467,7 +467,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
                     columnindex[itemsIndex++] = i;
 
-                    if (i == UserLabe11Position)
+                    if (i == UserLabel1Position)
                     {
                         // The text after the prefix is the user label name, for example "User
                         // Label 1 Lot" gives "Lot". The "User Label 1" prefix here is only an
@@ -476,19 +476,19 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                         break;
                     }
 
-                    if (i == UserLabe12Position)
+                    if (i == UserLabel2Position)
                     {
                         userlabelStrings[1] = t.Substring(CsvColumnLabels[i].Length).Trim();
                         break;
                     }
 
-                    if (i == UserLabe13Position)
+                    if (i == UserLabel3Position)
                     {
                         userlabelStrings[2] = t.Substring(CsvColumnLabels[i].Length).Trim();
                         break;
                     }
 
-                    if (i == UserLabe14Position)
+                    if (i == UserLabel4Position)
                     {
                         userlabelStrings[3] = t.Substring(CsvColumnLabels[i].Length).Trim();
                         break;
@@ -496,7 +496,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
                     // Only user label columns need their name saved. Any other match just ends the
                     // search.
-                    if (i != UserLabe15Position)
+                    if (i != UserLabel5Position)
                     {
                         break;
                     }
@@ -682,11 +682,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             AppendToCsv(sb, viewModel.ImportExportDilutionFactor, CsvColumnLabels[(int)HeaderColumns.DilutionFactor] + ",");
             // UserLabels must hold at least five entries. The label name is appended after the
             // prefix so that import can recover it.
-            AppendToCsv(sb, viewModel.ImportExportUserLabel1, ParseString(CsvColumnLabels[UserLabe11Position] + " " + _applicationController.UserSettings.UserLabels[0]) + ",");
-            AppendToCsv(sb, viewModel.ImportExportUserLabel2, ParseString(CsvColumnLabels[UserLabe12Position] + " " + _applicationController.UserSettings.UserLabels[1]) + ",");
-            AppendToCsv(sb, viewModel.ImportExportUserLabel3, ParseString(CsvColumnLabels[UserLabe13Position] + " " + _applicationController.UserSettings.UserLabels[2]) + ",");
-            AppendToCsv(sb, viewModel.ImportExportUserLabel4, ParseString(CsvColumnLabels[UserLabe14Position] + " " + _applicationController.UserSettings.UserLabels[3]) + ",");
-            AppendToCsv(sb, viewModel.ImportExportUserLabel5, ParseString(CsvColumnLabels[UserLabe15Position] + " " + _applicationController.UserSettings.UserLabels[4]) + ",");
+            AppendToCsv(sb, viewModel.ImportExportUserLabel1, ParseString(CsvColumnLabels[UserLabel1Position] + " " + _applicationController.UserSettings.UserLabels[0]) + ",");
+            AppendToCsv(sb, viewModel.ImportExportUserLabel2, ParseString(CsvColumnLabels[UserLabel2Position] + " " + _applicationController.UserSettings.UserLabels[1]) + ",");
+            AppendToCsv(sb, viewModel.ImportExportUserLabel3, ParseString(CsvColumnLabels[UserLabel3Position] + " " + _applicationController.UserSettings.UserLabels[2]) + ",");
+            AppendToCsv(sb, viewModel.ImportExportUserLabel4, ParseString(CsvColumnLabels[UserLabel4Position] + " " + _applicationController.UserSettings.UserLabels[3]) + ",");
+            AppendToCsv(sb, viewModel.ImportExportUserLabel5, ParseString(CsvColumnLabels[UserLabel5Position] + " " + _applicationController.UserSettings.UserLabels[4]) + ",");
             AppendToCsv(sb, viewModel.ImportExportComment, CsvColumnLabels[(int)HeaderColumns.Comment] + ",");
             AppendToCsv(sb, viewModel.ImportExportSampleName, CsvColumnLabels[(int)HeaderColumns.SampleName]);
             sb.AppendLine();

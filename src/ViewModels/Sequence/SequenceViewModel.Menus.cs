@@ -39,7 +39,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 		{
 			MenuGroupItem editMenu = MenuService.CreateMenuGroupItem();
 			editMenu.DisplayName = CommandStrings.Edit_TopMenu_MenuLabel;
-			editMenu.Order = UserLabe11Position;
+			editMenu.Order = UserLabel1Position;
 
 			CreateMenuCommandItem(editMenu, CommandStrings.Edit_Undo_MenuLabel, UndoCommand, keyBinding: new KeyBinding() { Key = Key.Z, Modifiers = ModifierKeys.Control }, inputGestureText: "Ctrl+Z");
 			CreateSeparator(editMenu, 50);

@@ -87,15 +87,15 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
     private const int CalibrationFilePosition = 6;
 
-    private const int UserLabe11Position = 14;
+    private const int UserLabel1Position = 14;
 
-    private const int UserLabe12Position = 15;
+    private const int UserLabel2Position = 15;
 
-    private const int UserLabe13Position = 16;
+    private const int UserLabel3Position = 16;
 
-    private const int UserLabe14Position = 17;
+    private const int UserLabel4Position = 17;
 
-    private const int UserLabe15Position = 18;
+    private const int UserLabel5Position = 18;
 
     private const string SequenceCapabilityCsvKeyString = "Sequence Capabilites=";
 
