@@ -314,19 +314,19 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			// The copied indexes are 0-based, while the message and audit rows are 1-based. For
 			// example, copied indexes 2..4 give source rows 3..5, which is 3 rows. With nothing
 			// selected and 10 items, the target is rows 11..13.
-			int num = SequenceEditor.CopiedItemsStartIndex + 1;
+			int sourceStartRow = SequenceEditor.CopiedItemsStartIndex + 1;
 			int copiedItemsEndIndex = SequenceEditor.CopiedItemsEndIndex;
-			int num2 = copiedItemsEndIndex + 1;
-			int num3 = num2 - num + 1;
+			int sourceEndRow = copiedItemsEndIndex + 1;
+			int rowCount = sourceEndRow - sourceStartRow + 1;
 			// A SelectedIndex of -1 means no row is selected, so the paste targets the row after
 			// the last item.
-			int num4 = ((SequenceEditor.SelectedIndex == -1) ? (SequenceEditor.Items.Count + 1) : (SequenceEditor.SelectedIndex + 1));
-			int sourceEnd = num4 + num3 - 1;
-			string text = ((num3 == 1) ? string.Format(DialogStrings.PasteSingleMessage, num, num4) : string.Format(DialogStrings.PasteMessage, num, copiedItemsEndIndex + 1, num4, sourceEnd));
-			if (_messageBoxService.Show(text, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+			int targetStartRow = ((SequenceEditor.SelectedIndex == -1) ? (SequenceEditor.Items.Count + 1) : (SequenceEditor.SelectedIndex + 1));
+			int targetEndRow = targetStartRow + rowCount - 1;
+			string message = ((rowCount == 1) ? string.Format(DialogStrings.PasteSingleMessage, sourceStartRow, targetStartRow) : string.Format(DialogStrings.PasteMessage, sourceStartRow, copiedItemsEndIndex + 1, targetStartRow, targetEndRow));
+			if (_messageBoxService.Show(message, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
 			{
 				SequenceEditor.PasteCommand.Execute((object)null);
-				PasteAudit(num, num2, num4, sourceEnd);
+				PasteAudit(sourceStartRow, sourceEndRow, targetStartRow, targetEndRow);
 			}
 			// The tandem pattern is reapplied whether or not the paste was confirmed.
 			_gatesHeadViewController?.SetLrLrPatternForTandem((IList<SequenceItemViewModel>)SequenceEditor.Items);
