@@ -64,11 +64,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 					_messageBoxService.Show(ErrorStrings.NewSequenceDialogInitError);
 					return;
 				}
-				bool? num = _dialogService.ShowModalDialog(newSequenceVm);
+				bool? dialogResult = _dialogService.ShowModalDialog(newSequenceVm);
 				RefreshMainWindow(null);
 				// Only an explicit false result takes this branch and keeps the current grid. A
 				// null dialog result falls through and still creates the sequence.
-				if (num == false)
+				if (dialogResult == false)
 				{
 					SequenceEditor.SelectedTrayName = newSequenceVm.FirstInitialTrayName;
 					((ISequenceInfoEdit)(object)_currentSequence.Info).TrayConfiguration = newSequenceVm.FirstInitialTrayName;
@@ -88,8 +88,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			{
 				newSequenceVm = SetupNewSequenceViewModel(selections);
 			}
-			string text = newSequenceVm.PreCreateValidate();
-			if (!string.IsNullOrEmpty(text) && _messageBoxService.Show(text, AppStrings.ApplicationTitle, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.Cancel)
+			string validationMessage = newSequenceVm.PreCreateValidate();
+			if (!string.IsNullOrEmpty(validationMessage) && _messageBoxService.Show(validationMessage, AppStrings.ApplicationTitle, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.Cancel)
 			{
 				return;
 			}
@@ -137,17 +137,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private NewSequenceViewModel SetupNewSequenceViewModel(MethodConfigSelections selections)
 		{
-			NewSequenceViewModel obj = _viewModelFactory.GetOrCreateViewModel<NewSequenceViewModel>();
-			obj.NumSamples = selections.NumberOfSamples;
-			obj.InjectionsPerSample = selections.NumberOfReplicates;
+			NewSequenceViewModel newSequenceViewModel = _viewModelFactory.GetOrCreateViewModel<NewSequenceViewModel>();
+			newSequenceViewModel.NumSamples = selections.NumberOfSamples;
+			newSequenceViewModel.InjectionsPerSample = selections.NumberOfReplicates;
 			// The method name comes from the card at the starting position. Every ".meth" in it is
 			// removed, ignoring case, so "Gradient.METH" becomes "Gradient".
-			obj.InstrumentMethod = Regex.Replace(selections.CardMethodInfo[selections.StartingCardPosition], "\\.meth", string.Empty, RegexOptions.IgnoreCase);
-			obj.SelectedTrayName = _autosamplerProvider.GetAutosamplerDefaultTrayName();
-			obj.DataPathName = _legacyRegistryProvider?.GetDefaultDataFolder();
-			obj.BaseFileName = "data";
-			obj.NotSetSampleId = true;
-			return obj;
+			newSequenceViewModel.InstrumentMethod = Regex.Replace(selections.CardMethodInfo[selections.StartingCardPosition], "\\.meth", string.Empty, RegexOptions.IgnoreCase);
+			newSequenceViewModel.SelectedTrayName = _autosamplerProvider.GetAutosamplerDefaultTrayName();
+			newSequenceViewModel.DataPathName = _legacyRegistryProvider?.GetDefaultDataFolder();
+			newSequenceViewModel.BaseFileName = "data";
+			newSequenceViewModel.NotSetSampleId = true;
+			return newSequenceViewModel;
 		}
 
 		private void OpenFileCommandExecute()
@@ -162,8 +162,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				Filter = "Sequence files (.sld)|*.sld",
 				Multiselect = false
 			};
-			bool? num = ((Microsoft.Win32.CommonDialog)openFileDialog).ShowDialog();
-			if (num == true)
+			bool? dialogResult = ((Microsoft.Win32.CommonDialog)openFileDialog).ShowDialog();
+			if (dialogResult == true)
 			{
 				string fileName = openFileDialog.FileName;
 				if (LoadSldFile(fileName))
@@ -368,9 +368,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private bool ClearCommandCanExecute()
 		{
-			bool flag = SequenceEditor.ClearCommand.CanExecute((object)null);
-			_clearSeparatorMenuItem.IsVisible = flag;
-			return flag;
+			bool canClear = SequenceEditor.ClearCommand.CanExecute((object)null);
+			_clearSeparatorMenuItem.IsVisible = canClear;
+			return canClear;
 		}
 
 		private bool PrintCommandCanExecute()
@@ -393,16 +393,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			// Pending audit events are committed once the user's identity check passes, before the
 			// print dialog opens.
 			_auditTrailManager.CommitEvent();
-			PrintSelectionDialogViewModel orCreateViewModel = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
-			bool? num = _dialogService.ShowModalDialog(orCreateViewModel, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
+			PrintSelectionDialogViewModel printDialog = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
+			bool? dialogResult = _dialogService.ShowModalDialog(printDialog, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
 			{
 				IsUserSizable = false,
 				IsUserClosable = true,
 				IsConstrainedToContentMinMax = true
 			});
-			if (num == true)
+			if (dialogResult == true)
 			{
-				_printSequenceService.Print(_currentSequence, orCreateViewModel.PrintOptions);
+				_printSequenceService.Print(_currentSequence, printDialog.PrintOptions);
 			}
 		}
 
@@ -413,24 +413,24 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private void GotoCommandExecute()
 		{
-			GotoRowViewModel orCreateViewModel = _viewModelFactory.GetOrCreateViewModel<GotoRowViewModel>();
-			orCreateViewModel.MaxRowNumber = SequenceEditor.Items.Count;
-			bool? num = _dialogService.ShowModalDialog(orCreateViewModel, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
+			GotoRowViewModel gotoDialog = _viewModelFactory.GetOrCreateViewModel<GotoRowViewModel>();
+			gotoDialog.MaxRowNumber = SequenceEditor.Items.Count;
+			bool? dialogResult = _dialogService.ShowModalDialog(gotoDialog, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
 			{
 				IsUserSizable = false,
 				IsUserClosable = true,
 				IsConstrainedToContentMinMax = true
 			});
-			if (num == true)
+			if (dialogResult == true)
 			{
 				// RowNumber is 1-based and at most MaxRowNumber, which is the item count.
-				SequenceEditor.Selected = SequenceEditor.Items[orCreateViewModel.RowNumber - 1];
+				SequenceEditor.Selected = SequenceEditor.Items[gotoDialog.RowNumber - 1];
 				// The grid first scrolls to the last row and then back. This places the chosen row
 				// five rows below the top of the view. For example, row 20 scrolls to index 14.
-				if (orCreateViewModel.RowNumber > 5)
+				if (gotoDialog.RowNumber > 5)
 				{
 					SequenceEditor.ScrollToRow(SequenceEditor.Items.Count - 1);
-					SequenceEditor.ScrollToRow(orCreateViewModel.RowNumber - 6);
+					SequenceEditor.ScrollToRow(gotoDialog.RowNumber - 6);
 				}
 			}
 		}
@@ -446,16 +446,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private void PrintPreviewCommandExecute()
 		{
-			PrintSelectionDialogViewModel orCreateViewModel = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
-			bool? num = _dialogService.ShowModalDialog(orCreateViewModel, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
+			PrintSelectionDialogViewModel printDialog = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
+			bool? dialogResult = _dialogService.ShowModalDialog(printDialog, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
 			{
 				IsUserSizable = false,
 				IsUserClosable = true,
 				IsConstrainedToContentMinMax = true
 			});
-			if (num == true)
+			if (dialogResult == true)
 			{
-				_printSequenceService.PrintPreview(_currentSequence, orCreateViewModel.PrintOptions);
+				_printSequenceService.PrintPreview(_currentSequence, printDialog.PrintOptions);
 			}
 		}
 
@@ -560,8 +560,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			}
 			// The summary dialog is shown even when there is no current sequence. In that case
 			// only the file dialog and recent-file steps take effect.
-			bool? flag2 = _dialogService.ShowModalDialog(_fileSummaryDialogViewModel, windowOptions);
-			if (flag2 == true)
+			bool? summaryConfirmed = _dialogService.ShowModalDialog(_fileSummaryDialogViewModel, windowOptions);
+			if (summaryConfirmed == true)
 			{
 				WpfCustomFileDialog.SaveFileDialog<HeaderControl> saveFileDialog = new WpfCustomFileDialog.SaveFileDialog<HeaderControl>
 				{
@@ -570,32 +570,32 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 					Filter = "Sequence files (.sld)|*.sld",
 					CheckPathExists = true
 				};
-				bool? num = ((Microsoft.Win32.CommonDialog)saveFileDialog).ShowDialog();
-				if (num == true)
+				bool? dialogResult = ((Microsoft.Win32.CommonDialog)saveFileDialog).ShowDialog();
+				if (dialogResult == true)
 				{
-					string text = saveFileDialog.FileName;
-					if (!string.IsNullOrWhiteSpace(text))
+					string fileName = saveFileDialog.FileName;
+					if (!string.IsNullOrWhiteSpace(fileName))
 					{
 						string backupFile = null;
 						try
 						{
-							string extension = Path.GetExtension(text);
+							string extension = Path.GetExtension(fileName);
 							// The ".sld" extension is appended whenever the extension is anything
 							// else, not substituted for it. For example, "run.txt" becomes
 							// "run.txt.sld", while "run.SLD" is kept as is.
 							if (string.IsNullOrWhiteSpace(extension) || string.Compare(extension, ".sld", StringComparison.OrdinalIgnoreCase) != 0)
 							{
-								_logger?.LogInformation("SaveSequenceAs - missing the sld file extension " + text);
-								text += ".sld";
+								_logger?.LogInformation("SaveSequenceAs - missing the sld file extension " + fileName);
+								fileName += ".sld";
 							}
 							overwritten = false;
 							// Any existing file at the target path is moved aside before the new
 							// one is written, and removed once the save completes. The overwritten
 							// flag records this so the audit entry can be marked as Overwritten.
-							if (File.Exists(text))
+							if (File.Exists(fileName))
 							{
-								string candidate = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(text)), Path.GetRandomFileName());
-								File.Move(text, candidate);
+								string candidate = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(fileName)), Path.GetRandomFileName());
+								File.Move(fileName, candidate);
 								backupFile = candidate;
 								overwritten = true;
 							}
@@ -604,7 +604,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								// The summary comment is applied only after the user confirms both
 								// dialogs.
 								_currentSequence.Description = _fileSummaryDialogViewModel.Comment;
-								_currentSequence.SetSequenceFileName(text);
+								_currentSequence.SetSequenceFileName(fileName);
 								string selectedTrayName = SequenceEditor.SelectedTrayName;
 								((ISequenceInfoEdit)(object)_currentSequence.Info).TrayConfiguration = selectedTrayName;
 								SetLrLrPatternForTandem();
@@ -612,11 +612,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								// The column arrangement is stored in the sequence info before
 								// SaveSequence, so it is written into the file.
 								SaveColumnArrangementToSequenceInfo();
-								_sequenceManager.SaveSequence(text, _currentSequence, false);
+								_sequenceManager.SaveSequence(fileName, _currentSequence, false);
 								SaveColumnArrangementToRegistry();
 								_applicationController.UserSettings.SaveUserLabels = true;
 								_applicationController.UserSettings.Save();
-								_applicationController.CurrentApplicationTitle = $"{_applicationController.ApplicationTitle} - {text} [{_currentSequence.Info.Bracket}]";
+								_applicationController.CurrentApplicationTitle = $"{_applicationController.ApplicationTitle} - {fileName} [{_currentSequence.Info.Bracket}]";
 							}
 							if (backupFile != null)
 							{
@@ -625,7 +625,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								File.Delete(previousFile);
 							}
 							SequenceEditor.ResetDirty();
-							_recentFileList.InsertFile(text);
+							_recentFileList.InsertFile(fileName);
 							UpdateMruFileMenus();
 							result = true;
 							return result;
@@ -638,11 +638,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 							{
 								try
 								{
-									if (File.Exists(text))
+									if (File.Exists(fileName))
 									{
-										File.Delete(text);
+										File.Delete(fileName);
 									}
-									File.Move(backupFile, text);
+									File.Move(backupFile, fileName);
 								}
 								catch (Exception restoreEx)
 								{
