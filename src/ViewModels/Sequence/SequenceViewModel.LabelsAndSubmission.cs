@@ -101,7 +101,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             // is also logged.
             if (oldLabel != newLabel)
             {
-                var message = new List<HistoryRecord>();
+                var records = new List<HistoryRecord>();
                 var record = new HistoryRecord()
                 {
                     ChangeType = SequenceEditorStrings.AutoEditHistoryChangeType,
@@ -111,9 +111,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                     OldRow = "NA",
                     NewRow = "NA",
                 };
-                message.Add(record);
+                records.Add(record);
                 // Each changed heading is logged as its own one-record batch.
-                _auditTrailManager.LogHistoryRecords(message.ToArray());
+                _auditTrailManager.LogHistoryRecords(records.ToArray());
             }
         }
 
@@ -128,28 +128,28 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// the label at the same position. Blank headings fall back to the default empty-label
         /// column name.
         /// </summary>
-        private void SetUserLabelColumnsInCollection(ObservableCollection<string> labelscollection, ObservableCollection<string> namescollection, UserLabelsViewModel viewModel)
+        private void SetUserLabelColumnsInCollection(ObservableCollection<string> labels, ObservableCollection<string> names, UserLabelsViewModel viewModel)
         {
-            for (var idx = 0; idx < labelscollection.Count; idx++)
-                if (namescollection[idx] == UserLabel1)
+            for (var idx = 0; idx < labels.Count; idx++)
+                if (names[idx] == UserLabel1)
                 {
-                    labelscollection[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel1) ? SampleColumns.EmptyUserLabel1_ColumnName : viewModel.UserLabel1;
+                    labels[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel1) ? SampleColumns.EmptyUserLabel1_ColumnName : viewModel.UserLabel1;
                 }
-                else if (namescollection[idx] == UserLabel2)
+                else if (names[idx] == UserLabel2)
                 {
-                    labelscollection[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel2) ? SampleColumns.EmptyUserLabel2_ColumnName : viewModel.UserLabel2;
+                    labels[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel2) ? SampleColumns.EmptyUserLabel2_ColumnName : viewModel.UserLabel2;
                 }
-                else if (namescollection[idx] == UserLabel3)
+                else if (names[idx] == UserLabel3)
                 {
-                    labelscollection[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel3) ? SampleColumns.EmptyUserLabel3_ColumnName : viewModel.UserLabel3;
+                    labels[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel3) ? SampleColumns.EmptyUserLabel3_ColumnName : viewModel.UserLabel3;
                 }
-                else if (namescollection[idx] == UserLabel4)
+                else if (names[idx] == UserLabel4)
                 {
-                    labelscollection[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel4) ? SampleColumns.EmptyUserLabel4_ColumnName : viewModel.UserLabel4;
+                    labels[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel4) ? SampleColumns.EmptyUserLabel4_ColumnName : viewModel.UserLabel4;
                 }
-                else if (namescollection[idx] == UserLabel5)
+                else if (names[idx] == UserLabel5)
                 {
-                    labelscollection[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel5) ? SampleColumns.EmptyUserLabel5_ColumnName : viewModel.UserLabel5;
+                    labels[idx] = string.IsNullOrWhiteSpace(viewModel.UserLabel5) ? SampleColumns.EmptyUserLabel5_ColumnName : viewModel.UserLabel5;
                 }
         }
 
@@ -335,37 +335,37 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             // Calibration file column is only available when no bracket type is used.
             if (_currentSequence.Info.Bracket == BracketType.None)
             {
-                if (!_displayedColumnLabels.Contains(this.ColumnLabels[6]) &&
-                    !_availableColumnLabels.Contains(this.ColumnLabels[6]))
+                if (!_displayedColumnLabels.Contains(this.ColumnLabels[CalibrationFilePosition]) &&
+                    !_availableColumnLabels.Contains(this.ColumnLabels[CalibrationFilePosition]))
                 {
                     // Inserting at index 0 puts the calibration file column first in the available
                     // list.
-                    _availableColumnLabels.Insert(0, this.ColumnLabels[6]); //Calibration file should always appear first
+                    _availableColumnLabels.Insert(0, this.ColumnLabels[CalibrationFilePosition]); //Calibration file should always appear first
                 }
 
-                if (!_displayedColumnNames.Contains(this.ColumnNames[6]) &&
-                    !_availableColumnNames.Contains(this.ColumnNames[6]))
+                if (!_displayedColumnNames.Contains(this.ColumnNames[CalibrationFilePosition]) &&
+                    !_availableColumnNames.Contains(this.ColumnNames[CalibrationFilePosition]))
                 {
-                    _availableColumnNames.Insert(0, this.ColumnNames[6]); //Calibration file should always appear first
+                    _availableColumnNames.Insert(0, this.ColumnNames[CalibrationFilePosition]); //Calibration file should always appear first
                 }
             }
             else
             {
                 // The width is removed by the label's index before the label itself is removed, so
                 // the width list stays in step with the labels.
-                if (_displayedColumnLabels.Contains(this.ColumnLabels[6]))
+                if (_displayedColumnLabels.Contains(this.ColumnLabels[CalibrationFilePosition]))
                 {
-                    var idx = _displayedColumnLabels.IndexOf(this.ColumnLabels[6]);
-                    _displayedColumnLabels.Remove(this.ColumnLabels[6]);
-                    _displayedColumnNames.Remove(this.ColumnNames[6]);
+                    var idx = _displayedColumnLabels.IndexOf(this.ColumnLabels[CalibrationFilePosition]);
+                    _displayedColumnLabels.Remove(this.ColumnLabels[CalibrationFilePosition]);
+                    _displayedColumnNames.Remove(this.ColumnNames[CalibrationFilePosition]);
                     // This assumes the label and the name are at the same index in the displayed
                     // lists.
                     _displayedColumnWidths.RemoveAt(idx);
                 }
                 else
                 {
-                    _availableColumnLabels.Remove(this.ColumnLabels[6]);
-                    _availableColumnNames.Remove(this.ColumnNames[6]);
+                    _availableColumnLabels.Remove(this.ColumnLabels[CalibrationFilePosition]);
+                    _availableColumnNames.Remove(this.ColumnNames[CalibrationFilePosition]);
                 }
             }
         }
@@ -480,8 +480,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
                 string trayNameToSubmit = SequenceEditor.SelectedTrayName;
 
-                //NB. This is a temporary fix. TrayName was previously defaulting to empty which was breaking 
-                //the MRM. Empty tray name should no longer be valid for new acquisition files.
+                //The rows are checked and submitted with the tray name selected in the editor, unless that name is blank.
                 if (string.IsNullOrWhiteSpace(SequenceEditor.SelectedTrayName))
                 {
                     // A blank tray name is replaced by the autosampler default, or left empty when
@@ -500,10 +499,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 var priorityNotAccepted = experimentSettingsModel.Priority ? _acquisitionQueueController.ValidatePriorityAcceptable() : string.Empty;
                 if (!string.IsNullOrWhiteSpace(priorityNotAccepted))
                 {
-                    var okCancelReslt = _messageBoxService.Show(priorityNotAccepted, AppStrings.ApplicationTitle, MessageBoxButton.OK,
+                    var messageBoxResult = _messageBoxService.Show(priorityNotAccepted, AppStrings.ApplicationTitle, MessageBoxButton.OK,
                                                      MessageBoxImage.Warning);
                     // The message box offers only OK, so any priority warning ends the submission.
-                    if (okCancelReslt == MessageBoxResult.OK)
+                    if (messageBoxResult == MessageBoxResult.OK)
                     {
                         return;
                     }
@@ -512,16 +511,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 string validateErrorMessage = string.Empty;
                 if (SequenceEditor.IsGatesHeadSequence && _gatesHeadCardController != null)
                 {
-                    var Message = await _gatesHeadCardController.Validate();
+                    var ghValidationMessage = await _gatesHeadCardController.Validate();
                     // A Gateshead validation message skips the experiment check and becomes the
                     // error text shown below.
-                    if (string.IsNullOrWhiteSpace(Message))
+                    if (string.IsNullOrWhiteSpace(ghValidationMessage))
                     {
                         validateErrorMessage = _experimentManager.Validate();
                     }
                     else
                     {
-                        validateErrorMessage = Message;
+                        validateErrorMessage = ghValidationMessage;
                     }
                 }
                 else
@@ -536,10 +535,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 }
                 else
                 {
-                    var okCancelReslt = _messageBoxService.Show(validateErrorMessage, AppStrings.ApplicationTitle, MessageBoxButton.OKCancel,
+                    var messageBoxResult = _messageBoxService.Show(validateErrorMessage, AppStrings.ApplicationTitle, MessageBoxButton.OKCancel,
                        MessageBoxImage.Warning);
                     // Validation errors are warnings here: pressing OK submits anyway.
-                    if (okCancelReslt == MessageBoxResult.OK)
+                    if (messageBoxResult == MessageBoxResult.OK)
                     {
                         fileToDwell = await SubmitAcquisition(experimentSettingsModel, clonedSequenceData, trayNameToSubmit);
                     }
@@ -794,10 +793,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 // endRow, are checked.
                 for (int row = sourceRow+1; row < end; row++)
                 {
-                    var sourceItem = items[row];
-                    var usedVial = sourceItem.Position.ToUpper();
+                    var filledItem = items[row];
+                    var usedVial = filledItem.Position.ToUpper();
                     // A vial is freed only if the row owns it by ID and its position has no error.
-                    if(_usedValidVials.TryGetValue(usedVial, out var usedVal) && usedVal == sourceItem.ID && !sourceItem.HasError(Xcalibur.Localization.SampleColumns.Position, out _))
+                    if(_usedValidVials.TryGetValue(usedVial, out var usedVal) && usedVal == filledItem.ID && !filledItem.HasError(Xcalibur.Localization.SampleColumns.Position, out _))
                     {
                         _usedValidVials.TryRemove(usedVial, out _);
                     }
@@ -812,13 +811,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             {
                 return;
             }
-            var allSamples = SequenceEditor.Items.FirstOrDefault();
-            if (allSamples != null && string.IsNullOrEmpty(allSamples.InstMeth)
+            var firstItem = SequenceEditor.Items.FirstOrDefault();
+            if (firstItem != null && string.IsNullOrEmpty(firstItem.InstMeth)
                 && !string.IsNullOrWhiteSpace(_lcPanelInstrumentMethod) && _applicationController.SystemModel?.GatesheadConfiguration?.IsFullGatesheadConfiguration == true
                 && _gatesHeadViewController != null && _gatesHeadViewController.IsLcModeTandem)
             {
                 // The method name is stored without its .meth extension.
-                allSamples.InstMeth = _lcPanelInstrumentMethod.Replace(".meth", string.Empty);
+                firstItem.InstMeth = _lcPanelInstrumentMethod.Replace(".meth", string.Empty);
             }
         }
     }
