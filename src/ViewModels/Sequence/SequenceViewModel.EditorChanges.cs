@@ -152,7 +152,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 UpdateUsedValidVialsList(e);
             }
 
-            if (_skipAuditng)
+            if (_skipAuditing)
             {
                 return;
             }

@@ -54,12 +54,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			if (selections == null)
 			{
 				// The factory call runs on a worker thread and is waited on for at most
-				// DefualtTimeOut. If it does not finish in time, an error is shown and no sequence
+				// DefaultTimeOut. If it does not finish in time, an error is shown and no sequence
 				// is created, while the task itself keeps running.
 				if (!Task.Run(delegate
 				{
 					newSequenceVm = _viewModelFactory.GetOrCreateViewModel<NewSequenceViewModel>();
-				}).Wait(DefualtTimeOut))
+				}).Wait(DefaultTimeOut))
 				{
 					_messageBoxService.Show(ErrorStrings.NewSequenceDialogInitError);
 					return;

@@ -366,7 +366,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				// need the audit trail code to log them. Or, rather it would be logging the change incorrectly.
 				// So, we will tell the SaveEditableProperty we want to skip the Audit Trail.
 				// And after the fillDown has been executed, then we will Log the Audit Trail
-				_skipAuditng = true;
+				_skipAuditing = true;
 
 				// but before we do the Fill Down, remove the vial if specified by the selected row from _usedValidVials collection.
 				FillDownRemoveSelectedVialFromUsedValidVials(positionfieldSelected, startIndex, endRow);
@@ -375,12 +375,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				// Example: rows 3..7 selected gives startIndex 2, EndRow 7 and a last index of 6,
 				// so row 3 is copied onto rows 4 to 7.
 				SequenceEditor.FillDown(fields, startIndex, vm.EndRow - 1);
-				// Called before _skipAuditng is cleared, so the per-property edits FillDown makes
+				// Called before _skipAuditing is cleared, so the per-property edits FillDown makes
 				// are not logged a second time. FillDownAudit itself writes one event plus one
 				// history record per field.
 				FillDownAudit(startIndex, vm.EndRow, fields);
 				Task.Run(() => RefreshAllVialPosition());
-				_skipAuditng = false;
+				_skipAuditing = false;
 			}
 		}
 

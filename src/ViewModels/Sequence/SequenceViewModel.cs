@@ -69,7 +69,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
     private const int MruMenuStartSeparatorOrder = 160;
     
-    private const int DefualtTimeOut = 6000;
+    private const int DefaultTimeOut = 6000;
 
     private const string UserLabel1 = "UserLabel1";
 
@@ -216,7 +216,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
     private string _undoToolBarItemDisplayName;
 
-    private bool _skipAuditng;
+    private bool _skipAuditing;
 
     private bool _isTrayNameDirty;
     private bool _isGatesHeadRowsInitializing;
@@ -679,18 +679,18 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
       // Pause is a toggle, not a plain command. Its checked state mirrors IsPaused on the
       // acquisition controller.
-      ToolBarToggleCommandItem toolBarTogglerItem = this.ToolbarService.CreateToolBarToggleCommandItem();
-      toolBarTogglerItem.DisplayName = CommandStrings.SEQ_PauseAnalysis_ToolBarLabel;
-      toolBarTogglerItem.RegularImageSource = "/Resources/Images/Toolbar_Sample_Pause_Analysis.png";
-      toolBarTogglerItem.LargeImageSource = "/Resources/Images/Toolbar_Sample_Pause_Analysis_Large.png";
+      ToolBarToggleCommandItem pauseToggleItem = this.ToolbarService.CreateToolBarToggleCommandItem();
+      pauseToggleItem.DisplayName = CommandStrings.SEQ_PauseAnalysis_ToolBarLabel;
+      pauseToggleItem.RegularImageSource = "/Resources/Images/Toolbar_Sample_Pause_Analysis.png";
+      pauseToggleItem.LargeImageSource = "/Resources/Images/Toolbar_Sample_Pause_Analysis_Large.png";
       // The command comes from the proxy controller, while the paused state and its change event
       // come from the acquisition controller.
-      toolBarTogglerItem.Command = this._acquisitionProxyController.TogglePauseCommand;
-      toolBarTogglerItem.IsChecked = this._acquisitionController.IsPaused;
-      toolBarTogglerItem.IsVisible = this._accessPermissionCheck.IsControlVisible( 32861u );
+      pauseToggleItem.Command = this._acquisitionProxyController.TogglePauseCommand;
+      pauseToggleItem.IsChecked = this._acquisitionController.IsPaused;
+      pauseToggleItem.IsVisible = this._accessPermissionCheck.IsControlVisible( 32861u );
       // Pause is disabled while equilibration is running. When there is no equilibrate manager it
       // stays enabled.
-      toolBarTogglerItem.IsEnabled = _equilibrateManager == null || !_equilibrateManager.IsEquilibrating;
+      pauseToggleItem.IsEnabled = _equilibrateManager == null || !_equilibrateManager.IsEquilibrating;
       // This handler is never unsubscribed in Dispose. It holds on to the toggle item and this
       // instance for as long as the controller raises the event.
       this._acquisitionController.PauseStateChanged += ( sender, paused ) =>
@@ -702,13 +702,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
           // Any cell edit in progress is ended first, so the grid does not stay in edit mode while
           // acquisition pauses or resumes.
           this.SequenceEditor?.EndEditMode();
-          toolBarTogglerItem.IsChecked = paused;
+          pauseToggleItem.IsChecked = paused;
           // The enabled state is checked again on every pause change, because equilibration may
           // have started or finished since the toolbar was built.
-          toolBarTogglerItem.IsEnabled = _equilibrateManager == null || !_equilibrateManager.IsEquilibrating;
+          pauseToggleItem.IsEnabled = _equilibrateManager == null || !_equilibrateManager.IsEquilibrating;
         } );
       };
-      sequenceSetupGroupToolbarItems.Items.Add( toolBarTogglerItem );
+      sequenceSetupGroupToolbarItems.Items.Add( pauseToggleItem );
 
       AddNewToolbarCommandItemToGroup( sequenceSetupGroupToolbarItems,
         CommandStrings.SEQ_Help_ToolBarLabele, "/Resources/Images/Toolbar_Help.png",
@@ -767,9 +767,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
     }
 
     /// <summary>
-    /// isvisible defaults to true. Only items guarded by a permission pass an explicit value.
+    /// isVisible defaults to true. Only items guarded by a permission pass an explicit value.
     /// </summary>
-    private ToolBarCommandItem AddNewToolbarCommandItemToGroup( ToolBarGroupItem toolBarGroupItem, string displayName, string regularImageSource, string largeImageSource, ICommand command, bool isvisible = true )
+    private ToolBarCommandItem AddNewToolbarCommandItemToGroup( ToolBarGroupItem toolBarGroupItem, string displayName, string regularImageSource, string largeImageSource, ICommand command, bool isVisible = true )
     {
       // A new item is created for every call and added to the group. Calling this twice for the
       // same command gives two buttons.
@@ -778,7 +778,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
       toolBarCommandItem.RegularImageSource = regularImageSource;
       toolBarCommandItem.LargeImageSource = largeImageSource;
       toolBarCommandItem.Command = command;
-      toolBarCommandItem.IsVisible = isvisible;
+      toolBarCommandItem.IsVisible = isVisible;
 
       toolBarGroupItem.Items.Add( toolBarCommandItem );
 
@@ -854,10 +854,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
     {
       if (_equilibrateLcController != null)
       {
-        var gatesHeadToolbarItems = _equilibrateLcController.ToolBarItems;
-        if (gatesHeadToolbarItems != null)
+        var equilibrateToolbarItems = _equilibrateLcController.ToolBarItems;
+        if (equilibrateToolbarItems != null)
         {
-          foreach (ToolBarCommandItem toolBarItem in gatesHeadToolbarItems)
+          foreach (ToolBarCommandItem toolBarItem in equilibrateToolbarItems)
           {
             // Unlike the gatehead items, these instances are added directly, so later state
             // changes on them show on this toolbar.
