@@ -52,8 +52,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
   /// </summary>
   [Export]
   [Export( typeof( ViewModelBase ) )]
-  [ViewMetaData( "SequenceSetupViewModel", "View_SequenceSetupView_MenuLabel", 1,
-    "/Resources/Images/Toolbar_SequenceEditorView.png", "/Resources/Images/Toolbar_SequenceEditorView_Large.png" )]
+  [ViewMetaData( "SequenceSetupViewModel", ViewDisplayNameKey, 1,
+    RegularImageSource, LargeImageSource )]
   internal partial class SequenceViewModel : ProvideCommandsViewModelBase, ISavable, IGhSavable,
                                             IUseTrayName
   {
