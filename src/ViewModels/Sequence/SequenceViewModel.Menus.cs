@@ -303,8 +303,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				IsConstrainedToContentMinMax = true
 			};
 
-			var vm = _viewModelFactory.GetOrCreateViewModel<FillDownDialogViewModel>();
-			vm.SetSettingUserLabels(_applicationController.UserSettings.UserLabels);
+			var fillDownDialog = _viewModelFactory.GetOrCreateViewModel<FillDownDialogViewModel>();
+			fillDownDialog.SetSettingUserLabels(_applicationController.UserSettings.UserLabels);
 			// This assumes at least one row is selected. With an empty SelectedItems this index
 			// throws, so FillDownCanExecute is relied on to prevent that.
 			var startIndex = SequenceEditor.Items.IndexOf((SequenceItemViewModel)SequenceEditor.SelectedItems[0]);  //This is the top row.
@@ -313,30 +313,30 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			// bottom up therefore has to be swapped so that the top row is the source.
 			if ( endIndex < startIndex )
 			{
-				var tmpInx = endIndex;
+				var swap = endIndex;
 				endIndex = startIndex;
-				startIndex = tmpInx;
+				startIndex = swap;
 			}
 
 			var sourceRow = startIndex;
 			// The dialog works with 1-based row numbers. Example: source index 2 gives SourceRow
 			// 3, StartRow 4, and EndRow equal to the last index plus one.
-			vm.SourceRow = sourceRow + 1;
-			vm.StartRow = sourceRow + 2;  //This is actually the row I want to go to -1
-			vm.EndRow = endIndex + 1;   //This is actually the last row -1
+			fillDownDialog.SourceRow = sourceRow + 1;
+			fillDownDialog.StartRow = sourceRow + 2;  //This is actually the row I want to go to -1
+			fillDownDialog.EndRow = endIndex + 1;   //This is actually the last row -1
 
-			vm.IsGatesHeadConfig = IsGatesHeadAndBasicMode();
-			vm.SetSelectedFillDownFields(SequenceEditor.SelectedFieldNames);
+			fillDownDialog.IsGatesHeadConfig = IsGatesHeadAndBasicMode();
+			fillDownDialog.SetSelectedFillDownFields(SequenceEditor.SelectedFieldNames);
 
-			vm.IsGatesHeadConfig = IsGatesHeadAndBasicMode();
+			fillDownDialog.IsGatesHeadConfig = IsGatesHeadAndBasicMode();
 			if ( SequenceEditor.Items[startIndex].SampleType == SampleTypes.Unknown )
 			{
 				//When fill down from unknown row, we need to check if lower rows are all unknown or not
-				for ( var i = vm.StartRow - 1; i <= endIndex; i++ )
+				for ( var i = fillDownDialog.StartRow - 1; i <= endIndex; i++ )
 				{
 					if ( SequenceEditor.Items[i].SampleType != SampleTypes.Unknown )
 					{
-						vm.IsLevelEnabled = false;
+						fillDownDialog.IsLevelEnabled = false;
 						break;
 					}
 				}
@@ -344,23 +344,23 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			else
 			{
 				//When fill down from non unknown row, we need to check if lower rows contain unknown or not
-				for ( var i = vm.StartRow - 1; i <= endIndex; i++ )
+				for ( var i = fillDownDialog.StartRow - 1; i <= endIndex; i++ )
 				{
 					if ( SequenceEditor.Items[i].SampleType == SampleTypes.Unknown )
 					{
-						vm.IsLevelEnabled = false;
+						fillDownDialog.IsLevelEnabled = false;
 						break;
 					}
 				}
 			}
 
-			var result = _dialogService.ShowModalDialog(vm, options);
+			var result = _dialogService.ShowModalDialog(fillDownDialog, options);
 
 			if ( result == true )
 			{
-				var fields = vm.GetFillDownList().ToList();
-				var positionfieldSelected = fields.Contains(SampleColumns.Position);
-				var endRow = vm.EndRow;
+				var fields = fillDownDialog.GetFillDownList().ToList();
+				var positionFieldSelected = fields.Contains(SampleColumns.Position);
+				var endRow = fillDownDialog.EndRow;
 
 				// The FillDown command logs the entire set of changes made as one change. Therefore, we don't
 				// need the audit trail code to log them. Or, rather it would be logging the change incorrectly.
@@ -369,16 +369,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				_skipAuditing = true;
 
 				// but before we do the Fill Down, remove the vial if specified by the selected row from _usedValidVials collection.
-				FillDownRemoveSelectedVialFromUsedValidVials(positionfieldSelected, startIndex, endRow);
+				FillDownRemoveSelectedVialFromUsedValidVials(positionFieldSelected, startIndex, endRow);
 
 				// FillDown takes an inclusive last index, so the 1-based EndRow is reduced by one.
 				// Example: rows 3..7 selected gives startIndex 2, EndRow 7 and a last index of 6,
 				// so row 3 is copied onto rows 4 to 7.
-				SequenceEditor.FillDown(fields, startIndex, vm.EndRow - 1);
+				SequenceEditor.FillDown(fields, startIndex, fillDownDialog.EndRow - 1);
 				// Called before _skipAuditing is cleared, so the per-property edits FillDown makes
 				// are not logged a second time. FillDownAudit itself writes one event plus one
 				// history record per field.
-				FillDownAudit(startIndex, vm.EndRow, fields);
+				FillDownAudit(startIndex, fillDownDialog.EndRow, fields);
 				Task.Run(() => RefreshAllVialPosition());
 				_skipAuditing = false;
 			}
@@ -388,15 +388,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 		{
 			// This is true only when the sequence declares the GatesHead capability, a controller
 			// is present and the LC mode is not tandem.
-			var value = SequenceEditor.SequenceCapabilities != null && SequenceEditor.SequenceCapabilities.ContainsKey(CapabilityTypes.GatesHeadConfig) && //
+			return SequenceEditor.SequenceCapabilities != null && SequenceEditor.SequenceCapabilities.ContainsKey(CapabilityTypes.GatesHeadConfig) && //
 					_gatesHeadViewController != null && !_gatesHeadViewController.IsLcModeTandem;
-
-			return value;
 		}
 
 		private void FillDownAudit(int sourceRow, int endRow, IList<string> fields)
 		{
-			string[] changeSourceProperties = { "SampleId", "FileName", "Position" };
+			string[] autoChangedFields = { "SampleId", "FileName", "Position" };
 
 			var paramSourceRow = sourceRow + 1;
 			var sourceItem = SequenceEditor.Items[sourceRow];
@@ -404,7 +402,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			// paramSourceRow is already 1-based, so paramSourceRow + 1 is the first row that
 			// receives the value. Example: source index 2 gives source row 3 and a target range of
 			// rows 4 to EndRow.
-			var propertysString = string.Format(SequenceEditorStrings.FileDownRowsString, paramSourceRow + 1, endRow);
+			var targetRowsText = string.Format(SequenceEditorStrings.FileDownRowsString, paramSourceRow + 1, endRow);
 			var eventName = string.Format(SequenceEditorStrings.FillDownEventName, paramSourceRow, paramSourceRow + 1, endRow);
 			var propertyNames = string.Join(",", fields);
 			var comment = string.Format(SequenceEditorStrings.FillDownEventComment, propertyNames);
@@ -413,28 +411,28 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 			var records = new List<HistoryRecord>();
 
-			var availbleExtraColumnNames = _gatesHeadViewController?.GetExtraColumns(SequenceEditor?.ExtraColumnDefinitions?.Values.ToArray());
+			var availableExtraColumnNames = _gatesHeadViewController?.GetExtraColumns(SequenceEditor?.ExtraColumnDefinitions?.Values.ToArray());
 
 			foreach ( var field in fields )
 			{
 				// Extra columns live in ExtraColumnData and are not properties, so they must not
 				// be read by reflection. When ExtraColumnData is null the logged value is null.
-				var propertyValue = availbleExtraColumnNames != null && availbleExtraColumnNames.Contains(field)
+				var propertyValue = availableExtraColumnNames != null && availableExtraColumnNames.Contains(field)
 						? SequenceEditor.Items[sourceRow].ExtraColumnData?[field]
 						: ObjectUtility.GetPropertyValue(sourceItem, field);
 
 				// For SampleId, FileName and Position the history says the change was automatic,
 				// and the target-row range is left out of ItemChanged.
-				var positionChanged = changeSourceProperties.Contains(field);
+				var isAutoChangedField = autoChangedFields.Contains(field);
 
 				var record = new HistoryRecord { ChangeType = SequenceEditorStrings.AutoEditHistoryChangeType, //
-						ItemChanged = positionChanged //
+						ItemChanged = isAutoChangedField //
 								? string.Format(SequenceEditorStrings.FillDownHistoryItemChangedAuto, SampleFieldNameToDisplayName(field))
-								: string.Format(SequenceEditorStrings.FillDownHistoryItemChanged, SampleFieldNameToDisplayName(field), propertysString),
+								: string.Format(SequenceEditorStrings.FillDownHistoryItemChanged, SampleFieldNameToDisplayName(field), targetRowsText),
 						OldValue = SequenceEditorStrings.FillDownHistoryOldValue, //
 						NewValue = string.Format(SequenceEditorStrings.FillDownHistoryNewValue, paramSourceRow, propertyValue), //
-						OldRow = propertysString, //
-						NewRow = propertysString
+						OldRow = targetRowsText, //
+						NewRow = targetRowsText
 				};
 
 				records.Add(record);
