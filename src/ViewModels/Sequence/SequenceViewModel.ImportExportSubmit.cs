@@ -103,8 +103,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             var dialogResult = _dialogService.ShowModalDialog(_importSequenceDialogViewModel, windowOptions);
             if (dialogResult == true)
             {
-                var input = SequenceEditor.Items.Any(item => item.IsDirty);
-                if (input)
+                var hasDirtyRows = SequenceEditor.Items.Any(item => item.IsDirty);
+                if (hasDirtyRows)
                 {
                     var sequenceName = _currentSequence?.SequenceFileName ?? "Untitled";
                     var answer = _messageBoxService.Show(string.Format(DialogStrings.SequenceSaveChangesMessage, sequenceName), AppStrings.ApplicationTitle, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
@@ -131,7 +131,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         {
             var bracketType = (int)BracketType.Open;
             var capabilities = new List<string>();
-            var userlabelStrings = _applicationController.UserSettings.UserLabels.ToArray();
+            var userLabels = _applicationController.UserSettings.UserLabels.ToArray();
             var samples = new List<SampleInformation>();
             try
             {
@@ -155,8 +155,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                     }
 
                     // One entry per recognised header; blank headers, as a trailing comma leaves, have none.
-                    var columnindex = new List<int>(new int[fields.Count(field => !string.IsNullOrWhiteSpace(field))]);
-                    if (!ReadHeadersFromCsvContent(fields, columnindex, ref userlabelStrings, row))
+                    var columnIndexes = new List<int>(new int[fields.Count(field => !string.IsNullOrWhiteSpace(field))]);
+                    if (!ReadHeadersFromCsvContent(fields, columnIndexes, ref userLabels, row))
                     {
                         return;
                     }
@@ -170,7 +170,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                             continue;
                         }
 
-                        var sampleInfo = ReadFieldsFromCsvContent(columnindex, fields, viewModel, row);
+                        var sampleInfo = ReadFieldsFromCsvContent(columnIndexes, fields, viewModel, row);
                         if (sampleInfo == null)
                         {
                             return;
@@ -197,7 +197,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 InitGhSequenceGrid(Brimerel.Xcalibur.Common.Models.Experiment.Capabilities.GhInfoCapability.GhRunMode.Standard);
             }
 
-            InitializeUserLabels(_currentSequence, userlabelStrings);
+            InitializeUserLabels(_currentSequence, userLabels);
             _currentSequence.Samples.AddRange(samples);
             SequenceEditor.SetSequence(_currentSequence);
             if (isGhSequence)
@@ -213,34 +213,34 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// <summary>
         /// Read fields from CSV data based on the column header fields
         /// </summary>
-        /// <param name="columnindex">Index of the column</param>
+        /// <param name="columnIndexes">Indexes of the columns</param>
         /// <param name="fields">array of fields</param>
         /// <param name="viewModel">The instance of the ImportExportSequenceDialogViewModel</param>
         /// <param name="row">Sequence row being read from the content</param>
         /// <returns>Sample information</returns>
-        private SampleInformation ReadFieldsFromCsvContent(List<int> columnindex, string[] fields, ImportExportSequenceDialogViewModel viewModel, int row)
+        private SampleInformation ReadFieldsFromCsvContent(List<int> columnIndexes, string[] fields, ImportExportSequenceDialogViewModel viewModel, int row)
         {
             // A row is read only through the column order captured from the header line.
-            // columnindex[j] gives the HeaderColumns value of field j. Fields whose column is not
+            // columnIndexes[j] gives the HeaderColumns value of field j. Fields whose column is not
             // ticked in the dialog are skipped, and the SampleInformation defaults stay in place.
             var sampleInfo = new SampleInformation();
-            for (var j = 0; j < columnindex.Count; j++)
+            for (var j = 0; j < columnIndexes.Count; j++)
             {
-                var i = columnindex[j];
-                switch (i)
+                var column = columnIndexes[j];
+                switch (column)
                 {
                     case (int)HeaderColumns.SampleType:
                         var isSampleTypeFound = false;
                         if (viewModel.ImportExportSampleType)
                         {
                             var resourceSet = SampleTypes.ResourceManager.GetResourceSet(CultureInfo.CurrentUICulture, true, true);
-                            foreach (DictionaryEntry iter in resourceSet)
+                            foreach (DictionaryEntry entry in resourceSet)
                             {
-                                var member = iter.Key.ToString();
+                                var member = entry.Key.ToString();
                                 // Sample types are matched by their localized display text in the
                                 // current UI culture, not by enum name. A file exported under
                                 // another UI language may therefore fail to match and be rejected.
-                                if ((string)iter.Value == fields[j])
+                                if ((string)entry.Value == fields[j])
                                 {
                                     // The resource key must also parse as a SampleType name. A
                                     // display match whose key does not parse ends the search
@@ -366,9 +366,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                     case (int)HeaderColumns.IstdCorrAmt:
                         if (viewModel.ImportExportIstdCorrAmt)
                         {
-                            if (double.TryParse(fields[j], out var intstd))
+                            if (double.TryParse(fields[j], out var istdAmount))
                             {
-                                sampleInfo.IstdAmount = intstd;
+                                sampleInfo.IstdAmount = istdAmount;
                             }
                         }
                         break;
@@ -442,17 +442,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// Reads the headers from CSV.
         /// </summary>
         /// <param name="headers">The headers.</param>
-        /// <param name="columnindex">The columnindex.</param>
-        /// <param name="userlabelStrings">The userlabel strings.</param>
+        /// <param name="columnIndexes">The column indexes.</param>
+        /// <param name="userLabels">The user labels.</param>
         /// <param name="row">The row.</param>
-        private bool ReadHeadersFromCsvContent(string[] headers, List<int> columnindex, ref string[] userlabelStrings, int row)
+        private bool ReadHeadersFromCsvContent(string[] headers, List<int> columnIndexes, ref string[] userLabels, int row)
         {
-            // columnindex is written by index, so the caller must size it to at least the number
-            // of recognised headers. itemsIndex counts only matched headers, while fields is the
+            // columnIndexes is written by index, so the caller must size it to at least the number
+            // of recognised headers. itemsIndex counts only matched headers, while fieldNumber is the
             // 1-based position reported in errors.
             var itemsIndex = 0;
-            var fields = 1;
-            foreach (var t in headers)
+            var fieldNumber = 1;
+            foreach (var header in headers)
             {
                 int i;
                 for (i = 0; i < CsvColumnLabels.Length; i++)
@@ -460,37 +460,37 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                     // Headers are matched by prefix, and the first label in CsvColumnLabels that
                     // prefixes the header wins. User label headers carry the user's label text
                     // after the fixed prefix, so an exact match would fail.
-                    if (!t.StartsWith(CsvColumnLabels[i]))
+                    if (!header.StartsWith(CsvColumnLabels[i]))
                     {
                         continue;
                     }
 
-                    columnindex[itemsIndex++] = i;
+                    columnIndexes[itemsIndex++] = i;
 
                     if (i == UserLabel1Position)
                     {
                         // The text after the prefix is the user label name, for example "User
                         // Label 1 Lot" gives "Lot". The "User Label 1" prefix here is only an
                         // example, since the real label text is not shown.
-                        userlabelStrings[0] = t.Substring(CsvColumnLabels[i].Length).Trim();
+                        userLabels[0] = header.Substring(CsvColumnLabels[i].Length).Trim();
                         break;
                     }
 
                     if (i == UserLabel2Position)
                     {
-                        userlabelStrings[1] = t.Substring(CsvColumnLabels[i].Length).Trim();
+                        userLabels[1] = header.Substring(CsvColumnLabels[i].Length).Trim();
                         break;
                     }
 
                     if (i == UserLabel3Position)
                     {
-                        userlabelStrings[2] = t.Substring(CsvColumnLabels[i].Length).Trim();
+                        userLabels[2] = header.Substring(CsvColumnLabels[i].Length).Trim();
                         break;
                     }
 
                     if (i == UserLabel4Position)
                     {
-                        userlabelStrings[3] = t.Substring(CsvColumnLabels[i].Length).Trim();
+                        userLabels[3] = header.Substring(CsvColumnLabels[i].Length).Trim();
                         break;
                     }
 
@@ -501,21 +501,21 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                         break;
                     }
 
-                    userlabelStrings[4] = t.Substring(CsvColumnLabels[i].Length).Trim();
+                    userLabels[4] = header.Substring(CsvColumnLabels[i].Length).Trim();
                     break;
                 }
 
                 // If no label matched, i equals CsvColumnLabels.Length. A blank header, such as
                 // one left by a trailing comma, is allowed and does not count as an error. It
-                // still moves the field counter on but adds nothing to columnindex.
-                if (i == CsvColumnLabels.Length && !string.IsNullOrWhiteSpace(t))
+                // still moves the field counter on but adds nothing to columnIndexes.
+                if (i == CsvColumnLabels.Length && !string.IsNullOrWhiteSpace(header))
                 {
-                    var message = string.Format(ErrorStrings.ImportExportSequenceInvalidSyntaxLineFieldError, row, fields);
+                    var message = string.Format(ErrorStrings.ImportExportSequenceInvalidSyntaxLineFieldError, row, fieldNumber);
                     _messageBoxService.Show(message);
                     return false;
                 }
 
-                fields++;
+                fieldNumber++;
             }
             return true;
         }
@@ -524,17 +524,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// Reads csv content to determine the bracket type.
         /// </summary>
         /// <param name="line">the csv line</param>
-        /// <param name="ibrackettype">the bracket type</param>
-        private int ReadBracketTypeFromCsvContent(string line, int ibrackettype)
+        /// <param name="defaultBracketType">the bracket type</param>
+        private int ReadBracketTypeFromCsvContent(string line, int defaultBracketType)
         {
             // The first line has the form "Bracket Type=N,...", which is what the export writes.
             // Only the text between the first '=' and the next comma is parsed. If that text does
             // not parse, the out parameter is set to 0, not to the passed-in default.
             if ((line != null) && (line.Contains("Bracket Type=")))
             {
-                int.TryParse(line.Substring(line.IndexOf("=", StringComparison.Ordinal) + 1).Split(',')[0], out ibrackettype);
+                int.TryParse(line.Substring(line.IndexOf("=", StringComparison.Ordinal) + 1).Split(',')[0], out defaultBracketType);
             }
-            return ibrackettype;
+            return defaultBracketType;
         }
 
         /// <summary>
@@ -542,8 +542,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         private void SequenceSetupHelpCommandExecute()
         {
-            var context = ApplicationHelpTopics.HelpContext_SequenceSetupViewHelp;
-            _showHelpService.ShowHelpByTopic(context);
+            _showHelpService.ShowHelpByTopic(ApplicationHelpTopics.HelpContext_SequenceSetupViewHelp);
         }
 
         /// <summary>
@@ -755,12 +754,12 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         /// <param name="sb">The StringBuilder</param>
         /// <param name="append">True to append otherwise false</param>
-        /// <param name="svalue">The string to append.</param>
-        private void AppendToCsv(StringBuilder sb, bool append, string svalue)
+        /// <param name="value">The string to append.</param>
+        private void AppendToCsv(StringBuilder sb, bool append, string value)
         {
             if (append)
             {
-                sb.Append(svalue);
+                sb.Append(value);
             }
         }
 
@@ -861,10 +860,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
             }
         }
 
-        private void LogToAuditTrailAndCommitAll(FileTrackingStatus status, string eventstring)
+        private void LogToAuditTrailAndCommitAll(FileTrackingStatus status, string eventName)
         {
             _auditTrailManager.LogFileTracking(_currentSequence.SequenceFileName, status, string.Empty);
-            _auditTrailManager.LogEventRecord(eventstring,
+            _auditTrailManager.LogEventRecord(eventName,
                                               string.Empty,
                                               string.Format(AuditTrailStrings.SequenceFileName,
                                                             _currentSequence.SequenceFileName));
@@ -884,10 +883,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 return;
             }
             var rows = 0;
-            foreach (var iter in _currentSequence.Samples)
+            foreach (var sample in _currentSequence.Samples)
             {
                 // Row numbers are 0-based here, while the submit row settings use 1-based numbers.
-                iter.RowNumber = rows++;
+                sample.RowNumber = rows++;
             }
         }
 
