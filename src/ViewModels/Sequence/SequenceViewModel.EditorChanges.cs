@@ -110,16 +110,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 case NotifyCollectionChangedAction.Remove:
                     {
                         itemViewModel = e.OldItems[0] as SequenceItemViewModel;
-                        string _existRowID;
+                        string ownerRowId;
                         // The entry is removed only if this row owns it; a removed duplicate row
                         // must not free the vial still used by the row that claimed it first.
                         if (_usedValidVials != null
                             && itemViewModel?.Position != null
-                            && _usedValidVials.TryGetValue(itemViewModel.Position.ToUpper(), out _existRowID)
-                            && _existRowID == itemViewModel.ID)
+                            && _usedValidVials.TryGetValue(itemViewModel.Position.ToUpper(), out ownerRowId)
+                            && ownerRowId == itemViewModel.ID)
                         {
                            
-                            _usedValidVials.TryRemove(itemViewModel.Position.ToUpper(), out _existRowID);
+                            _usedValidVials.TryRemove(itemViewModel.Position.ToUpper(), out ownerRowId);
                         }
 
                         break;
@@ -163,8 +163,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 // the method must not be overwritten row by row.
                 if (!_isGatesHeadRowsInitializing && e.PropertyName.Equals("GhCardPosition"))
                 {
-                    SequenceItemViewModel _itemViewModel = e.Item as SequenceItemViewModel;
-                    if (_itemViewModel == null)
+                    SequenceItemViewModel itemViewModel = e.Item as SequenceItemViewModel;
+                    if (itemViewModel == null)
                     {
                         return;
                     }
@@ -172,7 +172,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                     // The method file extension is dropped so InstMeth holds the bare name; an
                     // unknown card gives an empty method.
                     string method = _gatesHeadViewController.GetMethodForCard(e.Value.ToString())?.Replace(".meth", string.Empty);
-                    _itemViewModel.InstMeth = method ?? string.Empty;
+                    itemViewModel.InstMeth = method ?? string.Empty;
                 }
                  
             }
@@ -223,27 +223,27 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// <param name="e">Event.</param>
         private void UpdateUsedValidVialsList(ItemPropertyValueChangedArgs e)
         {
-            string oldvalue = e.OldValue?.ToString().ToUpper() ?? string.Empty;
-            string newvalue = e.Value?.ToString().ToUpper() ?? string.Empty;
+            string oldVial = e.OldValue?.ToString().ToUpper() ?? string.Empty;
+            string newVial = e.Value?.ToString().ToUpper() ?? string.Empty;
             var itemViewModel = e.Item as SequenceItemViewModel;
 
             if (itemViewModel != null)
             {
-                string validVialValue;
+                string ownerId;
 
 
                 // An old key is released only when the row held it without a Position error and
                 // the map still points at this row's ID, so a duplicate row cannot free a vial
                 // another row owns.
-                if (!itemViewModel.HasError(SampleColumns.Position, out _) && !string.IsNullOrWhiteSpace(oldvalue) && _usedValidVials.TryGetValue(oldvalue, out validVialValue) && validVialValue == itemViewModel.ID)
+                if (!itemViewModel.HasError(SampleColumns.Position, out _) && !string.IsNullOrWhiteSpace(oldVial) && _usedValidVials.TryGetValue(oldVial, out ownerId) && ownerId == itemViewModel.ID)
                 {
-                    _usedValidVials.TryRemove(oldvalue, out validVialValue);
+                    _usedValidVials.TryRemove(oldVial, out ownerId);
                 }
 
                 // The indexer returns the Position error text, so empty means the new position is
                 // valid; the vial is claimed only if no other row already holds the new value.
                 if (string.IsNullOrWhiteSpace(itemViewModel[SampleColumns.Position]) &&
-                    !_usedValidVials.TryGetValue(newvalue, out validVialValue))
+                    !_usedValidVials.TryGetValue(newVial, out ownerId))
                 {
                     _usedValidVials.TryAdd(itemViewModel.Position.ToUpper(), itemViewModel.ID);
                 }
@@ -263,9 +263,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                             foreach (var item in SequenceEditor.Items)
                             {
                                 if (item != null &&
-                                    !string.IsNullOrWhiteSpace(oldvalue) &&
+                                    !string.IsNullOrWhiteSpace(oldVial) &&
                                     !string.IsNullOrWhiteSpace(item.Position) &&
-                                    string.Compare(oldvalue, item.Position, StringComparison.InvariantCultureIgnoreCase) == 0)
+                                    string.Compare(oldVial, item.Position, StringComparison.InvariantCultureIgnoreCase) == 0)
                                 {
                                     item.RefreshProperty(position, nextAutosamplerVial, true);
                                 }
