@@ -548,7 +548,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 // realtime display.
                 if (!string.IsNullOrWhiteSpace(fileToDwell))
                 {
-                    _applicationController.ShowView("RealtimeDisplayViewModel");
+                    _applicationController.ShowView(Constants.ViewNames.RealTimeDisplayView);
                 }
             }
             catch (Exception e)
@@ -719,7 +719,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         {
             // Only commands for this module are handled; any other module name or command name is
             // ignored.
-            if (e.ModuleName == "SequenceSetupViewModel")
+            if (e.ModuleName == Constants.ViewNames.SequenceSetupView)
             {
                 switch (e.CommandName)
                 {

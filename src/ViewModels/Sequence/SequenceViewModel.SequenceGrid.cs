@@ -293,7 +293,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         {
             // The viewer is expected in the Foundation install folder. Any launch error is shown
             // in a message box rather than thrown.
-            var auditViewerAppNameWithPath = Path.Combine(_legacyRegistryProvider.GetFoundationInstalledPath(), "Audit_Viewer.exe");
+            var auditViewerAppNameWithPath = Path.Combine(_legacyRegistryProvider.GetFoundationInstalledPath(), Constants.HomePageConstants.AuditViewerAppName);
 
             ServiceUtilities.TryCatchMessageBox(() =>
                                               {

@@ -52,7 +52,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
   /// </summary>
   [Export]
   [Export( typeof( ViewModelBase ) )]
-  [ViewMetaData( "SequenceSetupViewModel", ViewDisplayNameKey, 1,
+  [ViewMetaData( ViewNames.SequenceSetupView, ViewDisplayNameKey, 1,
     RegularImageSource, LargeImageSource )]
   internal partial class SequenceViewModel : ProvideCommandsViewModelBase, ISavable, IGhSavable,
                                             IUseTrayName
