@@ -71,7 +71,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				if (dialogResult == false)
 				{
 					SequenceEditor.SelectedTrayName = newSequenceVm.FirstInitialTrayName;
-					((ISequenceInfoEdit)(object)_currentSequence.Info).TrayConfiguration = newSequenceVm.FirstInitialTrayName;
+					((ISequenceInfoEdit)_currentSequence.Info).TrayConfiguration = newSequenceVm.FirstInitialTrayName;
 					_isTrayNameDirty = true;
 					if (_gatesHeadViewController != null && _gatesHeadViewController.IsFullGatesheadConfiguration)
 					{
@@ -325,11 +325,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			string message = ((rowCount == 1) ? string.Format(DialogStrings.PasteSingleMessage, sourceStartRow, targetStartRow) : string.Format(DialogStrings.PasteMessage, sourceStartRow, copiedItemsEndIndex + 1, targetStartRow, targetEndRow));
 			if (_messageBoxService.Show(message, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
 			{
-				SequenceEditor.PasteCommand.Execute((object)null);
+				SequenceEditor.PasteCommand.Execute(null);
 				PasteAudit(sourceStartRow, sourceEndRow, targetStartRow, targetEndRow);
 			}
 			// The tandem pattern is reapplied whether or not the paste was confirmed.
-			_gatesHeadViewController?.SetLrLrPatternForTandem((IList<SequenceItemViewModel>)SequenceEditor.Items);
+			_gatesHeadViewController?.SetLrLrPatternForTandem(SequenceEditor.Items);
 		}
 
 		private void PasteAudit(int sourceStart, int sourceEnd, int targetStart, int targetEnd)
@@ -348,7 +348,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private bool PasteCommandCanExecute()
 		{
-			_pasteMenuItem.IsVisible = SequenceEditor.PasteCommand.CanExecute((object)null);
+			_pasteMenuItem.IsVisible = SequenceEditor.PasteCommand.CanExecute(null);
 			return _pasteMenuItem.IsVisible;
 		}
 
@@ -356,7 +356,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 		{
 			try
 			{
-				SequenceEditor.ClearCommand.Execute((object)null);
+				SequenceEditor.ClearCommand.Execute(null);
 			}
 			catch (Exception ex)
 			{
@@ -368,7 +368,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private bool ClearCommandCanExecute()
 		{
-			bool canClear = SequenceEditor.ClearCommand.CanExecute((object)null);
+			bool canClear = SequenceEditor.ClearCommand.CanExecute(null);
 			_clearSeparatorMenuItem.IsVisible = canClear;
 			return canClear;
 		}
@@ -606,7 +606,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								_currentSequence.Description = _fileSummaryDialogViewModel.Comment;
 								_currentSequence.SetSequenceFileName(fileName);
 								string selectedTrayName = SequenceEditor.SelectedTrayName;
-								((ISequenceInfoEdit)(object)_currentSequence.Info).TrayConfiguration = selectedTrayName;
+								((ISequenceInfoEdit)_currentSequence.Info).TrayConfiguration = selectedTrayName;
 								SetLrLrPatternForTandem();
 								SaveCapabilities();
 								// The column arrangement is stored in the sequence info before
