@@ -217,8 +217,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private void InsertToTheEnd()
         {
-            var message = DialogStrings.SequenceInsertRowEnd;
-            if (_messageBoxService.Show(message, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.YesNo) ==
+            if (_messageBoxService.Show(DialogStrings.SequenceInsertRowEnd, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.YesNo) ==
                 MessageBoxResult.Yes)
             {
                 // An index of -1 appends the row.
