@@ -39,7 +39,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private bool _isNoneBracketType;
 
-        private bool _isPrintingOptionAllowed;
+        private bool _isReportsOptionAllowed;
 
         private bool _isPrintSampleReportsChecked;
 
@@ -79,7 +79,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private bool _useQuan;
 
-        private bool _useReportsChecked;
+        private bool _isReportsChecked;
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="BatchReprocessSetupViewModel" /> class.
@@ -330,8 +330,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         public bool IsReportsChecked
         {
-            get { return _useReportsChecked; }
-            set { SetProperty(ref _useReportsChecked, value); }
+            get { return _isReportsChecked; }
+            set { SetProperty(ref _isReportsChecked, value); }
         }
 
         /// <summary>
@@ -339,8 +339,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         public bool IsReportsOptionAllowed
         {
-            get { return _isPrintingOptionAllowed; }
-            set { SetProperty(ref _isPrintingOptionAllowed, value); }
+            get { return _isReportsOptionAllowed; }
+            set { SetProperty(ref _isReportsOptionAllowed, value); }
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         private readonly IMessageBoxService _messageBoxService;
         private readonly IShowHelpService _showHelp;
         private readonly IViewModelFactory _viewModelFactory;
-        private SystemOption _afterSequenceSetSystem;
+        private SystemOption _systemPowerScheme;
         private ObservableCollection<InstrumentInUseViewModel> _availableInstrumentSettingsViewModels;
         private IList<Brimerel.Xcalibur.Common.Models.DeviceSystem.Models.DeviceDetailStatus> _configuredDeviceInfos;
         private ObservableCollection<InstrumentInUseViewModel> _currentInstrumentSettingsViewModels;
@@ -332,8 +332,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         public SystemOption SystemPowerScheme
         {
-            get => _afterSequenceSetSystem;
-            set => SetProperty(ref _afterSequenceSetSystem, value);
+            get => _systemPowerScheme;
+            set => SetProperty(ref _systemPowerScheme, value);
         }
 
         public string Title => DialogStrings.ExperimentSettingsDialogTitle;
