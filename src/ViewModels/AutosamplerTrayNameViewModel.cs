@@ -75,8 +75,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels
 
         private void HelpCommandExecute()
         {
-            var topicId = ApplicationHelpTopics.HelpContext_TraySelectionDialog;
-            _showHelp.ShowHelpByTopic(topicId);
+            _showHelp.ShowHelpByTopic(ApplicationHelpTopics.HelpContext_TraySelectionDialog);
         }
 
         private void RaiseCloseDialogRequested(bool dialogResult)

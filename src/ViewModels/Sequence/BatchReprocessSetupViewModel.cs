@@ -568,8 +568,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         private void HelpCommandExecute()
         {
-            string help = ApplicationHelpTopics.HelpContext_BatchReprocess;
-            _showHelp.ShowHelpByTopic(help);
+            _showHelp.ShowHelpByTopic(ApplicationHelpTopics.HelpContext_BatchReprocess);
         }
 
         /// <summary>

@@ -90,9 +90,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private void HelpCommandExecute()
         {
-            var helpContext = ApplicationHelpTopics.HelpContext_ChangeInstruments;
-
-            _showHelp.ShowHelpByTopic(helpContext);
+            _showHelp.ShowHelpByTopic(ApplicationHelpTopics.HelpContext_ChangeInstruments);
         }
 
         private void OkCommandExecute()

@@ -525,8 +525,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private void HelpCommandExecute()
         {
-            var helpTopic = ApplicationHelpTopics.HelpContext_RunSequence;
-            _showHelp.ShowHelpByTopic(helpTopic);
+            _showHelp.ShowHelpByTopic(ApplicationHelpTopics.HelpContext_RunSequence);
         }
 
         /// <summary>

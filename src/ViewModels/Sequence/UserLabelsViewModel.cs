@@ -123,8 +123,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private void HelpCommandExecute()
         {
-            string topic = ApplicationHelpTopics.HelpContext_UserLabels;
-            _showHelpService.ShowHelpByTopic(topic);
+            _showHelpService.ShowHelpByTopic(ApplicationHelpTopics.HelpContext_UserLabels);
         }
 
         private void ResetDefaultsCommandExecute()
