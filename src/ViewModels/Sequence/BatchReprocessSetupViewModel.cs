@@ -577,29 +577,27 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// <param name="batchReprocessSettings">The Batch Reprocess Settings</param>
         private void InitializeDefaults(BatchReprocessSettings batchReprocessSettings)
         {
-            var reprocessSettings = batchReprocessSettings;
-
-            UseQuan = reprocessSettings.UseQuanChecked;
-            IsQuanPeakDetectionIntegrationChecked = reprocessSettings.IsQuanPeakDetectionIntegrationChecked;
-            IsQuanCalibrationChecked = reprocessSettings.IsQuanCalibrationChecked;
+            UseQuan = batchReprocessSettings.UseQuanChecked;
+            IsQuanPeakDetectionIntegrationChecked = batchReprocessSettings.IsQuanPeakDetectionIntegrationChecked;
+            IsQuanCalibrationChecked = batchReprocessSettings.IsQuanCalibrationChecked;
             // Restoring quantitation as true re-forces calibration on, even if the stored
             // calibration value was false.
-            IsQuanQuantitation = reprocessSettings.IsQuanQuantitation;
+            IsQuanQuantitation = batchReprocessSettings.IsQuanQuantitation;
 
-            UseQual = reprocessSettings.UseQualChecked;
-            IsQualPeakDetectionIntegrationChecked = reprocessSettings.IsQualPeakDetectionIntegrationChecked;
-            IsQualSpectrumEnhancementChecked = reprocessSettings.IsQualSpectrumEnhancementChecked;
-            IsQualLibrarySearchChecked = reprocessSettings.IsQualLibrarySearchChecked;
+            UseQual = batchReprocessSettings.UseQualChecked;
+            IsQualPeakDetectionIntegrationChecked = batchReprocessSettings.IsQualPeakDetectionIntegrationChecked;
+            IsQualSpectrumEnhancementChecked = batchReprocessSettings.IsQualSpectrumEnhancementChecked;
+            IsQualLibrarySearchChecked = batchReprocessSettings.IsQualLibrarySearchChecked;
 
-            IsReportsChecked = reprocessSettings.UseReportsChecked;
-            IsPrintSampleReportsChecked = reprocessSettings.IsPrintSampleReportsChecked;
-            IsPrintSummaryReportsChecked = reprocessSettings.IsPrintSummaryReportsChecked;
+            IsReportsChecked = batchReprocessSettings.UseReportsChecked;
+            IsPrintSampleReportsChecked = batchReprocessSettings.IsPrintSampleReportsChecked;
+            IsPrintSummaryReportsChecked = batchReprocessSettings.IsPrintSummaryReportsChecked;
 
-            IsProgramsChecked = reprocessSettings.IsProgramsChecked;
+            IsProgramsChecked = batchReprocessSettings.IsProgramsChecked;
 
-            IsCreateQuanSummarySpreadSheetChecked = reprocessSettings.IsCreateQuanSummarySpreadSheetChecked;
+            IsCreateQuanSummarySpreadSheetChecked = batchReprocessSettings.IsCreateQuanSummarySpreadSheetChecked;
 
-            IsAdvOptReplaceSampleInfoChecked = reprocessSettings.IsAdvOptReplaceSampleInfoChecked;
+            IsAdvOptReplaceSampleInfoChecked = batchReprocessSettings.IsAdvOptReplaceSampleInfoChecked;
         }
 
         /// <summary>

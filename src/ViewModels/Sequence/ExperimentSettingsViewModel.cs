@@ -147,10 +147,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         {
             get
             {
-                // InstrumentInUseModels comes from the full available list, not only the in-use
-                // one, so instruments that are switched off are saved as well.
-                var instrumentViewModels = _availableInstrumentSettingsViewModels;
-
                 var settings = new ExperimentSettingsModel
                 {
                     StartRowNumber = StartRowNumber,
@@ -181,7 +177,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 settings.SelectedStartInstrumentName = SelectedStartInstrument?.Name ?? string.Empty;
                 // When no start instrument is chosen, the saved index is -1 and the name is empty.
                 settings.NamedInstConfgSelectedIndex = SelectedStartInstrument?.Index ?? -1;
-                settings.InstrumentInUseModels = instrumentViewModels
+                // InstrumentInUseModels comes from the full available list, not only the in-use
+                // one, so instruments that are switched off are saved as well.
+                settings.InstrumentInUseModels = _availableInstrumentSettingsViewModels
                     ?.Select(instrument => new InstrumentInUseModel { InUse = instrument.InUse, Name = instrument.Name, Selected = instrument.Selected })
                     .ToList();
                 // Starts empty on every read, so a device left out of the current list never
