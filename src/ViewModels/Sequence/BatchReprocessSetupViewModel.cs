@@ -39,7 +39,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private bool _isNoneBracketType;
 
-        private bool _isPrintingOptionAllowed;
+        private bool _isReportsOptionAllowed;
 
         private bool _isPrintSampleReportsChecked;
 
@@ -79,7 +79,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private bool _useQuan;
 
-        private bool _useReportsChecked;
+        private bool _isReportsChecked;
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="BatchReprocessSetupViewModel" /> class.
@@ -330,8 +330,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         public bool IsReportsChecked
         {
-            get { return _useReportsChecked; }
-            set { SetProperty(ref _useReportsChecked, value); }
+            get { return _isReportsChecked; }
+            set { SetProperty(ref _isReportsChecked, value); }
         }
 
         /// <summary>
@@ -339,8 +339,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         public bool IsReportsOptionAllowed
         {
-            get { return _isPrintingOptionAllowed; }
-            set { SetProperty(ref _isPrintingOptionAllowed, value); }
+            get { return _isReportsOptionAllowed; }
+            set { SetProperty(ref _isReportsOptionAllowed, value); }
         }
 
         /// <summary>
@@ -568,8 +568,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// </summary>
         private void HelpCommandExecute()
         {
-            string help = ApplicationHelpTopics.HelpContext_BatchReprocess;
-            _showHelp.ShowHelpByTopic(help);
+            _showHelp.ShowHelpByTopic(ApplicationHelpTopics.HelpContext_BatchReprocess);
         }
 
         /// <summary>
@@ -578,29 +577,27 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         /// <param name="batchReprocessSettings">The Batch Reprocess Settings</param>
         private void InitializeDefaults(BatchReprocessSettings batchReprocessSettings)
         {
-            var reprocessSettings = batchReprocessSettings;
-
-            UseQuan = reprocessSettings.UseQuanChecked;
-            IsQuanPeakDetectionIntegrationChecked = reprocessSettings.IsQuanPeakDetectionIntegrationChecked;
-            IsQuanCalibrationChecked = reprocessSettings.IsQuanCalibrationChecked;
+            UseQuan = batchReprocessSettings.UseQuanChecked;
+            IsQuanPeakDetectionIntegrationChecked = batchReprocessSettings.IsQuanPeakDetectionIntegrationChecked;
+            IsQuanCalibrationChecked = batchReprocessSettings.IsQuanCalibrationChecked;
             // Restoring quantitation as true re-forces calibration on, even if the stored
             // calibration value was false.
-            IsQuanQuantitation = reprocessSettings.IsQuanQuantitation;
+            IsQuanQuantitation = batchReprocessSettings.IsQuanQuantitation;
 
-            UseQual = reprocessSettings.UseQualChecked;
-            IsQualPeakDetectionIntegrationChecked = reprocessSettings.IsQualPeakDetectionIntegrationChecked;
-            IsQualSpectrumEnhancementChecked = reprocessSettings.IsQualSpectrumEnhancementChecked;
-            IsQualLibrarySearchChecked = reprocessSettings.IsQualLibrarySearchChecked;
+            UseQual = batchReprocessSettings.UseQualChecked;
+            IsQualPeakDetectionIntegrationChecked = batchReprocessSettings.IsQualPeakDetectionIntegrationChecked;
+            IsQualSpectrumEnhancementChecked = batchReprocessSettings.IsQualSpectrumEnhancementChecked;
+            IsQualLibrarySearchChecked = batchReprocessSettings.IsQualLibrarySearchChecked;
 
-            IsReportsChecked = reprocessSettings.UseReportsChecked;
-            IsPrintSampleReportsChecked = reprocessSettings.IsPrintSampleReportsChecked;
-            IsPrintSummaryReportsChecked = reprocessSettings.IsPrintSummaryReportsChecked;
+            IsReportsChecked = batchReprocessSettings.UseReportsChecked;
+            IsPrintSampleReportsChecked = batchReprocessSettings.IsPrintSampleReportsChecked;
+            IsPrintSummaryReportsChecked = batchReprocessSettings.IsPrintSummaryReportsChecked;
 
-            IsProgramsChecked = reprocessSettings.IsProgramsChecked;
+            IsProgramsChecked = batchReprocessSettings.IsProgramsChecked;
 
-            IsCreateQuanSummarySpreadSheetChecked = reprocessSettings.IsCreateQuanSummarySpreadSheetChecked;
+            IsCreateQuanSummarySpreadSheetChecked = batchReprocessSettings.IsCreateQuanSummarySpreadSheetChecked;
 
-            IsAdvOptReplaceSampleInfoChecked = reprocessSettings.IsAdvOptReplaceSampleInfoChecked;
+            IsAdvOptReplaceSampleInfoChecked = batchReprocessSettings.IsAdvOptReplaceSampleInfoChecked;
         }
 
         /// <summary>

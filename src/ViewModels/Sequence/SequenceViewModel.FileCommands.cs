@@ -54,24 +54,24 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			if (selections == null)
 			{
 				// The factory call runs on a worker thread and is waited on for at most
-				// DefualtTimeOut. If it does not finish in time, an error is shown and no sequence
+				// DefaultTimeOut. If it does not finish in time, an error is shown and no sequence
 				// is created, while the task itself keeps running.
 				if (!Task.Run(delegate
 				{
 					newSequenceVm = _viewModelFactory.GetOrCreateViewModel<NewSequenceViewModel>();
-				}).Wait(DefualtTimeOut))
+				}).Wait(DefaultTimeOut))
 				{
 					_messageBoxService.Show(ErrorStrings.NewSequenceDialogInitError);
 					return;
 				}
-				bool? num = _dialogService.ShowModalDialog(newSequenceVm);
+				bool? dialogResult = _dialogService.ShowModalDialog(newSequenceVm);
 				RefreshMainWindow(null);
 				// Only an explicit false result takes this branch and keeps the current grid. A
 				// null dialog result falls through and still creates the sequence.
-				if (num == false)
+				if (dialogResult == false)
 				{
 					SequenceEditor.SelectedTrayName = newSequenceVm.FirstInitialTrayName;
-					((ISequenceInfoEdit)(object)_currentSequence.Info).TrayConfiguration = newSequenceVm.FirstInitialTrayName;
+					((ISequenceInfoEdit)_currentSequence.Info).TrayConfiguration = newSequenceVm.FirstInitialTrayName;
 					_isTrayNameDirty = true;
 					if (_gatesHeadViewController != null && _gatesHeadViewController.IsFullGatesheadConfiguration)
 					{
@@ -88,8 +88,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			{
 				newSequenceVm = SetupNewSequenceViewModel(selections);
 			}
-			string text = newSequenceVm.PreCreateValidate();
-			if (!string.IsNullOrEmpty(text) && _messageBoxService.Show(text, AppStrings.ApplicationTitle, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.Cancel)
+			string validationMessage = newSequenceVm.PreCreateValidate();
+			if (!string.IsNullOrEmpty(validationMessage) && _messageBoxService.Show(validationMessage, AppStrings.ApplicationTitle, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.Cancel)
 			{
 				return;
 			}
@@ -137,17 +137,17 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private NewSequenceViewModel SetupNewSequenceViewModel(MethodConfigSelections selections)
 		{
-			NewSequenceViewModel obj = _viewModelFactory.GetOrCreateViewModel<NewSequenceViewModel>();
-			obj.NumSamples = selections.NumberOfSamples;
-			obj.InjectionsPerSample = selections.NumberOfReplicates;
+			NewSequenceViewModel newSequenceViewModel = _viewModelFactory.GetOrCreateViewModel<NewSequenceViewModel>();
+			newSequenceViewModel.NumSamples = selections.NumberOfSamples;
+			newSequenceViewModel.InjectionsPerSample = selections.NumberOfReplicates;
 			// The method name comes from the card at the starting position. Every ".meth" in it is
 			// removed, ignoring case, so "Gradient.METH" becomes "Gradient".
-			obj.InstrumentMethod = Regex.Replace(selections.CardMethodInfo[selections.StartingCardPosition], "\\.meth", string.Empty, RegexOptions.IgnoreCase);
-			obj.SelectedTrayName = _autosamplerProvider.GetAutosamplerDefaultTrayName();
-			obj.DataPathName = _legacyRegistryProvider?.GetDefaultDataFolder();
-			obj.BaseFileName = "data";
-			obj.NotSetSampleId = true;
-			return obj;
+			newSequenceViewModel.InstrumentMethod = Regex.Replace(selections.CardMethodInfo[selections.StartingCardPosition], "\\.meth", string.Empty, RegexOptions.IgnoreCase);
+			newSequenceViewModel.SelectedTrayName = _autosamplerProvider.GetAutosamplerDefaultTrayName();
+			newSequenceViewModel.DataPathName = _legacyRegistryProvider?.GetDefaultDataFolder();
+			newSequenceViewModel.BaseFileName = "data";
+			newSequenceViewModel.NotSetSampleId = true;
+			return newSequenceViewModel;
 		}
 
 		private void OpenFileCommandExecute()
@@ -162,8 +162,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 				Filter = "Sequence files (.sld)|*.sld",
 				Multiselect = false
 			};
-			bool? num = ((Microsoft.Win32.CommonDialog)openFileDialog).ShowDialog();
-			if (num == true)
+			bool? dialogResult = ((Microsoft.Win32.CommonDialog)openFileDialog).ShowDialog();
+			if (dialogResult == true)
 			{
 				string fileName = openFileDialog.FileName;
 				if (LoadSldFile(fileName))
@@ -314,22 +314,22 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			// The copied indexes are 0-based, while the message and audit rows are 1-based. For
 			// example, copied indexes 2..4 give source rows 3..5, which is 3 rows. With nothing
 			// selected and 10 items, the target is rows 11..13.
-			int num = SequenceEditor.CopiedItemsStartIndex + 1;
+			int sourceStartRow = SequenceEditor.CopiedItemsStartIndex + 1;
 			int copiedItemsEndIndex = SequenceEditor.CopiedItemsEndIndex;
-			int num2 = copiedItemsEndIndex + 1;
-			int num3 = num2 - num + 1;
+			int sourceEndRow = copiedItemsEndIndex + 1;
+			int rowCount = sourceEndRow - sourceStartRow + 1;
 			// A SelectedIndex of -1 means no row is selected, so the paste targets the row after
 			// the last item.
-			int num4 = ((SequenceEditor.SelectedIndex == -1) ? (SequenceEditor.Items.Count + 1) : (SequenceEditor.SelectedIndex + 1));
-			int sourceEnd = num4 + num3 - 1;
-			string text = ((num3 == 1) ? string.Format(DialogStrings.PasteSingleMessage, num, num4) : string.Format(DialogStrings.PasteMessage, num, copiedItemsEndIndex + 1, num4, sourceEnd));
-			if (_messageBoxService.Show(text, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+			int targetStartRow = ((SequenceEditor.SelectedIndex == -1) ? (SequenceEditor.Items.Count + 1) : (SequenceEditor.SelectedIndex + 1));
+			int targetEndRow = targetStartRow + rowCount - 1;
+			string message = ((rowCount == 1) ? string.Format(DialogStrings.PasteSingleMessage, sourceStartRow, targetStartRow) : string.Format(DialogStrings.PasteMessage, sourceStartRow, copiedItemsEndIndex + 1, targetStartRow, targetEndRow));
+			if (_messageBoxService.Show(message, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
 			{
-				SequenceEditor.PasteCommand.Execute((object)null);
-				PasteAudit(num, num2, num4, sourceEnd);
+				SequenceEditor.PasteCommand.Execute(null);
+				PasteAudit(sourceStartRow, sourceEndRow, targetStartRow, targetEndRow);
 			}
 			// The tandem pattern is reapplied whether or not the paste was confirmed.
-			_gatesHeadViewController?.SetLrLrPatternForTandem((IList<SequenceItemViewModel>)SequenceEditor.Items);
+			_gatesHeadViewController?.SetLrLrPatternForTandem(SequenceEditor.Items);
 		}
 
 		private void PasteAudit(int sourceStart, int sourceEnd, int targetStart, int targetEnd)
@@ -348,7 +348,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private bool PasteCommandCanExecute()
 		{
-			_pasteMenuItem.IsVisible = SequenceEditor.PasteCommand.CanExecute((object)null);
+			_pasteMenuItem.IsVisible = SequenceEditor.PasteCommand.CanExecute(null);
 			return _pasteMenuItem.IsVisible;
 		}
 
@@ -356,7 +356,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 		{
 			try
 			{
-				SequenceEditor.ClearCommand.Execute((object)null);
+				SequenceEditor.ClearCommand.Execute(null);
 			}
 			catch (Exception ex)
 			{
@@ -368,9 +368,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private bool ClearCommandCanExecute()
 		{
-			bool flag = SequenceEditor.ClearCommand.CanExecute((object)null);
-			_clearSeparatorMenuItem.IsVisible = flag;
-			return flag;
+			bool canClear = SequenceEditor.ClearCommand.CanExecute(null);
+			_clearSeparatorMenuItem.IsVisible = canClear;
+			return canClear;
 		}
 
 		private bool PrintCommandCanExecute()
@@ -393,16 +393,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			// Pending audit events are committed once the user's identity check passes, before the
 			// print dialog opens.
 			_auditTrailManager.CommitEvent();
-			PrintSelectionDialogViewModel orCreateViewModel = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
-			bool? num = _dialogService.ShowModalDialog(orCreateViewModel, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
+			PrintSelectionDialogViewModel printDialog = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
+			bool? dialogResult = _dialogService.ShowModalDialog(printDialog, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
 			{
 				IsUserSizable = false,
 				IsUserClosable = true,
 				IsConstrainedToContentMinMax = true
 			});
-			if (num == true)
+			if (dialogResult == true)
 			{
-				_printSequenceService.Print(_currentSequence, orCreateViewModel.PrintOptions);
+				_printSequenceService.Print(_currentSequence, printDialog.PrintOptions);
 			}
 		}
 
@@ -413,24 +413,24 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private void GotoCommandExecute()
 		{
-			GotoRowViewModel orCreateViewModel = _viewModelFactory.GetOrCreateViewModel<GotoRowViewModel>();
-			orCreateViewModel.MaxRowNumber = SequenceEditor.Items.Count;
-			bool? num = _dialogService.ShowModalDialog(orCreateViewModel, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
+			GotoRowViewModel gotoDialog = _viewModelFactory.GetOrCreateViewModel<GotoRowViewModel>();
+			gotoDialog.MaxRowNumber = SequenceEditor.Items.Count;
+			bool? dialogResult = _dialogService.ShowModalDialog(gotoDialog, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
 			{
 				IsUserSizable = false,
 				IsUserClosable = true,
 				IsConstrainedToContentMinMax = true
 			});
-			if (num == true)
+			if (dialogResult == true)
 			{
 				// RowNumber is 1-based and at most MaxRowNumber, which is the item count.
-				SequenceEditor.Selected = SequenceEditor.Items[orCreateViewModel.RowNumber - 1];
+				SequenceEditor.Selected = SequenceEditor.Items[gotoDialog.RowNumber - 1];
 				// The grid first scrolls to the last row and then back. This places the chosen row
 				// five rows below the top of the view. For example, row 20 scrolls to index 14.
-				if (orCreateViewModel.RowNumber > 5)
+				if (gotoDialog.RowNumber > 5)
 				{
 					SequenceEditor.ScrollToRow(SequenceEditor.Items.Count - 1);
-					SequenceEditor.ScrollToRow(orCreateViewModel.RowNumber - 6);
+					SequenceEditor.ScrollToRow(gotoDialog.RowNumber - 6);
 				}
 			}
 		}
@@ -446,16 +446,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
 		private void PrintPreviewCommandExecute()
 		{
-			PrintSelectionDialogViewModel orCreateViewModel = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
-			bool? num = _dialogService.ShowModalDialog(orCreateViewModel, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
+			PrintSelectionDialogViewModel printDialog = _viewModelFactory.GetOrCreateViewModel<PrintSelectionDialogViewModel>();
+			bool? dialogResult = _dialogService.ShowModalDialog(printDialog, new BrimerelFisher.UXLibrary.Common.Services.WindowOptions
 			{
 				IsUserSizable = false,
 				IsUserClosable = true,
 				IsConstrainedToContentMinMax = true
 			});
-			if (num == true)
+			if (dialogResult == true)
 			{
-				_printSequenceService.PrintPreview(_currentSequence, orCreateViewModel.PrintOptions);
+				_printSequenceService.PrintPreview(_currentSequence, printDialog.PrintOptions);
 			}
 		}
 
@@ -560,8 +560,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 			}
 			// The summary dialog is shown even when there is no current sequence. In that case
 			// only the file dialog and recent-file steps take effect.
-			bool? flag2 = _dialogService.ShowModalDialog(_fileSummaryDialogViewModel, windowOptions);
-			if (flag2 == true)
+			bool? summaryConfirmed = _dialogService.ShowModalDialog(_fileSummaryDialogViewModel, windowOptions);
+			if (summaryConfirmed == true)
 			{
 				WpfCustomFileDialog.SaveFileDialog<HeaderControl> saveFileDialog = new WpfCustomFileDialog.SaveFileDialog<HeaderControl>
 				{
@@ -570,32 +570,32 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 					Filter = "Sequence files (.sld)|*.sld",
 					CheckPathExists = true
 				};
-				bool? num = ((Microsoft.Win32.CommonDialog)saveFileDialog).ShowDialog();
-				if (num == true)
+				bool? dialogResult = ((Microsoft.Win32.CommonDialog)saveFileDialog).ShowDialog();
+				if (dialogResult == true)
 				{
-					string text = saveFileDialog.FileName;
-					if (!string.IsNullOrWhiteSpace(text))
+					string fileName = saveFileDialog.FileName;
+					if (!string.IsNullOrWhiteSpace(fileName))
 					{
 						string backupFile = null;
 						try
 						{
-							string extension = Path.GetExtension(text);
+							string extension = Path.GetExtension(fileName);
 							// The ".sld" extension is appended whenever the extension is anything
 							// else, not substituted for it. For example, "run.txt" becomes
 							// "run.txt.sld", while "run.SLD" is kept as is.
 							if (string.IsNullOrWhiteSpace(extension) || string.Compare(extension, ".sld", StringComparison.OrdinalIgnoreCase) != 0)
 							{
-								_logger?.LogInformation("SaveSequenceAs - missing the sld file extension " + text);
-								text += ".sld";
+								_logger?.LogInformation("SaveSequenceAs - missing the sld file extension " + fileName);
+								fileName += ".sld";
 							}
 							overwritten = false;
 							// Any existing file at the target path is moved aside before the new
 							// one is written, and removed once the save completes. The overwritten
 							// flag records this so the audit entry can be marked as Overwritten.
-							if (File.Exists(text))
+							if (File.Exists(fileName))
 							{
-								string candidate = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(text)), Path.GetRandomFileName());
-								File.Move(text, candidate);
+								string candidate = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(fileName)), Path.GetRandomFileName());
+								File.Move(fileName, candidate);
 								backupFile = candidate;
 								overwritten = true;
 							}
@@ -604,19 +604,19 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								// The summary comment is applied only after the user confirms both
 								// dialogs.
 								_currentSequence.Description = _fileSummaryDialogViewModel.Comment;
-								_currentSequence.SetSequenceFileName(text);
+								_currentSequence.SetSequenceFileName(fileName);
 								string selectedTrayName = SequenceEditor.SelectedTrayName;
-								((ISequenceInfoEdit)(object)_currentSequence.Info).TrayConfiguration = selectedTrayName;
+								((ISequenceInfoEdit)_currentSequence.Info).TrayConfiguration = selectedTrayName;
 								SetLrLrPatternForTandem();
 								SaveCapabilities();
 								// The column arrangement is stored in the sequence info before
 								// SaveSequence, so it is written into the file.
 								SaveColumnArrangementToSequenceInfo();
-								_sequenceManager.SaveSequence(text, _currentSequence, false);
+								_sequenceManager.SaveSequence(fileName, _currentSequence, false);
 								SaveColumnArrangementToRegistry();
 								_applicationController.UserSettings.SaveUserLabels = true;
 								_applicationController.UserSettings.Save();
-								_applicationController.CurrentApplicationTitle = $"{_applicationController.ApplicationTitle} - {text} [{_currentSequence.Info.Bracket}]";
+								_applicationController.CurrentApplicationTitle = $"{_applicationController.ApplicationTitle} - {fileName} [{_currentSequence.Info.Bracket}]";
 							}
 							if (backupFile != null)
 							{
@@ -625,7 +625,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 								File.Delete(previousFile);
 							}
 							SequenceEditor.ResetDirty();
-							_recentFileList.InsertFile(text);
+							_recentFileList.InsertFile(fileName);
 							UpdateMruFileMenus();
 							result = true;
 							return result;
@@ -638,11 +638,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 							{
 								try
 								{
-									if (File.Exists(text))
+									if (File.Exists(fileName))
 									{
-										File.Delete(text);
+										File.Delete(fileName);
 									}
-									File.Move(backupFile, text);
+									File.Move(backupFile, fileName);
 								}
 								catch (Exception restoreEx)
 								{

@@ -217,8 +217,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
 
         private void InsertToTheEnd()
         {
-            var message = DialogStrings.SequenceInsertRowEnd;
-            if (_messageBoxService.Show(message, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.YesNo) ==
+            if (_messageBoxService.Show(DialogStrings.SequenceInsertRowEnd, DialogStrings.GeneralMessageBoxTitle, MessageBoxButton.YesNo) ==
                 MessageBoxResult.Yes)
             {
                 // An index of -1 appends the row.
@@ -293,7 +292,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
         {
             // The viewer is expected in the Foundation install folder. Any launch error is shown
             // in a message box rather than thrown.
-            var auditViewerAppNameWithPath = Path.Combine(_legacyRegistryProvider.GetFoundationInstalledPath(), "Audit_Viewer.exe");
+            var auditViewerAppNameWithPath = Path.Combine(_legacyRegistryProvider.GetFoundationInstalledPath(), Constants.HomePageConstants.AuditViewerAppName);
 
             ServiceUtilities.TryCatchMessageBox(() =>
                                               {
