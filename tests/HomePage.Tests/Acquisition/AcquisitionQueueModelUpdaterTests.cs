@@ -64,6 +64,7 @@ namespace HomePage.Tests.Acquisition
                 Assert.False(model.SequenceQueueStatus.ContainsKey(first));
 
                 service.SimulateSampleStarted(second, sampleId);
+                service.Flush();
                 updater.UpdateSequenceData(second, sampleId);
                 Assert.Equal(SampleRunStatus.Running, model.SequenceQueueStatus[second].AcquisitionSamples[0].Status);
 
