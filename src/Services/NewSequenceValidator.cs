@@ -108,8 +108,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             }
             var sb = new StringBuilder();
             // The ".xcal" suffix makes GetDirectoryName return the folder part of the entered
-            // name, so a bare name with no folder fails here.
-            if(string.IsNullOrWhiteSpace(Path.GetDirectoryName(calibrationFile + ".xcal")) || !Directory.Exists(Path.GetDirectoryName(calibrationFile + ".xcal")))
+            // name, so a bare name with no folder, or a folder that does not exist, fails here.
+            if(!Directory.Exists(Path.GetDirectoryName(calibrationFile + ".xcal")))
             {
                 sb.AppendLine(ErrorStrings.NewSequenceCalibrationDirectoryNotExistError);
                 return sb.ToString();
