@@ -478,7 +478,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         {
             // An empty pattern matches every string, so the second test is what turns an unset
             // pattern into a rejected key.
-            return new System.Text.RegularExpressions.Regex(pattern).IsMatch(range) && !string.IsNullOrEmpty(pattern);
+            return new Regex(pattern).IsMatch(range) && !string.IsNullOrEmpty(pattern);
         }
     }
 } 
