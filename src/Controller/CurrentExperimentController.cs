@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
@@ -171,8 +172,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controller {
         private void InjectionFileNameChangedEventRaised( object sender, InjectionFileNameChangedEventArgs e ) {
             if (CurrentExperiment != null && e.Index >= 0 && e.Index < CurrentExperiment.Injections.Count) {
                 CurrentExperiment.Injections[e.Index].RawFileNameWithExtension = e.FileName;
-                // Both name fields get the same value as received.
-                CurrentExperiment.Injections[e.Index].RawFileNameWithoutExtension = e.FileName;
+                CurrentExperiment.Injections[e.Index].RawFileNameWithoutExtension = Path.GetFileNameWithoutExtension( e.FileName );
                 CurrentInjectionFileNameChanged?.Invoke( this, e );
             }
         }

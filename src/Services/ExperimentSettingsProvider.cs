@@ -117,10 +117,6 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 return;
             }
 
-            // Selected is set before the previous device is cleared; if the previous device has
-            // the same name, it ends up unselected.
-            newSelectedStartInstrument.Selected = true;
-
             if (instrumentSettingsModel.SelectedStartInstrument != null)
             {
                 // un-select current item
@@ -134,6 +130,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 }
             }
 
+            newSelectedStartInstrument.Selected = true;
             instrumentSettingsModel.SelectedStartInstrument = newSelectedStartInstrument;
         }
 

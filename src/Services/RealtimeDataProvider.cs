@@ -490,9 +490,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
                 int defnsCount = realtimeDisplayData.TraceData.ChromatogramDefinitions.Count;
                 // With no method or user traces, one default trace is made for each detector found
                 // in the file. Later polls then rebuild the list when the detector count changes.
+                _detectorsFromRawFile = defnsCount == 0;
                 if (defnsCount == 0)
                 {
-                    _detectorsFromRawFile = true;
                     _chroSettings = FindDetectorsInRawFile(_rawDataPlus);
                 }
                 else

@@ -319,7 +319,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                     chroTrace.Instrument = selectedDevice;
                     traceDataViewModel.Trace.TraceDetectorNumber = selectedDeviceNumber;
 
-                    if (!IsMassSpecOrPdaDevice(selectedDevice))
+                    if (!IsMassSpecOrPdaDevice(selectedDevice) && !_isInRowSelectionMode)
                     {                        
                         MassRange = null;
                         ScanFilterString = string.Empty;                        
@@ -456,8 +456,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                         if (!_isInRowSelectionMode)
                         {
                             // TIC and total absorbance take no mass range. Fragment stores the
-                            // single mass as FragmentMass. Base peak and None store the parsed
-                            // double range.
+                            // single mass as FragmentMass. Base peak and mass range store the
+                            // parsed double range.
                             if (value == ChromTraceType.TIC || value == ChromTraceType.TotalAbsorbance)
                             {
                                 userDefinedTrace.MassRangeDisplay = MassRange = null;
@@ -468,7 +468,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
                                 UpdateChroSettingsMassRange(chroSettings1, null, SingleMassRange);
                                 userDefinedTrace.MassRangeDisplay = SingleMassRange.ToString(DefaultMassRangeFormat);
                             }
-                            else if (value == ChromTraceType.BasePeak || value == ChromTraceType.None)
+                            else if (value == ChromTraceType.BasePeak || value == ChromTraceType.MassRange)
                             {
                                 UpdateChroSettingsMassRange(chroSettings1, _massRangeValues, 0.0);
                                 userDefinedTrace.MassRangeDisplay = MassRange;
@@ -1719,14 +1719,15 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.DisplayOptions
         #region helper
         /// <summary>
         /// Formats only the first range. For example, 100 and 200 give "100.00-200.00", and equal
-        /// ends give "100.00". A missing range or a non-positive end gives an empty string.
+        /// ends give "100.00". A missing range, a negative low or a non-positive high gives an empty
+        /// string.
         /// </summary>
         private string GetMassRangeString(int numOfMassRanges, Range[] ranges)
         {
             if (numOfMassRanges > 0 && ranges != null)
             {
                 Range range = ranges[0];
-                if (range.Low > 0.0 && range.High > 0.0)
+                if (range.Low >= 0.0 && range.High > 0.0)
                 {
                     if (Math.Abs(range.Low - range.High) < double.Epsilon)
                     {

@@ -911,10 +911,10 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.Sequence
                 // as it was then, even if edits follow.
                 var viewModel = _viewModelFactory.CreateOrGetExistingViewModel<BatchReprocessSetupViewModel>();
 
+                viewModel.Initialize(SetCurrentSequenceRowNumberBeforeSubmit(), _currentSequence.Info.Bracket == BracketType.None);
+
                 // Cloning the sequence data, with its file name
                 var cloneSeqData = ((BrimerelFisher.CommonCore.Data.IDeepCloneable<ISequenceData>)_currentSequence).DeepClone();
-
-                viewModel.Initialize(SetCurrentSequenceRowNumberBeforeSubmit(), _currentSequence.Info.Bracket == BracketType.None);
 
                 var windowOptions = new WindowOptions
                 {

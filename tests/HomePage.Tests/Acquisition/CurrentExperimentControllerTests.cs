@@ -51,5 +51,22 @@ namespace HomePage.Tests.Acquisition
                 Assert.IsType<InjectionEndEventArgs>(changed);
             }
         }
+
+        [Fact]
+        public async Task ARunningInjectionTakesTheRawFileNameTheServiceReports()
+        {
+            using (var container = Composition.Create())
+            {
+                var client = (ExperimentClient)container.GetExportedValue<IServiceClientFactory>().GetExperimentClient();
+                var controller = container.GetExportedValue<ICurrentExperimentController>();
+                var experiment = new AcqXExperiment();
+                experiment.Injections.Add(new Injection());
+                var jobId = container.GetExportedValue<AcquisitionService>().AddJob("CommonWorkflow", experiment);
+                await controller.Init();
+
+                client.RaiseInjectionFileNameChanged(jobId, 0, "run01_02.raw");
+                Assert.Equal(("run01_02.raw", "run01_02"), (experiment.Injections[0].RawFileNameWithExtension, experiment.Injections[0].RawFileNameWithoutExtension));
+            }
+        }
     }
 }

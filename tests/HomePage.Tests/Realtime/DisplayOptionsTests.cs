@@ -134,6 +134,44 @@ namespace HomePage.Tests.Realtime
         }
 
         [Fact]
+        public void ReopenedRowsKeepTheirRangeAndOperatorAndAMassRangeIsStoredAgain()
+        {
+            var lowMasses = new ChromatogramDefinition
+            {
+                TraceDetectorNumber = 1,
+                ComponentChroSettings = new PeakChromatogramSettings
+                {
+                    Instrument = Device.MS,
+                    ChroSettings = new ChromatogramTraceSettings(TraceType.MassRange) { MassRanges = new[] { new Range(0, 500) }, MassRangeCount = 1 }
+                }
+            };
+            var difference = new ChromatogramDefinition
+            {
+                TraceDetectorNumber = 1,
+                ComponentChroSettings = new PeakChromatogramSettings
+                {
+                    Instrument = Device.UV,
+                    TraceOperator = TraceOperator.Minus,
+                    ChroSettings = new ChromatogramTraceSettings(TraceType.ChannelA),
+                    ChroSettings2 = new ChromatogramTraceSettings(TraceType.ChannelB)
+                }
+            };
+            var settings = new RealTimeDisplaySettingsModel();
+            settings.TraceData.SetChromatogramDefinitions(new[] { lowMasses, difference });
+
+            _editor.LoadUserDefinedTraceSettings(settings);
+            Assert.Equal("0.00-500.00", _editor.MassRange);
+            _editor.SelectedChroPlotType = ChromTraceType.Fragment;
+            _editor.SelectedChroPlotType = ChromTraceType.MassRange;
+            _editor.SelectedRowTrace = new object[] { _editor.ListOfUserDefinedTraces[1] };
+
+            Assert.Null(_editor.SaveUserDefinedTraceSettings(settings));
+            var saved = settings.TraceData.ChromatogramDefinitions.Select(d => d.ComponentChroSettings).ToArray();
+            Assert.Equal((0.0, 500.0), (saved[0].ChroSettings.MassRanges.Single().Low, saved[0].ChroSettings.MassRanges.Single().High));
+            Assert.Equal((TraceOperator.Minus, TraceType.ChannelB), (saved[1].TraceOperator, saved[1].ChroSettings2.Trace));
+        }
+
+        [Fact]
         public void RowsMoveUpAndDownAndUnusedRowsAreEmptied()
         {
             _editor.LoadUserDefinedTraceSettings(new RealTimeDisplaySettingsModel());

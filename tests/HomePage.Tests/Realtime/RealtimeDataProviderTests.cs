@@ -178,6 +178,18 @@ namespace HomePage.Tests.Realtime
         }
 
         [Fact]
+        public void AUserTraceDefinedDuringTheRunStaysWhenADetectorIsAdded()
+        {
+            var provider = OpenAndRead(WriteRun(instruments: 1), new RealTimeDisplaySettingsModel());
+            provider.ClearDisplay();
+            provider.GetChromatogramSettings(UserTraces(Definition(Device.MS, TraceType.BasePeak)), null, false);
+
+            WriteRun(instruments: 2);
+            Assert.True(provider.ReadChromatogramData(null, false));
+            AssertTrace(provider.AccessChromatogramData().Traces.Single(), new[] { 0.1, 0.2, 0.3, 0.4 }, new[] { 30.0, 5, 40, 8 });
+        }
+
+        [Fact]
         public void AnIdlePollAddsNoPoint()
         {
             // One detector is read over a common scan window, several detector by detector.

@@ -143,6 +143,24 @@ namespace HomePage.Tests.Sequence
         }
 
         [Fact]
+        public void ANewDeviceLeavesTheSavedStartDeviceSelected()
+        {
+            var acquisition = (AcquisitionManager)_files.Get<IAcquisitionManager>();
+            acquisition.AddDevice("Pump", "LC pump", false);
+            acquisition.AddDevice("Sampler", "Autosampler", true);
+            var provider = _files.Get<IExperimentSettingsProvider>();
+            var settings = provider.Load(true).Result;
+            settings.RegistryDevices = new[] { "LC pump", "Yes", "Autosampler", "Yes" };
+            settings.SelectedStartInstrumentName = "Autosampler";
+            provider.Write(settings, true);
+
+            acquisition.AddDevice("UV", "UV detector", false);
+            var instruments = provider.Load(true).Result.ExperimentInstrumentSettingsModel;
+            Assert.True(instruments.NewDevicesAvailable);
+            Assert.Equal("Autosampler", instruments.AvailableInstrumentSettingsModels.Single(i => i.Selected).Name);
+        }
+
+        [Fact]
         public void ABatchReprocessQueuesTheChosenRows()
         {
             var sequence = _files.Get<ISequenceProvider>().CreateSequenceData(new NewSequenceModel { NumSamples = 3, DataPathName = _files.Folder, BaseFileName = "raw", InitialVialPosition = "A1", SelectedTrayName = "Tray1" }, "A1").SequenceData;
