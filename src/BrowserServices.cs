@@ -382,8 +382,8 @@ namespace BrimerelFisher.Xcalibur.HomePage
             /// <param name="tabId">The tab id of the new tab</param>
             public void AddNewTab(int tabId)
             {
-                // Currently the name is a fixed.
-                TabInfos?.Add(new TabInfo
+                // Currently the name is a fixed. A file saved without a tab list gets a new one.
+                (TabInfos ?? (TabInfos = new List<TabInfo>())).Add(new TabInfo
                 {
                     Tab = tabId,
                     Name = "My XApps",

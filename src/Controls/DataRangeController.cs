@@ -54,7 +54,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// CTOR - with value
         /// </summary>
         /// <param name="value"></param>
-        public DataRangeController(string value)
+        public DataRangeController(string value) : this()
         {
             InitializeController(value);
         }
@@ -63,7 +63,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// CTOR- with value & lower & upp limits
         /// </summary>
         /// <param name="value"></param>
-        public DataRangeController(string value, T lowerLimit, T upperLimit)
+        public DataRangeController(string value, T lowerLimit, T upperLimit) : this()
         {
             // The limits are set before parsing so that "*" in the value resolves to them.
             _lowerLimit = lowerLimit;
@@ -146,9 +146,11 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         /// <returns>Returns a clone copy of DataRangeController<T></returns>
         public object Clone()
         {
-            // A memberwise copy shares the same range list and array references with the original,
-            // so Add on the clone also changes the original's list.
-            return this.MemberwiseClone();
+            // The clone gets its own list of added ranges, so Add on the clone leaves the original
+            // as it is.
+            var clone = (DataRangeController<T>)this.MemberwiseClone();
+            clone._listOfDataRanges = new List<DataRange<T>>(_listOfDataRanges);
+            return clone;
         }
         #endregion
 
@@ -232,9 +234,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
         {
             Double result;
             NumberFormatInfo numberFormatInfo = CultureInfo.CurrentCulture.NumberFormat;
-            // Parsing uses invariant number rules with NumberStyles.Any, while Resolve converts
-            // with the current culture. A value must satisfy both to be accepted.
-            return Double.TryParse(Convert.ToString(expression, numberFormatInfo), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out result);
+            // Parsing uses the current culture, as Resolve's conversion does, so an accepted value
+            // converts to the same number. An int controller accepts whole numbers only.
+            if (typeof(T).IsAssignableFrom(typeof(int)))
+            {
+                return Int32.TryParse(Convert.ToString(expression, numberFormatInfo), NumberStyles.Integer, numberFormatInfo, out _);
+            }
+            return Double.TryParse(Convert.ToString(expression, numberFormatInfo), NumberStyles.Float, numberFormatInfo, out result);
         }
 
         /// <summary>
@@ -422,9 +428,16 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             else
             {
                 // "*" maps to the lower limit on the min side and the upper limit on the max side.
-                // Without the limits constructor, both limits are default(T), which is 0.
+                // Without limits, both are default(T), and "*" leaves the range open with the
+                // type's own MinValue/MaxValue, which ConstructDataRangeString prints as "*".
                 if (value == "*")
                 {
+                    if (Equals(_lowerLimit, _upperLimit))
+                    {
+                        return typeof(T).IsAssignableFrom(typeof(int))
+                            ? (T)(object)(isMinSide ? int.MinValue : int.MaxValue)
+                            : (T)(object)(isMinSide ? double.MinValue : double.MaxValue);
+                    }
                     if (isMinSide)
                     {
                         return _lowerLimit;
@@ -486,9 +499,8 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
 
         private void InitializeController(string value)
         {
-            // A null or empty value returns before the separator, delimiter and culture are set,
-            // so they keep their default values. The parameterless constructor is the one that
-            // sets them.
+            // A null or empty value returns here, with the separator, delimiter and culture that
+            // the parameterless constructor set.
             if(string.IsNullOrEmpty(value))
             {
                 return;

@@ -832,9 +832,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
             string errorMessage;
             if (string.IsNullOrEmpty(MessageBoxMessage))
             {
-                // The default message shows the bounds in the current culture's default double
-                // format, not in Format.
-                errorMessage = string.Format("Enter a value between {0} and {1}", Minimum, Maximum);
+                // The given reason is shown. Without one, the default message shows the bounds in
+                // the current culture's default double format, not in Format.
+                errorMessage = string.IsNullOrEmpty(msg) ? string.Format("Enter a value between {0} and {1}", Minimum, Maximum) : msg;
             }
             else
             {            

@@ -154,7 +154,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Controls
                     exp = GetRegEx(numberToTest, regEx, regExForRange);
                 }
 
-                if (actualPosition <= index || actualPosition > index) //For '*'
+                if (key.Equals(WildcardChar)) //For '*'
                 {
                     exp = GetRegEx(numberToTest, regEx, regExForRange);
                 }

@@ -234,7 +234,7 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
             {
                 // The cast assumes Version is stored as a string. A non-string value type makes
                 // the cast throw.
-                if (Version.TryParse((string)tngCalciumVersion, out var version) && version.Major >= 3 && version.Minor >= 1)
+                if (Version.TryParse((string)tngCalciumVersion, out var version) && version >= new Version(3, 1))
                 {
                     return true;
                 }

@@ -1629,9 +1629,9 @@ namespace BrimerelFisher.Xcalibur.HomePage.Services
         /// </summary>
         private ChroDisplayModel AddChroTraces(int numChros)
         {
-	        IList<double>[] chroTimes = _chroTimes.Clone() as IList<double>[];
-	        IList<int>[] chroScans = _chroScans.Clone() as IList<int>[];
-	        IList<double>[] chroIntensities = _chroIntensities.Clone() as IList<double>[];
+	        IList<double>[] chroTimes = _chroTimes?.Clone() as IList<double>[];
+	        IList<int>[] chroScans = _chroScans?.Clone() as IList<int>[];
+	        IList<double>[] chroIntensities = _chroIntensities?.Clone() as IList<double>[];
 
 			List<RealTimePlotChromatogramSettingsModel> chroSettings = _chroSettings;
 			if (!CheckData(chroTimes, chroIntensities, chroScans))

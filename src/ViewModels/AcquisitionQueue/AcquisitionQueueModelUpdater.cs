@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Linq;
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.Xcalibur.Framework.Extensions;
 using BrimerelFisher.Xcalibur.HomePage.Interfaces.Client;
@@ -143,13 +144,13 @@ namespace BrimerelFisher.Xcalibur.HomePage.ViewModels.AcquisitionQueue
                 var sequenceIds = args.SequenceIds;
                 var numberSequences = sequenceIds?.Length ?? 0;
 
-                // When the count is unchanged the model is left as is, even if the sequences
-                // themselves differ, so same-sized replacements are only logged.
+                // The model is rebuilt when the count or the queued ids changed; an unchanged
+                // list is only logged.
                 if (sequenceIds == null || numberSequences == 0)
                 {
                     _model.ClearAll();
                 }
-                else if (_numberOfSequences != numberSequences)
+                else if (_numberOfSequences != numberSequences || !sequenceIds.SequenceEqual(_model.SequenceQueueGuids))
                 {
                     _model.ClearAll();
 

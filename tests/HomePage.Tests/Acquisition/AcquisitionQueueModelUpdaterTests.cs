@@ -68,8 +68,15 @@ namespace HomePage.Tests.Acquisition
                 updater.UpdateSequenceData(second, sampleId);
                 Assert.Equal(SampleRunStatus.Running, model.SequenceQueueStatus[second].AcquisitionSamples[0].Status);
 
-                service.RemoveSequence(second);
+                // A sequence replaced by another within one event keeps the count.
                 service.RemoveSequence(third);
+                var fourth = service.AddSequence("LC-MS", Sequence("d.sld", Guid.NewGuid()));
+                service.Flush();
+                Assert.False(updater.UpdateSequenceList("LC-MS", listChanged));
+                Assert.Equal(new[] { second, fourth }, model.SequenceQueueGuids);
+
+                service.RemoveSequence(second);
+                service.RemoveSequence(fourth);
                 service.Flush();
                 Assert.False(updater.UpdateSequenceList("LC-MS", listChanged));
                 Assert.Empty(model.SequenceQueueGuids);

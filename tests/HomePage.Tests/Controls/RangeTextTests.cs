@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using BrimerelFisher.Xcalibur.HomePage.Controls;
 using Xunit;
@@ -27,11 +28,36 @@ namespace HomePage.Tests.Controls
             Assert.Equal("*-50", starred.ToString());
             starred.Add(new DataRange<int> { MinValue = 60, MaxValue = 99 });
             Assert.Equal("*-50,60-*", starred.ToString());
+            var copy = (DataRangeController<int>)starred.Clone();
+            copy.Add(new DataRange<int> { MinValue = 1, MaxValue = 1 });
+            Assert.Equal(2, starred.DataRanges().Length);
 
-            Assert.Empty(new DataRangeController<double>(string.Empty).DataRanges());
+            // Without limits a star leaves the range open.
+            var open = new DataRangeController<double>("5-*");
+            Assert.Equal((5.0, double.MaxValue), (open.DataRanges().Single().MinValue, open.DataRanges().Single().MaxValue));
+            Assert.Equal("5-*", open.ToString());
+
+            var empty = new DataRangeController<double>(string.Empty);
+            Assert.Empty(empty.DataRanges());
+            empty.Add(new DataRange<double> { MinValue = 1, MaxValue = 2 });
+            Assert.Equal("1-2", empty.ToString());
             Assert.Throws<ArgumentOutOfRangeException>(() => new DataRangeController<double>("20-10"));
             Assert.Throws<ArgumentOutOfRangeException>(() => starred.Add(new DataRange<int> { MinValue = 5, MaxValue = 4 }));
             Assert.Throws<InvalidCastException>(() => new DataRangeController<double>("1-a"));
+            Assert.Throws<InvalidCastException>(() => new DataRangeController<int>("1.5"));
+
+            // Numbers are read in the current culture only.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, new DataRangeController<double>("1,5").DataRanges().Single().MinValue);
+                Assert.Throws<InvalidCastException>(() => new DataRangeController<double>("1.5"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -54,6 +80,7 @@ namespace HomePage.Tests.Controls
             Assert.True(Validator.ValidateKeyForDoubleRange('-', "-5--", -10, 10, int.MaxValue, 1, 3, true, "F2"));
             Assert.True(Validator.ValidateKeyForIntegerRange('5', "1-5", 0, 10, int.MaxValue, 1, 2));
             Assert.False(Validator.ValidateKeyForIntegerRange('.', "1.", 0, 10, int.MaxValue, 1, 1));
+            Assert.False(Validator.ValidateKeyForIntegerRange('5', "12345", 0, 100000, 4, 1, 5));
             Assert.False(Validator.ValidateKeyForInteger('-', "-1", 0, 10));
             Assert.True(Validator.ValidateKeyForInteger('-', "-1", -10, 10));
 

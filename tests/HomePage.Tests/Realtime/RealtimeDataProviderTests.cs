@@ -182,6 +182,7 @@ namespace HomePage.Tests.Realtime
         {
             var provider = OpenAndRead(WriteRun(instruments: 1), new RealTimeDisplaySettingsModel());
             provider.ClearDisplay();
+            Assert.Null(provider.AccessChromatogramData());
             provider.GetChromatogramSettings(UserTraces(Definition(Device.MS, TraceType.BasePeak)), null, false);
 
             WriteRun(instruments: 2);

@@ -33,6 +33,7 @@ namespace HomePage.Tests.Services
             Registry.CurrentUser.DeleteSubKeyTree(RegistryConstants.XcaliburRootSection + @"\DefaultFolders", false);
             Registry.LocalMachine.DeleteSubKeyTree(MachineXcalibur + @"\DataSetList", false);
             Registry.LocalMachine.DeleteSubKeyTree(RegistryConstants.DevicesKey + @"\Pump", false);
+            Registry.LocalMachine.DeleteSubKeyTree(RegistryConstants.DevicesKey + @"\TNG-Calcium", false);
             _container.Dispose();
         }
 
@@ -124,6 +125,13 @@ namespace HomePage.Tests.Services
             Assert.True(provider.RetrieveTuneFileInfoFromRegistry("Pump", out var fileName, out var className));
             Assert.Equal(("tune.exe", "Pump.Tune"), (fileName, className));
             Assert.False(provider.RetrieveTuneFileInfoFromRegistry("Detector", out _, out _));
+
+            using (var key = Registry.LocalMachine.CreateSubKey(RegistryConstants.DevicesKey + @"\TNG-Calcium"))
+            {
+                key.SetValue("Version", "4.0");
+            }
+
+            Assert.True(provider.IsAcquireXDriverInstalled());
         }
 
         [Fact]
